@@ -1,0 +1,29 @@
+using agsXMPP.protocol.client;
+using System;
+
+namespace CenterMeetingLibrary.PresenceRoute
+{
+    public class RemoveUserRoute:RouteBase<Presence>
+    {
+        public RemoveUserRoute(XmppClient xmppClient) : base(xmppClient)
+        {
+        }
+
+        public override void Invoke(Presence pres)
+        {
+            if (pres.Type != PresenceType.unavailable)
+            {
+                return;
+            }
+
+            if (pres.MucUser?.Item == null)
+            {
+                return;
+            }
+
+            _xmppClient.RemoveUser(pres.MucUser.Item.Jid.User);
+
+            IsCancel = true;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using ExamQueCollect.Controls;
+using ExamQueCollect.View.MyControls;
+using GalaSoft.MvvmLight.Messaging;
+using System.Windows.Controls;
+using ExamQueCollect.Common.Helper;
+using ExamQueCollect.Common.Log;
+using ExamQueCollect.Model;
+using ExamQueCollect.Model.Enum;
+using ExamQueCollect.Model.MessageParam;
+
+namespace ExamQueCollect.View.UserControls
+{
+    /// <summary>
+    /// 批量多题录入界面
+    /// </summary>
+    public partial class ChildListControl
+    {
+        public ChildListControl()
+        {
+            // Layout and converters come entirely from the XAML.
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelriLix
+{
+    public enum HeaderColor
+    {
+        Blue, Green
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Windows;
+
+namespace WelriLix
+{
+    /// <summary>
+    /// The page now shown, plus the last picked date or null.
+    /// </summary>
+    public class PageChangedEventArgs : RoutedEventArgs
+    {
+        public int CurrentPageIndex { get; set; }
+
+        public Nullable<DateTime> selectTime { get; set; }
+    }
+}

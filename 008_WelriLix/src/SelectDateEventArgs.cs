@@ -1,0 +1,14 @@
+using System;
+using System.Windows;
+
+namespace WelriLix
+{
+    /// <summary>
+    /// Null when the picker's date is cleared.
+    /// </summary>
+    public class SelectDateEventArgs : RoutedEventArgs
+    {
+
+        public DateTime? selectDateTime { get; set; }
+    }
+}

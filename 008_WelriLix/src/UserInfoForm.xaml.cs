@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Security.Cryptography;
+using System.Security.Permissions;
+using WelriLix.Common;
+using WelriLix.DataAccess;
+using WelriLix.Services;
+using WelriLix.Common.Log;
+using WelriLix;
+using WelriLix.Views.Services;
+
+namespace WelriLix
+{
+    public partial class UserInfoForm : System.Windows.Window
+    {
+        /// <summary>
+        /// Only builds the profile layout; the fields are left empty here.
+        /// </summary>
+        public UserInfoForm()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

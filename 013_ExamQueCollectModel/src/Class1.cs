@@ -1,0 +1,10 @@
+namespace ExamQueCollect.Model
+{
+    /// <summary>
+    /// Holds no members and is referenced nowhere in these files.
+    /// </summary>
+    public class Class1
+    {
+
+    }
+}

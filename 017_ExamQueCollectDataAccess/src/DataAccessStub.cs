@@ -1,0 +1,9 @@
+namespace ExamQueCollect.DataAccess
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class DataAccessStub
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelriLix.PlainObject.Common
+{
+    /// <summary>
+    /// Used by IdEquality to compare items by id. The id may be null.
+    /// </summary>
+    public interface IGetId
+    {
+        string GetId();
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelriLix.PlainObject.Common
+{
+    /// <summary>
+    /// Supplies a display name without requiring a shared base class.
+    /// </summary>
+    public interface IGetName
+    {
+        string GetName();
+    }
+}

@@ -1,0 +1,138 @@
+namespace WelriLix.PlainObject.Enum
+{
+    using System;
+
+    /// <summary>
+    /// 会议操作接口枚举
+    /// </summary>
+    public enum LiveActionType
+    {
+        /// <summary>
+        /// 发起会议
+        /// </summary>
+        Create = 1,
+        /// <summary>
+        /// 修改会议
+        /// </summary>
+        Edit = 21,
+        /// <summary>
+        /// 取消会议
+        /// </summary>
+        Cancel = 2,
+        /// <summary>
+        /// 开始会议
+        /// </summary>
+        Start = 3,
+        /// <summary>
+        /// 结束会议
+        /// </summary>
+        Stop = 4,
+        /// <summary>
+        ///  进入会议室
+        /// </summary>
+        UserEnter = 5,
+        /// <summary>
+        /// 离开会议室
+        /// </summary>
+        UserLeave = 6,
+        /// <summary>
+        /// 邀请主持人
+        /// </summary>
+        [Obsolete("主持人切换相关功能暂时屏蔽")]
+        InvitePresenter = 7,
+        /// <summary>
+        /// 同意成为主持人
+        /// </summary>
+        [Obsolete("主持人切换相关功能暂时屏蔽")]
+        AcceptInvitePresenter = 8,
+        /// <summary>
+        /// 主持人切换
+        /// </summary>
+        [Obsolete("主持人切换相关功能暂时屏蔽")]
+        PresenterChange = 9,
+        /// <summary>
+        /// 拒绝成为主持人
+        /// </summary>
+        [Obsolete("主持人切换相关功能暂时屏蔽")]
+        RefuseInvitePresenter = 10,
+        /// <summary>
+        /// 暂停会议
+        /// </summary>
+        [Obsolete("取消暂停会议")]
+        Pause = 11,
+        /// <summary>
+        /// 举手
+        /// </summary>
+        HandAsk = 12,
+        /// <summary>
+        ///  申请发言
+        /// </summary>
+        SpeakStart = 13,
+        /// <summary>
+        /// 允许发言
+        /// </summary>
+        InviteSpeak = 14,
+        /// <summary>
+        /// 接受允许发言
+        /// </summary>
+        AcceptInviteSpeak = 15,
+
+        /// <summary>
+        /// 结束发言
+        /// </summary>
+        ReadySpeakEnd = 18,
+        /// <summary>
+        /// 拒绝允许发言
+        /// </summary>
+        RefuseInviteSpeak = 17,
+        /// <summary>
+        /// 撤销允许发言
+        /// </summary>
+        InviteSpeakCancel = 20,
+        /// <summary>
+        /// 开启视频美化
+        /// </summary>
+        StartPrevious = 22,
+        /// <summary>
+        /// 关闭发言
+        /// </summary>
+        SpeakClose = 23,
+        /// <summary>
+        /// 自由发言
+        /// </summary>
+        Continue = 24,
+        /// <summary>
+        /// 撤销主持人切换
+        /// </summary>
+        [Obsolete("主持人切换相关功能暂时屏蔽")]
+        InvitePresenterCancel = 25,
+        /// <summary>
+        /// 取消举手
+        /// </summary>
+        HandAskCancel = 26,
+        /// <summary>
+        /// 发言失败
+        /// </summary>
+        SpeakFail = 27,
+        /// <summary>
+        /// 同意发言
+        /// </summary>
+        AgreeSpeak = 28,
+        /// <summary>
+        /// 更新流数据
+        /// </summary>
+        UpdateStreams = 29,
+        /// <summary>
+        /// 新增用户
+        /// </summary>
+        AddUser = 30,
+        /// <summary>
+        /// 静音
+        /// </summary>
+        SetVoice = 22312,
+        /// <summary>
+        /// 用户加载完毕
+        /// </summary>
+        UserLoadCompleted = 22313,
+    }
+}

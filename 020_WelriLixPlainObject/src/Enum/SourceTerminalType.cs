@@ -1,0 +1,18 @@
+namespace WelriLix.PlainObject.Enum
+{
+    /// <summary>
+    /// OA is 0, so an unset value reads as OA.
+    /// </summary>
+    public enum SourceTerminalType
+    {
+        /// <summary>
+        /// OA
+        /// </summary>
+        OA = 0,
+        /// <summary>
+        /// 移动教导
+        /// </summary>
+        Drareren = 1,
+        SMEsis = 2
+    }
+}

@@ -1,0 +1,33 @@
+namespace WelriLix.PlainObject.Enum
+{
+    /// <summary>
+    /// 用户登录状态
+    /// </summary>
+    public enum UserLoginStatus
+    {
+        /// <summary>
+        /// 认证错误
+        /// </summary>
+        AuthError = 0,
+        /// <summary>
+        /// 连接服务器错误
+        /// </summary>
+        ConnectServerError = 1,
+        /// <summary>
+        /// 连接其他地方登陆
+        /// </summary>
+        LoginOtherPlace = 2,
+        /// <summary>
+        /// 登陆成功
+        /// </summary>
+        LoginSuccess = 3,
+        /// <summary>
+        /// 服务器关闭
+        /// </summary>
+        ServerClose = 4,
+        /// <summary>
+        /// 关闭
+        /// </summary>
+        Close = 5,
+    }
+}
