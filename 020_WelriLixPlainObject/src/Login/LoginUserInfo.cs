@@ -3,6 +3,12 @@ using Newtonsoft.Json;
 
 namespace WelriLix.PlainObject.Login
 {
+    public class XmlUserInfo
+    {
+        [JsonProperty("userList")]
+        public LoginUserInfo UserList { get; set; }
+    }
+
     public class LoginUserInfo
     {
         /// <summary>
