@@ -9,6 +9,7 @@ using System.Windows;
 using UpdateDetection.View;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using UpdateDetection.Enum;
 
@@ -88,7 +89,7 @@ namespace UpdateDetection
         /// <param name="url">环境地址</param> 
         /// <param name="dependVersionCode">依赖项目版本号</param>
         /// <param name="isLogin"></param>
-        private void GetDependProVersionCode(string url, bool isLogin, string dependVersionCode)
+        public void GetDependProVersionCode(string url, bool isLogin, string dependVersionCode)
         {
             this.isLogin = isLogin;
             Task.Factory.StartNew(() =>
@@ -472,7 +473,7 @@ namespace UpdateDetection
             ShowUpdateWindow(result);
         }
 
-        UpdateDetection.View.WinUpdate updateWindow;
+        UpdateDetection.View.IWinUpdate updateWindow;
         private void ShowUpdateWindow(JsonUpdateResult result=null)
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -717,5 +718,80 @@ namespace UpdateDetection
                 return null;
             }
         } 
+    }
+
+    /// <summary>
+    /// Update 目录的配置文件
+    /// </summary>
+    internal class UpdateConfig
+    {
+        #region 实例化
+        private static UpdateConfig instance;
+        internal static UpdateConfig Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new UpdateConfig();
+                }
+                return instance;
+            }
+        }
+        #endregion
+        #region 配置文件
+        private string configFile = string.Empty;
+
+        private UpdateConfig()
+        {
+            string floder = "Update";
+            string fileName = "UpdateConfig.ini";
+            configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, floder, fileName);
+        }
+        /// <summary>
+        /// 版本号信息
+        /// </summary>
+        private UpdateConfigInfo configInfo;
+        public UpdateConfigInfo Config
+        {
+            get
+            {
+                if (this.configInfo != null)
+                {
+                    return this.configInfo;
+                }
+                configInfo = new UpdateConfigInfo();
+                Type myType = typeof(UpdateConfigInfo);
+                UpdateDetection.Common.IniHelper ini = new Common.IniHelper(configFile);
+                //遍历属性，帮助从INI文件中读取
+                foreach (PropertyInfo property in myType.GetProperties())
+                {
+                    //从ini文件中读取属性对应文件
+                    string val = this.ReadIniValue(ini, property.Name);
+                    property.SetValue(configInfo, val, null);
+                }
+                return configInfo;
+            }
+        }
+
+        /// <summary>
+        /// 此方法与Update.config相同
+        /// </summary>
+        /// <param name="ini"></param>
+        /// <param name="name"></param>
+        /// <returns></returns>
+        private string ReadIniValue(Common.IniHelper ini, string name)
+        {
+            string block = "PreUpdateInfo";
+            return ini.IniReadValue(block, name);
+        }
+
+        public void Clear()
+        {
+            instance = null;
+        }
+
+        #endregion
+
     }
 }

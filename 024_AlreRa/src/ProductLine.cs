@@ -1,0 +1,10 @@
+namespace AlreRa
+{
+    /// <summary>
+    /// 产品线
+    /// </summary>
+    public enum ProductLine
+    {
+        Client,
+    }
+}
