@@ -11,6 +11,7 @@ namespace ExamQueCollect.Model.Enum
         /// 阿拉伯数字
         /// </summary>
         ArabicNumber=0,
+        Arabia=ArabicNumber,
 
         /// <summary>
         /// 其他

@@ -24,6 +24,22 @@ namespace ExamQueCollect.Model.Enum
         /// 已上传
         /// </summary>
         [Description("已上传")]
-        Have = 2
+        Have = 2,
+
+        /// <summary>
+        /// The names the upload code gives a file's state: not yet sent, sent.
+        /// </summary>
+        [Description("未上传")]
+        UnUpload = Not,
+        [Description("已上传")]
+        UploadSuccess = Have,
+        [Description("已上传")]
+        Success = Have,
+
+        /// <summary>
+        /// 上传失败
+        /// </summary>
+        [Description("上传失败")]
+        Error = 3
     }
 }

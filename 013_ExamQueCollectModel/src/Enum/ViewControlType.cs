@@ -26,6 +26,23 @@ namespace ExamQueCollect.Model.Enum
         /// <summary>
         /// 批量采集相关操作
         /// </summary>
-        BatchCollect
+        BatchCollect,
+
+        /// <summary>
+        /// The same views under the names other callers use.
+        /// </summary>
+        ChildList = ChildQuestionView,
+        QuestionControl = SingleQuestionControl,
+        Common = SingleQuestionControl,
+        BatchControl = BatchCollect,
+        批量采集页面用户控件 = BatchCollect,
+
+        None,
+        AllView,
+        UploadView,
+        DownloadView,
+        DeleteView,
+        EditMode,
+        Question
     }
 }

@@ -49,13 +49,14 @@ namespace ExamQueCollect.Extension.Extensions
 
         public static IEnumerable<T> GetEnumerable<T>() where T : struct
         {
-            return from T t in Enum.GetValues(typeof(T)) select t;
+            // Distinct: a value that has several member names is listed once.
+            return (from T t in Enum.GetValues(typeof(T)) select t).Distinct();
         }
 
         public static IEnumerable<DictionaryInfo> GetDictionaryInfos<T>() where T : struct
         {
             // T must be an enum type; any other struct makes Enum.GetValues throw.
-            var enumnerable = from t in Enum.GetValues(typeof(T)).Cast<T>() select t as Enum;
+            var enumnerable = from t in Enum.GetValues(typeof(T)).Cast<T>().Distinct() select t as Enum;
             return enumnerable.Select(type => new DictionaryInfo
             {
                 TypeId = GetTypeId(type),
