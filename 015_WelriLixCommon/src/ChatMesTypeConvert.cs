@@ -31,34 +31,34 @@ namespace WelriLix.Common
             string rtnString = string.Empty;
             switch (chatMegType)
             {
-                case PlainObject.ChatMesType.receive:
+                case PlainObject.ChatMesType.ReceiveMeg:
                     rtnString = receiveMeg;
                     break;
-                case PlainObject.ChatMesType.send:
+                case PlainObject.ChatMesType.SendMeg:
                     rtnString = sendMeg;
                     break;
-                case PlainObject.ChatMesType.error:
+                case PlainObject.ChatMesType.ErrorMeg:
                     rtnString = errorMeg;
                     break;
-                case PlainObject.ChatMesType.system:
+                case PlainObject.ChatMesType.SystemMeg:
                     rtnString = systemMeg;
                     break;
-                case PlainObject.ChatMesType.broadcast:
+                case PlainObject.ChatMesType.BroadcastMeg:
                     rtnString = broadcastMeg;
                     break;
-                case PlainObject.ChatMesType.file:
+                case PlainObject.ChatMesType.FileMeg:
                     rtnString = fileMeg;
                     break;
-                case PlainObject.ChatMesType.success:
+                case PlainObject.ChatMesType.SuccessMeg:
                     rtnString = successMeg;
                     break;
-                case PlainObject.ChatMesType.console:
+                case PlainObject.ChatMesType.ConsoleMeg:
                     rtnString = consoleMeg;
                     break;
-                case PlainObject.ChatMesType.fail:
+                case PlainObject.ChatMesType.FailMeg:
                     rtnString = failMeg;
                     break;
-                case PlainObject.ChatMesType.none:
+                case PlainObject.ChatMesType.None:
                     rtnString = none;
                     break;
                 // Members without a case fall back to the enum's own name, or to the number when
@@ -78,7 +78,7 @@ namespace WelriLix.Common
         public static PlainObject.ChatMesType ToEnum(string typeName)
         {
             // Null, empty or unmatched input returns error rather than throwing.
-            PlainObject.ChatMesType rtnMesType = PlainObject.ChatMesType.error;
+            PlainObject.ChatMesType rtnMesType = PlainObject.ChatMesType.ErrorMeg;
 
             Type mesTypeType = typeof(PlainObject.ChatMesType);
 

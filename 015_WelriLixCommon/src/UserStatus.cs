@@ -46,12 +46,12 @@ namespace WelriLix.Common
             // Null, unknown or differently cased text returns online, whereas getStateSelectIndex
             // maps the same input to the offline index.
             switch (status) {
-                case Online: return PlainObject.Enum.UserState.online;
-                case Busy: return PlainObject.Enum.UserState.busy;
-                case Disturb: return PlainObject.Enum.UserState.disturb;
-                case Leaveing: return PlainObject.Enum.UserState.leaveing;
-                case Offline: return PlainObject.Enum.UserState.offline;
-                default: return PlainObject.Enum.UserState.online;
+                case Online: return PlainObject.Enum.UserState.Online;
+                case Busy: return PlainObject.Enum.UserState.Busy;
+                case Disturb: return PlainObject.Enum.UserState.Disturb;
+                case Leaveing: return PlainObject.Enum.UserState.Leaveing;
+                case Offline: return PlainObject.Enum.UserState.Offline;
+                default: return PlainObject.Enum.UserState.Online;
             }
         }
 
@@ -59,10 +59,10 @@ namespace WelriLix.Common
         {
             switch (status)
             {
-                case PlainObject.Enum.UserState.online: return Online;
-                case PlainObject.Enum.UserState.leaveing: return Leaveing;
-                case PlainObject.Enum.UserState.disturb: return Disturb;
-                case PlainObject.Enum.UserState.busy: return Busy;
+                case PlainObject.Enum.UserState.Online: return Online;
+                case PlainObject.Enum.UserState.Leaveing: return Leaveing;
+                case PlainObject.Enum.UserState.Disturb: return Disturb;
+                case PlainObject.Enum.UserState.Busy: return Busy;
                 // Any state without a case, including offline itself, returns "offline".
                 default: return Offline;
             }

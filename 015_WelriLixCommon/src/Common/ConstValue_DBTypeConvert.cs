@@ -79,7 +79,7 @@ namespace WelriLix.Common.Common
             }
             catch
             {
-                return GroupUserRole.Creater;
+                return GroupUserRole.Create;
             }
         }
 
@@ -98,7 +98,7 @@ namespace WelriLix.Common.Common
             }
             catch
             {
-                return GroupUserRole.Creater;
+                return GroupUserRole.Create;
             }
         }
     }

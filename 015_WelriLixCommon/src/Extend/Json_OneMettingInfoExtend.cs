@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using CommonHelper.Json;
+using CommonJson;
 using WelriLix.PlainObject.Live;
 
 namespace WelriLix.Common.Extend
@@ -14,7 +14,7 @@ namespace WelriLix.Common.Extend
         private static List<Json_LiveStream> GetStreams(Json_OneMettingInfo info)
         {
             if (string.IsNullOrEmpty(info.Streams)) return new List<Json_LiveStream>(); //空的
-            return Json.ToObject<List<Json_LiveStream>>(info.Streams);
+            return info.Streams.JsonDeserializeObject<List<Json_LiveStream>>();
         }
 
         /// <summary>

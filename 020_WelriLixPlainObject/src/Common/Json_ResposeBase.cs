@@ -11,6 +11,21 @@ namespace WelriLix.PlainObject.Common
         /// </summary>
         [JsonProperty("status")]
         public int Status { get; set; }
+
+        /// <summary>
+        /// Not part of the JSON; it is set from the HTTP status on error replies.
+        /// </summary>
+        [JsonIgnore]
+        public int HttpStatus { get; set; }
+
+        /// <summary>
+        /// The older token-expiry form: "error" when the token is invalid.
+        /// </summary>
+        [JsonProperty("invalid_token")]
+        public string InvalidToken { get; set; }
+
+        [JsonProperty("msg")]
+        public string InvalidTokenMsg { get; set; }
     }
 
     public class Json_ResposeResultDefault : Json_ResposeResultBase<object>

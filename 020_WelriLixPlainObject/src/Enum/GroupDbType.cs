@@ -12,6 +12,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 讨论组
         /// </summary>
-        Discuss = 2
+        Discuss = 2,
+        /// <summary>
+        /// 组织机构
+        /// </summary>
+        Organization = 3
     }
 }

@@ -115,6 +115,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 阅后秒焚消息
         /// </summary>
-        RevokeMessage = 26
+        RevokeMessage = 26,
+        /// <summary>
+        /// 添加群共享文件
+        /// </summary>
+        AddGroupShareFile = 27
     }
 }

@@ -6,6 +6,10 @@ namespace WelriLix.PlainObject.Enum
     public enum ReceiveReceiptType
     {
         /// <summary>
+        /// 未知
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
         /// 聊天
         /// </summary>
         Chat = 1,

@@ -22,14 +22,14 @@ namespace WelriLix.Common.Receive.msginfo
         /// 消息类型
         /// </summary>
         [JsonProperty("messageType")]
-        [System.ComponentModel.DefaultValue(ThirdMessageType.Default)]
+        [System.ComponentModel.DefaultValue(ThirdMessageType.None)]
         public ThirdMessageType MessageType { get; set; }
 
         /// <summary>
         /// 终端类型：默认1
         /// </summary>
         [JsonProperty("sourceTerminal")]
-        [System.ComponentModel.DefaultValue(SourceTerminalType.PcSoftware)]
+        [System.ComponentModel.DefaultValue(SourceTerminalType.Drareren)]
         public SourceTerminalType SourceTerminal { get; set; }
 
         /// <summary>

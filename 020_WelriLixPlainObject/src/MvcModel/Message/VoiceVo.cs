@@ -1,0 +1,9 @@
+namespace WelriLix.PlainObject.MvcModel.Message
+{
+    /// <summary>
+    /// 消息中的语音
+    /// </summary>
+    public class VoiceVo
+    {
+    }
+}

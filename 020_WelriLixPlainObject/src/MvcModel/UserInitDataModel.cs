@@ -1,0 +1,41 @@
+namespace WelriLix.PlainObject.MvcModel
+{
+    using System.Collections.Generic;
+    using WelriLix.PlainObject.Enum;
+
+    /// <summary>
+    /// 登录后的初始化数据
+    /// </summary>
+    public class UserInitDataModel
+    {
+        /// <summary>
+        /// 讨论组最大人数
+        /// </summary>
+        public int DisgroupMaxUserCount { get; set; }
+
+        /// <summary>
+        /// 群最大人数
+        /// </summary>
+        public int GroupMaxUserCount { get; set; }
+
+        /// <summary>
+        /// 可创建讨论组数
+        /// </summary>
+        public int MaxDiscussCanCreate { get; set; }
+
+        /// <summary>
+        /// 可创建群数
+        /// </summary>
+        public int MaxGroupCanCreate { get; set; }
+
+        /// <summary>
+        /// 组织机构更新方式
+        /// </summary>
+        public OrgUpdateType OrgUpdateType { get; set; }
+
+        /// <summary>
+        /// 权限列表
+        /// </summary>
+        public List<string> RightList { get; set; }
+    }
+}
