@@ -65,6 +65,11 @@ namespace WelriLix.Ui.Controls.WPF.Controls {
         public event FontStyleChangedHandel FontStyleChanged;
 
 
+        static FontStyleEx() {
+            // The parts looked up in OnApplyTemplate come from this control's style in Themes/Generic.xaml.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(FontStyleEx), new FrameworkPropertyMetadata(typeof(FontStyleEx)));
+        }
+
         public FontStyleEx() {
             this.initUI();
         }

@@ -36,6 +36,22 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                                                      }
                                                  }));
 
+        /// <summary>
+        /// Assigning Image shows that picture like GifSource does; the control animates a copy, so
+        /// the assigned image stays usable.
+        /// </summary>
+        public static readonly DependencyProperty ImageProperty =
+            DependencyProperty.Register("Image", typeof(System.Drawing.Image), typeof(ImageExtendControl), new UIPropertyMetadata(null, ImagePropertyChanged));
+
+        private static void ImagePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var i = d as ImageExtendControl;
+            if (i != null && i.Image != null)
+            {
+                i.CreateGifAnimation((Bitmap)i.Image.Clone());
+            }
+        }
+
         private bool _isAnimate;
         private bool _isAnimating;
 
@@ -79,6 +95,11 @@ namespace WelriLix.Ui.Controls.WPF.Controls
         /// 缩略图的Id暂不使用
         /// </summary>
         private string SamllImageId { get; set; }
+        public System.Drawing.Image Image
+        {
+            get { return (System.Drawing.Image)GetValue(ImageProperty); }
+            set { SetValue(ImageProperty, value); }
+        }
         /// <summary>
         /// 图片本身的Id
         /// </summary>

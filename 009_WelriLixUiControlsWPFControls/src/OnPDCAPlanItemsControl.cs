@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WelriLix.Ui.Controls;
 using WelriLix.PlainObject.MvcModel.PDCA.Models;
-using WelriLix.Common.Extensions;
 using System.Windows.Media;
 using WelriLix.PlainObject.MvcModel.Bubble;
 using Newtonsoft.Json;

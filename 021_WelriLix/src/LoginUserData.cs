@@ -4,7 +4,7 @@ using System;
 /// Holds one saved login. ToString returns UserName so a list of saved logins displays by name.
 /// IsSave and IsAuto are strings, not booleans.
 /// </summary>
-class LoginUserData
+public class LoginUserData
 {
     /// <summary>
     /// 用户名

@@ -255,6 +255,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 撤销消息
         /// </summary>
-        RevokeMessage
+        RevokeMessage,
+        /// <summary>
+        /// 当日PDCA数据已更新
+        /// </summary>
+        GetOnPDCADataCompleted
     }
 }

@@ -29,5 +29,17 @@ namespace WelriLix.PlainObject.Enum
         /// 关闭
         /// </summary>
         Close = 5,
+        /// <summary>
+        /// 登录失败
+        /// </summary>
+        Error = 6,
+        /// <summary>
+        /// 账号在其他服务器登录
+        /// </summary>
+        XmppOtherServerLogin = 7,
+        /// <summary>
+        /// 消息被重新抢占
+        /// </summary>
+        ReSeizeMsg1 = 8,
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using CommonHelper.Json;
+using CommonJson;
 using Newtonsoft.Json;
 using WelriLix.Common.Extend;
 using WelriLix.Common.Http;
@@ -17,6 +17,8 @@ using WelriLix.PlainObject.Login.JsonModels;
 using WelriLix.Services;
 using WelriLix.PlainObject.MvcModel;
 
+#if LOGINUSERDATA_COPY
+// A copy of LoginUserData (LoginUserData.cs, the fuller one, is the one built); kept out of the build.
 /// <summary>
 /// 获取或保存登录前的数据
 /// </summary>
@@ -62,6 +64,7 @@ internal class LoginUserData
     public DateTime RegisterTime { get; set; }
 
 }
+#endif
 namespace WelriLix.Service
 {
     public class DataService
@@ -252,7 +255,7 @@ namespace WelriLix.Service
             }
             try
             {
-                Json_ResposeResultDefault responseValue = CommonHelper.Json.Json.ToObject<Json_ResposeResultDefault>(resultStr);
+                Json_ResposeResultDefault responseValue = resultStr.JsonDeserializeObject<Json_ResposeResultDefault>();
                 if (responseValue.Status != 0)
                 {                    
                     return new JsonAccountCheckInfo()

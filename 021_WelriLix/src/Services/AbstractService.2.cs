@@ -135,9 +135,9 @@ namespace WelriLix.Services
         /// <param name="method"></param>
         /// <param name="dict"></param>
         /// <returns></returns>
-        public T QueryStrGetWebService<T>(string method, Dictionary<string, object> dict = null, Action<string> actionUrl = null, Func<string, string> func = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()
+        public T QueryStrGetWebService<T>(string method, Dictionary<string, object> dict = null, Action<string> actionUrl = null, Func<string, string> useDataSourceObj = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()
         {
-            return QueryStrGetWebService<T>(GetAddress(), method, dict, actionUrl, func, responseHeaderAction);
+            return QueryStrGetWebService<T>(GetAddress(), method, dict, actionUrl, useDataSourceObj, responseHeaderAction);
         }
 
         /// <summary>
@@ -166,16 +166,16 @@ namespace WelriLix.Services
         {
             return GetResult<T>((table) =>
             {
-                return HttpHelper.QueryStrPostWebService(address, method, table, SetRequestHeader, dictionary => SetResponseHeader(dictionary, responseHeaderAction), null);
+                return HttpHelper.QueryStrPostWebService(address, method, table, SetRequestHeader, dictionary => SetResponseHeader(dictionary, responseHeaderAction));
             }, func, dict);
         }
 
         /// <summary>
         /// 通过Post方式提交JSON数据传参
         /// </summary>
-        public T QueryStrPostJsonWebService<T>(string method, string jsonStr, Dictionary<string, object> dict = null, Func<string, string> func = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()
+        public T QueryStrPostJsonWebService<T>(string method, string jsonStr, Dictionary<string, object> dict = null, Func<string, string> useDataSourceObj = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()
         {
-            return QueryStrPostJsonWebService<T>(GetAddress(), method, jsonStr, dict, func, responseHeaderAction);
+            return QueryStrPostJsonWebService<T>(GetAddress(), method, jsonStr, dict, useDataSourceObj, responseHeaderAction);
         }
 
         public T QueryStrPostJsonWebService<T>(string address, string method, string jsonStr, Dictionary<string, object> dict = null, Func<string, string> func = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()

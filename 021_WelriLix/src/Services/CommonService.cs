@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CommonHelper.Json;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.MvcModel;
 

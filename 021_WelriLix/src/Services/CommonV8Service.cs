@@ -4,7 +4,6 @@ using WelriLix.Common.Extend;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.DrarerenModel;
-using WelriLix.Services.Bussiness;
 using WelriLix.Services.Helper;
 
 namespace WelriLix.Services

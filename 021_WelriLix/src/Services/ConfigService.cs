@@ -54,9 +54,9 @@ namespace WelriLix.Services
         /// </summary>
         public static string GetAppDirectory()
         {
-            // Ends with a backslash, so callers can append "UserData\\" straight onto it, as
-            // GetOldAllUserList does.
-            return string.Format("{0}\\ElleTia\\WelriLix\\", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+            // Ends with the directory separator (a backslash on Windows), so callers can append
+            // "UserData\\" straight onto it, as GetOldAllUserList does.
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ElleTia", "WelriLix") + Path.DirectorySeparatorChar;
         }
 
         /// <summary>

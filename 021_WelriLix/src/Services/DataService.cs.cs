@@ -22,7 +22,10 @@ namespace WelriLix.Services
     /// </summary>
     public class DataService
     {
-        private const string PublicXmlKey = "<RSAKeyValue><Modulus>l402+qEfHM8B5453wSa5fAug1h83dAnuPVgsSJ344kYfQWKurcAEtq99OswNKZzD3yIki2FzLdTHJ772iEme2VJxIAOVki0yQZrTqk3GPX+g0aWUJloNE7bA5j3CabyzO0ov/Hgw+4gDZsFjXKZGAZz6mMzNCvtyn9amhy1W7JE=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+        /// <summary>
+        /// The public key the login password is encrypted with (a setting, so another key pair can be used).
+        /// </summary>
+        public static string PublicXmlKey = "<RSAKeyValue><Modulus>l402+qEfHM8B5453wSa5fAug1h83dAnuPVgsSJ344kYfQWKurcAEtq99OswNKZzD3yIki2FzLdTHJ772iEme2VJxIAOVki0yQZrTqk3GPX+g0aWUJloNE7bA5j3CabyzO0ov/Hgw+4gDZsFjXKZGAZz6mMzNCvtyn9amhy1W7JE=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
         private object _lock = new object();
 

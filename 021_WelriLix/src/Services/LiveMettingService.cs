@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
-using WelriLix.PlainObject.SMSManagerService;
 using WelriLix.Common;
 using System.Collections;
 using WelriLix.PlainObject.Common;
-using WelriLix.PlainObject.Chat;
-using WelriLix.PlainObject.Partterns;
 using WelriLix.PlainObject.Live;
 using WelriLix.PlainObject.Enum;
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using WelriLix.PlainObject.Login.JsonModels;
 using WelriLix.Services.IService;
 using WelriLix.Common.Http;
-using System.Windows.Controls;
 using System.Windows;
 using System.IO;
 using WelriLix.Services.FileService;
@@ -101,7 +100,7 @@ namespace WelriLix.Services
             // The old image is deleted even when the download fails. imageFileUrl then points to a
             // missing file, and GetLoginBackgroundPath rescans the folder.
             DeleteLoginBackgroundFile();
-            if (e.Status == DownloadStatus.Ok)
+            if (e.Status == DownloadStatus.Success)
             {
                 imageFileUrl = e.FileName;
             }

@@ -20,6 +20,14 @@ namespace QuaneVan.Models
         /// <summary>
         /// 压缩文件
         /// </summary>
-        Package = 3
+        Package = 3,
+        /// <summary>
+        /// 文本（会话）文件
+        /// </summary>
+        TXT = 4,
+        /// <summary>
+        /// 资源标签文件
+        /// </summary>
+        LabelFile = 5
     }
 }

@@ -256,7 +256,7 @@ namespace QuaneVan.Service
         /// <param name="saveName"></param>
         /// <param name="fileType"></param>
         /// <returns></returns>
-        public async Task<(string id, string name, bool success)> FileUpload(string filePath, FileService service, string saveName, UploadFileType fileType)
+        public async Task<(string fileId, string fileName, bool result)> FileUpload(string filePath, FileService service, string saveName, UploadFileType fileType)
         {
             var uploadFileLength = UploadFileInfo.Length;
             try

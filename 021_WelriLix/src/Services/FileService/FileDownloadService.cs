@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using QuaneVan;
 using QuaneVan.Models;
-using QuaneVan.Service.Exceptions;
 using WelriLix.Common;
 using WelriLix.Common.Http;
 
@@ -12,7 +11,7 @@ namespace WelriLix.Services.FileService
     /// Reports one download through DownloadCompleted, which is raised at most once per instance,
     /// so a new instance is needed for each download.
     /// </summary>
-    public class FileDownloadService
+    public partial class FileDownloadService
     {
         #region Property
 
@@ -44,12 +43,12 @@ namespace WelriLix.Services.FileService
             isCancelDownload = true;
             // Raising Cancel here sets the exit flag, so the later completion from StartDownload
             // is dropped and listeners see only Cancel.
-            OnDownloadCompleted(DownloadStatus.Cancel);
+            OnDownloadCompleted(DownloadStatus.CancelDownload);
         }
         public void Error()
         {
             isCancelDownload = true;
-            OnDownloadCompleted(DownloadStatus.Failed);
+            OnDownloadCompleted(DownloadStatus.Fail);
         }
 
         /// <summary>
@@ -77,7 +76,7 @@ namespace WelriLix.Services.FileService
             // download finishes.
             this._fileService.Progress -= Progress;
 
-            var downloadStatus = isSuccess ? DownloadStatus.Completed : DownloadStatus.Failed;
+            var downloadStatus = isSuccess ? DownloadStatus.Success : DownloadStatus.Fail;
             OnDownloadCompleted(downloadStatus);
             return isSuccess;
         }

@@ -44,7 +44,7 @@ namespace WelriLix.Services.FileService
         /// </summary>
         private Task RequestUnauthorized()
         {
-            return TaskEx.Run(() =>
+            return Task.Run(() =>
             {
                 _service.ClearToken();
             });
@@ -63,7 +63,7 @@ namespace WelriLix.Services.FileService
 
         private Task<Hashtable> GetRequestHeader()
         {
-            return TaskEx.Run(() =>
+            return Task.Run(() =>
             {
                 var dic = _service.GetHeaderParam();
                 var ret = new Hashtable();
@@ -83,7 +83,7 @@ namespace WelriLix.Services.FileService
 
         private Task<Hashtable> GetRequestTable()
         {
-            return TaskEx.Run(() =>
+            return Task.Run(() =>
             {
 
                 var arg = _service.GetSubmitBaseParams();

@@ -41,7 +41,7 @@ namespace WelriLix.Services.FileService
             {
                 if (value)
                 {
-                    OnUploadCompleted(UploadStatus.Cancel);
+                    OnUploadCompleted(UploadStatus.CancelUpload);
                 }
                 _isCancelUpload = value;
             }
@@ -69,14 +69,14 @@ namespace WelriLix.Services.FileService
                 fileInfo = new FileInfo(fileName);
                 if (!fileInfo.Exists)
                 {
-                    OnUploadCompleted(UploadStatus.FileNotExits);
+                    OnUploadCompleted(UploadStatus.FileNotExists);
                     return;
                 }
             }
             catch (Exception ex)
             {
                 LogHelper.Error(ex);
-                OnUploadCompleted(UploadStatus.FileFault);
+                OnUploadCompleted(UploadStatus.IoException);
                 return;
             }
 
@@ -95,17 +95,17 @@ namespace WelriLix.Services.FileService
             // succeeded.
             if (_isCancelUpload)
             {
-                OnUploadCompleted(UploadStatus.Cancel);
+                OnUploadCompleted(UploadStatus.CancelUpload);
 
                 return;
             }
             if (success)
             {
-                OnUploadCompleted(UploadStatus.Completed, fileId, fileInfo.Length);
+                OnUploadCompleted(UploadStatus.Success, fileId, fileInfo.Length);
             }
             else
             {
-                OnUploadCompleted(UploadStatus.Failed);
+                OnUploadCompleted(UploadStatus.Fail);
             }
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace WelriLix
+namespace WelriLix.Ui.Controls.WPF.Controls
 {
     /// <summary>
     /// The page now shown, plus the last picked date or null.

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace WelriLix
+namespace WelriLix.Ui.Controls.WPF.Controls
 {
     /// <summary>
     /// searchTimeRange is the combo index, which is -1 when nothing is selected.

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace WelriLix
+namespace WelriLix.Ui.Controls.WPF.Controls
 {
     /// <summary>
     /// Null when the picker's date is cleared.

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 
-namespace WelriLix 
+namespace WelriLix.Ui.Controls.WPF.Controls
 {
 	/// <summary>
 	/// Navigator.xaml 的交互逻辑

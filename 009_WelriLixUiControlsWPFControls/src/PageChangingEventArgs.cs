@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace WelriLix
+namespace WelriLix.Ui.Controls.WPF.Controls
 {
     /// <summary>
     /// NewPageIndex is already clamped; set IsCancel to keep the old page.
