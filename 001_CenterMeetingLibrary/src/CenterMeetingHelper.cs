@@ -35,9 +35,10 @@ namespace CenterMeetingLibrary
             }
         }
 
-        private String Meeting_Live_Address = "http://live.meeting.example/live/";
-
         #endregion
+
+        /// <summary> 云中会议服务地址（以 / 结尾） </summary>
+        public String Meeting_Live_Address { get; set; } = "http://live.meeting.example/live/";
 
         public CenterMeetingHelper(string code)
         {

@@ -5,7 +5,6 @@ using agsXMPP.protocol.x.data;
 using agsXMPP.protocol.x.muc;
 using agsXMPP.protocol.x.muc.iq.owner;
 using agsXMPP.sasl;
-using agsXMPP.Sockets;
 using agsXMPP.Xml.Dom;
 using CenterMeetingLibrary.MessageRoute.Common;
 using CenterMeetingLibrary.PresenceRoute.Common;
@@ -147,7 +146,7 @@ namespace CenterMeetingLibrary
                     {
                         if (element.FirstChild.Namespace.Trim().ToLower() == "urn:ietf:params:xml:ns:xmpp-streams")
                         {
-                            this.OnLoginResult?.Invoke(UserLoginStatus.已在其他终端登录);
+                            this.OnLoginResult?.Invoke(UserLoginStatus.LoginOtherPlace);
                             return;
                         }
                     }
@@ -155,7 +154,7 @@ namespace CenterMeetingLibrary
                     {
                         if (element.FirstChild.Namespace.Trim().ToLower() == "urn:ietf:params:xml:ns:xmpp-streams")
                         {
-                            this.OnLoginResult?.Invoke(UserLoginStatus.服务正在维护);
+                            this.OnLoginResult?.Invoke(UserLoginStatus.ServerClose);
                             return;
                         }
 
@@ -174,17 +173,17 @@ namespace CenterMeetingLibrary
 
         private void XmppOnOnAuthError(object sender, Element e)
         {
-            this.OnLoginResult?.Invoke(UserLoginStatus.密码错误);
+            this.OnLoginResult?.Invoke(UserLoginStatus.AuthError);
         }
 
         private void XmppOnOnClose(object sender)
         {
-            this.OnLoginResult?.Invoke(UserLoginStatus.未登录);
+            this.OnLoginResult?.Invoke(UserLoginStatus.Close);
         }
 
         private void XmppOnOnLogin(object sender)
         {
-            this.OnLoginResult?.Invoke(UserLoginStatus.登录成功);
+            this.OnLoginResult?.Invoke(UserLoginStatus.LoginSuccess);
         }
 
         private void XmppOnOnWriteXml(object sender, string xml)
@@ -198,7 +197,7 @@ namespace CenterMeetingLibrary
         private void XmppOnOnSaslStart(object sender, SaslEventArgs args)
         {
             args.Auto = false;
-            args.Mechanism = Mechanism.GetMechanismName(MechanismType.PLAIN);
+            args.Mechanism = agsXMPP.protocol.sasl.Mechanism.GetMechanismName(MechanismType.PLAIN);
         }
 
         public void Login(string userName, string password)
@@ -207,7 +206,7 @@ namespace CenterMeetingLibrary
             var hostAddress = HttpHelper.ConvertIpAddress(ServerAddress);
             if (string.IsNullOrEmpty(hostAddress))
             {
-                OnLoginResult?.Invoke(UserLoginStatus.连接失败);
+                OnLoginResult?.Invoke(UserLoginStatus.ConnectServerError);
             }
 
             _xmpp.Server = Server;

@@ -31,7 +31,7 @@ namespace CenterMeetingLibrary
 
         public static void SendCreateRoomSubmitIq(this XmppClient xmppClient)
         {
-            var owner = new OwnerIq(agsXMPP.protocol.client.IqType.set, xmppClient.RoomJid, xmppClient.UserJid);//表单问题接口
+            var owner = new OwnerIq(agsXMPP.protocol.client.IqType.set, xmppClient.RoomBareJid, xmppClient.UserJid);//表单问题接口
             var data = new Data(agsXMPP.protocol.x.data.XDataFormType.submit);//创建表单
             owner.Query.AddChild(data);
             xmppClient.Xmpp.Send(owner);//本例只创建房间立即成功的情况

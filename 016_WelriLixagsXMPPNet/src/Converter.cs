@@ -22,10 +22,10 @@ namespace WelriLix.agsXMPPNet
             // back to a full update.
             if (data.org_update_type == "1")
             {
-                ret.OrgUpdateType = PlainObject.Enum.OrgUpdateType.PartUpdate;
+                ret.OrgUpdateType = PlainObject.Enum.OrgUpdateType.IncreUpdate;
             }
             else {
-                ret.OrgUpdateType = PlainObject.Enum.OrgUpdateType.AllUpdate;
+                ret.OrgUpdateType = PlainObject.Enum.OrgUpdateType.FullUpdate;
             }
             ret.RightList = data.rightList;
             return ret;
@@ -169,7 +169,7 @@ namespace WelriLix.agsXMPPNet
                 NaturalName = group.NaturalName,
                 RemoveTag = false,
                 Subject = group.Subject,
-                GroupType = isGroup?PlainObject.Enum.GroupDbType.Group:PlainObject.Enum.GroupDbType.DisGroup
+                GroupType = isGroup?PlainObject.Enum.GroupDbType.Group:PlainObject.Enum.GroupDbType.Discuss
             };
         }
         public static UserMemberMvcModel ToUserMember(Member member) {

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Diagnostics;
 using WelriLix.Common.Http;
-using WelriLix.Common.Sqlite;
 using WelriLix.Common;
 using agsXMPP.Xml.Dom;
 using agsXMPP.protocol.sasl;

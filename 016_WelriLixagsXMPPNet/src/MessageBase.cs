@@ -331,7 +331,7 @@ namespace WelriLix.agsXMPPNet
                                 continue;
                             }
 
-                            status = IqReceiveStatus.Timeout;
+                            status = IqReceiveStatus.TimeOut;
                             LogHelper.WriteLog(this.GetType(), "#276#iq消息失败或者超时：" + item.IqMessage);
                         }
                         else
@@ -468,7 +468,7 @@ namespace WelriLix.agsXMPPNet
                             {
                                 continue;
                             }
-                            item.SendStatus = MessageSendStatus.Timeout;
+                            item.SendStatus = MessageSendStatus.TimeOut;
                             LogHelper.WriteLog(this.GetType(), "消息失败或者超时：" + item.Message);
                         }
                         item.Stop();
@@ -717,7 +717,7 @@ namespace WelriLix.agsXMPPNet
                 {
                     if (element.FirstChild.Namespace.Trim().ToLower() == "urn:ietf:params:xml:ns:xmpp-streams")
                     {
-                        OnUserLoginResult(UserLoginStatus.Replicated);
+                        OnUserLoginResult(UserLoginStatus.LoginOtherPlace);
                     }
                 }
                 else
@@ -727,7 +727,7 @@ namespace WelriLix.agsXMPPNet
                     {
                         //网关关闭，通知用户在线，不能退出程序
                         //用户下线
-                        OnUserLoginResult(UserLoginStatus.SystemShutdown);
+                        OnUserLoginResult(UserLoginStatus.ServerClose);
                     }
                 }
             }
@@ -740,7 +740,7 @@ namespace WelriLix.agsXMPPNet
         private void xmpp_OnSocketError(object sender, Exception exception)
         {
             LogHelper.SaveLogInfo(GetType(), "#64，SocketError：" + exception.Message + ", type=" + exception.GetType() + " , " + exception.ToString(), LogHelper.LogLevel.Error);
-            OnUserLoginResult(UserLoginStatus.NetworkError);
+            OnUserLoginResult(UserLoginStatus.ConnectServerError);
         }
         /// <summary>
         /// 验证失败 1002
@@ -752,7 +752,7 @@ namespace WelriLix.agsXMPPNet
             LogHelper.SaveLogInfo(GetType(), "#69，认证失败：" + element.ToString(), LogHelper.LogLevel.Error);
             LoginLimit limit = new LoginLimit();
             LoginAuthErrorInfo loginAuthErrorInfo = limit.GetLoginAuthErrorInfo(element);
-            OnUserLoginResult(UserLoginStatus.Error, loginAuthErrorInfo);
+            OnUserLoginResult(UserLoginStatus.AuthError, loginAuthErrorInfo);
         }
         /// <summary>
         /// 验证用户名或密码失败 1004
@@ -761,7 +761,7 @@ namespace WelriLix.agsXMPPNet
         /// <param name="element"></param>
         private void xmpp_OnRegisterError(object sender, Element element)
         {
-            OnUserLoginResult(UserLoginStatus.Error);
+            OnUserLoginResult(UserLoginStatus.AuthError);
         }
         /// <summary>
         /// 连接关闭
@@ -771,7 +771,7 @@ namespace WelriLix.agsXMPPNet
         {
             // Closed and Login pass the username as the result parameter. The other statuses pass
             // null or the auth error info.
-            OnUserLoginResult(UserLoginStatus.Closed, xmpp.Username);
+            OnUserLoginResult(UserLoginStatus.Close, xmpp.Username);
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace WelriLix.agsXMPPNet
         /// <param name="sender"></param>
         private void xmpp_OnLogin(object sender)
         {
-            OnUserLoginResult(UserLoginStatus.Login, xmpp.Username);
+            OnUserLoginResult(UserLoginStatus.LoginSuccess, xmpp.Username);
         }
         /// <summary>
         /// SASL开始：1001，此时，尚未登录IMX，即Logined=false之前。
@@ -997,7 +997,7 @@ namespace WelriLix.agsXMPPNet
                     }
                     else if (iq.Req == null)
                     {
-                        iqObj.Status = IqReceiveStatus.Error;
+                        iqObj.Status = IqReceiveStatus.Fail;
                         LogHelper.WriteLog(this.GetType(), "#633#iq处理失败：" + iq.ToString());
                     }
                     else

@@ -18,7 +18,6 @@ using storage = WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.Common;
 using WelriLix.agsXMPPNet.EventArg;
-using WelriLix.PlainObject.MvcModel.User;
 using WelriLix.Common.Receive;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject;
@@ -82,21 +81,21 @@ namespace WelriLix.agsXMPPNet
 		public string GetGroupInfo()
 		{
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq((int)WelriLix.PlainObject.Enum.GroupAction.Get, "{}", true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GroupCallBack, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupInfo, null);
 			System.Console.WriteLine("#29# get Group Iq#" + get.ToString());
 			return get.Id;
 		}
 		public string GetDisscussGroupInfo()
 		{
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(((int)WelriLix.PlainObject.Enum.GroupAction.GetDiscuss), "{}", true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupDiscuss, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetDiscussInfo, null);
 			System.Console.WriteLine("##685#get 讨论组 iq##" + get.ToString());
 			return get.Id;
 		}
 		public string GetProjectGroupInfo()
 		{
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(14, "{}", true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetProjectGroup, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetProjectInfo, null);
 			return get.Id;
 		}
 		public string GetGroupDiscussInfo(string groupName)
@@ -115,8 +114,8 @@ namespace WelriLix.agsXMPPNet
 			int action = (int)WelriLix.PlainObject.Enum.GroupAction.CreateGroup;
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(action, param, false);
 			// GroupDbType.Group maps to CreateGroup, and every other value maps to
-			// CreateDisscussGroup. Both are handled by the same reply branch.
-			WelriLix.PlainObject.Enum.IqReqReturnType typeIq = type == WelriLix.PlainObject.Enum.GroupDbType.Group ? WelriLix.PlainObject.Enum.IqReqReturnType.CreateGroup : WelriLix.PlainObject.Enum.IqReqReturnType.CreateDisscussGroup;
+			// CreateDissGroup. Both are handled by the same reply branch.
+			WelriLix.PlainObject.Enum.IqReqReturnType typeIq = type == WelriLix.PlainObject.Enum.GroupDbType.Group ? WelriLix.PlainObject.Enum.IqReqReturnType.CreateGroup : WelriLix.PlainObject.Enum.IqReqReturnType.CreateDissGroup;
 			SendIqMessage(get, typeIq, model);
 			return get.Id;
 		}
@@ -142,7 +141,7 @@ namespace WelriLix.agsXMPPNet
 			string param = JsonConvert.SerializeObject(Converter.ToJsonExitGroup(groupName));
 			int action = (int)WelriLix.PlainObject.Enum.GroupAction.GetGroupFileList;
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(action, param, false);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupFileList, groupName);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupShareFileList, groupName);
 			return get.Id;
 		}
 		public string DeleteGroupShareFile(string fileId)
@@ -151,7 +150,15 @@ namespace WelriLix.agsXMPPNet
 			obj.Add("fileId", fileId);
 			int action = (int)WelriLix.PlainObject.Enum.GroupAction.DeleteGroupFile;
 			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(action, obj.ToString(), false);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.DeleteGroupFile, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.DeleteGroupShareFile, null);
+			return get.Id;
+		}
+		public string AddGroupShareFileInfo(WelriLix.PlainObject.MvcModel.GroupFileModel model)
+		{
+			string param = JsonConvert.SerializeObject(model);
+			int action = (int)WelriLix.PlainObject.Enum.GroupAction.AddGroupFile;
+			agsXMPP.protocol.client.IQ get = this.GetSendGroupIq(action, param, false);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.AddGroupShareFile, model);
 			return get.Id;
 		}
 		public string UpdateGroupSubject(string groupName, string subject)
@@ -159,7 +166,7 @@ namespace WelriLix.agsXMPPNet
 			JObject obj = new JObject();
 			obj.Add("subject", subject);
 			obj.Add("groupName", groupName);
-			return this.UpdateGroupInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.OnlyUpdateGroupSubject);
+			return this.UpdateGroupInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.UpdateGroupSubject);
 		}
 		private string UpdateGroupInfo(string json, WelriLix.PlainObject.Enum.IqReqReturnType type)
 		{
@@ -226,14 +233,14 @@ namespace WelriLix.agsXMPPNet
 			arg.IqId = e.IqId;
 			arg.IqType = e.Type;
 			arg.SrcUserState = e.SrcUserState;
-			if (e.ReceiveStatus == WelriLix.PlainObject.Enum.IqReceiveStatus.OK)
+			if (e.ReceiveStatus == WelriLix.PlainObject.Enum.IqReceiveStatus.Success)
 			{
 				// Set before the switch so that every early break in a branch reports Fail rather
 				// than a stale or default status.
 				arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Fail;
 				switch (e.Type)
 				{
-					case WelriLix.PlainObject.Enum.IqReqReturnType.Initial:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetInitData:
 						LogHelper.SaveLogInfo(GetType(), "#54 IQ ok,获取初始化信息成功#", LogHelper.LogLevel.Info);
 						agsXMPP.protocol.iq.UserInitialData.UserInitialData ret = e.UserState as agsXMPP.protocol.iq.UserInitialData.UserInitialData;
 						if (ret != null && !string.IsNullOrEmpty(ret.Resp))
@@ -242,10 +249,10 @@ namespace WelriLix.agsXMPPNet
 							// Resp is trimmed before deserialising.
 							UserInitDataModel ud = JsonConvert.DeserializeObject<UserInitDataModel>(ret.Resp.Trim());
 							arg.UserState = ud;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.Organ:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetOrganData:
 						agsXMPP.protocol.iq.organization.Organization o = e.UserState as agsXMPP.protocol.iq.organization.Organization;
 						if (o != null && !string.IsNullOrEmpty(o.Resp))
 						{
@@ -254,12 +261,12 @@ namespace WelriLix.agsXMPPNet
 							if (jd != null)
 							{
 								arg.UserState = jd;
-								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 							}
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.GroupCallBack:
-					case WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupDiscuss:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupInfo:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetDiscussInfo:
 						{
 							LogHelper.SaveLogInfo(GetType(), "#106 IQ ok,获取Group成功#" + e.Type + ",iqid=" + e.IqId, LogHelper.LogLevel.Info);
 							var ret2 = e.UserState as agsXMPP.protocol.iq.group.Group;
@@ -269,7 +276,7 @@ namespace WelriLix.agsXMPPNet
 								if (grp != null)
 								{
 									arg.UserState = grp;
-									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 								}
 							}
 							break;
@@ -279,15 +286,15 @@ namespace WelriLix.agsXMPPNet
 						{
 							Console.WriteLine("#128##GetGroupOrDiscuss iq #" + e.IqId);
 							arg.UserState = e.UserState;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 							break;
 						}
 					// Both create types pass the reply unparsed and report OK without checking a
 					// code.
 					case WelriLix.PlainObject.Enum.IqReqReturnType.CreateGroup:
-					case WelriLix.PlainObject.Enum.IqReqReturnType.CreateDisscussGroup:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.CreateDissGroup:
 						arg.UserState = e.UserState;
-						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 
 						break;
 					// OK only if the reply is a Group; no code is checked.
@@ -295,7 +302,7 @@ namespace WelriLix.agsXMPPNet
 						if (e.UserState is agsXMPP.protocol.iq.group.Group)
 						{
 							arg.UserState = e.UserState;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
 					// OK only when Code is exactly "200". UserState stays null.
@@ -305,7 +312,7 @@ namespace WelriLix.agsXMPPNet
 							if (grp == null) break;
 							string code = grp.Code;
 							if (code == null || code != "200") break;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
 					// OK whenever a Group reply arrives. The raw Code string is handed out as
@@ -315,7 +322,7 @@ namespace WelriLix.agsXMPPNet
 							agsXMPP.protocol.iq.group.Group grp = e.UserState as agsXMPP.protocol.iq.group.Group;
 							if (grp == null) break;
 							arg.UserState = grp.Code;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
 					// Prefers the group name echoed in the reply. If the reply JSON yields null,
@@ -334,40 +341,41 @@ namespace WelriLix.agsXMPPNet
 							{
 								arg.UserState = e.SrcUserState;
 							}
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupFileList:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupShareFileList:
 						{
 							agsXMPP.protocol.iq.group.Group grp = e.UserState as agsXMPP.protocol.iq.group.Group;
 							if (grp == null) break;
 							JsonGetGroupFileList obj = Newtonsoft.Json.JsonConvert.DeserializeObject<JsonGetGroupFileList>(grp.Resp);
 							if (obj == null) break;
 							arg.UserState = obj.LstFile;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.DeleteGroupFile:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.DeleteGroupShareFile:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.AddGroupShareFile:
 						{
 							agsXMPP.protocol.iq.group.Group grp = e.UserState as agsXMPP.protocol.iq.group.Group;
 							if (grp == null) break;
 							if (grp.Code == "200")
 							{
-								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 							}
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.OnlyUpdateGroupSubject:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdateGroupSubject:
 						{
 							agsXMPP.protocol.iq.group.Group grp = e.UserState as agsXMPP.protocol.iq.group.Group;
 							// Code is trimmed before comparing, so " 200 " also counts here. The
 							// kick-out and file-delete branches compare without trimming.
 							if (grp == null || grp.Code.Trim() != "200") break;
 							arg.UserState = true;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdateStatus:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetUserStatus:
 						{
 							AgsXmpp.protocol.iq.userinfo.UserStatus ret1 = e.UserState as AgsXmpp.protocol.iq.userinfo.UserStatus;
 							if (ret1 != null && !System.String.IsNullOrEmpty(ret1.Resp))
@@ -376,12 +384,12 @@ namespace WelriLix.agsXMPPNet
 								if (ust != null)
 								{
 									arg.UserState = ust;
-									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 								}
 							}
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.Userinfo:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetUserInfo:
 						{
 							Userinfo info = e.UserState as Userinfo;
 							if (info != null && !string.IsNullOrEmpty(info.Resp))
@@ -389,23 +397,23 @@ namespace WelriLix.agsXMPPNet
 								List<WelriLix.Common.Receive.User> lstUser = JsonConvert.DeserializeObject<List<WelriLix.Common.Receive.User>>(info.Resp);
 								if (lstUser == null) break;
 								arg.UserState = lstUser;
-								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+								arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 							}
 							break;
 						}
 					// Password and signature replies hand back the value that was sent
 					// (SrcUserState). A subscriber can then keep the new value only once the
 					// server has confirmed it.
-					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdatePassword:
-					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdateSig:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdateUserPassword:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.UpdateUserSignature:
 						{
 							UpdateUserinfo info = e.UserState as UpdateUserinfo;
 							if (info == null || info.Code.Trim() != "200") break;
 							arg.UserState = e.SrcUserState;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.OfflineMessage:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetOffLineMessage:
 						{
 							agsXMPP.protocol.iq.offlineMessage.OfflineMessageData ret1 = e.UserState as agsXMPP.protocol.iq.offlineMessage.OfflineMessageData;
 							if (ret1 != null && !string.IsNullOrEmpty(ret1.Resp))
@@ -414,19 +422,19 @@ namespace WelriLix.agsXMPPNet
 								if (obj != null)
 								{
 									arg.UserState = obj;
-									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+									arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 								}
 							}
 						}
 						break;
-					case WelriLix.PlainObject.Enum.IqReqReturnType.GetUserOrgRelation:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetUserRelation:
 						{
 							WelriLix.agsXMPPNet.iq.UserOrgRelation rel = e.UserState as WelriLix.agsXMPPNet.iq.UserOrgRelation;
 							if (rel.Code.Trim() != "200") break;
 							var list = JsonConvert.DeserializeObject<List<Rel2>>(rel.Resp);
 							if (list == null) break;
 							arg.UserState = list;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
 					case WelriLix.PlainObject.Enum.IqReqReturnType.SetAdmin:
@@ -434,7 +442,7 @@ namespace WelriLix.agsXMPPNet
 							agsXMPP.protocol.iq.group.Group grp = e.UserState as agsXMPP.protocol.iq.group.Group;
 							if (grp == null || grp.Code.Trim() != "200") break;
 							arg.UserState = true;
-							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+							arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						}
 						break;
 					// JArray.Parse throws if Resp is not a JSON array. In that case the exception
@@ -444,29 +452,29 @@ namespace WelriLix.agsXMPPNet
 						if (history == null || history.Resp == null || history.Code != "200") break;
 						var list1 = Newtonsoft.Json.Linq.JArray.Parse(history.Resp).ToObject<List<WelriLix.PlainObject.XMPP.Json.ChatHistory.JsonChatHistoryInfo>>();
 						arg.UserState = list1;
-						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						break;
 					case WelriLix.PlainObject.Enum.IqReqReturnType.GetChatHistoryList:
 						var history2 = e.UserState as WelriLix.agsXMPPNet.iq.chatHistory.ChatHistory;
 						if (history2 == null || history2.Resp == null || history2.Code != "200") break;
 						var list2 = Newtonsoft.Json.Linq.JArray.Parse(history2.Resp).ToObject<List<WelriLix.PlainObject.XMPP.Json.ChatHistory.JsonChatHistoryListInfo>>();
 						arg.UserState = list2;
-						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						break;
 					// Notice messages fetched by id are parsed with the same item type as chat
 					// history.
-					case WelriLix.PlainObject.Enum.IqReqReturnType.GetNoticeMessageIds:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetMessageForId:
 						var history3= e.UserState as WelriLix.agsXMPPNet.iq.chatHistory.ChatHistory;
 						if (history3 == null || history3.Resp == null || history3.Code != "200") break;
 						var list3 = Newtonsoft.Json.Linq.JArray.Parse(history3.Resp).ToObject<List<WelriLix.PlainObject.XMPP.Json.ChatHistory.JsonChatHistoryInfo>>();
 						arg.UserState = list3;
-						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						break;
 					// Revoke carries no payload back; success is Code "200" with a non-null Resp.
 					case WelriLix.PlainObject.Enum.IqReqReturnType.RevokeMessage:
 						var history4 = e.UserState as WelriLix.agsXMPPNet.iq.chatHistory.ChatHistory;
 						if (history4 == null || history4.Resp == null || history4.Code != "200") break;
-						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.OK;
+						arg.Status = WelriLix.PlainObject.Enum.IqReceiveStatus.Success;
 						break;
 				}
 			}
@@ -482,7 +490,7 @@ namespace WelriLix.agsXMPPNet
 			a<int> val = new a<int>(1);
 			iq.Req.Params = JsonConvert.SerializeObject(val);
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.Initial, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetInitData, null);
 			Console.WriteLine(System.DateTime.Now.ToString() + "##568#Initial IQ#" + get.ToString());
 			return get.Id;
 		}
@@ -496,7 +504,7 @@ namespace WelriLix.agsXMPPNet
 			OrganizationIq iq = new OrganizationIq();
 			iq.Req.Params = obj.ToString();
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.Organ, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetOrganData, null);
 			Console.WriteLine("##685#send org iq##" + get.ToString());
 			return get.Id;
 		}
@@ -508,7 +516,7 @@ namespace WelriLix.agsXMPPNet
 			agsXMPP.protocol.iq.offlineMessage.OfflineMessageIq iq = new agsXMPP.protocol.iq.offlineMessage.OfflineMessageIq();
 			iq.Req.Params = obj.ToString();
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.OfflineMessage, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetOffLineMessage, null);
 			return get.Id;
 		}
 		public string GetChatHistory(agsXMPP.protocol.client.MessageType type, string id, int count, string sendTime)
@@ -519,13 +527,13 @@ namespace WelriLix.agsXMPPNet
 			switch (type)
 			{
 				case agsXMPP.protocol.client.MessageType.chat:
-					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.P2p;
+					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.Chat;
 					break;
 				case agsXMPP.protocol.client.MessageType.groupchat:
-					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.Group;
+					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.GroupChat;
 					break;
 				default:
-					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.Notice;
+					ctype = WelriLix.PlainObject.Enum.ChatHistoryType.HeadLine;
 					break;
 			}
 			JObject obj = new JObject();
@@ -560,7 +568,7 @@ namespace WelriLix.agsXMPPNet
 			iq.Req.Action = "3";
 			iq.Req.Params = obj.ToString();
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetNoticeMessageIds, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetMessageForId, null);
 			return get.Id;
 		}
 		public string RevokeMessage(string targetId, string msgId, agsXMPP.protocol.client.MessageType msgType, string time)
@@ -639,7 +647,7 @@ namespace WelriLix.agsXMPPNet
 		}
 		/// <summary>
 		/// Receipts always go to admin@server as headline, whoever sent the original. The type
-		/// attribute is Live for chat, Group for groupchat and Unknown for anything else. The
+		/// attribute is Chat for chat, GroupChat for groupchat and Unknown for anything else. The
 		/// receipt id is passed as the send state.
 		/// </summary>
 		public void SendReceiptsMessage(string id, agsXMPP.protocol.client.MessageType msgType)
@@ -653,10 +661,10 @@ namespace WelriLix.agsXMPPNet
 			switch (msgType)
 			{
 				case agsXMPP.protocol.client.MessageType.chat:
-					t = WelriLix.PlainObject.Enum.ReceiveReceiptType.Live;
+					t = WelriLix.PlainObject.Enum.ReceiveReceiptType.Chat;
 					break;
 				case agsXMPP.protocol.client.MessageType.groupchat:
-					t = WelriLix.PlainObject.Enum.ReceiveReceiptType.Group;
+					t = WelriLix.PlainObject.Enum.ReceiveReceiptType.GroupChat;
 					break;
 			}
 			rec.SetAttribute("type", (int)t);
@@ -680,7 +688,7 @@ namespace WelriLix.agsXMPPNet
 				dbM = new storage.groupMessageModel();
                 dbM.FromUserNo = userName;
                 dbM.ToUserNo = target;
-                dbM.MessageType = PlainObject.ChatMesType.Text;
+                dbM.MessageType = PlainObject.ChatMesType.SendMeg;
                 dbM.Message = msg;
 			}
 			else
@@ -689,7 +697,7 @@ namespace WelriLix.agsXMPPNet
 				dbM = new storage.chatMessageModel();
                 dbM.FromUserNo = userName;
                 dbM.ToUserNo = target;
-                dbM.MessageType = PlainObject.ChatMesType.Text;
+                dbM.MessageType = PlainObject.ChatMesType.SendMeg;
                 dbM.Message = msg;
 			}
 			dbM.MsgId=m.Id;
@@ -730,7 +738,7 @@ namespace WelriLix.agsXMPPNet
 			dbM.FromUserNo = userName;
 			dbM.Subject = model.Subject;
 			dbM.Message = model.Body;
-			dbM.MessageType = PlainObject.ChatMesType.Text;
+			dbM.MessageType = PlainObject.ChatMesType.SendMeg;
 			dbM.ToUserNo = m.Recipient;
 			// Same msgSaveWay tag as SendLiveMessage: "1" when isRoam, otherwise "0".
 			m.SetTag("msgSaveWay", isRoam ? "1" : "0", "com:jalneza:msgSaveWay");
@@ -758,7 +766,7 @@ namespace WelriLix.agsXMPPNet
 			UserinfoIq iq = new UserinfoIq();
 			iq.Req.Params = param;
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.Userinfo, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetUserInfo, null);
 			return get.Id;
 		}
 		public string GetUserStatus(params string[] lstUserNo)
@@ -780,20 +788,20 @@ namespace WelriLix.agsXMPPNet
 			AgsXmpp.protocol.iq.userinfo.UserStatusIq iq = new AgsXmpp.protocol.iq.userinfo.UserStatusIq();
 			iq.Req.Params = param;
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.UpdateStatus, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetUserStatus, null);
 			return get.Id;
 		}
 		public string UpdateUserPassword(string password)
 		{
 			JObject obj = new JObject();
 			obj.Add("password", password);
-			return this.UpdateUserInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.UpdatePassword, password);
+			return this.UpdateUserInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.UpdateUserPassword, password);
 		}
 		public string UpdateUserSigature(string sigature)
 		{
 			JObject obj = new JObject();
 			obj.Add("signature", sigature);
-			return this.UpdateUserInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.UpdateSig, sigature);
+			return this.UpdateUserInfo(obj.ToString(), WelriLix.PlainObject.Enum.IqReqReturnType.UpdateUserSignature, sigature);
 		}
 		public string GetUserRelation(string[] lstUserNo)
 		{
@@ -813,7 +821,7 @@ namespace WelriLix.agsXMPPNet
 			WelriLix.agsXMPPNet.iq.UserOrgRelationIq iq = new WelriLix.agsXMPPNet.iq.UserOrgRelationIq();
 			iq.Req.Params = param;
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
-			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetUserOrgRelation, null);
+			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetUserRelation, null);
 			return get.Id;
 		}
 		private string UpdateUserInfo(string json, WelriLix.PlainObject.Enum.IqReqReturnType type, object userState)
@@ -956,18 +964,18 @@ namespace WelriLix.agsXMPPNet
 					type = ShowType.dnd;
 					this.xmpp.Status = statusMsg;
 					break;
-				case WelriLix.PlainObject.Enum.UserState.Leave:
+				case WelriLix.PlainObject.Enum.UserState.Leaveing:
 					type = ShowType.away;
 					this.xmpp.Status = statusMsg;
 					break;
-				case WelriLix.PlainObject.Enum.UserState.Free:
+				case WelriLix.PlainObject.Enum.UserState.Online:
 					type = ShowType.chat;
 					this.xmpp.Status = statusMsg;
 					break;
 				case WelriLix.PlainObject.Enum.UserState.Offline:
 					Close();
 					return;
-				case WelriLix.PlainObject.Enum.UserState.NoType:
+				case WelriLix.PlainObject.Enum.UserState.None:
 					type = ShowType.NONE;
 					this.xmpp.Status = statusMsg;
 					break;

@@ -33,7 +33,7 @@ namespace WelriLix.DataAccess.Db
             // Tracing stays on at Info, but the writer is replaced with a no-op, so messages are
             // discarded.
             DataConnection.TurnTraceSwitchOn(TraceLevel.Info);
-            DataConnection.WriteTraceLine = delegate (string message, string displayName) { };
+            DataConnection.WriteTraceLine = delegate (string message, string displayName, TraceLevel level) { };
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace WelriLix.DataAccess.Db
         /// context is created.
         /// </summary>
         public DbContext()
-            : base(new SQLiteDataProvider(), _dbConnectString)
+            : base(SQLiteTools.GetDataProvider(SQLiteProvider.System), _dbConnectString)
         {
         }
 

@@ -18,9 +18,9 @@ namespace WelriLix.DataAccess.Db
             {
                 // RemoveGroup keeps the group row and only sets RemoveTag, so this overload must
                 // filter on it to hide removed groups.
-                return from model in context.Groups
+                return (from model in context.Groups
                        where model.RemoveTag == false
-                       select model;
+                       select model).ToList();
             }
         }
 
@@ -30,9 +30,9 @@ namespace WelriLix.DataAccess.Db
             {
                 // This is a prefix match on the group name, and removed groups are not filtered
                 // out here.
-                return from model in context.Groups
+                return (from model in context.Groups
                        where model.GroupName.StartsWith(type)
-                    select model;
+                    select model).ToList();
             }
         }
 
@@ -48,9 +48,9 @@ namespace WelriLix.DataAccess.Db
         {
             using (var context = new DbContext())
             {
-                return from member in context.GroupMembers
+                return (from member in context.GroupMembers
                     where member.GroupName == groupName
-                    select member;
+                    select member).ToList();
             }
         }
 
@@ -154,7 +154,7 @@ namespace WelriLix.DataAccess.Db
                         (from mem in context.Groups
                          where mem.GroupName == @group.GroupName
                          select mem).Delete();
-                        context.Insert(group, null);
+                        context.Insert(group);
                         (from member in context.GroupMembers where member.GroupName == @group.GroupName select member)
                             .Delete();
                         foreach (var member in members)

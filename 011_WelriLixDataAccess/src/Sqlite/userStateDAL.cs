@@ -102,7 +102,7 @@ namespace WelriLix.DataAccess.Sqlite
             // Default entries (IsDefault=0 not met) are never deleted. Returns false when nothing
             // matched.
             StringBuilder strSql = new StringBuilder();
-            strSql.Append("delete from userState ");
+            strSql.Append("delete from " + TABLENAME + " ");
             strSql.Append(" where Name='" + SqlText(sname) + "' and IsDefault=0");
             if (SQLiteHelper.ExecuteNonQuery(strSql.ToString()) > 0)
             {

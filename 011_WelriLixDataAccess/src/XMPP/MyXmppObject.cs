@@ -1,8 +1,4 @@
 using System.Security.Cryptography;
-using agsXMPP.protocol.client;
-using agsXMPP.Xml.Dom;
-using agsXMPP.protocol.iq.roster;
-using agsXMPP.protocol.iq.register;
 using WelriLix.PlainObject.XMPP;
 
 namespace WelriLix.DataAccess.XMPP

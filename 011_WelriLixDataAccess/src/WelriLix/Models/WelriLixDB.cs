@@ -11,23 +11,23 @@ namespace WelriLix.Models
 	/// </summary>
 	public class WelriLixDB : LinqToDB.Data.DataConnection
 	{
-		public ITable<Appstatu>      Appstatus             { get { return GetTable<Appstatu>(); } }
-		public ITable<Chat>          Chats                 { get { return GetTable<Chat>(); } }
-		public ITable<ChatVoice>     ChatVoices            { get { return GetTable<ChatVoice>(); } }
-		public ITable<FileInfo>      FileInfo              { get { return GetTable<FileInfo>(); } }
-		public ITable<Groupchat>     Groupchats            { get { return GetTable<Groupchat>(); } }
-		public ITable<HistoryMessage> HistoryMessages      { get { return GetTable<HistoryMessage>(); } }
-		public ITable<Member>        Members               { get { return GetTable<Member>(); } }
-		public ITable<MessageReply>  MessageReplies        { get { return GetTable<MessageReply>(); } }
-		public ITable<NoticeMessage> NoticeMessages        { get { return GetTable<NoticeMessage>(); } }
-		public ITable<NoticeMessageOld20171226> NoticeMessageOld20171226 { get { return GetTable<NoticeMessageOld20171226>(); } }
-		public ITable<Organiztion>   Organiztions          { get { return GetTable<Organiztion>(); } }
-		public ITable<Relative>      Relatives             { get { return GetTable<Relative>(); } }
-		public ITable<ThirdMessage>  ThirdMessages         { get { return GetTable<ThirdMessage>(); } }
-		public ITable<Usergroup>     Usergroups            { get { return GetTable<Usergroup>(); } }
-		public ITable<UserInfo>      UserInfo              { get { return GetTable<UserInfo>(); } }
-		public ITable<Usermember>    Usermembers           { get { return GetTable<Usermember>(); } }
-		public ITable<Usersetting>   Usersettings          { get { return GetTable<Usersetting>(); } }
+		public ITable<Appstatu>      Appstatus             { get { return this.GetTable<Appstatu>(); } }
+		public ITable<Chat>          Chats                 { get { return this.GetTable<Chat>(); } }
+		public ITable<ChatVoice>     ChatVoices            { get { return this.GetTable<ChatVoice>(); } }
+		public ITable<FileInfo>      FileInfo              { get { return this.GetTable<FileInfo>(); } }
+		public ITable<Groupchat>     Groupchats            { get { return this.GetTable<Groupchat>(); } }
+		public ITable<HistoryMessage> HistoryMessages      { get { return this.GetTable<HistoryMessage>(); } }
+		public ITable<Member>        Members               { get { return this.GetTable<Member>(); } }
+		public ITable<MessageReply>  MessageReplies        { get { return this.GetTable<MessageReply>(); } }
+		public ITable<NoticeMessage> NoticeMessages        { get { return this.GetTable<NoticeMessage>(); } }
+		public ITable<NoticeMessageOld20171226> NoticeMessageOld20171226 { get { return this.GetTable<NoticeMessageOld20171226>(); } }
+		public ITable<Organiztion>   Organiztions          { get { return this.GetTable<Organiztion>(); } }
+		public ITable<Relative>      Relatives             { get { return this.GetTable<Relative>(); } }
+		public ITable<ThirdMessage>  ThirdMessages         { get { return this.GetTable<ThirdMessage>(); } }
+		public ITable<Usergroup>     Usergroups            { get { return this.GetTable<Usergroup>(); } }
+		public ITable<UserInfo>      UserInfo              { get { return this.GetTable<UserInfo>(); } }
+		public ITable<Usermember>    Usermembers           { get { return this.GetTable<Usermember>(); } }
+		public ITable<Usersetting>   Usersettings          { get { return this.GetTable<Usersetting>(); } }
 
 		public WelriLixDB()
 		{

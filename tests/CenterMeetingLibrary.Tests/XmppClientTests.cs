@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using CenterMeetingLibrary;
+using TestShared;
+using WelriLix.PlainObject.Enum;
+using Xunit;
+
+namespace CenterMeetingLibrary.Tests
+{
+    /// <summary>Prosody with two meeting users; rooms show their occupants' real Jids.</summary>
+    public class MeetingProsody : ProsodyFixture
+    {
+        public MeetingProsody() : base("localhost", extraMuc: "muc_room_default_public_jids = true")
+        {
+            RegisterUser("alice", "alice-pw");
+            RegisterUser("bob", "bob-pw");
+        }
+    }
+
+    public class XmppClientTests : IClassFixture<MeetingProsody>, IDisposable
+    {
+        private readonly MeetingProsody _prosody;
+        private readonly List<XmppClient> _clients = new List<XmppClient>();
+
+        public XmppClientTests(MeetingProsody prosody)
+        {
+            _prosody = prosody;
+        }
+
+        public void Dispose()
+        {
+            _clients.ForEach(c => c.Dispose());
+        }
+
+        /// <summary>A client of the room with its events written down as text.</summary>
+        private class Member
+        {
+            public XmppClient Client;
+            public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
+
+            /// <summary>Waits up to 15 s for an event, skipping others.</summary>
+            public bool WaitFor(string expected)
+            {
+                var until = DateTime.UtcNow.AddSeconds(15);
+                string e;
+                while (Events.TryTake(out e, Math.Max(0, (int)(until - DateTime.UtcNow).TotalMilliseconds)))
+                {
+                    if (e == expected)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        private Member Connect(string room, string user, string password)
+        {
+            var m = new Member { Client = new XmppClient(room) };
+            m.Client.ServerAddress = "127.0.0.1";
+            m.Client.Server = _prosody.Host;
+            m.Client.Port = _prosody.Port;
+            m.Client.OnLoginResult += s => m.Events.Add("login " + s);
+            m.Client.OnAddUser += u => m.Events.Add("add " + u);
+            m.Client.OnAddUserCompleted += () => m.Events.Add("added self");
+            m.Client.OnRemoveUser += u => m.Events.Add("remove " + u);
+            m.Client.OnMessage += (from, text, isPrivate) => m.Events.Add((isPrivate ? "private " : "group ") + from + ": " + text);
+            m.Client.OnUpdateSubject += s => m.Events.Add("subject " + s);
+            _clients.Add(m.Client);
+            m.Client.Login(user, password);
+            return m;
+        }
+
+        /// <summary>Alice logs in and creates the room, then Bob enters it.</summary>
+        private Tuple<Member, Member> OpenRoom()
+        {
+            var room = "room" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var alice = Connect(room, "alice", "alice-pw");
+            Assert.True(alice.WaitFor("login " + UserLoginStatus.LoginSuccess));
+            alice.Client.EnterRoom();
+            Assert.True(alice.WaitFor("added self"));
+
+            var bob = Connect(room, "bob", "bob-pw");
+            Assert.True(bob.WaitFor("login " + UserLoginStatus.LoginSuccess));
+            bob.Client.EnterRoom();
+            Assert.True(bob.WaitFor("add alice"));
+            Assert.True(bob.WaitFor("add bob"));
+            Assert.True(bob.WaitFor("added self"));
+            Assert.True(alice.WaitFor("add bob"));
+            return Tuple.Create(alice, bob);
+        }
+
+        [Fact]
+        public void SecondUserEntersTheRoomTheFirstCreated()
+        {
+            var room = OpenRoom();
+            Assert.NotNull(room.Item2);
+        }
+
+        [Fact]
+        public void GroupMessageArrivesWithItsText()
+        {
+            var room = OpenRoom();
+            room.Item2.Client.SendMessage("hello all");
+            Assert.True(room.Item1.WaitFor("group bob: hello all"));
+        }
+
+        [Fact]
+        public void PrivateMessageArrivesOnlyAsPrivate()
+        {
+            var room = OpenRoom();
+            room.Item1.Client.SendPrivateMessage("just you", "bob");
+            Assert.True(room.Item2.WaitFor("private alice: just you"));
+        }
+
+        [Fact]
+        public void SubjectChangeArrives()
+        {
+            var room = OpenRoom();
+            room.Item1.Client.UpdateSubject("Quarterly plan");
+            Assert.True(room.Item2.WaitFor("subject Quarterly plan"));
+        }
+
+        [Fact]
+        public void LeavingRaisesRemoveUser()
+        {
+            var room = OpenRoom();
+            room.Item2.Client.LeaveRoom();
+            Assert.True(room.Item1.WaitFor("remove bob"));
+        }
+
+        [Fact]
+        public void WrongPasswordGivesAuthError()
+        {
+            var m = Connect("anyroom", "alice", "wrong");
+            Assert.True(m.WaitFor("login " + UserLoginStatus.AuthError));
+        }
+    }
+}
