@@ -749,7 +749,7 @@ namespace Reloader
                                     // The temp file must be removed before the record, because
                                     // DeleteTempFile looks the record up by id. Once the row is
                                     // gone, the lookup finds nothing and returns early.
-                                    DeleteTempFile(bllCourseInfo, id);
+                                    DeleteTempFile(bllCourseInfo, id, "LOCAL_THUMB_PICTURE_PATH");
                                     // Removing a SCORM package also removes its knowledge points
                                     // and its chapter structure, so no orphan rows remain under
                                     // the deleted id.
@@ -813,11 +813,12 @@ namespace Reloader
         /// </summary>
         /// <param name="dal">资源的数据访问层</param>
         /// <param name="id">资源ID</param>
-        private void DeleteTempFile(DAL.ISelectById dal, int id)
+        private void DeleteTempFile(DAL.ISelectById dal, int id, string keyColumn = "LOCAL_ID")
         {
             DataTable dt = dal.SelectByLocalId(id);
             if (dt.Rows.Count == 0) return;
-            UploadFileEx.DeleteResource(dt.Rows[0]["LOCAL_ID"].ToString());
+            // The upload key column: a SCORM package uploads under LOCAL_THUMB_PICTURE_PATH.
+            UploadFileEx.DeleteResource(dt.Rows[0][keyColumn].ToString());
         }
         #endregion
 
@@ -1783,7 +1784,7 @@ namespace Reloader
             this.uploadBase = new Service.UploadScorm();
             // Handlers are attached before Upload is called, so no event from the start of the run
             // is missed.
-            uploadBase.UploadError += new UploadErrorHandel(UploadError);
+            uploadBase.UploadError += new Service.UploadErrorHandel(UploadError);
             uploadBase.UploadProgressChanged += new UploadProgressChangedHandel(UploadProgress);
             uploadBase.UploadStatusChanged += (object sender, UploadStatusArgs args) =>
             {
@@ -2010,7 +2011,7 @@ namespace Reloader
             #region new
 
             uploadBase = new Service.UploadKnowledge();
-            uploadBase.UploadError += new UploadErrorHandel(UploadError);
+            uploadBase.UploadError += new Service.UploadErrorHandel(UploadError);
             uploadBase.UploadProgressChanged += new UploadProgressChangedHandel(UploadProgress);
             uploadBase.UploadStatusChanged += (object sender, UploadStatusArgs args) =>
             {
@@ -2127,7 +2128,7 @@ namespace Reloader
             }
             #region new
             uploadBase = new Service.UploadWebsite();
-            uploadBase.UploadError += new UploadErrorHandel(UploadError);
+            uploadBase.UploadError += new Service.UploadErrorHandel(UploadError);
             uploadBase.UploadProgressChanged += new UploadProgressChangedHandel(UploadProgress);
             uploadBase.UploadStatusChanged += (object sender, UploadStatusArgs args) =>
             {

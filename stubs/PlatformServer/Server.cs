@@ -107,15 +107,9 @@ namespace PlatformServer
         private Func<Request, Response> Find(string path)
         {
             string p = path.Trim('/').ToLowerInvariant();
-            foreach (var route in _routes)
-            {
-                string key = route.Key;
-                if (key.EndsWith("*") ? ("/" + p).Contains("/" + key.TrimEnd('*')) : (p == key || p.EndsWith("/" + key)))
-                {
-                    return route.Value;
-                }
-            }
-            return null;
+            // The longest matching route wins, so a route with more of the path is the more specific one.
+            return _routes.Where(route => route.Key.EndsWith("*") ? ("/" + p).Contains("/" + route.Key.TrimEnd('*')) : (p == route.Key || p.EndsWith("/" + route.Key)))
+                .OrderByDescending(route => route.Key.Length).Select(route => route.Value).FirstOrDefault();
         }
 
         private static int FreePort()

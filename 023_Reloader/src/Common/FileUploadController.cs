@@ -1,7 +1,6 @@
 using Reloader.Upload;
 using CommonLib;
 using CommonLib.Common;
-using CommonLib.Data;
 using Reloader.Upload.Core;
 using Reloader.Model;
 

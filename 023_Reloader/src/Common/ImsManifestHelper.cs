@@ -438,9 +438,9 @@ namespace Reloader.Common
             XmlNode courseLom = getCourseLomNode(doc, nsMgr);
             XmlNode analyseDataOrganization = getOrganizationNode(doc, nsMgr);
             imsmanifestCourseInfo.LOCAL_THUMB_PICTURE_PATH = "";
-            // Turns the document's file URI back into a Windows path. This assumes the document
+            // Turns the document's file URI back into a local path. This assumes the document
             // was loaded from a local file. The folder containing it is measured to get FILE_SIZE.
-            imsmanifestCourseInfo.LOCAL_SCORM_PATH = doc.BaseURI.Replace("file:///", "").Replace("/", "\\");
+            imsmanifestCourseInfo.LOCAL_SCORM_PATH = new Uri(doc.BaseURI).LocalPath;
             imsmanifestCourseInfo.FILE_SIZE = bll.GetDirectoryLength(Path.GetDirectoryName(imsmanifestCourseInfo.LOCAL_SCORM_PATH)).ToString();
             imsmanifestCourseInfo.LMS_ID = "";
             imsmanifestCourseInfo.LMS_SPECIALTY_COURSE_ID = CONSTANT.currentSelectCourseID;

@@ -9,8 +9,6 @@ namespace Reloader.Common
 {
     using System;
 
-    public delegate void UploadProgressHandel(object sender, long uploadSize);
-
     /// <summary>
     /// Each helper owns one file service. Dispose detaches the progress handler so the service no
     /// longer calls back into this helper.
@@ -46,7 +44,7 @@ namespace Reloader.Common
 
         public async Task<(string, bool)> UploadFile()
         {
-            return await _fileService.FileUpload(_info.FilePath, UploadFileType.LabelFile);
+            return await _fileService.FileUpload(_info.FilePath, QuaneVan.Models.UploadFileType.LabelFile);
         }
 
         /// <summary>

@@ -148,6 +148,14 @@ namespace Reloader.Common
             _longToken = longToken;
         }
 
+        /// <summary>
+        /// The long-token exchange itself is sent without an access token.
+        /// </summary>
+        protected override string GetTokenResult()
+        {
+            return string.Empty;
+        }
+
         public override Dictionary<string, string> GetHeaderParam()
         {
             return new Dictionary<string, string>();

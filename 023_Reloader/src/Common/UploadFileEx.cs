@@ -5,9 +5,7 @@ using System.Linq;
 using Reloader.Upload.Core;
 using CommonLib.Common;
 using CommonLib;
-using CommonLib.Net;
 using Reloader.Upload;
-using CommonLib.Data;
 using Reloader.Model;
 namespace Reloader.Common{
    /// <summary>

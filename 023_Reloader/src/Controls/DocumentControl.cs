@@ -198,7 +198,7 @@ namespace Reloader.Controls
             List<string> ids = new List<string>();
 
             //从后面开始删，不然删除一个rowindex会发生变化
-            foreach (int rowIndex in rowIndexs.Reverse().ToList())
+            foreach (int rowIndex in rowIndexs.AsEnumerable().Reverse().ToList())
             {
                 ids.Add(dgvDocument.Rows[rowIndex].Cells[clId.Name].Value.ToString());
                 // Each removal raises RowsRemoved, which refreshes the hint label.

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Text;
 using System.Data.OleDb;
-using Reloader.IDAL;
 using Reloader.Model;
 using Reloader.Common;
 

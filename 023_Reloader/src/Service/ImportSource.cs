@@ -87,10 +87,10 @@ namespace Reloader.Service
                         foreach (LMS_SCORM_KNOWLEAGE obj in LmsScormKnowleages)
                         {
                             // INDEX_URL in the manifest uses forward slashes, so they are turned
-                            // into Windows separators before joining it to the manifest folder.
+                            // into the system's separators before joining it to the manifest folder.
                             // The folder of the resulting file becomes the SCO path, and only the
                             // file name is kept in INDEX_URL further down.
-                            var indexHtmlPath = Path.Combine(Path.GetDirectoryName(imspath), obj.INDEX_URL.Replace("/", "\\"));//需要动态从节点中得到相对路径
+                            var indexHtmlPath = Path.Combine(Path.GetDirectoryName(imspath), obj.INDEX_URL.Replace('/', Path.DirectorySeparatorChar));//需要动态从节点中得到相对路径
                             obj.LOCAL_SCO_PATH = Path.GetDirectoryName(indexHtmlPath);
                             obj.FILE_SIZE = "0";
                             // A missing SCO folder is not an error; the size simply stays "0".

@@ -145,7 +145,7 @@ namespace Reloader.Upload
             {
                 // Server paths are relative and slash-separated. "a/b.txt" becomes srcDir\a\b.txt,
                 // and on duplicates the later entry wins.
-                var key = info.FilePath.Replace("/", "\\");
+                var key = info.FilePath.Replace('/', Path.DirectorySeparatorChar);
                 key = Path.Combine(srcDir, key);
                 dic[key] = info.FileId;
             }

@@ -1,0 +1,124 @@
+namespace Reloader
+{
+    partial class ScormEdit
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.labelX1 = new DevComponents.DotNetBar.LabelX();
+            this.tbTitle = new DevComponents.DotNetBar.Controls.TextBoxX();
+            this.labelX2 = new DevComponents.DotNetBar.LabelX();
+            this.tbKeyword = new DevComponents.DotNetBar.Controls.TextBoxX();
+            this.labelX3 = new DevComponents.DotNetBar.LabelX();
+            this.tbContributor = new DevComponents.DotNetBar.Controls.TextBoxX();
+            this.btnSave = new DevComponents.DotNetBar.ButtonX();
+            this.btnCancel = new DevComponents.DotNetBar.ButtonX();
+            this.SuspendLayout();
+            // 
+            // labelX1
+            // 
+            this.labelX1.Location = new System.Drawing.Point(24, 24);
+            this.labelX1.Name = "labelX1";
+            this.labelX1.Size = new System.Drawing.Size(70, 23);
+            this.labelX1.Text = "标题";
+            // 
+            // tbTitle
+            // 
+            this.tbTitle.Location = new System.Drawing.Point(100, 24);
+            this.tbTitle.Name = "tbTitle";
+            this.tbTitle.Size = new System.Drawing.Size(300, 21);
+            this.tbTitle.TabIndex = 0;
+            // 
+            // labelX2
+            // 
+            this.labelX2.Location = new System.Drawing.Point(24, 60);
+            this.labelX2.Name = "labelX2";
+            this.labelX2.Size = new System.Drawing.Size(70, 23);
+            this.labelX2.Text = "关键字";
+            // 
+            // tbKeyword
+            // 
+            this.tbKeyword.Location = new System.Drawing.Point(100, 60);
+            this.tbKeyword.Name = "tbKeyword";
+            this.tbKeyword.Size = new System.Drawing.Size(300, 21);
+            this.tbKeyword.TabIndex = 1;
+            // 
+            // labelX3
+            // 
+            this.labelX3.Location = new System.Drawing.Point(24, 96);
+            this.labelX3.Name = "labelX3";
+            this.labelX3.Size = new System.Drawing.Size(70, 23);
+            this.labelX3.Text = "贡献者";
+            // 
+            // tbContributor
+            // 
+            this.tbContributor.Location = new System.Drawing.Point(100, 96);
+            this.tbContributor.Name = "tbContributor";
+            this.tbContributor.Size = new System.Drawing.Size(300, 21);
+            this.tbContributor.TabIndex = 2;
+            // 
+            // btnSave
+            // 
+            this.btnSave.Location = new System.Drawing.Point(180, 136);
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Size = new System.Drawing.Size(100, 28);
+            this.btnSave.TabIndex = 3;
+            this.btnSave.Text = "保存";
+            this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
+            // 
+            // btnCancel
+            // 
+            this.btnCancel.Location = new System.Drawing.Point(300, 136);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(100, 28);
+            this.btnCancel.TabIndex = 4;
+            this.btnCancel.Text = "取消";
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+            // 
+            // ScormEdit
+            // 
+            this.AcceptButton = this.btnSave;
+            this.CancelButton = this.btnCancel;
+            this.ClientSize = new System.Drawing.Size(430, 188);
+            this.Controls.Add(this.labelX1);
+            this.Controls.Add(this.tbTitle);
+            this.Controls.Add(this.labelX2);
+            this.Controls.Add(this.tbKeyword);
+            this.Controls.Add(this.labelX3);
+            this.Controls.Add(this.tbContributor);
+            this.Controls.Add(this.btnSave);
+            this.Controls.Add(this.btnCancel);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "ScormEdit";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Text = "编辑SCORM课件";
+            this.Load += new System.EventHandler(this.ScormEdit_Load);
+            this.ResumeLayout(false);
+        }
+
+        #endregion
+
+        private DevComponents.DotNetBar.LabelX labelX1;
+        private DevComponents.DotNetBar.Controls.TextBoxX tbTitle;
+        private DevComponents.DotNetBar.LabelX labelX2;
+        private DevComponents.DotNetBar.Controls.TextBoxX tbKeyword;
+        private DevComponents.DotNetBar.LabelX labelX3;
+        private DevComponents.DotNetBar.Controls.TextBoxX tbContributor;
+        private DevComponents.DotNetBar.ButtonX btnSave;
+        private DevComponents.DotNetBar.ButtonX btnCancel;
+    }
+}
