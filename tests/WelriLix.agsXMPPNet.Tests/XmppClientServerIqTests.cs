@@ -1,0 +1,379 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using agsXMPP.protocol.client;
+using Newtonsoft.Json.Linq;
+using TestShared;
+using WelriLix.agsXMPPNet.EventArg;
+using WelriLix.Common.Receive;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.XMPP.Json.ChatHistory;
+using WelriLix.PlainObject.XMPP.Json.Group;
+using Xunit;
+
+namespace WelriLix.agsXMPPNet.Tests
+{
+    /// <summary>
+    /// XmppClient's own requests (groups, organisation, user info, offline messages, chat history,
+    /// revoke, receipts) as the program's XMPPServerProxy sends them, answered by prosody on
+    /// loopback with stubs/prosody/mod_jalneza.lua and its jalneza-data.json.
+    /// </summary>
+    public class XmppClientServerIqTests : IClassFixture<XmppClientServerIqTests.Prosody>
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+        private readonly Prosody _prosody;
+
+        public XmppClientServerIqTests(Prosody prosody)
+        {
+            _prosody = prosody;
+        }
+
+        /// <summary>prosody with the IM server's module loaded from stubs/prosody.</summary>
+        public class Prosody : ProsodyFixture
+        {
+            public Prosody() : base("localhost", new[] { "jalneza" }, new[] { ModuleFolder() })
+            {
+            }
+
+            private static string ModuleFolder()
+            {
+                for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+                {
+                    string folder = Path.Combine(dir.FullName, "stubs", "prosody");
+                    if (File.Exists(Path.Combine(folder, "mod_jalneza.lua")))
+                    {
+                        return folder;
+                    }
+                }
+                throw new DirectoryNotFoundException("stubs/prosody not found");
+            }
+        }
+
+        private XmppClient NewClient()
+        {
+            var client = new XmppClient();
+            client.SetAddress(_prosody.Host, "admin@" + _prosody.Host, "Msg_PC", "127.0.0.1", _prosody.Port, "C01");
+            return client;
+        }
+
+        private static string NewUser()
+        {
+            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        private static UserLoginStatus LoginResult(XmppClient client, Action login, params UserLoginStatus[] statuses)
+        {
+            var results = new BlockingCollection<UserLoginStatus>();
+            client.UserLoginResult += (sender, e) => results.Add(e.Status);
+            login();
+            UserLoginStatus status;
+            while (results.TryTake(out status, Wait))
+            {
+                if (statuses.Contains(status))
+                {
+                    return status;
+                }
+            }
+            throw new TimeoutException("no login result");
+        }
+
+        /// <summary>Registers the user with the credential the client sends, read from a first, failing login.</summary>
+        private void Register(string user)
+        {
+            var client = NewClient();
+            string auth = null;
+            client.Xmpp.OnWriteXml += (sender, xml) =>
+            {
+                if (auth == null && xml.StartsWith("<auth"))
+                {
+                    auth = xml;
+                }
+            };
+            LoginResult(client, () => client.Login(user, "pw-" + user, false), UserLoginStatus.Close);
+            string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
+            _prosody.RegisterUser(user, plain.Split('\0')[2]);
+        }
+
+        /// <summary>A registered user logged in and available, reading messages, as after the program's login.</summary>
+        private XmppClient Login(string user)
+        {
+            var client = NewClient();
+            Assert.Equal(UserLoginStatus.LoginSuccess, LoginResult(client, () => client.Login(user, "pw-" + user, false),
+                UserLoginStatus.LoginSuccess, UserLoginStatus.AuthError));
+            client.IsPauseReadMessage = false;
+            client.ChangeStatus(UserState.Online);
+            return client;
+        }
+
+        private XmppClient Online(string user)
+        {
+            Register(user);
+            return Login(user);
+        }
+
+        /// <summary>Sends one request and waits for its XmppIqReturn.</summary>
+        private static XmppIqReturnEventArgs Ask(XmppClient client, Func<string> send)
+        {
+            var returns = new BlockingCollection<XmppIqReturnEventArgs>();
+            XmppClient.XmppIqReturnHandel handler = (sender, e) => returns.Add(e);
+            client.XmppIqReturn += handler;
+            try
+            {
+                string id = send();
+                XmppIqReturnEventArgs e;
+                while (returns.TryTake(out e, Wait))
+                {
+                    if (e.IqId == id)
+                    {
+                        return e;
+                    }
+                }
+                throw new TimeoutException("no XmppIqReturn for " + id);
+            }
+            finally
+            {
+                client.XmppIqReturn -= handler;
+            }
+        }
+
+        private static T Next<T>(BlockingCollection<T> items, Func<T, bool> match, string what)
+        {
+            T item;
+            while (items.TryTake(out item, Wait))
+            {
+                if (match(item))
+                {
+                    return item;
+                }
+            }
+            throw new TimeoutException("no " + what);
+        }
+
+        private static BlockingCollection<Message> Messages(XmppClient client)
+        {
+            var received = new BlockingCollection<Message>();
+            client.MessageReceived += m => received.Add(m);
+            return received;
+        }
+
+        private static BlockingCollection<MessageReceiptEventArgs> Receipts(XmppClient client)
+        {
+            var receipts = new BlockingCollection<MessageReceiptEventArgs>();
+            client.MessageReceipted += e => receipts.Add(e);
+            return receipts;
+        }
+
+        /// <summary>Sends a chat message and waits for its receipt.</summary>
+        private static MessageReceiptEventArgs SendChat(XmppClient from, BlockingCollection<MessageReceiptEventArgs> receipts, string text, string to)
+        {
+            var sent = from.SendMessage(text, to, MessageType.chat, false, null);
+            return Next(receipts, r => r.MsgId == sent.MsgId, "receipt");
+        }
+
+        /// <summary>The items of each chat history reply by IQ id, read from the reply itself (the client's item type holds no members).</summary>
+        private static Func<string, JArray> HistoryReplies(XmppClient client)
+        {
+            var replies = new ConcurrentDictionary<string, string>();
+            client.Xmpp.OnIq += (sender, x) => replies[x.Id] = (x.Req as WelriLix.agsXMPPNet.iq.chatHistory.ChatHistory)?.Resp;
+            return id => JArray.Parse(replies[id]);
+        }
+
+        private static string CreateGroup(XmppClient client, params string[] members)
+        {
+            var model = new JsonCreateGroup { GroupName = string.Empty, NaturalName = "Maths", Subject = "Term plan", Desc = "Year 7", GroupType = 1, MemberList = members.ToList() };
+            XmppIqReturnEventArgs created = Ask(client, () => client.CreateGroup(model, GroupDbType.Group));
+            Assert.Equal(IqReceiveStatus.Success, created.Status);
+            return (string)JObject.Parse(((agsXMPP.protocol.iq.group.Group)created.UserState).Resp)["groupName"];
+        }
+
+        [Fact]
+        public void AGroupCreatedWithAMemberAddedComesBackInTheGroupList()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice);
+
+            string group = CreateGroup(a);
+            Assert.StartsWith("group_", group);
+            Assert.Equal(IqReceiveStatus.Success, Ask(a, () => a.GoupAddUser(group, new List<string> { bob })).Status);
+            XmppIqReturnEventArgs list = Ask(a, () => a.GetGroupInfo());
+
+            Assert.Equal(IqReceiveStatus.Success, list.Status);
+            var groups = (JsonUserGroup)list.UserState;
+            var g = Assert.Single(groups.LstGroup, x => x.GroupName == group);
+            Assert.Equal("Maths", g.NaturalName);
+            Assert.Equal("Term plan", g.Subject);
+            var members = groups.LstMember.Where(m => m.GroupName == group).ToDictionary(m => m.Jid, m => m.UserRole);
+            Assert.Equal(GroupUserRole.Create, members[alice + "@" + _prosody.Host]);
+            Assert.Equal(GroupUserRole.User, members[bob + "@" + _prosody.Host]);
+            a.LoginOut();
+        }
+
+        [Fact]
+        public void OnlyTheCreatorDismissesAGroup()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice), b = Online(bob);
+            string group = CreateGroup(a, bob);
+
+            XmppIqReturnEventArgs byMember = Ask(b, () => b.GroupDismiss(group));
+            XmppIqReturnEventArgs byCreator = Ask(a, () => a.GroupDismiss(group));
+
+            Assert.Equal("604", byMember.UserState);
+            Assert.Equal("200", byCreator.UserState);
+            Assert.DoesNotContain(((JsonUserGroup)Ask(b, () => b.GetGroupInfo()).UserState).LstGroup, g => g.GroupName == group);
+            a.LoginOut();
+            b.LoginOut();
+        }
+
+        [Fact]
+        public void TheOrganisationTreeHoldsTheDataFilesOrgsWithTheAccountsAndTheirRelations()
+        {
+            XmppClient t = Online("teacher1");
+
+            XmppIqReturnEventArgs tree = Ask(t, () => t.GetOrganInfo(string.Empty));
+
+            Assert.Equal(IqReceiveStatus.Success, tree.Status);
+            var org = (JsonOrganizaion)tree.UserState;
+            Assert.Equal("org_school", Assert.Single(org.LstOrgan, o => o.OrgNo == "org_teaching").ParentOrgNo);
+            Assert.Equal("Teacher One", Assert.Single(org.LstUser, u => u.UserNo == "teacher1").UserName);
+            Assert.DoesNotContain(org.LstUser, u => u.UserNo == "clerk1"); // no account on the server
+            Assert.Contains(org.LstRel, r => r.UserNo == "teacher1" && r.OrgNo == "org_teaching");
+            Assert.False(string.IsNullOrEmpty(org.ServerTime));
+            t.LoginOut();
+        }
+
+        [Fact]
+        public void AUsersInfoIsReadAndTheSignatureChangeIsSeenInTheNextRead()
+        {
+            string alice = NewUser();
+            XmppClient a = Online(alice);
+
+            User before = Assert.Single((List<User>)Ask(a, () => a.GetUserInfo(new[] { alice }, true)).UserState);
+            XmppIqReturnEventArgs update = Ask(a, () => a.UpdateUserSigature("Out on a field trip"));
+            User after = Assert.Single((List<User>)Ask(a, () => a.GetUserInfo(new[] { alice }, true)).UserState);
+
+            Assert.Equal(alice, before.UserNo);
+            Assert.Equal(string.Empty, before.Sigature);
+            Assert.Equal(IqReceiveStatus.Success, update.Status);
+            Assert.Equal("Out on a field trip", update.UserState);
+            Assert.Equal("Out on a field trip", after.Sigature);
+            a.LoginOut();
+        }
+
+        [Fact]
+        public void AMessageToAnOfflineUserComesBackOnceThroughTheOfflineMessagesAtTheirNextLogin()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice);
+            Register(bob);
+            var receipts = Receipts(a);
+
+            Assert.Equal(MessageSendStatus.Success, SendChat(a, receipts, "see you tomorrow", bob).SendStatus);
+            XmppClient b = Login(bob);
+            XmppIqReturnEventArgs first = Ask(b, () => b.GetOffLineMessage(100));
+            XmppIqReturnEventArgs second = Ask(b, () => b.GetOffLineMessage(100));
+
+            Assert.Equal(IqReceiveStatus.Success, first.Status);
+            OfflineMessage m = Assert.Single(((JsonOfflineMessage)first.UserState).MessageList);
+            Assert.Equal(alice, m.from);
+            Assert.Equal(bob, m.Recipient);
+            Assert.Equal("see you tomorrow", m.Body);
+            Assert.Equal("chat", m.Type);
+            Assert.Empty(((JsonOfflineMessage)second.UserState).MessageList);
+            a.LoginOut();
+            b.LoginOut();
+        }
+
+        [Fact]
+        public void ChatHistoryReturnsTheMessagesExchangedOldestFirst()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice), b = Online(bob);
+            var atA = Messages(a);
+            var atB = Messages(b);
+            var replies = HistoryReplies(a);
+
+            a.SendMessage("question", bob, MessageType.chat, false, null);
+            Next(atB, m => m.Body == "question", "question");
+            b.SendMessage("answer", alice, MessageType.chat, false, null);
+            Next(atA, m => m.Body == "answer", "answer");
+            XmppIqReturnEventArgs history = Ask(a, () => a.GetChatHistory(MessageType.chat, bob, 10, null));
+
+            Assert.Equal(IqReceiveStatus.Success, history.Status);
+            Assert.Equal(2, ((List<JsonChatHistoryInfo>)history.UserState).Count);
+            JArray items = replies(history.IqId);
+            Assert.Equal(new[] { "question", "answer" }, items.Select(i => (string)i["body"]));
+            Assert.Equal(new[] { alice, bob }, items.Select(i => (string)i["from"]));
+            a.LoginOut();
+            b.LoginOut();
+        }
+
+        [Fact]
+        public void ChatHistoryReadsBackFromTheGivenSendTime()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice);
+            Register(bob);
+            var receipts = Receipts(a);
+            SendChat(a, receipts, "first", bob);
+            Thread.Sleep(1100); // send times are kept to the second
+            string secondTime = (string)SendChat(a, receipts, "second", bob).UserState;
+            var replies = HistoryReplies(a);
+
+            string newest = Ask(a, () => a.GetChatHistory(MessageType.chat, bob, 1, null)).IqId;
+            string before = Ask(a, () => a.GetChatHistory(MessageType.chat, bob, 10, secondTime)).IqId;
+            string after = Ask(a, () => a.GetChatHistory(MessageType.chat, bob, -10, secondTime)).IqId;
+
+            Assert.Equal(new[] { "second" }, replies(newest).Select(i => (string)i["body"]));
+            Assert.Equal(new[] { "first" }, replies(before).Select(i => (string)i["body"]));
+            Assert.Empty(replies(after));
+            a.LoginOut();
+        }
+
+        [Fact]
+        public void ARevokeReachesTheOtherSide()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice), b = Online(bob);
+            var atB = Messages(b);
+            var receipts = Receipts(a);
+            MessageReceiptEventArgs sent = SendChat(a, receipts, "wrong window", bob);
+            Next(atB, m => m.Body == "wrong window", "message");
+
+            XmppIqReturnEventArgs revoke = Ask(a, () => a.RevokeMessage(bob, sent.MsgId, MessageType.chat, (string)sent.UserState));
+            Message unmark = Next(atB, m => m.Revoke != null, "revoke");
+
+            Assert.Equal(IqReceiveStatus.Success, revoke.Status);
+            Assert.Equal(alice, unmark.Revoke.ChatId);
+            Assert.Equal(sent.MsgId, unmark.Revoke.MsgId);
+            Assert.Equal(MessageType.chat, unmark.Revoke.Type);
+            a.LoginOut();
+            b.LoginOut();
+        }
+
+        [Fact]
+        public void ASentMessageGetsAReceiptWithTheTimeTheServerStampedOnIt()
+        {
+            string alice = NewUser(), bob = NewUser();
+            XmppClient a = Online(alice), b = Online(bob);
+            var atB = Messages(b);
+            var receipts = Receipts(a);
+
+            var sent = a.SendMessage("hello", bob, MessageType.chat, false, null);
+            MessageReceiptEventArgs receipt = Next(receipts, r => r.MsgId == sent.MsgId, "receipt");
+            Message m = Next(atB, x => x.Body == "hello", "message");
+
+            Assert.Equal(MessageSendStatus.Success, receipt.SendStatus);
+            Assert.Same(sent, receipt.SrcUserState);
+            Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", (string)receipt.UserState);
+            Assert.Equal(receipt.UserState, m.SendTime);
+            a.LoginOut();
+            b.LoginOut();
+        }
+    }
+}
