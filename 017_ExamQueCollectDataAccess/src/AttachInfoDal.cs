@@ -1,3 +1,4 @@
+using Dos.ORM;
 using ExamQueCollect.DataAccess.Common;
 using ExamQueCollect.Model.Common;
 using System.Collections.Generic;
@@ -18,6 +19,17 @@ namespace ExamQueCollect.DataAccess
         /// <summary>
         /// Holds the shared lock so reads never interleave with a write on the single session.
         /// </summary>
+        public static void Delete(params string[] questionIds)
+        {
+            lock (Db.LockContext)
+            {
+                var dbTrans = Db.Context.BeginTransaction();
+                dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
+                dbTrans.Commit();
+                dbTrans.Close();
+            }
+        }
+
         public static IEnumerable<AttachInfo> GetAttach()
         {
             lock (Db.LockContext)

@@ -3,6 +3,7 @@ using ExamQueCollect.DataAccess.Common;
 using ExamQueCollect.Model.Common;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
+using ExamQueCollect.Model.Upload;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -80,6 +81,57 @@ namespace ExamQueCollect.DataAccess
         /// Moves the listed questions to another course or chapter and marks them Modified so they
         /// are uploaded again.
         /// </summary>
+        /// <summary>
+        /// Deletes the questions, their sub-questions, attachments and upload records in one transaction.
+        /// </summary>
+        public static void Delete(params string[] questionIds)
+        {
+            lock (Common.Db.LockContext)
+            {
+                var dbTrans = Common.Db.Context.BeginTransaction();
+                dbTrans.Delete<QuestionInfo>(m => m.Id.In(questionIds) || m.ParentId.In(questionIds));
+                dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
+                dbTrans.Delete<UploadFileInfo>(m => m.QuestionId.In(questionIds));
+                dbTrans.Commit();
+                dbTrans.Close();
+            }
+        }
+
+        public static void UpdateQuestionStatus(QuestionUploadStatus status, params string[] questionIds)
+        {
+            lock (Common.Db.LockContext)
+            {
+                Common.Db.Context.Update<QuestionInfo>(m => m.QuestionStatus, status, m => m.Id.In(questionIds));
+            }
+        }
+
+        /// <summary>
+        /// Writes the properties the param marks as changed (and the difficulty for a single question); the questions need uploading again.
+        /// </summary>
+        public static void UpdateQuestionProperty(PropertyChangeParam param)
+        {
+            QuestionInfo questionInfo = new QuestionInfo();
+            var property = param.OtherPropertyInfo;
+            if (property != null)
+            {
+                if (property.IsChangeKeyword) questionInfo.Keyword = property.Keyword;
+                if (property.IsChangeKnowledgePoint) questionInfo.KnowledgePoint = property.KnowledgePoint;
+                if (property.IsChangeSuitableArea) questionInfo.SuitableArea = property.SuitableArea;
+                if (property.IsChangeSuitableCourse) questionInfo.SuitableCourse = property.SuitableCourse;
+                if (property.IsChangeSuitableEducation) questionInfo.SuitableEducation = property.SuitableEducation;
+                if (property.IsChangeSuitableSchoolType) questionInfo.SuitableSchoolType = property.SuitableSchoolType;
+            }
+            if (param.IsSelectSingle)
+            {
+                questionInfo.DifficultyLevel = param.DifficultyLevel;
+            }
+            questionInfo.QuestionStatus = QuestionUploadStatus.Modified;
+            lock (Common.Db.LockContext)
+            {
+                Common.Db.Context.Update(questionInfo, ChildQuestion._.Id.In(param.QuestionIds.ToList()));
+            }
+        }
+
         public static void UpdateQuestionChapter(ChapterChangedParam param)
         {
             // Only the fields set here are written by the update; the other columns keep their

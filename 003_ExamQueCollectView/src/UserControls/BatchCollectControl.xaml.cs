@@ -3,6 +3,8 @@ using ExamQueCollect.View.UserControls.QuestionInput;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using System;
+using System.Linq;
+using ExamQueCollect.ViewModel.CommonModels;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -33,7 +35,31 @@ namespace ExamQueCollect.View.UserControls
             Messenger.Default.Register<ShowBubbleTipParam>(this, MessageTokenEnum.ShowBubbleTip, ShowErrorMessage);
             Messenger.Default.Register<BatchTitleParam>(this, MessageTokenEnum.SetBatchTitle, SetBatchTitle);
             Messenger.Default.Register<BatchTitleParam>(this, MessageTokenEnum.GetBatchTitle, GetBatchTitle);
+            // Opening the control makes its view model load the batch questions and the autosaved text.
+            Loaded += (sender, args) => Messenger.Default.Send(true, MessageTokenEnum.批量采集用户控件打开);
+        }
 
+        private void QuestionList_OnSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            var model = DataContext as ExamQueCollect.ViewModel.UserControlsModels.BatchCollectControlModel;
+            if (model != null)
+            {
+                model.QuestionListSelectionChangedCommand.Execute(((System.Windows.Controls.ListBox)sender).SelectedItem);
+            }
+        }
+
+        /// <summary>
+        /// 按题号把录入的内容拆分为试题，交给批量采集视图模型保存
+        /// </summary>
+        private void CollectButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            var typeModel = CollectTypeComboBox.SelectedItem as QuestionTypeModel;
+            var param = new QuestionCollectParam
+            {
+                Items = HtmlEditorHelper.GetMulticItemsParams(Editor.BodyHtml).ToList(),
+                QuestionType = typeModel == null ? QuestionType.Single : typeModel.QuestionType
+            };
+            Messenger.Default.Send(param, MessageTokenEnum.批量采集题目);
         }
 
         /// <summary>

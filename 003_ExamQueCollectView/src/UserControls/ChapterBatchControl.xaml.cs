@@ -6,19 +6,12 @@ using ExamQueCollect.Extension;
 using System.Windows;
 using ExamQueCollect.Model;
 using ExamQueCollect.Model.Enum;
-using ExamQueCollect.View.MyControls;
 using ExamQueCollect.Model.MessageParam;
-using ExamQueCollect.Model.SubjectProperties;
-using ExamQueCollect.Service;
 using System.Windows.Threading;
-using ExamQueCollect.Common.Helper;
 using ExamQueCollect.Common.Log;
-using ExamQueCollect.View.UserControls.BatchChildControl;
 using ExamQueCollect.ViewModel;
 using System.Windows.Controls.Primitives;
-using ExamQueCollect.Extension.Helper;
 using ExamQueCollect.Common;
-using ExamQueCollect.Model.Config;
 using System.Collections.Concurrent;
 
 namespace ExamQueCollect.View.UserControls

@@ -5,11 +5,7 @@ using ExamQueCollect.Controls;
 using ExamQueCollect.ViewModel.Common;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
-using ExamQueCollect.View.MyControls;
 using ExamQueCollect.Common.Log;
-using ExamQueCollect.Model.SubjectProperties;
-using ExamQueCollect.Service;
-using ExamQueCollect.View.UserControls.Common;
 using System.Windows.Controls.Primitives;
 
 
@@ -32,6 +28,15 @@ namespace ExamQueCollect.View.UserControls
         public void DisponseControl()
         {
 
+        }
+
+        private void QuestionTypeComboBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var model = DataContext as ExamQueCollect.ViewModel.UserControlsModels.ChapterControlModel;
+            if (model != null)
+            {
+                model.QuestionTypeChangedCommand.Execute(null);
+            }
         }
 
 

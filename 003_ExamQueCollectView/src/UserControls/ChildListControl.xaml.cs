@@ -1,8 +1,6 @@
 using ExamQueCollect.Controls;
-using ExamQueCollect.View.MyControls;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
-using ExamQueCollect.Common.Helper;
 using ExamQueCollect.Common.Log;
 using ExamQueCollect.Model;
 using ExamQueCollect.Model.Enum;

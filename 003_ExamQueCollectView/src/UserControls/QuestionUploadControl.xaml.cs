@@ -1,10 +1,6 @@
 using System.Windows.Controls;
 using ExamQueCollect.Common.Log;
-using ExamQueCollect.Common.Net;
 using ExamQueCollect.IService;
-using ExamQueCollect.Model.Entitys;
-using ExamQueCollect.Model.SubjectProperties;
-using ExamQueCollect.View.MyControls;
 using ExamQueCollect.ViewModel.Common;
 
 namespace ExamQueCollect.View.UserControls

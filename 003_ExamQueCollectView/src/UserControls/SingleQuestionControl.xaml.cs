@@ -1,16 +1,9 @@
-using ExamQueCollect.Common.Helper;
 using ExamQueCollect.Common.Log;
 using ExamQueCollect.Controls;
 using ExamQueCollect.Extension;
-using ExamQueCollect.Extension.Helper;
 using ExamQueCollect.IService;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
-using ExamQueCollect.Model.SubjectProperties;
-using ExamQueCollect.Service;
-using ExamQueCollect.View.MyControls;
-using ExamQueCollect.View.UserControls.BatchChildControl;
-using ExamQueCollect.View.UserControls.Common;
 using ExamQueCollect.ViewModel;
 using ExamQueCollect.ViewModel.Common;
 using GalaSoft.MvvmLight.Messaging;

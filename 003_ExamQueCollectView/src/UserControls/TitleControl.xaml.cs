@@ -1,16 +1,11 @@
-using ExamQueCollect.Extension.Helper;
 using ExamQueCollect.ViewModel.Common;
 using System.Windows.Controls;
-using ExamQueCollect.Common.Helper;
 using ExamQueCollect.Common.Log;
 using ExamQueCollect.Controls;
 using ExamQueCollect.Extension;
 using ExamQueCollect.IService;
 using ExamQueCollect.Model;
 using ExamQueCollect.Model.Enum;
-using ExamQueCollect.Model.SubjectProperties;
-using ExamQueCollect.Service;
-using ExamQueCollect.View.MyControls.PropertyControls;
 using ExamQueCollect.View.UserControls.QuestionInput;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;

@@ -48,6 +48,25 @@ namespace ExamQueCollect.View.Views
             Messenger.Default.Register<ShowBubbleTipParam>(this, MessageTokenEnum.ShowBubbleTip, ShowBubbleTip);
             Messenger.Default.Register<PropertyChangeParam>(this, MessageTokenEnum.SettingProperty, PropertyChange);
             Messenger.Default.Register<QuestionInfoModel>(this, MessageTokenEnum.ShowPreview, ShowPreviewView);
+            Messenger.Default.Register<bool>(this, MessageTokenEnum.注消批量控件, isReturn => MainTab.SelectedIndex = 0);
+        }
+
+        private void CourseTree_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            var model = DataContext as MainViewModel;
+            if (model != null && e.NewValue != null)
+            {
+                model.TreeNodeSelectedCommand.Execute(e.NewValue);
+            }
+        }
+
+        private void QuestionTypeFilter_OnSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            var model = DataContext as MainViewModel;
+            if (model != null)
+            {
+                model.QuestionTypeFilterCommand.Execute(model.SelectQuestionTypeModel);
+            }
         }
 
         void ShowPreviewView(QuestionInfoModel obj)
@@ -106,12 +125,12 @@ namespace ExamQueCollect.View.Views
         }
 
         /// <summary>
-        /// Dialog requests for other views go to their own listeners, so only UploadView requests
-        /// are shown here.
+        /// Dialog requests for other views go to their own listeners, so only UploadView and AllView
+        /// (the main list's delete confirmation) requests are shown here.
         /// </summary>
         private void ShowDialogMain(ShowDialogParam param)
         {
-            if (param.ViewControlType != ViewControlType.UploadView)
+            if (param.ViewControlType != ViewControlType.UploadView && param.ViewControlType != ViewControlType.AllView)
             {
                 return;
             }

@@ -128,7 +128,7 @@ namespace ExamQueCollect.Service.Upload
                 {
                     totalSize += fileInfo.FileSize;
                     totalCount++;
-                    if (fileInfo.UploadStatus == ExamQueCollect.Model.Enum.UploadStatus.Success)
+                    if (fileInfo.UploadStatus != ExamQueCollect.Model.Enum.UploadStatus.Success)
                     {
                         yield return fileInfo;
                         continue;
@@ -393,7 +393,7 @@ namespace ExamQueCollect.Service.Upload
             // Wait runs on a pool thread so the caller resumes at this await instead of blocking.
             // The semaphore is static with a count of one, so only one StartUpload runs at a time
             // across all questions. The finally releases it even when StartUpload throws.
-            await TaskEx.Run(() => _slim.Wait());
+            await Task.Run(() => _slim.Wait());
             try
             {
                 await httpUpload.StartUpload(t.FileName, t, t.FileId);

@@ -5,7 +5,6 @@ namespace ExamQueCollect.ViewModel.Common
     using ExamQueCollect.IService;
     using ExamQueCollect.Model;
     using ExamQueCollect.Model.Common;
-    using ExamQueCollect.Model.Common.Json;
     using ExamQueCollect.Model.Enum;
     using ExamQueCollect.Model.MessageParam;
     using ExamQueCollect.ViewModel.CommonModels;
@@ -55,10 +54,10 @@ namespace ExamQueCollect.ViewModel.Common
         /// Asks for confirmation through the ShowDialog message, then deletes the given ids through
         /// the service. Returns false only when the service throws.
         /// </summary>
-        public static bool DeleteQuestion(ViewControlType viewType, IQuestionService questionService, ref bool isDelete, params string[] questionIds)
+        public static bool DeleteQuestion(ViewControlType viewType, IQuestionService questionService, out bool isDelete, params string[] questionIds)
         {
             // Reset before the dialog so every exit path, including cancel and failure, leaves a
-            // defined value in the caller's ref variable.
+            // defined value in the caller's out variable.
             isDelete = false;
             string title = "删除提示";
             string desc = "确定要删除所选试题吗？";

@@ -1,4 +1,3 @@
-using ExamQueCollect.Model.Entity;
 using ExamQueCollect.Model.Enum;
 using GalaSoft.MvvmLight;
 

@@ -12,6 +12,8 @@ using System.Diagnostics;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace ExamQueCollect.ViewModel.UserControlsModels {
+    public delegate void ClearQuestionTitleHandel(object sender, System.EventArgs e);
+
     /// <summary>
     /// 附件控件模型
     /// </summary>

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using ExamQueCollect.Model.CustomControl;
 using ExamQueCollect.Model.Common;
 using System.Windows.Controls.Primitives;
 using ExamQueCollect.ViewModel.Common;
@@ -14,8 +13,6 @@ using ExamQueCollect.Model.Enum;
 using GalaSoft.MvvmLight.Ioc;
 using ExamQueCollect.IService;
 using ExamQueCollect.ViewModel.CommonModels;
-using ExamQueCollect.Common.Loger;
-using ExamQueCollect.ViewModel.QuestionModel;
 
 namespace ExamQueCollect.ViewModel.UserControlsModels
 {

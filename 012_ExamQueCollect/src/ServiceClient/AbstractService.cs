@@ -7,6 +7,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using CommonJson;
 using ExamQueCollect.Common.Log;
+using ExamQueCollect.Extension;
 using ExamQueCollect.Service;
 
 namespace ExamQueCollect.ServiceClient
@@ -141,8 +142,8 @@ namespace ExamQueCollect.ServiceClient
 
         public T QueryStrGetWebService<T>(string address, string method, Dictionary<string, Object> dict = null, Action<string> actionUrl = null, Func<string, string> func = null, Action<Dictionary<string, string>> responseHeaderAction = null) where T : Json_ResposeBase, new()
         {
-            // A null address falls back to a fixed default host.
-            return GetResult<T>(table => HttpHelper.QueryStrGetWebService(address ?? "http://203.0.113.20:801/", method, table, actionUrl, SetRequestHeader, (dictionary) =>
+            // A null address falls back to the address the program was started with.
+            return GetResult<T>(table => HttpHelper.QueryStrGetWebService(address ?? CommonConst.ServiceAddress, method, table, actionUrl, SetRequestHeader, (dictionary) =>
             {
                 SetResponseHeader(dictionary, responseHeaderAction);
             }), func, dict);

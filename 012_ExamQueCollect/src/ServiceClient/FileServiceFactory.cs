@@ -28,7 +28,7 @@ namespace ExamQueCollect.ServiceClient
 
         private static Task RequestUnauthorized(AbstractService serviceClient)
         {
-            return TaskEx.Run(serviceClient.ClearToken);
+            return Task.Run(serviceClient.ClearToken);
         }
 
         private static void Logger(string msg)
@@ -40,11 +40,11 @@ namespace ExamQueCollect.ServiceClient
         {
             // Resolves the service from the container again on each call instead of using the
             // captured one.
-            return TaskEx.Run(() => SimpleIoc.Default.GetInstance<AbstractService>().GetSubmitBaseParams());
+            return Task.Run(() => SimpleIoc.Default.GetInstance<AbstractService>().GetSubmitBaseParams());
         }
         private static Task<Hashtable> GetRequestHeader()
         {
-            return TaskEx.Run(() =>
+            return Task.Run(() =>
             {
                 var table = SimpleIoc.Default.GetInstance<AbstractService>().GetHeaderParam();
                 var tempTable = new Hashtable();

@@ -20,6 +20,11 @@ namespace ExamQueCollect.ServiceClient
             _longToken = longToken;
         }
 
+        protected override string GetTokenResult()
+        {
+            return string.Empty;
+        }
+
         public override Dictionary<string, string> GetHeaderParam()
 
         {

@@ -1,3 +1,4 @@
+using ExamQueCollect.ViewModel.UserControlsModels.AnswerControlModels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -23,6 +24,15 @@ namespace ExamQueCollect.View.UserControls.Answer
             // Tag becomes a bool that is true only while the panel is taller than CboCount,
             // recomputed on every resize.
             CboCount.Tag = DpnlPanel.ActualHeight > CboCount.ActualHeight;
+        }
+
+        private void CboCount_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var model = CboCount.DataContext as SelectAnswerModelBase;
+            if (model != null)
+            {
+                model.AnswerCountChangedCommand.Execute(null);
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using ExamQueCollect.ViewModel.UserControlsModels.AnswerControlModels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -22,6 +23,15 @@ namespace ExamQueCollect.View.UserControls.Answer
             // Tag becomes a bool, true while the panel is taller than the combo box, and is
             // recomputed on every panel resize.
             CboCount.Tag = DpnlPanel.ActualHeight > CboCount.ActualHeight;
+        }
+
+        private void CboCount_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var model = CboCount.DataContext as SelectAnswerModelBase;
+            if (model != null)
+            {
+                model.AnswerCountChangedCommand.Execute(null);
+            }
         }
     }
 }

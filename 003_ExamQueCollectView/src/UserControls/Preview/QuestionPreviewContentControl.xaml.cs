@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ExamQueCollect.Extension;
-using ExamQueCollect.Model.DBModel;
 using ExamQueCollect.Model.Enum;
 using System.Windows.Interop;
 

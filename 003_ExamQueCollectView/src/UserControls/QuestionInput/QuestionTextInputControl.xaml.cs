@@ -16,9 +16,22 @@ namespace ExamQueCollect.View.UserControls.QuestionInput
     /// </summary>
     public partial class QuestionTextInputControl : QuestionGroup
     {
+        /// <summary>
+        /// 输入框的标识，即视图模型的TextInputId；消息按它找到对应的输入框
+        /// </summary>
+        public static readonly DependencyProperty ControlIdProperty =
+            DependencyProperty.Register("ControlId", typeof(string), typeof(QuestionTextInputControl));
+
+        public string ControlId
+        {
+            get { return (string)GetValue(ControlIdProperty); }
+            set { SetValue(ControlIdProperty, value); }
+        }
+
         public QuestionTextInputControl()
         {
             InitializeComponent();
+            SetBinding(ControlIdProperty, new System.Windows.Data.Binding("TextInputId"));
             // Handlers stay registered on the default messenger until DisponseControl unregisters
             // this instance.
             RegistMessenger();

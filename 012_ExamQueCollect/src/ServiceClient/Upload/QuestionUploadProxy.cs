@@ -589,10 +589,15 @@ namespace ExamQueCollect.ServiceClient.Upload
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadError:
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadAnalysisError:
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadInvalidSize:
+                case ExamQueCollect.Model.Upload.UploadStatus.Exception:
+                case ExamQueCollect.Model.Upload.UploadStatus.FileNotFound:
+                case ExamQueCollect.Model.Upload.UploadStatus.OpenFileError:
+                case ExamQueCollect.Model.Upload.UploadStatus.UploadUrlError:
                     base.UploadError(info);
                     UploadFileError(info);
                     break;
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadCancel:
+                case ExamQueCollect.Model.Upload.UploadStatus.CloseCancel:
                 // A timeout is handled like a cancel. It does not mark the question as failed.
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadTimeout:
                     base.UploadCancel(info);

@@ -1,6 +1,6 @@
 using ExamQueCollect.ServiceClient.ViewModel;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace ExamQueCollect.ServiceClient.ViewModel
 {

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using System.Threading;
+using ExamQueCollect.IService;
+using ExamQueCollect.Service.Tests;
+using ExamQueCollect.Model.Enum;
+using ExamQueCollect.Model.MessageParam;
+using ExamQueCollect.ViewModel.ViewModels;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace ExamQueCollect.ViewModel.Tests
+{
+    [Collection("platform")]
+    public class MainViewModelTests
+    {
+        private readonly Platform platform;
+
+        public MainViewModelTests(Platform platform)
+        {
+            this.platform = platform;
+        }
+
+        [Fact]
+        public void TheTreeLoadsAndAQuestionOfAChapterIsListedCountedAndUploadedFromItsItem()
+        {
+            var model = new MainViewModel();
+            try
+            {
+                model.LoadData();
+                var specialty = Assert.Single(model.TreeNodeItems);
+                Assert.Equal("语文", specialty.Name);
+                // The first chapter is selected at start and the editor holds a new question of it.
+                Assert.Equal("第一章", model.SelectTreeNodeModel.Name);
+                int countBefore = specialty.QuestionCount;
+
+                var info = platform.QuestionService.CreateDefaultQuestionInfo();
+                info.Title = "<p>三角形内角和是多少？</p>";
+                info.Answer = "C";
+                info.ItemType = NodeItemType.Chapter;
+                info.ItemTypeId = Platform.ChapterId;
+                Assert.True(platform.QuestionService.AddQuestion(info));
+
+                // The chapter's list takes in the questions of its sections, and the counts go up the tree.
+                var item = Assert.Single(model.QuestionItems, m => m.QuestionId == info.Id);
+                Assert.Equal(countBefore + 1, specialty.QuestionCount);
+
+                var uploaded = new ManualResetEventSlim();
+                QuestionStatusChangedHandel handler = (sender, arg) =>
+                {
+                    if (arg.QuestionId == info.Id && (arg.QuestionStatus == QuestionUploadStatus.Success || arg.QuestionStatus == QuestionUploadStatus.Failure))
+                    {
+                        uploaded.Set();
+                    }
+                };
+                platform.QuestionService.QuestionStatusChanged += handler;
+                try
+                {
+                    item.ItemUpload();
+                    Assert.True(uploaded.Wait(TimeSpan.FromSeconds(30)));
+                }
+                finally
+                {
+                    platform.QuestionService.QuestionStatusChanged -= handler;
+                }
+
+                Assert.Equal(QuestionUploadStatus.UploadFinish, item.QuestionStatus);
+                var panelItem = Assert.Single(model.UploadItems, m => m.QuestionId == info.Id);
+                Assert.Equal(QuestionUploadStatus.UploadFinish, panelItem.QuestionStatus);
+                Assert.Equal(0, model.UploadingCount);
+                var closing = new ClosingMainViewParam();
+                Messenger.Default.Send(closing, MessageTokenEnum.ClosingMainView);
+                Assert.Equal(0, closing.UploadingCount);
+            }
+            finally
+            {
+                model.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void AnUploadedQuestionIsOnlyUploadedAgainWhenTheUserSaysSo()
+        {
+            var model = new MainViewModel();
+            Action<ShowUploadedQuestionParam> skip = param => param.UploadDialogResult = UploadDialogResult.Skip;
+            Messenger.Default.Register(this, MessageTokenEnum.ShowUploadedQuestionView, skip);
+            try
+            {
+                model.LoadData();
+                var info = platform.QuestionService.CreateDefaultQuestionInfo();
+                info.Title = "<p>已上传过的题</p>";
+                info.ItemType = NodeItemType.Chapter;
+                info.ItemTypeId = Platform.ChapterId;
+                platform.QuestionService.AddQuestion(info);
+                platform.QuestionService.ChangeQuestionStatus(QuestionUploadStatus.UploadFinish, info.Id);
+                int before = platform.Server.Data.List("questions").Count;
+
+                Messenger.Default.Send(new QuestionUploadParam { QuestionInfos = new[] { info } }, MessageTokenEnum.QuestionUpload);
+
+                Assert.Equal(QuestionUploadStatus.UploadFinish, info.QuestionStatus);
+                Assert.DoesNotContain(model.UploadItems, m => m.QuestionId == info.Id);
+                Assert.Equal(before, platform.Server.Data.List("questions").Count);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
+                model.Cleanup();
+            }
+        }
+    }
+}
