@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using CommonJson;
 using Reloader.JsonModel;
+using WelriLix.Common.Http;
 
 
 namespace Reloader.Common

@@ -9,6 +9,7 @@ using Reloader.Common;
 using Reloader.DAL;
 using Reloader.JsonModel;
 using Reloader.Model;
+using WelriLix.Common.Http;
 
 namespace Reloader.Service
 {
