@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Threading;
 using log4net;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PanelControl;
 using PatchTesting;
 using AlreRa;
 using System;
@@ -20,7 +19,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using WelriLix.Common;
-using WelriLix.Common.Update;
 using WelriLix.ctrol;
 using WelriLix.DataAccess.XMPP;
 using WelriLix.facd;
@@ -28,7 +26,6 @@ using WelriLix.mediators;
 using WelriLix.mvc.Common.Update;
 using WelriLix.PlainObject.Enum;
 using WelriLix.proxys;
-using WelriLix.Ui.Utils;
 using WelriLix.Views.Login;
 using WelriLix.core;
 namespace WelriLix
@@ -101,12 +98,13 @@ namespace WelriLix
             _facde.RegistCommand("loadUserInfo", typeof(LoadUserInfoCommand));
 
             //注册群添加、踢出等功能
-            _facde.RegistCommand("_groupMemberChanged_iq", typeof(GroupMemberChangedCommand));
+            RegistGroupCommands();
         }
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             //应用程序关掉时停止
             App.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            CheckCustomUac();
 
             log4net.Config.XmlConfigurator.Configure();
             //init framework
@@ -473,8 +471,7 @@ namespace WelriLix
         /// <returns></returns>
         private GarmeNix InitGarmeNix()
         {
-            var analyticsUrl = "https://data.analytics.example" +
-               "/producer/pcClient/send";
+            var analyticsUrl = System.Configuration.ConfigurationManager.AppSettings["AnalyticsUrl"];
             GarmeNixManager.ServiceUrl = analyticsUrl;
 
             // A BaseDirectory of C:\App\ gives C:\App\Update\UpdateConfig.ini.
@@ -489,5 +486,10 @@ namespace WelriLix
             GarmeNixLocator.SetCurrent(garmeNix);
             return garmeNix;
         }
+
+        /// <summary>
+        /// 群成员变更命令（实现在 App.Groups.cs）
+        /// </summary>
+        partial void RegistGroupCommands();
     }
 }

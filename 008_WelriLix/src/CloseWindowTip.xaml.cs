@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using WelriLix.Manager;
 using WelriLix.PlainObject;
-using WelriLix.Services.XmppChatService;
-using WelriLix.util;
 
 namespace WelriLix
 {

@@ -7,6 +7,7 @@ using WelriLix.DataAccess.Db;
 using WelriLix.DataAccess.Sqlite;
 using WelriLix.DataAccess.XMPP;
 using WelriLix.Services;
+using WelriLix.SQLite;
 
 namespace WelriLix
 {
@@ -45,12 +46,13 @@ namespace WelriLix
             {
                 return true;
             }
-            // A fresh database is only ever seeded from the template under the application base
-            // directory; the per-user folders below are created only on this first-copy path.
-            bool flag2 = IoHelper.CopyFile(AppDomain.CurrentDomain.BaseDirectory + "\\SQLite\\WelriLix.db", text);
+            // A fresh database is created by the schema script shipped under the application base
+            // directory; the per-user folders below are created only on this first-creation path.
+            SQLiteHelper.ExecuteNonQuery(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "SQLite\\WelriLix.db.sql"));
+            bool flag2 = IoHelper.Exists(text);
             if (flag2)
             {
-                // Runs right after the copy so the new database records which user owns it.
+                // Runs right after the creation so the new database records which user owns it.
                 userInfoDAL.UpdaterSysSettingUserNo(userNo);
                 CreateReceiveImageDirectory(userNo);
                 CreateSmallImageDirectory(userNo);

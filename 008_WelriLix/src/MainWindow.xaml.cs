@@ -15,7 +15,7 @@ using WelriLix.mvc.proxys.GroupInfoDir;
 using WelriLix.PlainObject.MvcModel.Bubble;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
-using WelriLix.ViewModels.Main;
+using WelriLix.ViewModels;
 
 namespace WelriLix
 {
@@ -75,11 +75,7 @@ namespace WelriLix
         {
             // Shuts down the application only when a TRTC cloud instance exists, after releasing
             // it.
-            if (WelriLix.Common.Common.Meeting.TXTRTCHelper.mTRTCCloud != null)
-            {
-                WelriLix.Common.Common.Meeting.TXTRTCHelper.Disposed();
-                Application.Current.Shutdown();
-            }
+            ReleaseVideoMeeting();
         }
 
         /// <summary>
@@ -245,7 +241,7 @@ namespace WelriLix
 
         private void showHistoryDiscussGroup_menu_Click(object sender, RoutedEventArgs e)
         {
-            (AppFacde.GetInstance().GetMediator("MainWindow") as MainWindowMediator).showHistoryDiscussGroup_menu_Click(sender, e);
+            ShowGroupHistory(sender, e);
         }
 
         private void sendboardcastDiscussGroup_menu_Click(object sender, RoutedEventArgs e)
@@ -255,7 +251,7 @@ namespace WelriLix
 
         private void AlterDisplayName_group_OnClick(object sender, RoutedEventArgs e)
         {
-            (AppFacde.GetInstance().GetMediator("MainWindow") as MainWindowMediator).modifyGroupDisplayName_menu_Click(sender, e);
+            ModifyGroupDisplayName(sender, e);
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
@@ -537,5 +533,11 @@ namespace WelriLix
             AlterDisplayName_group_menu.Visibility = GroupFactory.GetGroupIsAdmin(groupinfo) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
         }
+
+        #region 各功能区的分部方法（实现在 MainWindow.Chat/Groups/Live.cs）
+        partial void ShowGroupHistory(object sender, RoutedEventArgs e);
+        partial void ModifyGroupDisplayName(object sender, RoutedEventArgs e);
+        partial void ReleaseVideoMeeting();
+        #endregion
     }
 }

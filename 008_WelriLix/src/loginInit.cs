@@ -1,4 +1,3 @@
-using WelriLix.facde;
 using WelriLix.proxys;
 using WelriLix.core;
 using System.Windows;

@@ -25,7 +25,7 @@ namespace WelriLix.Common
             }
             return new XmppIqReturnEventArgs()
             {
-                Status = IqReceiveStatus.Timeout
+                Status = IqReceiveStatus.TimeOut
             };
         }
 

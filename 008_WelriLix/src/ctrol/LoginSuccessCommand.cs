@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using WelriLix.Common;
 using WelriLix.core;
-using WelriLix.mvc.Common.NeMessenger;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.XMPP;
@@ -28,7 +27,7 @@ namespace WelriLix.ctrol
     /// <summary>
     /// 登录成功后执行，初始化机构信息，初始化用户信息，初始化群信息，初始化讨论组等等
     /// </summary>
-    public class LoginSuccessCommand : CommandBase
+    public partial class LoginSuccessCommand : CommandBase
     {
         /// <summary>
         /// Holds the most recently constructed command; each new construction replaces it.
@@ -117,7 +116,7 @@ namespace WelriLix.ctrol
                     LogHelper.SaveLogInfo(this.GetType(), "登录#2#,加载用户初始化数据 超时或者失败");
                     // The status is set back to Online even on failure, so the client does not
                     // stay in a connecting state.
-                    XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Online;
+                    XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Normal;
                     AppInitProxy.Instance.IsIncreUpdate = false;
                     this.SendNotification("LoginTimeOut");
                     SetLoginReadTimeOut();
@@ -150,7 +149,7 @@ namespace WelriLix.ctrol
                     }
                 }
             }
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(param, MessengerTokenEnum.MainWindow);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(param, MessengerTokenEnum.CheckAutoLoginTimeout);
 
             return param.IsTimeout;
         }
@@ -159,7 +158,7 @@ namespace WelriLix.ctrol
         /// </summary>
         private void SetLoginReadTimeOut()
         {
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, MessengerTokenEnum.LoadUserInfoCallBack);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, MessengerTokenEnum.LoginReadTimeOut);
         }
         /// <summary>
         /// 读取机构
@@ -182,8 +181,8 @@ namespace WelriLix.ctrol
             // only logged at Info level.
             try
             {
-                WelriLix.Services.V8Service.Instance.Init(AppInitProxy.Instance.GetServer(AddressKeyEnum.UrlTransfer, "跳转指定页面")
-                    , AppInitProxy.Instance.GetServer(AddressKeyEnum.V8CenterMenuUrl, "v8应用中心菜单地址"), AppInitProxy.Instance.GetServer(AddressKeyEnum.MetadataTools, "资源上传工具地址"));
+                WelriLix.Services.V8Service.Instance.Init(AppInitProxy.Instance.GetServer(AddressKeyEnum.V8_JUMP_PAGE, "跳转指定页面")
+                    , AppInitProxy.Instance.GetServer(AddressKeyEnum.V8CenterMenuUrl, "v8应用中心菜单地址"), AppInitProxy.Instance.GetServer(AddressKeyEnum.ResourceUploadTool, "资源上传工具地址"));
             }
             catch (Exception)
             {
@@ -208,7 +207,7 @@ namespace WelriLix.ctrol
                 else
                 {
 
-                    XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Online;
+                    XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Normal;
                     AppInitProxy.Instance.IsIncreUpdate = false;
                     LogHelper.SaveLogInfo(this.GetType(), "#266#初始化数据获取超时，将导致登录失败。");
                     this.SendNotification("LoginTimeOut");
@@ -295,15 +294,7 @@ namespace WelriLix.ctrol
         /// <param name="chatHistoryInfos"></param>
         public static void LoadChatHistory(IEnumerable<JsonChatHistoryListInfo> chatHistoryInfos)
         {
-            var proxy = MessageCatcheProxy.Instance;
-            //先加载普通消息
-            var noticeID = proxy.LoadLastMessage1(chatHistoryInfos);
-            //在加载广播消息
-            if (!string.IsNullOrWhiteSpace(noticeID))
-            {
-                var noticeMsg = GetUnReadNoticeMessage(noticeID);
-                proxy.LoadUnReadNoticeMessage(noticeMsg);
-            }
+            LoadChatHistoryToCache(chatHistoryInfos);
         }
         /// <summary>
         /// 保存机构数据
@@ -572,7 +563,7 @@ namespace WelriLix.ctrol
                 {
                     CloseLoginView();
                     this.SendNotification(LocalCmdType.ORGDATA_INIT_OK);
-                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(string.Empty, MessengerTokenEnum.OrgTreeData);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(string.Empty, MessengerTokenEnum.OrganInitOk);
                     AppInitProxy.Instance.IsFirstLoad = false;
                     //获取小于当前时间的未读后台信息
                     //当前程序完成后才能启动，否则过于紧凑，消息处理不过来
@@ -593,7 +584,7 @@ namespace WelriLix.ctrol
 
             // These run even if preparing the proxies failed, so the client always leaves the
             // loading state and republishes its presence.
-            XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Online;
+            XMPPServerProxy.Instance.OffLineStatus = OffLineStatus.Normal;
 
             AppInitProxy.Instance.DbUpdateTag = true;
             AppInitProxy.Instance.IsIncreUpdate = false;
@@ -630,7 +621,7 @@ namespace WelriLix.ctrol
         private void CloseLoginView()
         {
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, MessengerTokenEnum.AutoCloseForgetPW);
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, MessengerTokenEnum.HideLogin);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(true, MessengerTokenEnum.CloseLoginView);
         }
 
         #region 获取未读广播消息
@@ -665,5 +656,10 @@ namespace WelriLix.ctrol
 
         #endregion
         #endregion
+
+        /// <summary>
+        /// 把最近会话载入消息缓存（实现在 LoginSuccessCommand.Chat.cs）
+        /// </summary>
+        static partial void LoadChatHistoryToCache(IEnumerable<JsonChatHistoryListInfo> chatHistoryInfos);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using WelriLix.facde;
 using WelriLix.core;
 using WelriLix.proxys;
 using WelriLix.agsXMPPNet;
@@ -14,9 +13,7 @@ using WelriLix.PlainObject.Enum;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using WelriLix.Untiliy;
 using WelriLix.mediators;
-using WelriLix.extend;
 
 
 namespace WelriLix.ctrol
@@ -63,11 +60,11 @@ namespace WelriLix.ctrol
                 switch (arg.Status)
                 {
                     // Error and timeout both drop the stored request without touching the UI.
-                    case IqReceiveStatus.Err:
-                    case IqReceiveStatus.Timeout: //一定时间内没有接到信息
+                    case IqReceiveStatus.Fail:
+                    case IqReceiveStatus.TimeOut: //一定时间内没有接到信息
                         _groupArgs = null;
                         break;
-                    case IqReceiveStatus.Succeed: //成功返回
+                    case IqReceiveStatus.Success: //成功返回
                         RefreshGroup(arg.UserState);
 
                         break;

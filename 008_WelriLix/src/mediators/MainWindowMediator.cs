@@ -16,22 +16,15 @@ using WelriLix.Views;
 using WelriLix.Common;
 using WelriLix.Common.Common;
 using WelriLix.Common.Login;
-using WelriLix.Entities;
-using WelriLix.messagemanager;
 using WelriLix.mvc;
 using WelriLix.mvc.Common;
-using WelriLix.mvc.Common.ChatDir;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.Dialog;
-using WelriLix.mvc.mediators;
-using WelriLix.mvc.mediators.AppCenter;
-using WelriLix.mvc.mediators.main;
 using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Enum;
-using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Sqlite;
@@ -39,38 +32,27 @@ using WelriLix.PlainObject;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
 using WelriLix.Service;
-using WelriLix.Theme;
 using WelriLix.ViewModels;
-using WelriLix.ViewModels.MainDiscuss;
 using WelriLix.Common.Receive;
 using WelriLix.core;
 using WelriLix.Views.MainDiscuss;
-using WelriLix.Views.ChatHistory;
 using WelriLix.ViewModels.Common;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
-using WelriLix.ViewModels.Notice;
-using WelriLix.Views.Notice;
 using UpdateDetection;
 using WelriLix.mvc.Common.Update;
 using agsXMPP;
-using WelriLix.mvc.Common.Meeting;
 using WelriLix.Services;
-using WelriLix.ViewModels.Live;
-using WelriLix.Views.Live;
+using DataService = WelriLix.Service.DataService;
 
-using agsXMPP.protocol.iq.roster;
-using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
-using WelriLix.Common.Chat;
-using Json_PersionInOrOutMetting__Result = WelriLix.PlainObject.Live.Json_PersionInOrOutMetting_Result;
 
 namespace WelriLix.mediators
 {
     /// <summary>
     /// MainWindow mediator
     /// </summary>
-    public class MainWindowMediator : MediatorBase, IDisposable
+    public partial class MainWindowMediator : MediatorBase, IDisposable
     {
         public delegate void OrgTreeMenuItemClick(int action, object param);
         public delegate void ReadMessageAndShow(Message msg, string target);
@@ -126,13 +108,11 @@ namespace WelriLix.mediators
             _UI = _viewUI as MainWindow1;
             // Each handler is registered on Messenger.Default under its own token. Dispose removes
             // all of them.
-            Messenger.Default.Register<ShowMessageResultParam>(this, MessengerTokenEnum.ShowMessageByUi, ShowMessage);
-            Messenger.Default.Register<ShowMessageResultParam>(this, MessengerTokenEnum.DisplayDialogByUi, ShowMessageResult);
-            Messenger.Default.Register<ExitDiscussHintParam>(this, MessengerTokenEnum.ExitDiscussWindowShow, ExitDiscussHint);
-            Messenger.Default.Register<string>(this, MessengerTokenEnum.OpenWorkAssistView, OpenWorkAssistView);
-            Messenger.Default.Register<string>(this, MessengerTokenEnum.OpenCreateLiveView, OpenCreateLiveView);
-            Messenger.Default.Register<Json_OneMettingInfo>(this, MessengerTokenEnum.OpenEditLiveView, OpenEditLiveView);
-            Messenger.Default.Register<LiveMessageParam>(this, MessengerTokenEnum.OpenLiveMain, OpenLiveMainView);
+            Messenger.Default.Register<ShowMessageResultParam>(this, MessengerTokenEnum.ShowMessage, ShowMessage);
+            Messenger.Default.Register<ShowMessageResultParam>(this, MessengerTokenEnum.ShowMessageResult, ShowMessageResult);
+            RegistGroupMessengers();
+            RegistAppMessengers();
+            RegistLiveMessengers();
         }
 
         /// <summary>
@@ -221,25 +201,10 @@ namespace WelriLix.mediators
                     CreateRecevieNoticeWindow(action.GetBody());
                     break;
                 case "_openMessageManager":
-                    OpenMessageManager(action.GetBody() as ShowMessageRecordArgs);
+                    OpenMessageManager(action.GetBody());
                     break;
                 case "QuickReplyMainNavigation":
-                    // OpenSystemSet returns true on both of its paths, so this always runs. The
-                    // worker waits about 100 ms and then posts to the dispatcher.
-                    // QuickReplyNavigation is therefore sent on the UI thread after this handler
-                    // has returned, and after the settings window has been shown and its mediator
-                    // registered.
-                    if (OpenSystemSet())
-                    {
-                        System.Threading.ThreadPool.QueueUserWorkItem(delegate
-                          {
-                              System.Threading.Thread.Sleep(100);
-                              this.getUI().Dispatcher.BeginInvoke(new Action(delegate()
-                              {
-                                  SendNotification(NotificationsEnum.QuickReplyNavigation);
-                              }));
-                          });
-                    }
+                    OpenQuickReplySet();
                     break;
                 case "_exitDiscuss":
                     ExitDiscussGroup(action.GetBody() as GroupInfoModelBase);
@@ -306,13 +271,9 @@ namespace WelriLix.mediators
         /// </summary>
         private void OrganOk()
         {
-            ChatProcess2.TempSaveDir = proxys.UserProxy.Instance.GetUserTempFileDirectory();
-            ChatProcess2.FileSaveDir = proxys.UserProxy.Instance.GetReceiveFileDirectory();
-            ChatProcess2.ImageSaveDir = proxys.UserProxy.Instance.GetReceiveImageDirectory();
-            ChatProcess2.SmallImageDir = proxys.UserProxy.Instance.GetSmallImageDirectory();
-            ChatProcess2.VoiceSaveDir = proxys.UserProxy.Instance.GetReceiveVoiceImageDirectory();
+            InitChatDirectories();
 
-            _popWindowMangerProxy = _facde.GetProxy(NotificationNameEnum.PopWindowMangerProxy) as PopWindowMangerProxy;
+            _popWindowMangerProxy = _facde.GetProxy(ProxyName.PopWindowMangerProxy) as PopWindowMangerProxy;
 
 
             // Connection state changes drive the offline status and the refresh after a reconnect;
@@ -322,9 +283,11 @@ namespace WelriLix.mediators
             SetGroupItemSource();
             SetProjectItemSource();
 
-            _UI.DiscussControl.DataContext = new WelriLix.ViewModels.MainDiscuss.MainDiscussViewModel();
+            InitDiscussControl();
 
-            facde.RegistMediator(new WelriLix.mvc.mediators.MainScreenShotMedistor(_UI));
+
+
+            RegistAppMediators();
 
             refreshMyInfo(proxys.UserProxy.Instance.CurrentUser);
             facde.SendNotification(NotificationsEnum.loadUserInfo, proxys.UserProxy.Instance.CurrentUserNo);
@@ -341,7 +304,6 @@ namespace WelriLix.mediators
             //启动时置顶
             SetWindowIsTop();
 
-            facde.RegistMediator(new MainHotKeyMediator(_UI));
         }
 
         //查询群、讨论组
@@ -461,33 +423,23 @@ namespace WelriLix.mediators
             AppNotifyIconMediator appNotifyIconMediator = new AppNotifyIconMediator(_UI);
             // The tray icon and the message box both route a chosen message to this one handler,
             // which opens the matching window.
-            AppNotifyIconMediator.ReadMessage += new AppNotifyIconMediator.ReadMessageHandel(MessagRecivedBoxMediatorOnReadMessageEvent);
             //接收到消息箱选中的项，调取消息箱相应的消息快速回复窗口
-            MessagRecivedBoxMediator.ReadMessageEvent += new AppNotifyIconMediator.ReadMessageHandel(MessagRecivedBoxMediatorOnReadMessageEvent);
             _facde.RegistMediator(appNotifyIconMediator);
 
             facde.RegistMediator(new MainUserStateMediator(_UI));
             MainSearchMediator mainSearchMediator = new MainSearchMediator(_UI);
-            _UI.OrgMenuItemClick += new OrgTreeMenuItemClick(orgTreeMenuItem_Click);
             _UI.Activated += new EventHandler(window_activated);
-            _UI.spCreateUserGroupMenuItem.Click += new RoutedEventHandler(addUserGroup_Click);
-            _UI.spCreateDiscusssionMenuItem.Click += new RoutedEventHandler(addDiscussGroup_Click);
             _UI.xbtUserGroup.Click += xbtUserGroup_Click;
             _UI.xbtProjectGroup.Click += xbtProjectGroup_Clcik;
             _UI.xbtDisscusionGroup.Click += xbtDisscusionGroup_Click;
             _UI.WMbtClose.Click += WMbtClose_Click;
             _UI.WMbtMin.Click += WMbtMin_Click;
-            _UI.tvOrganList.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(tvOrganList_PreviewMouseLeftButtonDown);
             _UI.listProjectGroup.PreviewMouseLeftButtonDown += ListProjectGroup_PreviewMouseLeftButtonDown;
             _UI.listUserGroup.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(ListUserGroupOnPreviewMouseLeftButtonDown);
-            _UI.historyList.PreviewMouseLeftButtonDown += HistoryListOnPreviewMouseLeftButtonDown;
             _UI.MouseDown += _UI_MouseDown;
             _UI.tb_Username.MouseLeftButtonDown += tb_Username_MouseLeftButtonDown;
             _UI.miSendNotice.Click += new RoutedEventHandler(btnSendNotice_Click);
-            _UI.skinButton.Click += skinButton_Click;
 
-            _UI.miMessageManage.Click += btnMessageManger_Click;
-            _UI.miSystemSet.Click += btnSystemSet_Click;
             this._UI.btnMessageBox.Click += btnMessageBox_Click;
             APP_WHITE_ICON = "pack://application:,,,/WelriLix.Theme;Component/Default/Images/Png/whiteheader.png";
 
@@ -497,12 +449,13 @@ namespace WelriLix.mediators
 
             InitalGroupListXButtonEnable();
 
-            this._UI.btnAppCentor.Click += BtnAppCentorOnClick;
             this._UI.btnSysMenu.Click += BtnSysMenuOnClick;
-            this._UI.miAbout.Click += MiAboutOnClick;
             this._UI.miUpdate.Click += MiUpdateOnClick;
             this._UI.miUpdatePassword.Click += MiUpdatePasswordOnClick;
             this._UI.miExit.Click += MiExitOnClick;
+            HookChatHandlers();
+            HookGroupHandlers();
+            HookAppHandlers();
             this.OrganOk();
         }
 
@@ -558,6 +511,7 @@ namespace WelriLix.mediators
             // helper's window. The field is cleared in HelperOnUpdateDetectionCompleted, after
             // which a new check can start.
             helper = new UpdateDetectionHelper();
+            helper.IsFromCenterUpdate = true;
             helper.UpdateDetectionCompleted += new UpdateDetectionCompletedHandel(HelperOnUpdateDetectionCompleted);
             helper.UpdateDetectionHint += new UpdateDetectionHintHandel(HelperOnUpdateDetectionHint);
             helper.GetDependProVersionCode(DataService.Instance.ServerUrl, XMPPServerProxy.Instance.CompanyCodeInfo.CompanyVersion, XMPPServerProxy.Instance.CompanyCodeInfo.CenterAddress, false);
@@ -590,46 +544,12 @@ namespace WelriLix.mediators
             }
         }
 
-        private void MiAboutOnClick(object sender, RoutedEventArgs routedEventArgs)
-        {
-            _UI.pupSysMenu.IsOpen = false;
-            var window = new WinAbout();
-            var winAboutMediator = new WinAboutMediator(window);
-            _facde.RegistMediator(winAboutMediator);
-            // The about window is modal and owned by the main window. Its mediator is registered
-            // before it is shown.
-            window.Owner = this.getUI();
-            window.ShowDialog();
-        }
 
         private void BtnSysMenuOnClick(object sender, RoutedEventArgs routedEventArgs)
         {
             _UI.pupSysMenu.IsOpen = !_UI.pupSysMenu.IsOpen;
         }
 
-        private void BtnAppCentorOnClick(object sender, RoutedEventArgs routedEventArgs)
-        {
-            var window = _popWindowMangerProxy.GetWindow(POPWindowType.AppCenter.ToString());
-            if (window == null)
-            {
-                // The app center window is created only when an address is configured. An empty
-                // lookup shows a hint and creates nothing.
-                if (string.IsNullOrEmpty(AppInitProxy.Instance.GetServer(AddressKeyEnum.appCenterAddress, "应用中心")))
-                {
-                    this.ShowDialog("获取应用中心信息失败。", "提示");
-                    return;
-                }
-                window = _popWindowMangerProxy.CreateInstance(POPWindowType.AppCenter, POPWindowType.AppCenter.ToString());
-                AppCenterMediator appCenterMediator = new AppCenterMediator(window as WinAppCenter);
-                this._facde.RegistMediator(appCenterMediator);
-            }
-            else if (window.WindowState == WindowState.Minimized)
-            {
-                window.WindowState = WindowState.Normal;
-            }
-            window.Activate();
-            window.Show();
-        }
 
         private void tb_Username_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -710,137 +630,10 @@ namespace WelriLix.mediators
             PromptMsg("消息盒子功能正在开发中...");
         }
 
-        void btnSystemSet_Click(object sender, RoutedEventArgs e)
-        {
-            this._UI.pupSysMenu.IsOpen = false;
-            OpenSystemSet();
-        }
 
-        private bool OpenSystemSet()
-        {
-            // Both paths return true, so callers cannot tell a new window from a reused one.
-            bool result = true;
-            Window swin = _popWindowMangerProxy.GetWindow(POPWindowType.WinSystemSettings.ToString());
-            if (swin == null)
-            {
-                swin = _popWindowMangerProxy.CreateInstance(POPWindowType.WinSystemSettings, POPWindowType.WinSystemSettings.ToString());
-                var chatMediator = new WinSystemSettingsMediator(swin as WinSystemSettings);
-                _facde.RegistMediator(chatMediator);
-                swin.Owner = this.getUI();
-                result = true;
-            }
-            else
-            {
-                if (swin.WindowState == WindowState.Minimized)
-                {
-                    swin.WindowState = WindowState.Normal;
-                }
-                result = true;
-            }
-            swin.Activate();
-            swin.Show();
-            return result;
-        }
 
-        void btnMessageManger_Click(object sender, RoutedEventArgs e)
-        {
-            OpenMessageManager();
-            this._UI.pupSysMenu.IsOpen = false;
-        }
 
-        public void OpenMessageManager(ShowMessageRecordArgs args = null)
-        {
-            Window swin = _popWindowMangerProxy.GetWindow(POPWindowType.MessageManage.ToString());
-            if (swin == null)
-            {
-                swin = _popWindowMangerProxy.CreateInstance(POPWindowType.MessageManage, POPWindowType.MessageManage.ToString());
-                MessageManageMediator medMessageManage = new MessageManageMediator(swin as MessageManage);
-                _facde.RegistMediator(medMessageManage);
-                swin.Owner = this.getUI();
-                if (args != null)
-                {
-                    medMessageManage.ShowMessageRecord(args);
-                }
-            }
-            else
-            {
-                // For a window that is already open, the mediator is looked up by the type name,
-                // so args reach the window already on screen.
-                MessageManageMediator med = _facde.GetMediator(POPWindowType.MessageManage.ToString()) as MessageManageMediator;
-                if (swin.WindowState == WindowState.Minimized)
-                {
-                    swin.WindowState = WindowState.Normal;
-                }
-                if (args != null)
-                {
-                    med.ShowMessageRecord(args);
-                }
-            }
-            swin.Activate();
-            swin.Show();
-        }
 
-        /// <summary>
-        /// 机构树右键菜单
-        /// </summary>
-        /// <param name="action"></param>
-        /// <param name="param"></param>
-        private void orgTreeMenuItem_Click(int action, object param)
-        {
-            // The action codes are: 1 opens a chat, 2 shows user details, 3 starts a discussion, 4
-            // sends a notice. A param that is not a PropertyNodeItem is ignored.
-            PropertyNodeItem item = param as PropertyNodeItem;
-            if (item == null)
-            {
-                return;
-            }
-            string targetUid = item.id;
-            var isUser = item.isUserNode;
-            if (action == 1)
-            {//开始会话
-                ChatProcess2.OpenWindow(false, targetUid);
-
-            }
-            else if (action == 2)
-            {//查看详细
-                showUserInfo(targetUid);
-            }
-            else if (action == 3)
-            {
-                //开始讨论
-                if (!CreateDiscussHelper.CanCreateDiscuss())
-                {
-                    ShowDialog(CreateDiscussHelper.NotCreateDiscussHint, "提示");
-                    return;
-                }
-                List<string> list = new List<string>();
-                List<string> selectedUids = new List<string>();
-                string selectedUid = targetUid;
-                List<string> selectedProjectGroupIds = new List<string>();
-                // A user node is preselected as a member. Any other node is preselected as a
-                // project group by its id.
-                if (isUser)
-                {
-                    selectedUids.Add(selectedUid);
-                }
-                else
-                {
-                    selectedProjectGroupIds.Add(selectedUid);
-                }
-                var view = new UserSelectView()
-                {
-                    DataContext = new UserSelectViewModel(UserSelectType.DiscussCreate, selectedUids, null,
-                        selectedProjectGroupIds, null),
-                    ShowActivated = true
-                };
-                view.Show();
-            }
-            else if (action == 4)
-            {
-                //发消息
-                CreateSendNoticeWindow(new List<string>() { item.id });
-            }
-        }
 
         void window_activated(object sender, EventArgs e)
         {
@@ -935,27 +728,6 @@ namespace WelriLix.mediators
             SendNotification(NotificationsEnum.OpenGroupWindow, group.GroupName);
         }
 
-        public void addUserGroup_Click(object sender, EventArgs e)
-        {
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
-            {
-                PromptMsg("您当前处于离线状态，不能创建群。");
-                return;
-            }
-            List<string> list = AppInitProxy.Instance.RightList;
-            // A null or empty right list denies group creation. The right "1" is required.
-            if (list == null || list.Count < 1 || !list.Contains("1"))
-            {
-                PromptMsg("您没有群管理权限，建议与管理员联系。");
-                return;
-            }
-            var view = new UserSelectView()
-            {
-                DataContext = new UserSelectViewModel(UserSelectType.GroupCreate, null, null, null, null),
-                ShowActivated = true
-            };
-            view.Show();
-        }
 
         /// <summary>
         /// 考虑到不同类型的列表，此处抽象出一个打开各种俱乐部类型的 "俱乐部窗口" 的通用方法。
@@ -991,29 +763,6 @@ namespace WelriLix.mediators
 
         #region 讨论组
 
-        /// <summary>
-        ///新添讨论组 
-        /// </summary>
-        public void addDiscussGroup_Click(object sender, EventArgs e)
-        {
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
-            {
-                PromptMsg("您当前处于离线状态，不能创建讨论组。");
-                return;
-            }
-
-            if (!CreateDiscussHelper.CanCreateDiscuss())
-            {
-                ShowDialog(CreateDiscussHelper.NotCreateDiscussHint, "提示");
-                return;
-            }
-            var view = new UserSelectView()
-            {
-                DataContext = new UserSelectViewModel(UserSelectType.DiscussCreate, null, null, null, null),
-                ShowActivated = true
-            };
-            view.Show();
-        }
 
         /// <summary>
         /// 发送项目组消息
@@ -1030,73 +779,8 @@ namespace WelriLix.mediators
             SendNotification(NotificationsEnum.ProjectGroupTalking, group.GroupName);
         }
 
-        /// <summary>
-        /// 修改讨论组主题
-        /// </summary>
-        /// <param name="groupName">groupname</param>
-        public void ModifyDiscussSubject(string groupName)
-        {
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
-            {
-                PromptMsg("您当前处于离线状态，不能\u200B修改讨论组主题。");
-                return;
-            }
-            if (String.IsNullOrEmpty(groupName))
-            {
-                return;
-            }
 
-            UpdateDiscussGroupSubject win = _popWindowMangerProxy.CreateInstance(POPWindowType.UpdateDiscussGroupSubject, POPWindowType.UpdateDiscussGroupSubject.ToString()) as UpdateDiscussGroupSubject;
-            // The last argument is false for a discussion subject. The group rename in
-            // modifyGroupDisplayName_menu_Click passes true.
-            _facde.RegistMediator(new UpdateDiscussGroupSubjectMediator(win, groupName, false));
-            ShowWindow(win);
-        }
 
-        /// <summary>
-        /// 修改群名称
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        public void modifyGroupDisplayName_menu_Click(object sender, EventArgs e)
-        {
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
-            {
-                PromptMsg("您当前处于离线状态，不能\u200B修改群名称。");
-                return;
-            }
-            GroupInfoModelBase group = _UI.listUserGroup.SelectedItem as GroupInfoModelBase;
-            if (group == null)
-            {
-                return;
-            }
-            string groupName = group.GroupName;
-            UpdateDiscussGroupSubject win = _popWindowMangerProxy.CreateInstance(POPWindowType.UpdateDiscussGroupSubject, POPWindowType.UpdateDiscussGroupSubject.ToString()) as UpdateDiscussGroupSubject;
-            _facde.RegistMediator(new UpdateDiscussGroupSubjectMediator(win, groupName, true));
-            ShowWindow(win);
-        }
-
-        /// <summary>
-        /// 讨论组历史会话记录
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        public void showHistoryDiscussGroup_menu_Click(object sender, EventArgs e)
-        {
-            GroupInfoModelBase group;
-
-            group = _UI.listUserGroup.SelectedItem as GroupInfoModelBase;
-            ShowMessageRecordArgs args = new ShowMessageRecordArgs();
-            args.ChatType = ChatType.GroupTalk;
-            args.Target = group;
-            // With nothing selected, the message manager opens without a preselected record.
-            if (group == null)
-            {
-                args = null;
-            }
-            OpenMessageManager(args);
-
-        }
 
         /// <summary>
         /// 提示退出多人物组
@@ -1152,49 +836,6 @@ namespace WelriLix.mediators
         #endregion 讨论组
 
         /// <summary>
-        /// 开始对话
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void tvOrganList_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            TreeViewItem item = (VisualUpwardSearch<TreeViewItem>(e.OriginalSource as DependencyObject) as TreeViewItem);
-            if (item == null) { return; }
-            item.IsSelected = true;
-            var senderTreeView = sender as TreeView;
-            var node = senderTreeView.SelectedItem as PropertyNodeItem;
-            if (node != null)
-            {
-                if (node.isUserNode)
-                {
-                    // On a user node only a double click acts. It opens a chat with another user.
-                    // For one's own node, only an already open user info window is shown; none is
-                    // created. A single click on any other node toggles its expansion.
-                    if (e.ClickCount > 1)
-                    {
-                        e.Handled = true;
-                        string currentUserNo = UserProxy.Instance.CurrentUserNo;
-                        if (node.id != currentUserNo)
-                        {
-                            ChatProcess2.OpenWindow(false, node.id);
-                        }
-                        else
-                        {
-                            Window swin = _popWindowMangerProxy.GetWindow(POPWindowType.UserInfoForm.ToString());
-                            if (swin != null)
-                            {
-                                swin.Show();
-                            }
-                        }
-                    }
-                }
-                else
-                {
-                    item.IsExpanded = !item.IsExpanded;
-                }
-            }
-        }
-        /// <summary>
         /// The match is on the exact runtime type, not on subclasses. Returns null when the root is
         /// passed without a match.
         /// </summary>
@@ -1205,68 +846,12 @@ namespace WelriLix.mediators
             return source;
         }
 
-        /// <summary>
-        /// 历史会话列表的预览按下左键事件
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="args"></param>
-        private void HistoryListOnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs args)
-        {
-            try
-            {
-                // Any exception from the click is logged and swallowed, so the history list keeps
-                // working.
-                ListViewItem item = (VisualUpwardSearch<ListViewItem>(args.OriginalSource as DependencyObject)
-                    as ListViewItem);
-                if (item == null)
-                {
-                    return;
-                }
-                args.Handled = true;
-                if (args.ClickCount == 2)
-                {
-                    ChatHistoryListInfo iteminfo = item.DataContext as ChatHistoryListInfo;
-                    OpenHistoryPanel(iteminfo);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog(this.GetType(), "【历史会话列表】异常！行1609###，异常信息：" + ex);
-            }
 
-        }
-
-        private void OpenHistoryPanel(ChatHistoryListInfo iteminfo)
-        {
-            if (iteminfo == null)
-            {
-                return;
-            }
-            try
-            {
-                string targetId = iteminfo.targetId;
-                // A groupchat entry reopens a group window, and every other type opens a
-                // one-to-one chat. A failure is logged rather than thrown to the click handler.
-                ChatProcess2.OpenWindow(iteminfo.Type == MessageType.groupchat, targetId);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog(this.GetType(), string.Format("通过历史会话打开窗口失败：targetId:{0} ex:{1}", iteminfo.targetId, ex));
-            }
-        }
 
 
 
         #region 切换皮肤
 
-        void skinButton_Click(object sender, EventArgs e)
-        {
-
-            Window win = _popWindowMangerProxy.CreateInstance(POPWindowType.WinChangeSkin, POPWindowType.WinChangeSkin.ToString());
-            var chatMediator = new ChangeSkinMediator(POPWindowType.WinChangeSkin.ToString(), win);
-            _facde.RegistMediator(chatMediator);
-            win.Show();
-        }
 
         #endregion
 
@@ -1306,23 +891,6 @@ namespace WelriLix.mediators
             _UI.pupSysMenu.IsOpen = false;
         }
 
-        private NoticeSendView winSendNotice;
-        public void CreateSendNoticeWindow(List<string> members)
-        {
-            // Only one send-notice window exists. While it is open, later calls only activate it,
-            // and their members are not applied.
-            if (winSendNotice == null)
-            {
-                winSendNotice = new NoticeSendView(members);
-                winSendNotice.Closed += (sender, args) => winSendNotice = null;
-                winSendNotice.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                winSendNotice.Show();
-            }
-            else
-            {
-                winSendNotice.Activate();
-            }
-        }
 
         #endregion
         protected void refreshMyInfo(Object info)
@@ -1342,165 +910,10 @@ namespace WelriLix.mediators
             WelriLix.mediators.main.PersonSignatureLogic.Instance.SetSignature(userInfo.Sigature);
         }
 
-        private void showUserInfo(String uid)
-        {
-            // The key includes the uid, so each user gets a separate info window.
-            String key = POPWindowType.UserInfoForm.ToString() + uid;
-            UserInfoForm winUserInfo = _popWindowMangerProxy.CreateInstance(POPWindowType.UserInfoForm, key) as UserInfoForm;
-            UserInfoMediator med = new UserInfoMediator(key, winUserInfo, uid, proxys.UserProxy.Instance.CurrentUserNo);
-            _facde.RegistMediator(med);
-            winUserInfo.Show();
-        }
 
-        private void CreateRecevieNoticeWindow(object obj)
-        {
-            IChatMessageModel model = null;
-            // The body is either a notice model or a message guid. For a guid, the first cached
-            // message is shown, and a receipt is sent only when the cache returns one. Otherwise
-            // nothing opens.
-            if (obj is WelriLix.PlainObject.Sqlite.noticeMessageModel)
-            {
-                model = obj as WelriLix.PlainObject.Sqlite.noticeMessageModel;
-            }
-            else
-            {
-                string messageGuid = obj.ToString();
-                var messageList = WelriLix.proxys.MessageCatcheProxy.Instance.ReadMessage(messageGuid);
-                if (messageList != null && messageList.Count > 0)
-                {
-                    model = messageList[0];
-                    XMPPServerProxy.Instance.SendReceiptMessage(messageGuid, MessageType.notice);
-                }
-            }
-            if (model == null)
-            {
-                return;
-            }
-            NoticeReceiveView view = new NoticeReceiveView();
-
-            var viewModel = new NoticeReceiveViewModel();
-            viewModel.LoadNoticeMessage(model);
-            view.DataContext = viewModel;
-            view.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            view.Show();
-        }
-        private void CreateWindow(string targetId, POPWindowType type)
-        {
-
-            // A chat needs a known user, and a group or discussion window needs an existing group
-            // model. A missing target returns without a window. Project group windows are opened
-            // without such a check.
-            switch (type)
-            {
-                case POPWindowType.ChatTalk:
-                    if (proxys.UserProxy.Instance.GetUserBy(targetId) == null)
-                    {
-                        return;
-                    }
-                    break;
-                case POPWindowType.DiscussionGroupTalk:
-                case POPWindowType.GroupTalk:
-                    if (GroupFactory.GetGroupModel(targetId) == null)
-                    {
-                        return;
-                    }
-                    break;
-                default:
-                    break;
-            }
-
-            IMediator med = null;
-            // Windows are keyed by target id in the pop-window proxy.
-            Window subwin = _popWindowMangerProxy.GetWindow(targetId);
-            if (subwin != null)
-            {
-                // The proxy can still hold a window that has already closed and left
-                // Application.Current.Windows. That entry is disposed, and a fresh window with a
-                // new mediator is built instead of activating a dead one.
-                if (!(Application.Current.Windows.Cast<object>().Any(window => subwin == window)))
-                {
-                    _popWindowMangerProxy.Dispose(targetId);
-                    subwin = null;
-                }
-            }
-            if (subwin == null)
-            {
-                switch (type)
-                {
-                    case POPWindowType.ChatTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ChatTalk, targetId);
-                        med = new WinTalkingMediator(subwin as Win_Talking, targetId, targetId);
-                        break;
-                    case POPWindowType.ProJectGroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ProJectGroupTalk, targetId);
-                        med = new UserGroupTalkingMediator(subwin as ProjectGroupTalking, targetId, targetId);
-                        break;
-                    case POPWindowType.GroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.GroupTalk, targetId);
-                        med = new UserGroupTalkingMediator(subwin as UserGroupTalking, targetId, targetId);
-                        break;
-                    case POPWindowType.DiscussionGroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.DiscussionGroupTalk, targetId);
-                        med = new DicussGroupTalkMediator(subwin as DiscussionGroupTalking, targetId, targetId);
-                        break;
-                    default:
-                        return;
-                }
-                // The mediator is registered before the window is shown, so it is in place when
-                // the window first appears.
-                _facde.RegistMediator(med);
-                subwin.ShowActivated = true;
-                subwin.Activate();
-                subwin.Show();
-                // The handle exists once Show has run. SetActiveWindow and SetForegroundWindow
-                // bring the chat window in front of other applications' windows.
-                WindowInteropHelper wih = new WindowInteropHelper(subwin);
-                IntPtr handle = wih.Handle;
-                // These calls run on both paths, so a reused window is brought forward the same
-                // way as a new one.
-                SetActiveWindow(handle);
-                SetForegroundWindow(handle);
-            }
-            else
-            {
-                if (subwin.WindowState == WindowState.Minimized)
-                {
-                    subwin.WindowState = WindowState.Normal;
-                }
-                subwin.Activate();
-                WindowInteropHelper wih = new WindowInteropHelper(subwin);
-                IntPtr handle = wih.Handle;
-                SetActiveWindow(handle);
-                SetForegroundWindow(handle);
-                med = _facde.GetMediator(targetId);
-            }
-        }
 
         #region “消息箱读取消息”
 
-        void MessagRecivedBoxMediatorOnReadMessageEvent(IChatMessageModel model)
-        {
-            if (model == null)
-            {
-                return;
-            }
-            // Chat models open a one-to-one chat, and notice models open the notice window. Every
-            // other model type opens a group chat by its target id.
-            if (model is chatMessageModel)
-            {
-                ChatProcess2.OpenWindow(false, model.TargetId);
-            }
-            else if (model is noticeMessageModel)
-            {
-                //初始化“通知/公告”窗口。
-                SendNotification(NotificationsEnum.OpenReceiveNoticeWindow, model.TargetId);
-            }
-            else
-            {
-                string targetId = model.TargetId;
-                ChatProcess2.OpenWindow(true, targetId);
-            }
-        }
 
         #endregion
 
@@ -1539,37 +952,7 @@ namespace WelriLix.mediators
         }
 
 
-        private ExitDiscussHintView exitDiscussView;
-        private void ExitDiscussHint(ExitDiscussHintParam param)
-        {
-            // The progress view is created on demand, even when the first message is a close
-            // request. Closing drops the reference, so the next progress update opens a new view.
-            ExitDiscussHintViewModel exitDiscussModel = CreateExitDiscussView();
-            if (param.IsClose)
-            {
-                exitDiscussModel.Close();
-                exitDiscussView = null;
-            }
-            else
-            {
-                exitDiscussModel.TotalCount = param.Count;
-                exitDiscussModel.CurrentCount = param.CurrentCount;
-            }
-        }
 
-        private ExitDiscussHintViewModel CreateExitDiscussView()
-        {
-            if (exitDiscussView == null)
-            {
-                exitDiscussView = new ExitDiscussHintView();
-
-                exitDiscussView.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                exitDiscussView.Owner = this.getUI();
-                exitDiscussView.DataContext = new ExitDiscussHintViewModel();
-                ShowWindow(exitDiscussView);
-            }
-            return exitDiscussView.DataContext as ExitDiscussHintViewModel;
-        }
 
 
 
@@ -1579,7 +962,7 @@ namespace WelriLix.mediators
             {
                 try
                 {
-                    string hint = PiwikHelper.Load(V8Service.Instance.ThirdUrl, XMPPServerProxy.Instance.CompanyCodeInfo.Code, UserProxy.Instance.CurrentUser.UserName, UpdateHelper.ProductCode);
+                    PiwikHelper.Load(V8Service.Instance.ThirdUrl, XMPPServerProxy.Instance.CompanyCodeInfo.Code, UserProxy.Instance.CurrentUser.UserName, UpdateHelper.ProductCode);
                 }
                 catch (Exception ex)
                 {
@@ -1588,130 +971,10 @@ namespace WelriLix.mediators
             });
         }
 
-        private WorkAssistView _workAssistView;
-        private void OpenWorkAssistView(string obj)
-        {
-            if (_workAssistView == null)
-            {
-                _workAssistView = new WorkAssistView();
-                _workAssistView.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                _workAssistView.Closed += (sender, args) => _workAssistView = null;
-                _workAssistView.DataContext = new WorkAssistViewModel();
-            }
-            _workAssistView.Activate();
-            _workAssistView.Show();
-        }
 
-        private Window _createLiveWindow;
-        private void OpenCreateLiveView(string groupId)
-        {
-            // The right is queried from the service, and cached in AppInitProxy, on every call.
-            // This happens even when an existing create window is only activated.
-            bool result = GetHasCreateRight();
 
-            if (_createLiveWindow != null)
-            {
-                _createLiveWindow.Activate();
-                return;
-            }
-            if (!result)
-            {
-                ShowMessage("您没有创建直播会议的权限，请联系管理员。");
-                return;
-            }
 
-            CreateLiveViewModel model = new CreateLiveViewModel(groupId);
-            _createLiveWindow = OpenLiveView(model);
-            // The field is cleared on Closed so the next request builds a new window. Edit windows
-            // opened by OpenEditLiveView are not kept, so each edit request opens another window.
-            _createLiveWindow.Closed += (sender, args) => _createLiveWindow = null;
-        }
 
-        private bool GetHasCreateRight()
-        {
-            Json_ResposeResultDefault result = new LiveMettingService().GetMettingRight();
-            if (result.Result != null)
-            {
-                // Only the string "1" grants the right. A null Result returns false and leaves
-                // HasCreateMettingRight unchanged.
-                bool resu = result.Result.ToString() == "1";
-                AppInitProxy.Instance.HasCreateMettingRight = resu;
-                return resu;
-            }
-            return false;
-        }
-
-        private void OpenEditLiveView(Json_OneMettingInfo mettingInfo)
-        {
-            var model = new CreateLiveViewModel(mettingInfo);
-            OpenLiveView(model);
-        }
-        private Window OpenLiveView(CreateLiveViewModel model)
-        {
-            CreateLiveView view = new CreateLiveView();
-            view.DataContext = model;
-            view.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            view.Show();
-            return view;
-        }
-
-        private void OpenLiveMainView(LiveMessageParam param)
-        {
-            // This is assigned before every check below, so it holds the latest request even when
-            // the method returns early.
-            Common.Common.LiveCommonHelper.CameraHelper.LiveVModel = param;
-            string mettingId = param.MettingId;
-            // There is at most one live window per meeting id. The entry is added before Show and
-            // removed in Closed, so a second request for the same meeting only activates the open
-            // window.
-            if (_openLiveWindows.ContainsKey(mettingId))
-            {
-                _openLiveWindows[mettingId].Activate();
-                return;
-            }
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
-            {
-                ShowMessage("您当前为离线状态无法进入直播会议室");
-                return;
-            }
-            if (GroupFactory.GetGroupModel(param.GroupId) == null)
-            {
-                ShowMessage(ChatProcess2.GetErrorOpenLiveWindowStr(MeetingStatus.Deleted));
-                return;
-            }
-            Json_PersionInOrOutMetting result = new LiveMettingService().PersonInOrOutMetting(param.MettingId, param.GroupId, proxys.UserProxy.Instance.ThirdUserNo, true);
-            if (result.Result != null)
-            {
-                // Entry is refused only when both conditions hold. A reply with IsAllowEnter false
-                // but Client equal to LiveClientType.Windows still opens the window. Any other
-                // client with IsAllowEnter false shows result.Message and stops.
-                if (!result.Result.IsAllowEnter && result.Result.Client != LiveClientType.Windows)
-                {
-                    ShowMessage(result.Message);
-                    return;
-                }
-                LiveMainWindow liveMain = new LiveMainWindow();
-
-                // A window that failed to initialise is dropped before it is added to
-                // _openLiveWindows, so a later request for the same meeting tries again.
-                if (liveMain.IsInitError)
-                {
-                    return;
-                }
-
-                liveMain.Closed += (sender, args) => _openLiveWindows.Remove(mettingId);
-                _openLiveWindows[mettingId] = liveMain;
-                LiveMainWindowViewModel model = new LiveMainWindowViewModel(mettingId);
-                liveMain.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                liveMain.DataContext = model;
-                liveMain.ShowActivated = true;
-                liveMain.Show();
-            }
-            else
-            {
-                ShowMessage(result.Message);
-            }
-        }
 
         public void Dispose()
         {
@@ -1720,6 +983,24 @@ namespace WelriLix.mediators
             Messenger.Default.Unregister(this);
         }
 
-
+        #region 各功能区的分部方法（实现在 MainWindowMediator.Chat/Groups/Live/Apps.cs）
+        partial void showUserInfo(String uid);
+        partial void CreateWindow(string targetId, POPWindowType type);
+        partial void orgTreeMenuItem_Click(int action, object param);
+        partial void CreateRecevieNoticeWindow(object obj);
+        partial void CreateSendNoticeWindow(List<string> members);
+        partial void MiAboutOnClick(object sender, RoutedEventArgs routedEventArgs);
+        partial void RegistGroupMessengers();
+        partial void RegistAppMessengers();
+        partial void RegistLiveMessengers();
+        partial void HookChatHandlers();
+        partial void HookGroupHandlers();
+        partial void HookAppHandlers();
+        partial void InitChatDirectories();
+        partial void InitDiscussControl();
+        partial void RegistAppMediators();
+        partial void OpenQuickReplySet();
+        partial void OpenMessageManager(object args);
+        #endregion
     }
 }

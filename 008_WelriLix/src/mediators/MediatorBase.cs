@@ -13,9 +13,7 @@ using WelriLix.PlainObject;
 using System.Runtime.InteropServices;
 using WelriLix.PlainObject.Enum;
 using System.Windows.Interop;
-using WelriLix.observer;
 using WelriLix.mvc.Common.Dialog;
-using WelriLix.DataAccess.UserSettings;
 
 
 namespace WelriLix.mediators
@@ -70,7 +68,7 @@ namespace WelriLix.mediators
             // The virtual SetOpenWindowType and InitUI run inside the base constructor, before a
             // subclass constructor has set its own fields, so overrides must not depend on those
             // fields.
-            SetOpenWindowType(OpenWindowType.unknow);
+            SetOpenWindowType(OpenWindowType.New);
             _name = name;
             IsAllowWindowMove = true;
             _viewUI = ui;
@@ -257,7 +255,7 @@ namespace WelriLix.mediators
 
         private void Window_Load(object sender, RoutedEventArgs routedEventArgs)
         {
-            SetOpenWindowType(OpenWindowType.window);
+            SetOpenWindowType(OpenWindowType.Open);
             InitUI();
         }
 
@@ -284,7 +282,7 @@ namespace WelriLix.mediators
 
         protected virtual void window_Closed(object sender, EventArgs e)
         {
-            SetOpenWindowType(OpenWindowType.close);
+            SetOpenWindowType(OpenWindowType.Close);
             // The Loaded handler is not detached here, only the drag and Closed handlers.
             if (_viewUI is Window)
             {
@@ -357,7 +355,7 @@ namespace WelriLix.mediators
         ///   <para>发送通知</para>
         /// </summary>
         /// <param name="notification"></param>
-        protected void SendNotification(string cmd, object t)
+        protected void SendNotification(string cmd, object t = null)
         {
             // This throws if called before the facade has been set.
             facde.SendNotification(cmd, t);

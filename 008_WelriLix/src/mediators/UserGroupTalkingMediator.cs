@@ -56,7 +56,7 @@ namespace WelriLix.mediators
 
         private System.Threading.Timer timer;
         private string _groupGameoverIqid;
-        private GroupUserRole _userRole = GroupUserRole.Member;
+        private GroupUserRole _userRole = GroupUserRole.User;
         private string _removeUserName;
         private string _removeUserId;
         private string key;
@@ -694,11 +694,11 @@ namespace WelriLix.mediators
         {
             // Only an admin may hand over the admin role, and only to a plain member. This also
             // applies in project groups.
-            if (_userRole != GroupUserRole.Admin)
+            if (_userRole != GroupUserRole.Administrator)
             {
                 return null;
             }
-            if (groupNode.UserRole != GroupUserRole.Member)
+            if (groupNode.UserRole != GroupUserRole.User)
             {
                 return null;
             }
@@ -745,10 +745,10 @@ namespace WelriLix.mediators
             {
                 case GroupUserRole.Create:
                     return null;
-                case GroupUserRole.Admin:
+                case GroupUserRole.Administrator:
                     headerName = "取消管理员";
                     break;
-                case GroupUserRole.Member:
+                case GroupUserRole.User:
                     headerName = "设为管理员";
                     break;
                 default:
@@ -769,7 +769,7 @@ namespace WelriLix.mediators
             }
             // Set or cancel is decided from the member's role at click time, not when the menu was
             // built.
-            bool isSetAdmin = groupNode.UserRole == GroupUserRole.Member;
+            bool isSetAdmin = groupNode.UserRole == GroupUserRole.User;
 
             string tip = isSetAdmin ? "您确定要指定【{0}】作为群管理员！" : "您确定要取消【{0}】的群管理员身份！";
 
@@ -805,7 +805,7 @@ namespace WelriLix.mediators
             {
                 return null;
             }
-            if (_userRole == GroupUserRole.Member)
+            if (_userRole == GroupUserRole.User)
             {
                 return null;
             }
@@ -829,7 +829,7 @@ namespace WelriLix.mediators
             // A user not found among the members is treated as a plain member. That disables add
             // and dissolve and hides the role items.
             var member = gvo.Members.FirstOrDefault(p => GroupFactory.GetUserNo(p) == UserProxy.Instance.CurrentUserNo);
-            _userRole = member == null ? GroupUserRole.Member : member.UserRole;
+            _userRole = member == null ? GroupUserRole.User : member.UserRole;
             if (GetUI() is UserGroupTalking)
             {
                 var g1 =  GetUI() as UserGroupTalking;
@@ -869,7 +869,7 @@ namespace WelriLix.mediators
             {
                 var g1 = _viewUI as UserGroupTalking;
                 g1.WMbtAddUser.IsEnabled = _userRole == GroupUserRole.Create ||
-                    _userRole == GroupUserRole.Admin;
+                    _userRole == GroupUserRole.Administrator;
                 g1.WMbtDissolution.IsEnabled = _userRole == GroupUserRole.Create;
             }
         }

@@ -338,7 +338,7 @@ namespace WelriLix.proxys
             switch (type)
             {
                 case MessageType.chat:
-                    if (megType == ChatMesType.FTPFile)
+                    if (megType == ChatMesType.FileMeg)
                     {
                         from2 = targetId;
                     }

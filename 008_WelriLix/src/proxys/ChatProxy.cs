@@ -6,8 +6,6 @@ using WelriLix.core;
 using WelriLix.DataAccess.Sqlite;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.Sqlite;
-using WelriLix.Services.MessageService;
-using WelriLix.ViewModel;
 
 ///@desc
 //保存聊天记录数据

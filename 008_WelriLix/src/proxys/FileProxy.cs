@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using WelriLix.Common;
 using WelriLix.core;
 using WelriLix.DataAccess.Sqlite;
-using WelriLix.DataHelper;
 using WelriLix.PlainObject.Sqlite;
-using WelriLix.Services.MessageService;
-using WelriLix.Services.UserService;
 
 ///@desc
 //文件信息代理类

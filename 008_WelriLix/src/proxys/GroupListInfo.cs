@@ -255,7 +255,7 @@ namespace WelriLix.proxys
 			WelriLix.PlainObject.Sqlite.UsermemberModel currentUser = (this.MemberData.FirstOrDefault((m) => {return m.UserNo == UserProxy.Instance.CurrentUserNo;}));
 			// Any role other than member, for example owner or admin, counts as moderator; not
 			// being in the list counts as not.
-			if ((currentUser == null) || (currentUser.UserRole == WelriLix.PlainObject.Enum.GroupUserRole.member))
+			if ((currentUser == null) || (currentUser.UserRole == WelriLix.PlainObject.Enum.GroupUserRole.User))
 			{
 				IsModerator = false;
 				return;

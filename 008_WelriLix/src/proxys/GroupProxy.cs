@@ -193,7 +193,7 @@ namespace WelriLix.proxys
         {
             foreach (var model in models)
             {
-                if (model.UserRole == GroupUserRole.CreateUser)
+                if (model.UserRole == GroupUserRole.Create)
                 {
                     return model.UserNo;
                 }

@@ -6,7 +6,6 @@ using WelriLix.PlainObject;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.DataAccess.Sqlite;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.PlainObject.QueueEx;
 using WelriLix.proxys;
 using agsXMPP.protocol.client;
 using WelriLix.mvc.proxys.GroupDir;

@@ -10,9 +10,7 @@ using WelriLix.PlainObject.Sqlite;
 using WelriLix.facd;
 using System.Linq;
 using System.Drawing.Imaging;
-using WelriLix.Ui.Controls.MessageBoxExm;
 using System.Windows;
-using WelriLix.Ui.Controls.PopUpTest;
 
 
 namespace WelriLix.proxys
@@ -414,7 +412,7 @@ namespace WelriLix.proxys
             {
                 // Tags each user as UnKnowUser before the insert, so the tag is what gets stored.
                 // This changes the caller's objects.
-                user.RemoveTag = (int)UserRemoveTag.UnKnowUser;
+                user.RemoveTag = (int)RemoveTagEnum.UnKnowUser;
             }
             dal.Insert(lstUnkownUser);
         }
@@ -443,7 +441,7 @@ namespace WelriLix.proxys
             {
                 // An account not in the directory is tagged UnKnowUser. The passed object itself
                 // is kept in memory and inserted into the database.
-                infoData.RemoveTag = (int)UserRemoveTag.UnKnowUser;
+                infoData.RemoveTag = (int)RemoveTagEnum.UnKnowUser;
                 this._users.Add(infoData);
                 dal.Insert(infoData);
                 return infoData;
@@ -599,6 +597,14 @@ namespace WelriLix.proxys
             {
                 _users.Add(user);
             }
+        }
+
+        /// <summary>
+        /// 性别代码 "2" 为女
+        /// </summary>
+        public static bool GetIsGirl(string gender)
+        {
+            return gender != null && gender.Trim() == "2";
         }
     }
 }

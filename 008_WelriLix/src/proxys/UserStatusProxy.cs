@@ -7,7 +7,6 @@ using WelriLix.Common;
 using WelriLix.facd;
 using WelriLix.PlainObject.Enum;
 using WelriLix.Common.Receive;
-using WelriLix.PlainObject.Struct ;
 using System.Threading ;
 using System.Threading.Tasks;
 using WelriLix.Common.Login;
@@ -118,7 +117,7 @@ namespace WelriLix.proxys
                             // by a clear, so every unknown user is queried again each round.
                             List<string> lstUser = UserStatusProxy.lstUnkownStatusUser.ToList();
                             // Skips the server query while the current user is offline.
-                            if (lstUser.Count > 0 && CurrentUserStatus().UserState != UserState.ST_OFFLINE)
+                            if (lstUser.Count > 0 && CurrentUserStatus().UserState != UserState.Offline)
                             {
                                 JsonUserStatus json = UserStatusProxy.GetUserStatus(lstUser.ToArray());
                                 LoadUnKownUserStatus(json, lstUser);
@@ -143,13 +142,13 @@ namespace WelriLix.proxys
         }
         public bool GetIsOffline(string userNo)
         {
-            Receive.State status = GetUserStatus(userNo);
+            State status = GetUserStatus(userNo);
             return GetIsOffline(status);
         }
-        private bool GetIsOffline(Receive.State state)
+        private bool GetIsOffline(State state)
         {
             // A null state, offline and invisible all count as offline.
-            if (state == null || state.UserState == UserState.ST_OFFLINE || state.UserState == UserState.ST_INVISIBLE)
+            if (state == null || state.UserState == UserState.Offline || state.UserState == UserState.Hidden)
             {
                 return true;
             }
@@ -159,7 +158,7 @@ namespace WelriLix.proxys
         /// 当前登录用户的状态
         /// </summary>
         /// <returns></returns>
-        public Receive.State CurrentUserStatus()
+        public State CurrentUserStatus()
         {
             return GetUserStatus(_strCurrentUserName);
         }
@@ -169,17 +168,17 @@ namespace WelriLix.proxys
         public UserState PreviousStatus;
         public void SetCurUserStatus(UserState status)
         {
-            Receive.State curStatus = CurrentUserStatus();
+            State curStatus = CurrentUserStatus();
             // Any non-offline status that differs from the current merged status is recorded,
             // including invisible.
-            if (status != UserState.ST_OFFLINE)
+            if (status != UserState.Offline)
             {
                 if (status != curStatus.UserState)
                 {
                     PreviousStatus = status;
                 }
             }
-            if (status == UserState.ST_OFFLINE)
+            if (status == UserState.Offline)
             {
                 // Going offline marks every resource of every tracked user offline, but sends a
                 // notification only for the current user.
@@ -199,7 +198,7 @@ namespace WelriLix.proxys
         {
             foreach (UserStatusResource status in lstStatus.ToList())
             {
-                SetUserStatusOnly(status, status.UserNo, UserState.ST_OFFLINE, null);
+                SetUserStatusOnly(status, status.UserNo, UserState.Offline, null);
             }
             NoticeUserStatus(UserProxy.Instance.CurrentUserNo);
         }
@@ -232,7 +231,7 @@ namespace WelriLix.proxys
             {
                 foreach (StatusResource sp in stuts.LstResources) 
                 {
-                    sp.UserState = UserState.ST_OFFLINE;
+                    sp.UserState = UserState.Offline;
                 }
             }
             else
@@ -273,9 +272,9 @@ namespace WelriLix.proxys
             Task.Factory.StartNew(() =>
             {
                 //通知UI界面改变状态
-                Receive.State status = GetUserStatus(userNo);
+                State status = GetUserStatus(userNo);
                 AppFacde.GetInstance().SendNotification(USER_STATUS_CHANGE, status);
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<Receive.State>(status, MessengerTokenEnum.WinToViewmodelChangeStatus);
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<State>(status, MessengerTokenEnum.UserStatusChanged);
                 OrganDataHelper.UpdateUserStatus(status);//更新本地数据库中用户状态
                 GroupFactory.UpdateUserStatus(status);
 
@@ -288,10 +287,10 @@ namespace WelriLix.proxys
         /// </summary>
         /// <param name="usNo"></param>
         /// <returns></returns>
-        public Receive.State GetUserStatus(string usNo)
+        public State GetUserStatus(string usNo)
         {
             // Users with no entry are reported offline.
-            Receive.State notExistState = new Receive.State() { UserState = UserState.ST_OFFLINE, UserNo = usNo };
+            State notExistState = new State() { UserState = UserState.Offline, UserNo = usNo };
             if (lstStatus == null || lstStatus.Count < 1)
             {
                 return notExistState;
@@ -303,8 +302,8 @@ namespace WelriLix.proxys
             {
                 return notExistState;
             }
-            UserState pcState = UserState.ST_OFFLINE;
-            UserState phoneState = UserState.ST_OFFLINE;
+            UserState pcState = UserState.Offline;
+            UserState phoneState = UserState.Offline;
             if ((status.LstResources) != null && status.LstResources.Count > 0)
             {
                 foreach (WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource sr in status.LstResources.ToList()) 
@@ -325,28 +324,28 @@ namespace WelriLix.proxys
             // false.
             if (usNo == UserProxy.Instance.CurrentUserNo)
             {
-                return new Receive.State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState ,IsPhone =false};
+                return new State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState ,IsPhone =false};
             }
-            if (pcState == UserState.ST_OFFLINE && phoneState == UserState.ST_OFFLINE)//PC和手机都不存在时认为离线
+            if (pcState == UserState.Offline && phoneState == UserState.Offline)//PC和手机都不存在时认为离线
             {
                 return notExistState;
             }
-            else if (pcState != UserState.ST_OFFLINE && phoneState == UserState.ST_OFFLINE)//PC状态存在，手机不存在
+            else if (pcState != UserState.Offline && phoneState == UserState.Offline)//PC状态存在，手机不存在
             {
-                return new Receive.State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState };
+                return new State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState };
             }
-            else if (pcState == UserState.ST_OFFLINE && phoneState == UserState.ST_ONLINE)//PC不存在，手机状态为手机在线，这是手机电池模式
+            else if (pcState == UserState.Offline && phoneState == UserState.Online)//PC不存在，手机状态为手机在线，这是手机电池模式
             {
-                return new Receive.State() { UserState = phoneState, UserNo = usNo, IsPhone = true, PcState = pcState, PhoneState = phoneState };
+                return new State() { UserState = phoneState, UserNo = usNo, IsPhone = true, PcState = pcState, PhoneState = phoneState };
 
             }
-            else if (pcState == UserState.ST_AWAY || pcState == UserState.ST_ONLINE)//Pc和手机都存在，优先返回PC状态
+            else if (pcState == UserState.Leaveing || pcState == UserState.Online)//Pc和手机都存在，优先返回PC状态
             {
-                return new Receive.State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState };
+                return new State() { UserState = pcState, UserNo = usNo, PcState = pcState, PhoneState = phoneState };
             }
             else//Pc和手机都存在，PC离线和隐身 按手机在线处理
             {
-                return new Receive.State() { UserState = UserState.ST_ONLINE, UserNo = usNo, IsPhone = true, PcState = pcState, PhoneState = phoneState };
+                return new State() { UserState = UserState.Online, UserNo = usNo, IsPhone = true, PcState = pcState, PhoneState = phoneState };
             }
         }
 
@@ -360,7 +359,7 @@ namespace WelriLix.proxys
             AutoResetEvent mEvent = new AutoResetEvent(false);
             XMPPServerProxy.Instance.GetUserStatus(arg =>
             {
-                if (arg.Status == IqReceiveStatus.RECEIVE)
+                if (arg.Status == IqReceiveStatus.Success)
                 {
                     json = arg.UserState as JsonUserStatus;
                 }
@@ -392,7 +391,7 @@ namespace WelriLix.proxys
                 #region 更新为状态不对的未知用户
                 // The current user's status is checked again because it may have gone offline
                 // during the 20 s wait.
-                if (CurrentUserStatus().UserState != UserState.ST_OFFLINE)
+                if (CurrentUserStatus().UserState != UserState.Offline)
                 {
                     foreach (var resoure in json.LstStatus.Where(resoure => resoure.LstResources != null && resoure.LstResources.Count > 0))
                     {
@@ -415,7 +414,7 @@ namespace WelriLix.proxys
                             // than being merged.
                             us.LstResources = resoure.LstResources;
                         }
-                        Receive.State userStatus = GetUserStatus(resoure.UserNo);
+                        State userStatus = GetUserStatus(resoure.UserNo);
                         AppFacde.GetInstance().SendNotification("UnKownUserStatusChange", userStatus);
                         // Notifications are spaced 50 ms apart.
                         Thread.Sleep(50);
@@ -448,7 +447,7 @@ namespace WelriLix.proxys
                         // An empty resource list makes GetUserStatus report the user as offline.
                         userStatus.LstResources = new List<WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource>();
                     }
-                    Receive.State status = GetUserStatus(userNo);
+                    State status = GetUserStatus(userNo);
                     AppFacde.GetInstance().SendNotification("UnKownUserStatusChange", status);
                     Thread.Sleep(50);
                 }
@@ -482,7 +481,7 @@ namespace WelriLix.proxys
             // If the reply omits the current user, that user is recorded as online on "Msg_PC".
             if (!lstTemp.Exists(m => m.UserNo == _strCurrentUserName))
             {
-                UserStatusResource status = new UserStatusResource() { UserNo = _strCurrentUserName, LstResources = new List<WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource>() { new WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource() { Resource = "Msg_PC", UserState = UserState.ST_ONLINE } } };
+                UserStatusResource status = new UserStatusResource() { UserNo = _strCurrentUserName, LstResources = new List<WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource>() { new WelriLix.PlainObject.XMPP.Json.User.UserStatus.StatusResource() { Resource = "Msg_PC", UserState = UserState.Online } } };
                 lstTemp.Add(status);
             }
             // The list reference is swapped in one step, and readers work on ToList copies.

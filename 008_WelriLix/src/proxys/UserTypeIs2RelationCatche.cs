@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.Common.Receive;
-using WelriLix.PlainObject.Certificate;
 using WelriLix.PlainObject.Enum;
 
 namespace WelriLix.proxys
@@ -38,7 +37,7 @@ namespace WelriLix.proxys
                 usernos,
                 arg =>
                 {
-                    if (arg.Status == IqReceiveStatus.RECEIVE)
+                    if (arg.Status == IqReceiveStatus.Success)
                     {
                         List<Rel2> rels = arg.UserState as List<Rel2>;
                         // Each reply replaces the whole cache, and a null result leaves the old

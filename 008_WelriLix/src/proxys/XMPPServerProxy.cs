@@ -23,18 +23,14 @@ using WelriLix.DataAccess.XMPP;
 using WelriLix.facd;
 using WelriLix.mediators;
 using WelriLix.mvc.Common.Dialog;
-using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.GroupDir;
-using WelriLix.mvc.proxys.ThirdMessage;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.PlainObject.XMPP.Json.Group;
-using WelriLix.ViewModels.Meeting.MeetingUser;
-using Group = WelriLix.PlainObject.XMPP.Json.Group.Group;
 using Message = agsXMPP.protocol.client.Message;
 using STATE =agsXMPP.XmppConnectionState;
 
@@ -43,7 +39,7 @@ namespace WelriLix.proxys
     /// <summary>
     ///     Xmpp服务端Ip代理层
     /// </summary>
-    public class XMPPServerProxy : IProxy
+    public partial class XMPPServerProxy : IProxy
     {
         #region 系统通知
 
@@ -180,7 +176,7 @@ namespace WelriLix.proxys
             xmppClient.UserLoginResult += XmppClientOnUserLoginResult;
             xmppClient.ReceiveConnectChanged += XmppClientOnReceiveConnectChanged;
             xmppClient.XmppIqReturn += XmppClientOnXmppIqReturn;
-            xmppClient.MessageReceipted += XmppClientOnMessageReceipted;
+            AttachMessageReceipt();
             xmppClient.MessageReceived += XmppClientOnMessageReceived;
             xmppClient.PresenceReceived += XmppClientOnPresenceReceived;
             xmppClient.NoticeReceived += XmppClientOnNoticeReceived;
@@ -201,7 +197,7 @@ namespace WelriLix.proxys
                 xmppClient.UserLoginResult -= XmppClientOnUserLoginResult;
                 xmppClient.ReceiveConnectChanged -= XmppClientOnReceiveConnectChanged;
                 xmppClient.XmppIqReturn -= XmppClientOnXmppIqReturn;
-                xmppClient.MessageReceipted -= XmppClientOnMessageReceipted;
+                DetachMessageReceipt();
                 xmppClient.MessageReceived -= XmppClientOnMessageReceived;
                 xmppClient.PresenceReceived -= XmppClientOnPresenceReceived;
                 xmppClient.NoticeReceived -= XmppClientOnNoticeReceived;
@@ -226,9 +222,9 @@ namespace WelriLix.proxys
             {
                 agsXMPPNet.EventArg.UserLoginEventArgs loginEventArgs = new agsXMPPNet.EventArg.UserLoginEventArgs
                 {
-                    Status = WelriLix.PlainObject.Enum.UserLoginStatus.ConFail
+                    Status = WelriLix.PlainObject.Enum.UserLoginStatus.ConnectServerError
                 };
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(loginEventArgs, MessengerTokenEnum.UPDATE_LOGIN_STATUS);
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(loginEventArgs, MessengerTokenEnum.LoginStatus);
             }
         }
 
@@ -250,7 +246,7 @@ namespace WelriLix.proxys
             // ServerDisconnect keeps the connection objects and only records ByServer.
             switch (e.Status)
             {
-                case WelriLix.PlainObject.Enum.UserLoginStatus.SaslParameterFail:
+                case WelriLix.PlainObject.Enum.UserLoginStatus.AuthError:
                     LoginOut();
                     OffLineStatus = OffLineStatus.None;
                     // While IsAutoConnect is true, a failed retry raises no AUTH_ERROR, so
@@ -265,7 +261,7 @@ namespace WelriLix.proxys
                     OffLineStatus = OffLineStatus.None;
                     facde.SendNotification(LOGIN_STATUS, null);
                     break;
-                case WelriLix.PlainObject.Enum.UserLoginStatus.ConFail:
+                case WelriLix.PlainObject.Enum.UserLoginStatus.ConnectServerError:
                     OffLineStatus = OffLineStatus.None;
                     LoginOut();
                     if (!IsAutoConnect)
@@ -273,13 +269,13 @@ namespace WelriLix.proxys
                         facde.SendNotification(SOCKET_ERROR, null);
                     }
                     break;
-                case WelriLix.PlainObject.Enum.UserLoginStatus.OtherResourceLogin:
+                case WelriLix.PlainObject.Enum.UserLoginStatus.LoginOtherPlace:
                     LoginOut();
-                    OffLineStatus = OffLineStatus.ByOtherResource;
+                    OffLineStatus = OffLineStatus.OtherAddressLogin;
                     facde.SendNotification("_otherAddressLogin", null);
                     break;
-                case WelriLix.PlainObject.Enum.UserLoginStatus.ServerDisconnect:
-                    OffLineStatus = OffLineStatus.ByServer;
+                case WelriLix.PlainObject.Enum.UserLoginStatus.ServerClose:
+                    OffLineStatus = OffLineStatus.Connecting;
                     break;
                 case WelriLix.PlainObject.Enum.UserLoginStatus.ReSeizeMsg1:
                     LoginOut();
@@ -287,7 +283,7 @@ namespace WelriLix.proxys
                     break;
             }
             // Every status is forwarded here, including statuses no case handles.
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e, MessengerTokenEnum.UPDATE_LOGIN_STATUS);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e, MessengerTokenEnum.LoginStatus);
         }
 
 
@@ -314,10 +310,10 @@ namespace WelriLix.proxys
                 return;
             }
             string sLog = string.Format("用户本人更改状态,原状态{0}，新状态{1}", us.UserState, state);
-            // Any state other than UserState.Q changes presence when connected. Otherwise it
-            // stores the state and logs in again with the saved credentials. UserState.Q logs out.
+            // Any state other than UserState.Offline changes presence when connected. Otherwise it
+            // stores the state and logs in again with the saved credentials. UserState.Offline logs out.
             // Nothing happens when there is no current status.
-            if (state != UserState.Q)
+            if (state != UserState.Offline)
             {
                 if (IsConnected())
                 {
@@ -353,13 +349,13 @@ namespace WelriLix.proxys
             // Init or SetCompanyCodeInfo beforehand.
             InitXmpp();
             SetIpaddress();
-            xmppClient.Login(userName, password);
+            xmppClient.Login(userName, password, false);
         }
 
         public void LoginOut()
         {
             // Handlers are detached before logout, so events caused by this logout do not reach
-            // this proxy. The local status becomes UserState.Q whatever the connection state.
+            // this proxy. The local status becomes UserState.Offline whatever the connection state.
             DisposeXmpp();
             if (xmppClient != null)
             {
@@ -367,7 +363,7 @@ namespace WelriLix.proxys
             }
             if (UserStatusProxy.Instance != null)
             {
-                UserStatusProxy.Instance.SetCurUserStatus(UserState.Q);
+                UserStatusProxy.Instance.SetCurUserStatus(UserState.Offline);
             }
         }
 
@@ -437,16 +433,16 @@ namespace WelriLix.proxys
         private void IqMessageHandel(XmppIqReturnEventArgs arg)
         {
             // Only successful replies update local data.
-            if (arg.Status != IqReceiveStatus.OK)
+            if (arg.Status != IqReceiveStatus.Success)
             {
                 return;
             }
             switch (arg.IqType)
             {
-                case IqReqReturnType.ModifyStatus:
+                case IqReqReturnType.UpdateUserPassword:
                     MyXmppObject.RegisterUser.PassWord = arg.SrcUserState.ToString();
                     break;
-                case IqReqReturnType.ModifySignature:
+                case IqReqReturnType.UpdateUserSignature:
                     UserProxy.Instance.UpdateSigatureDb(arg.SrcUserState.ToString());
                     break;
             }
@@ -721,35 +717,7 @@ namespace WelriLix.proxys
             ActionId(id, action);
         }
 
-        /// <summary>
-        /// 撤回消息
-        /// </summary>
-        /// <param name="model"></param>
-        public void RevokeMessage(IChatMessageModel model)
-        {
-            // Group models are revoked as groupchat, and all other models as chat.
-            MessageType type = model is groupMessageModel
-                ? MessageType.groupchat
-                : MessageType.chat;
-            var id = xmppClient.RevokeMessage(model.TargetId, model.MsgId, type, model.Mtime);
-            ActionId(id,
-                args => { RevokeMessageResult(model, args); });
-        }
 
-        /// <summary>
-        /// Every non-OK status shows the same two-minute text, including a timeout.
-        /// </summary>
-        private void RevokeMessageResult(IChatMessageModel model, XmppIqReturnEventArgs args)
-        {
-            if (args.Status == IqReceiveStatus.OK)
-            {
-                HandelRevokeMessage(model);
-            }
-            else
-            {
-                DialogHelper.ShowDialog(null, "发送时间超过2分钟的消息，不能被撤回。");
-            }
-        }
 
         /// <summary>
         /// Links the request's iq id to its callback. A null action registers nothing, so that
@@ -794,66 +762,6 @@ namespace WelriLix.proxys
             QueueMessage(msg);
         }
 
-        private void XmppClientOnMessageReceipted(MessageReceiptEventArgs e)
-        {
-            // Despite its name, this also becomes true for a failed send. It only decides whether
-            // UPDATE_MESSAGE_STATUS is broadcast.
-            bool isSendSuccess = false;
-
-            if (e.SendStatus == MessageSendStatus.OK)//消息发送成功
-            {
-                if (e.SrcUserState is IChatMessageModel)
-                {
-                    var userState = e.SrcUserState as IChatMessageModel;
-                    userState.IsRevoke = false;
-                    // The server's send time arrives in e.UserState and replaces the local Mtime.
-                    userState.Mtime = e.UserState.ToString();
-                    // Notice models stop here. They are not stored in history, and no status
-                    // broadcast is sent for them.
-                    if (userState is noticeMessageModel)
-                    {
-                        return;
-                    }
-                    var id = userState.MsgId;
-                    if (conSendMessageIds.TryTake(out id))
-                    {
-                        ChatHistoryHelper.Instance.Insert(userState);
-                        MessageCatcheProxy.Instance.InSendCompletedMessage(userState, true, userState.Mtime);
-                        isSendSuccess = true;
-                    }
-                }
-                else if (e.SrcUserState is LiveMessageSendParam)
-                {
-                    var srcUserstate = e.SrcUserState as LiveMessageSendParam;
-                    // A cached live message is queued again as if it had been received, stamped
-                    // with the server send time. The return skips the status broadcast in either
-                    // case.
-                    if (srcUserstate.IsInCache)
-                    {
-                        var msg = srcUserstate.Param as Message;
-                        msg.SendTime = e.UserState.ToString();
-                        QueueMessage(msg);
-                        isSendSuccess = true;
-                    }
-                    return;
-                }
-            }
-            else//消息发送失败
-            {
-                // A failure is only recorded and broadcast when the model has a MsgId.
-                if (e.SrcUserState is IChatMessageModel && !string.IsNullOrEmpty((e.SrcUserState as IChatMessageModel).MsgId))
-                {
-                    MessageCatcheProxy.Instance.InSendCompletedMessage(e.SrcUserState as IChatMessageModel, false, string.Empty);
-                    isSendSuccess = true;
-                }
-            }
-
-            //消息发送成功其中，更新Tag，对历史记录发送成功状态进行调整.
-            if (isSendSuccess)
-            {
-                Messenger.Default.Send(e, MessengerTokenEnum.UPDATE_MESSAGE_STATUS);
-            }
-        }
 
         /// <summary>
         /// 发送消息回执
@@ -869,87 +777,8 @@ namespace WelriLix.proxys
             xmppClient.SendReceiptsMessage(id, msgType);
         }
 
-        /// <summary>
-        /// 消息发送
-        /// </summary>
-        /// <param name="msg">消息内容</param>
-        /// <param name="target">目标ID</param>
-        /// <param name="msgType">消息类型</param>
-        /// <param name="isFileReceipt">是否文件消息回执</param>
-        /// <param name="func">发送前置方法，返回false,改消息被拦截，不会发送.如发送文件，对sign登陆的用户无法进行此操作</param>
-        /// <returns>uuid</returns>
-        public string SendMessage(string msg, string target, MessageType msgType, bool isFileReceipt,
-            Func<bool> func)
-        {
-            //检测类型
-            bool isInCache = !isFileReceipt && msgType != MessageType.headline;
-            // The callback runs before the send. The message is cached first, so a send blocked by
-            // func is already in the cache and is then marked as failed.
-            return xmppClient.SendMessage(msg, target, msgType, isFileReceipt, model =>
-            {
-                if (isInCache)
-                {
-                    InMessage(model, false);
-                }
-                if (func != null)
-                {
-                    var b = func();
-                    if (!b)
-                    {
-                        MessageCatcheProxy.Instance.InSendCompletedMessage(model, false, string.Empty);
 
-                        //马上手动回调，通知消息发送失败，并进行后续调整
-                        Task.Factory.StartNew(() =>
-                        {
-                            Thread.Sleep(50);
-                            Messenger.Default.Send(new MessageReceiptEventArgs()
-                            {
-                                SrcUserState = model,
-                                SendStatus = MessageSendStatus.Fail,
-                                MsgId = model.MsgId
-                            }, MessengerTokenEnum.UPDATE_MESSAGE_STATUS);
-                        });
-                    }
-                    return b;
-                }
-                return true;
-            }).MsgId;
-        }
 
-        /// <summary>
-        /// 自动回复
-        /// </summary>
-        /// <param name="msg"></param>
-        /// <param name="target"></param>
-        public string SendAutoReplyMessage(string msg, string target)
-        {
-            // Auto-reply text is HTML-encoded before sending.
-            msg = System.Web.HttpUtility.HtmlEncode(msg);
-            IChatMessageModel model = xmppClient.SendMessage(msg, target, MessageType.chat, false, null);
-            // Auto replies go into the receive-side cache instead of the sending cache, but their
-            // ids are still tracked in conSendMessageIds.
-            InMessage(model, true);
-            return model.MsgId;
-        }
-
-        /// <summary>
-        /// 消息进入消息池子咯
-        /// 消息发送队列，
-        /// </summary>
-        /// <param name="model"></param>
-        /// <param name="isAutoReply"></param>
-        private void InMessage(IChatMessageModel model, bool isAutoReply)
-        {
-            conSendMessageIds.Add(model.MsgId);
-            if (isAutoReply)
-            {
-                MessageCatcheProxy.Instance.InCacheMessage(model);
-            }
-            else
-            {
-                MessageCatcheProxy.Instance.InSendMessage(model);
-            }
-        }
 
         public bool CanPeekMsgId(string msgId)
         {
@@ -973,7 +802,7 @@ namespace WelriLix.proxys
         {
             // For AllUpdate, ServerTime is reset to "0" only on the first call. Later calls send
             // the stored ServerTime. For any other update type, it is "0" on every call.
-            if (AppInitProxy.Instance.OrgUpdateType == OrgUpdateType.AllUpdate)
+            if (AppInitProxy.Instance.OrgUpdateType == OrgUpdateType.FullUpdate)
             {
                 if (count == 0)
                 {
@@ -990,7 +819,7 @@ namespace WelriLix.proxys
             AutoResetEvent mEvent = new AutoResetEvent(false);
             GetOrganInfo(st, arg =>
             {
-                if (arg.Status == IqReceiveStatus.OK)
+                if (arg.Status == IqReceiveStatus.Success)
                 {
                     organ = arg.UserState as JsonOrganizaion;
                 }
@@ -1027,321 +856,14 @@ namespace WelriLix.proxys
 
         #endregion
 
-        /// <summary>
-        ///     接收消息线程
-        /// </summary>
-        private void CreateReceiveMessageThread()
-        {
-            // A single long-running consumer handles queued messages one at a time, in arrival
-            // order. It sleeps 100 ms when the queue is empty and 10 ms after every item, so it
-            // handles at most about 100 messages per second. Objects that are not Message are
-            // dequeued and discarded.
-            lstMessage = new ConcurrentQueue<object>();
-            Task.Factory.StartNew(() =>
-            {
-                object msg = null;
-                while (true)
-                {
-                    try
-                    {
-                        if (lstMessage.TryDequeue(out msg))
-                        {
-                            if (msg is Message)
-                            {
-                                HandelMessage(msg as Message);
-                            }
-                        }
-                        else
-                        {
-                            Thread.Sleep(100);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        // A failing message is logged and skipped, and the loop keeps running.
-                        LogHelper.WriteLog(GetType(), "消息解析出错：" + ex);
-                    }
-                    Thread.Sleep(10);
-                }
-            }, TaskCreationOptions.LongRunning);
-        }
 
 
-        /// <summary>
-        /// 验证消息合法性
-        /// 1.用户编号在用户库中存在
-        /// 2.讨论、临时项目组存在
-        /// 目前支持用户，讨论组，群聊
-        /// 已知情况：断网或者弱网情况下，进入某个界面会获取聊天记录，此时某个邀请用户的时候，聊天瞬间的聊天记录可能会被请求到，但是被邀请用户邀请的消息迟到
-        /// </summary>
-        private bool CheckUserIsExist(IChatMessageModel model)
-        {
-            // A lookup that throws counts as missing, and any model type not listed is rejected.
-            try
-            {
-                if (model is groupMessageModel)
-                {
-                    var group = GroupFactory.GetGroupModel((model as groupMessageModel).TargetId);
-                    return group != null;
-                }
-                if (model is chatMessageModel)
-                {
-                    var chat = model as chatMessageModel;
-                    return UserProxy.Instance.GetUserBy(chat.TargetId)!=null;
-                }
-                if (model is noticeMessageModel)
-                {
-                    return true;
-                }
-                return false;
-            }
-            catch
-            {
-                return false;
-            }
-        }
 
-        /// <summary>
-        ///  消息处理仓库，针对聊天界面的缓存消息，组装好对象后发送消息通知
-        /// </summary>
-        /// <param name="msg"></param>
-        private void HandelMessage(agsXMPP.protocol.client.Message msg)
-        {
-            #region 处理消息撤回
 
-            // Each branch returns, so only the first matching rule handles a message. The order
-            // is: revoke, subject-only change, receipt, recipient notice, then normal chat.
-            if (HandelRevokeMessage(msg))
-            {
-                return;
-            }
 
-            #endregion
 
-            #region 处理群昵称更改
 
-            if (msg.Body == null && msg.Subject != null)
-            {
-                GroupFactory.UpdateSubject(msg.From.User, msg.Subject);
-                return;
-            }
 
-            #endregion
-
-            #region  首先处理接收角标
-
-            //进一步处理接收回执
-            if (msg.Body == null && msg.Received != null)
-            {
-                var received = msg.SelectSingleElement<agsXMPP.protocol.extensions.msgreceipts.Received>();
-                var msgId = received.GetAttribute("id");
-                var type = received.GetAttribute("type");
-                ReceiveReceiptType t = ReceiveReceiptType.OldMessage;
-                // If the type attribute is missing or cannot be parsed, TryParse sets t to the
-                // enum's default value, so the OldMessage value given above does not survive.
-                Enum.TryParse(type, out t);
-                MessageCatcheProxy.Instance.SetOtherResourceReceipt(msgId, t);
-                return;
-            }
-
-            #endregion
-
-            #region 处理同资源接收消息
-
-            if (msg.Recipient != null)
-            {
-                EncodeNoticeMessage(msg);
-                return;
-            }
-
-            #endregion
-
-            //记录接受的都是推送过来的消息
-            var model = MessageCatcheProxy.GetChatModel(msg,msg.Type==agsXMPP.protocol.client.MessageType.groupchat?MessageType.groupchat: MessageType.chat);
-            if (!CheckUserIsExist(model))
-            {
-                return;
-            }
-            var clientMessage = ChatProcess2.GetMessageData(model.Message);
-            if (clientMessage == null)
-            {
-                return;
-            }
-            if (ChatProcess2.IsOnlineFileSend(clientMessage))
-            {
-                HandelOnLineFileHandShakeMessage(model);
-                //在线文件的握手消息不显示在聊天界面,不缓存.
-                return;
-            }
-
-            #region 处理直播消息
-
-            if (XmppServerLive.IsLiveTemplateMessage(model, clientMessage))
-            {
-                return;
-            }
-            #endregion
-
-            #region 过滤消息
-
-            // File receipts are dropped when GetMessageIsReceive is false for the model.
-            if (!MessageCatcheProxy.GetMessageIsReceive(model) && ChatProcess2.IsFileReceipt(clientMessage))
-            {
-                return;
-            }
-            #endregion
-
-            //缓存聊天记录
-            MessageCatcheProxy.Instance.InCacheMessage(model);
-            // Every message that passes the filters is cached, but only chat and groupchat types
-            // are written to history.
-            if (msg.Type == agsXMPP.protocol.client.MessageType.chat ||
-                msg.Type == agsXMPP.protocol.client.MessageType.groupchat)
-            {
-                ChatHistoryHelper.Instance.Insert(model);
-            }
-            //这个消息在缓存成功后才去查看是否需要回复。
-            if (model is chatMessageModel && MessageCatcheProxy.GetMessageIsReceive(model))
-            {
-                AutoMessageReply(model.FromUserNo, clientMessage);
-            }
-        }
-
-        /// <summary>
-        /// 处理消息撤回
-        /// 都是通知处理，没有消息体处理
-        /// </summary>
-        /// <param name="msg"></param>
-        /// <returns></returns>
-        private bool HandelRevokeMessage(Message msg)
-        {
-            // Any message with a revoke element is consumed here, even when ChatId or MsgId is
-            // empty, so it never reaches normal chat handling.
-            if (msg.Revoke == null)
-            {
-                return false;
-            }
-            if (string.IsNullOrEmpty(msg.Revoke.ChatId))
-            {
-                return true;
-            }
-            if (string.IsNullOrEmpty(msg.Revoke.MsgId))
-            {
-                return true;
-            }
-            // In a one-to-one revoke whose ChatId is the current user's number, the chat is keyed
-            // by msg.To.User instead.
-            if (msg.Type != MessageType.groupchat&&msg.Revoke.ChatId== UserProxy.Instance.CurrentUserNo)
-            {
-                msg.Revoke.ChatId = msg.To.User;
-            }
-            RevokeMessage(msg.Revoke);
-            return true;
-        }
-
-        /// <summary>
-        /// 处理撤回消息请求
-        /// </summary>
-        /// <param name="model"></param>
-        public void HandelRevokeMessage(IChatMessageModel model)
-        {
-            // Group messages are not revoked locally by this method. Only other model types are.
-            if (model is groupMessageModel)
-            {
-                return;
-            }
-            var revoke = new Revoke()
-            {
-                ChatId = model.TargetId,
-                MsgId = model.MsgId,
-                Type = model is chatMessageModel ? MessageType.chat : MessageType.groupchat
-            };
-            RevokeMessage(revoke);       
-        }
-
-        /// <summary>
-        /// 撤回消息
-        /// </summary>
-        /// <param name="revoke"></param>
-        public void RevokeMessage(Revoke revoke)
-        {
-            // The cache is updated before the UI notice, and history is updated last.
-            MessageCatcheProxy.Instance.RevokeMessage(revoke.ChatId,revoke.MsgId);
-            Messenger.Default.Send(revoke, MessengerTokenEnum.RECEIVE_REVOKE_MESSAGE);
-            ChatHistoryHelper.Instance.RevokeMessage(revoke.Type,revoke.MsgId);
-        }
-
-        /// <summary>
-        /// 同资源登陆消息或通知
-        /// 首先讲通知与系统通知分开处理，
-        /// 接着分析 收到后角标的业务，
-        /// </summary>
-        /// <param name="msg"></param>
-        private void EncodeNoticeMessage(agsXMPP.protocol.client.Message msg)
-        {
-            var model = MessageCatcheProxy.GetChatModel(msg, MessageType.headline);
-            // A blank Recipient marks a notice from another system. Live bodies go to the meeting
-            // handler. Everything else is stored only if CheckUserIsExist accepts it, which notice
-            // models always do.
-            if (string.IsNullOrWhiteSpace(msg.Recipient))
-            {
-                ThirdNoticeHandel(model as noticeMessageModel);
-                return;
-            }
-            if (ChatProcess2.IsLive(msg.Body))
-            {
-                msg.Subject.HandleMeetingMessage(msg.Body);
-                return;
-            }
-            if (CheckUserIsExist(model))
-            {
-                MessageCatcheProxy.Instance.InCacheMessage(model);
-                ChatHistoryHelper.Instance.Insert(model);
-            }
-        }
-
-        /// <summary>
-        /// 自动回复
-        /// </summary>
-        /// <param name="userNo"></param>
-        /// <param name="clientMessage"></param>
-        private void AutoMessageReply(string userNo, ClientMessageData clientMessage)
-        {
-            // Replies only to contacts found in the local user store, and only when the current
-            // status is UserState.Z, D or N and auto reply is enabled.
-            if (clientMessage == null)
-            {
-                return;
-            }
-            //如果联系人库中有这个人，就应该回复。
-            if (UserProxy.Instance.GetUserBy(userNo) != null)
-            {
-                var status = UserStatusProxy.Instance.CurrentUserStatus().UserState;
-                if ((status == UserState.Z || status == UserState.D ||
-                    status == UserState.N) && AppInitProxy.Instance.IsAutoReply) //监测是否开启了自动回复
-                {
-                    //首先验证是否是文件发送的角标信息.
-                    if (ChatProcess2.IsFileReceipt(clientMessage))
-                    {
-                        return;
-                    }
-                    //验证消息是否是自动回复，
-                    if (!ChatProcess2.IsAutoReply(clientMessage))
-                    {
-                        var autoReply =
-                            (AppFacde.GetInstance().GetProxy("AutoReplyProxy") as MessageReplyProxy).GetDefaultModel();
-                        if (autoReply != null)
-                        {
-                            //组装自动消息前缀。
-                            var replyMessage = string.Format("[自动回复]{0}", autoReply.Message);
-                            replyMessage = ChatProcess2.EncodeAutoReplyMessage(replyMessage,
-                                UserProxy.Instance.CurrentUser.UserName);
-                            SendAutoReplyMessage(replyMessage, userNo);
-                        }
-                    }
-                }
-            }
-        }
 
         /// <summary>
         /// 广播消息好友状态改变
@@ -1351,7 +873,7 @@ namespace WelriLix.proxys
         {
             // Only Notice events act, and not while message reading is paused. A full organisation
             // reload runs on a pool thread unless incremental update is on.
-            if (e.NoticeType == IqNoticeType.Notice)
+            if (e.NoticeType == IqNoticeType.OrgUpdate)
             {
                 if (!IsReadMessage)
                 {
@@ -1370,229 +892,17 @@ namespace WelriLix.proxys
 
         #region 在线文件发送
 
-        /// <summary>
-        /// 初始化注册事件
-        /// </summary>
-        private void RegistMessenger()
-        {
-            // Registered once, in the constructor, for the lifetime of the proxy.
-            Messenger.Default.Register<OnLineReceiveParam>(this, MessengerTokenEnum.RECEIVE_P2P_PORT,
-                GetOnLineReceiveInfo);
-        }
-
-        /// <summary>
-        /// Hands the pending transfer's helper and message over to the caller's param and removes
-        /// the entry. The completion handler is detached, so this proxy no longer records the final
-        /// file status for it.
-        /// </summary>
-        private void GetOnLineReceiveInfo(OnLineReceiveParam param)
-        {
-            var rParam = GetParam(param.Key);
-            if (rParam == null)
-            {
-                return;
-            }
-            _onLineReceiveLst.Remove(rParam);
-            param.FileReceiveHelper = rParam.FileReceiveHelper;
-            param.ChatMessageModel = rParam.ChatMessageModel;
-            rParam.FileReceiveHelper.FileTransferCompleted -= ReceiveHelperOnFileTransferCompleted;
-        }
-
-        private OnLineReceiveParam GetParam(string key)
-        {
-            // Searches a snapshot copy, and the first entry with a matching Key wins. Null means
-            // no pending transfer.
-            return _onLineReceiveLst.ToList().FirstOrDefault(m => m.Key == key);
-        }
-
-        /// <summary>
-        /// 处理在线文件握手消息
-        /// </summary>
-        /// <param name="model"></param>
-        private void HandelOnLineFileHandShakeMessage(IChatMessageModel model)
-        {
-            // Type 1 is an incoming offer. If no local address or free port is found, no reply is
-            // sent. Type 2 is the sender's side of the handshake. Other types are ignored.
-            var data = ChatProcess2.GetMessageData(model.Message);
-            var type = data.OnLineFile.Type;
-            switch (type)
-            {
-                case 1: //请求.
-                    var sendInfo = data.OnLineFile.SendInfo;
-                    var address = HttpHelper.GetLocalAddress();
-                    if (string.IsNullOrEmpty(address))
-                    {
-                        return;
-                    }
-                    var port = GetValidPort();
-                    if (port < 0)
-                    {
-                        return;
-                    }
-                    var id = GetNoTransferId();
-
-                    //通知对方，监听IP地址与端口
-
-                    Task.Factory.StartNew(() =>
-                    {
-                        IFileReceiveHelper receiveHelper = null;
-                        // Binding runs on a pool thread with a 2000 ms limit. Only a successful
-                        // bind records the entry and sends the type 2 reply carrying address, port
-                        // and id back to the sender.
-                        if (StartPortBind(address, id, sendInfo.Key, port, out receiveHelper))
-                        {
-                            // Recorded before the reply goes out, so a transfer started after the
-                            // reply finds its entry by Key.
-                            _onLineReceiveLst.Add(new OnLineReceiveParam
-                            {
-                                ChatMessageModel = model,
-                                FileReceiveHelper = receiveHelper,
-                                Key = sendInfo.Key,
-                                SendFileInfo = sendInfo
-                            });
-                            //发送握手消息
-                            ChatMediatorBase.SendOnLineFileHandShage(new OnLineFileVo()
-                            {
-                                Type = 2,
-                                ReceiveInfo = new OnLineRecevieFileInfo()
-                                {
-                                    Key = sendInfo.Key,
-                                    Id = id,
-                                    Address = address,
-                                    Port = port
-                                }
-                            }, model.FromUserNo);//请求发送给了对方
-                        }
-                    });
-                    break;
-                case 2: //回执
-                    var receiveInfo = data.OnLineFile.ReceiveInfo;
-                    // Stamped with the handshake message time before being forwarded to the port
-                    // listener.
-                    receiveInfo.Time = model.Mtime;
-
-                    //通知端口监听
-                    Messenger.Default.Send(receiveInfo, MessengerTokenEnum.ONLINE_FILE_HELPER);
-                    LogHelper.WriteLog("在线文件发送获取到接收握手消息回执：" + System.Web.HttpUtility.HtmlDecode(model.Message));
-                    break;
-            }
-        }
-
-        /// <summary>
-        /// Handlers are attached before Bind so that bind results raised during Bind reach this
-        /// proxy.
-        /// </summary>
-        private bool StartPortBind(string address, int id, string key, int port, out IFileReceiveHelper receiveHelper)
-        {
-            receiveHelper = FileTransferFactory.CreateP2pReceiveHelper(id, key);
-            receiveHelper.FileReceiveBindCompleted += ReceiveHelperOnFileReceiveBindCompleted;
-            receiveHelper.FileTransferCompleted += ReceiveHelperOnFileTransferCompleted;
-            return receiveHelper.Bind(address, port, 2000);
-        }
-
-        /// <summary>
-        /// Unknown keys are ignored, such as transfers already handed off or removed after a bind
-        /// failure. Otherwise the entry is removed and one file status row is written.
-        /// </summary>
-        private void ReceiveHelperOnFileTransferCompleted(object sender, FileTransferCompletedEventArgs arg)
-        {
-            var key = (sender as IFileReceiveHelper).GetKey();
-            var param = GetParam(key);
-            if (param == null)
-            {
-                return;
-            }
-            _onLineReceiveLst.Remove(param);
-            InsertOnlineReceiveFileStatus(new fileInfoModel()
-            {
-                fileId = param.SendFileInfo.Key,
-                name = param.SendFileInfo.FileName,
-                status = GetFileReceiveStatus(arg.Status).ToString(),
-            });
-        }
-
-        public static void InsertOnlineReceiveFileStatus(fileInfoModel fileModel)
-        {
-            try
-            {
-                // The time is set when the row is inserted. Insert errors are logged and
-                // swallowed.
-                fileModel.mtime = DateTime.Now.ToString(DateTimeUtil.DateFormat2);
-                FileProxy.GetInstance().Insert(fileModel);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog("插入在线文件接收状态失败", ex);
-            }
-        }
-
-        public static int GetFileReceiveStatus(FileTransferCompletedStatus completedStatus)
-        {
-            // Completion statuses with no case here map to 0.
-            int status = 0;
-            switch (completedStatus)
-            {
-                case FileTransferCompletedStatus.OK: status = 101;
-                    break;
-                case FileTransferCompletedStatus.File_0: status = 6;
-                    break;
-
-                case FileTransferCompletedStatus.File_2: status = 12;
-                    break;
-
-                case FileTransferCompletedStatus.Timeout: status = 2;
-                    break;
-
-                case FileTransferCompletedStatus.FailByWrite: status = 7;
-                    break;
-
-                case FileTransferCompletedStatus.Aborted: status = 14;
-                    break;
-            }
-            return status;
-        }
-
-        /// <summary>
-        /// Detaches itself, so each helper reports its bind result here at most once.
-        /// </summary>
-        private void ReceiveHelperOnFileReceiveBindCompleted(object sender, FileReceiveBindEventArgs arg)
-        {
-            var receiveHelper = sender as IFileReceiveHelper;
-            receiveHelper.FileReceiveBindCompleted -= ReceiveHelperOnFileReceiveBindCompleted;
-            switch (arg.Status)
-            {
-                case FileReceiveBindStatus.OK:
-                    var param =
-                        _onLineReceiveLst.ToList().FirstOrDefault(m => m.Key == receiveHelper.GetKey());
-                    if (param == null)
-                    {
-                        return;
-                    }
-                    //设置本地文件发送初始状态
-                    MessageCatcheProxy.Instance.InCacheMessage(param.ChatMessageModel);
-                    ChatHistoryHelper.Instance.InsertLocalMessage(param.ChatMessageModel);
-                    break;
-                case FileReceiveBindStatus.Timeout:
-                case FileReceiveBindStatus.Fail:
-                    //2秒超时权限，
-                    _onLineReceiveLst.RemoveAll(m => m.Key == receiveHelper.GetKey());
-                    break;
-            }
-        }
 
 
-        private int GetNoTransferId()
-        {
-            Random ran = new Random();
-            // Random.Next excludes its upper bound, so the id is 0 to 255.
-            int id = ran.Next(0, 256);
-            return id;
-        }
 
-        private int GetValidPort()
-        {
-            return HttpHelper.GetUnUsedPort();
-        }
+
+
+
+
+
+
+
+
 
         #endregion
 
@@ -1642,10 +952,10 @@ namespace WelriLix.proxys
                         {
                             case agsXMPP.protocol.x.muc.Affiliation.owner:
                                 //创建者，变管理员
-                                GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.Admin);
+                                GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.Administrator);
                                 break;
                             case agsXMPP.protocol.x.muc.Affiliation.admin:
-                                GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.Member);
+                                GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.User);
                                 break;
 
                             case agsXMPP.protocol.x.muc.Affiliation.none:
@@ -1656,7 +966,7 @@ namespace WelriLix.proxys
                         break;
 
                     case agsXMPP.protocol.x.muc.Role.participant:
-                        GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.Visitors);
+                        GroupFactory.SetUserRole(userNo, pres.MucUser.Item.Jid.ToString(), GroupUserRole.User);
                         break;
 
                     case agsXMPP.protocol.x.muc.Role.visitor:
@@ -1678,15 +988,15 @@ namespace WelriLix.proxys
                 return;
             }
             String resource = pres.From.Resource;
-            // Starts as UserState.Q, so presence types other than available and unavailable also
-            // store UserState.Q. Status text takes precedence over Show, and Show values not
-            // listed leave UserState.Q.
-            UserState state = UserState.Q;
+            // Starts as UserState.Offline, so presence types other than available and unavailable also
+            // store UserState.Offline. Status text takes precedence over Show, and Show values not
+            // listed leave UserState.Offline.
+            UserState state = UserState.Offline;
             //可以通过设置Show元素来告知好友您所处的状态。Show元素只适用于当用户的Presence状态为可用时的详细状态信息，而不适用于unavailable可用性类型。
             if (pres.Type == PresenceType.unavailable)
             {
                 //非正常离线。
-                state = UserState.Q;
+                state = UserState.Offline;
             }
             else if (pres.Type == PresenceType.available)
             {
@@ -1701,19 +1011,19 @@ namespace WelriLix.proxys
                     {
                         case agsXMPP.protocol.client.ShowType.NONE:
                             //在线
-                            state = UserState.A;
+                            state = UserState.Online;
                             break;
                         case agsXMPP.protocol.client.ShowType.chat:
-                            state = UserState.D;
+                            state = UserState.Disturb;
                             break;
                         case agsXMPP.protocol.client.ShowType.away:
                         case agsXMPP.protocol.client.ShowType.xa:
                             //隐身
-                            state = UserState.N;
+                            state = UserState.Leaveing;
                             break;
                         case agsXMPP.protocol.client.ShowType.dnd:
                             //离开
-                            state = UserState.Z;
+                            state = UserState.Busy;
                             break;
                     }
                 }
@@ -1743,18 +1053,18 @@ namespace WelriLix.proxys
                 LogHelper.WriteLog(GetType(), "自动重连检测程序开始启动。");
                 // Loop timing: it checks every 10 s while count is below 3, and every 60 s after
                 // that. For example, three failed retries at 10 s spacing switch the loop to 60 s
-                // until the status leaves UserState.Q, which resets count to 0.
+                // until the status leaves UserState.Offline, which resets count to 0.
                 while (true)
                 {
                     if (UserStatusProxy.Instance != null)
                     {
-                        if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Q)
+                        if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
                         {
                             switch (OffLineStatus)
                             {
-                                case OffLineStatus.ByServer: LogHelper.WriteLog(GetType(), "自动重连连接中...");
+                                case OffLineStatus.Connecting: LogHelper.WriteLog(GetType(), "自动重连连接中...");
                                     break;
-                                case OffLineStatus.ByOtherResource:
+                                case OffLineStatus.OtherAddressLogin:
                                 // A takeover by another resource or device resets the retry count
                                 // but does not log in again.
                                 case OffLineStatus.ByOtherDevice: count = 0;//不影响自动重连的计数.
@@ -1768,7 +1078,7 @@ namespace WelriLix.proxys
                                     LogHelper.WriteLog(GetType(),
                                         "自动重连更改自己的状态：" + LastOnlineUserState);
                                     // Restores the state held in LastOnlineUserState. If that
-                                    // state is UserState.Q, StatusChanged logs out instead of
+                                    // state is UserState.Offline, StatusChanged logs out instead of
                                     // connecting.
                                     StatusChanged(LastOnlineUserState);
                                     count++;
@@ -1801,38 +1111,7 @@ namespace WelriLix.proxys
         public OffLineStatus OffLineStatus;
 
 
-        /// <summary>
-        /// 第三方server通知处理
-        /// </summary>
-        /// <param name="model"></param>
-        private void ThirdNoticeHandel(noticeMessageModel model)
-        {
-            var thirdMessageData = ChatProcess2.GetMessageData<ThirdMessageData>(model.Message);
-            if (thirdMessageData == null)
-            {
-                return;
-            }
-            ThirdMessageInCache(model, thirdMessageData);
-        }
 
-        /// <summary>
-        /// 第三方业务处理.
-        /// </summary>
-        /// <param name="model"></param>
-        /// <param name="data"></param>
-        private void ThirdMessageInCache(noticeMessageModel model, ThirdMessageData data)
-        {
-            // Resolved on first use.
-            if (_thirdMessageProxy == null)
-            {
-                _thirdMessageProxy = ThirdMessageProxy.Instance;
-            }
-            data.NoticeMessageModel = model;
-            data.Subject = model.Subject;
-            data.SourceMessage = model.Message;
-            data.Mtime = model.Mtime;
-            _thirdMessageProxy.InCacheMessage(data);
-        }
 
         /// <summary>
         /// 第三方业务处理 更改短信中心消息条数.
@@ -1840,9 +1119,14 @@ namespace WelriLix.proxys
         /// <param name="count">数据条数</param>
         public static void UpdateSmsCount(int count)
         {
-            Messenger.Default.Send(count, MessengerTokenEnum.PUSH_GETUNREADMSG);
+            Messenger.Default.Send(count, MessengerTokenEnum.UpdateSmsCount);
         }
 
-        private ThirdMessageProxy _thirdMessageProxy;
+        #region 消息与文件部分（实现在 XMPPServerProxy.Messages.cs、XMPPServerProxy.Files.cs）
+        partial void CreateReceiveMessageThread();
+        partial void RegistMessenger();
+        partial void AttachMessageReceipt();
+        partial void DetachMessageReceipt();
+        #endregion
     }
 }

@@ -1,9 +1,7 @@
 using System;
 using WelriLix.Common;
 using WelriLix.core;
-using WelriLix.Network.Xmpp;
 using WelriLix.PlainObject;
-using WelriLix.PlainObject.Domain.Remind;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.MvcModel.Message;

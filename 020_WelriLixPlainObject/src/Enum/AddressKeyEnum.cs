@@ -57,6 +57,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// OA内部首页
         /// </summary>
-        Home = 100
+        Home = 100,
+        /// <summary>
+        /// v8应用中心菜单地址
+        /// </summary>
+        V8CenterMenuUrl
     }
 }

@@ -259,6 +259,38 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 当日PDCA数据已更新
         /// </summary>
-        GetOnPDCADataCompleted
+        GetOnPDCADataCompleted,
+        /// <summary>
+        /// 关闭忘记密码窗口
+        /// </summary>
+        AutoCloseForgetPW,
+        /// <summary>
+        /// 显示遮罩
+        /// </summary>
+        IsShowMask,
+        /// <summary>
+        /// 登录数据加载完成
+        /// </summary>
+        LoadLogin,
+        /// <summary>
+        /// 主窗口显示
+        /// </summary>
+        MainWindowShow,
+        /// <summary>
+        /// 重连后加载离线消息
+        /// </summary>
+        OffLineMessageFormMsgxml,
+        /// <summary>
+        /// 刷新群聊天窗口成员面板
+        /// </summary>
+        RefTalkingLocalPanel,
+        /// <summary>
+        /// 移除聊天链接文字
+        /// </summary>
+        RemoveChatLinkText,
+        /// <summary>
+        /// 显示消息控件
+        /// </summary>
+        ShowMessageControl
     }
 }

@@ -21,5 +21,13 @@ namespace WelriLix.PlainObject.Enum
         /// 连接中
         /// </summary>
         Connecting = 3,
+        /// <summary>
+        /// 离线，可自动重新登录
+        /// </summary>
+        None = 4,
+        /// <summary>
+        /// 被其他设备挤下线
+        /// </summary>
+        ByOtherDevice = 5
     }
 }

@@ -28,6 +28,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 未定义
         /// </summary>
-        None = 5
+        None = 5,
+        /// <summary>
+        /// 隐身
+        /// </summary>
+        Hidden = 6
     }
 }

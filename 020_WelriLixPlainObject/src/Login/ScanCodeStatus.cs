@@ -25,7 +25,11 @@ namespace WelriLix.PlainObject.Login
         /// <summary>
         /// 扫描成功
         /// </summary>
-        ScanSuccess = 4
+        ScanSuccess = 4,
+        /// <summary>
+        /// 手机端拒绝登录
+        /// </summary>
+        RejectedLogin = 5
     }
 
 }

@@ -37,5 +37,25 @@ namespace WelriLix.PlainObject.MvcModel
         /// 权限列表
         /// </summary>
         public List<string> RightList { get; set; }
+
+        /// <summary>
+        /// 服务器时间
+        /// </summary>
+        public System.DateTime? ServerTime { get; set; }
+
+        /// <summary>
+        /// 服务器下发的地址列表
+        /// </summary>
+        public List<UserInitAddress> AddressList { get; set; }
+    }
+
+    /// <summary>
+    /// 初始化数据中的一个地址（Key 见 AddressKeyEnum）
+    /// </summary>
+    public class UserInitAddress
+    {
+        public int Key { get; set; }
+
+        public string Server { get; set; }
     }
 }

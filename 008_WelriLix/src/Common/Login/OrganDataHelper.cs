@@ -85,7 +85,7 @@ namespace WelriLix.Common.Login
                 IsExpanded = false,
                 parentId = parentOrgNo,
                 parent = parent,
-                Status = UserState.HIDE
+                Status = UserState.Hidden
             };
             userNode.UpdateUser(user);
             userNode.UpdateRel(rel);
@@ -287,12 +287,12 @@ namespace WelriLix.Common.Login
         {
             // When the current user goes hidden, every user node in the tree is shown as hidden
             // and the online count is recomputed; no per-user update follows.
-            if (state.UserNo == UserProxy.Instance.CurrentUserNo && state.UserState == UserState.HIDE)
+            if (state.UserNo == UserProxy.Instance.CurrentUserNo && state.UserState == UserState.Hidden)
             {
                 foreach (var x in OrganizationDataProxy.NodeLst)
                 {
                     if (x.isUserNode)
-                        x.Status = UserState.HIDE;
+                        x.Status = UserState.Hidden;
                 }
                 OrganizationDataProxy.Instance.UpdateOnlineUserCount();
                 return;

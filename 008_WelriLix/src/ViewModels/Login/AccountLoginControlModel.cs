@@ -7,6 +7,7 @@ using WelriLix.PlainObject.Enum;
 using WelriLix.Common;
 using WelriLix.Service;
 using WelriLix.Services;
+using DataService = WelriLix.Service.DataService;
 using GalaSoft.MvvmLight.Command;
 using WelriLix.PlainObject;
 using WelriLix.mvc.Common.Update;
@@ -18,6 +19,11 @@ namespace WelriLix.ViewModels.Login
     /// </summary>
     public class AccountLoginControlModel : LoginTypeBaseModel
     {
+        /// <summary>
+        /// 所在的登录窗口数据对象
+        /// </summary>
+        public LoginViewModel Parent { get; set; }
+
         private ObservableCollection<LoginAccountUserData> _userItems;//历史登录账户
         private string _userName;
         private string _password;
@@ -263,7 +269,7 @@ namespace WelriLix.ViewModels.Login
 
         public override LoginPageType GetPageType()
         {
-            return LoginPageType.Account;
+            return LoginPageType.AccountLogin;
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -25,9 +25,8 @@ using WelriLix.PlainObject.XMPP;
 using WelriLix.proxys;
 using WelriLix.Service;
 using WelriLix.Services;
+using DataService = WelriLix.Service.DataService;
 using WelriLix.ViewModels.Common;
-using WelriLix.ViewModels.ChatHistory;
-using WelriLix.ViewModels.Controls;
 using log4net.Appender;
 using log4net;
 
@@ -36,7 +35,7 @@ namespace WelriLix.ViewModels.Login
     /// <summary>
     /// 登录类型的基础Model
     /// </summary>
-    public abstract class LoginTypeBaseModel : CommonModelBase
+    public abstract partial class LoginTypeBaseModel : CommonModelBase
     {
         /// <summary>
         /// 服务器地址
@@ -170,7 +169,7 @@ namespace WelriLix.ViewModels.Login
             base.RegisterMessenger();
             // Only messages sent with the ModuleLoginTypeView token update the address and login
             // rules.
-            Messenger.Default.Register<ServerAddressInfo>(this, MessengerTokenEnum.ModuleLoginTypeView, ServerAddressLoad);
+            Messenger.Default.Register<ServerAddressInfo>(this, MessengerTokenEnum.ServerAddressLoad, ServerAddressLoad);
         }
 
         /// <summary>
@@ -219,7 +218,7 @@ namespace WelriLix.ViewModels.Login
         /// <param name="loginWay"></param>
         protected virtual void ChangeLoginWay(LoginWay loginWay)
         {
-            Messenger.Default.Send(loginWay, MessengerTokenEnum.ModuleLoginView);
+            Messenger.Default.Send(loginWay, MessengerTokenEnum.ChangeLoginWay);
         }
 
         /// <summary>
@@ -233,7 +232,7 @@ namespace WelriLix.ViewModels.Login
         protected virtual void UpdateServerAddress()
         {
             var way = GetLoginWay();
-            Messenger.Default.Send(way, MessengerTokenEnum.ModuleUpdateServerAddress);
+            Messenger.Default.Send(way, MessengerTokenEnum.UpdateServerAddress);
         }
 
         #region 页面初始化
@@ -253,7 +252,7 @@ namespace WelriLix.ViewModels.Login
         /// <param name="pageType"></param>
         protected void JumpPage(LoginPageType pageType)
         {
-            Messenger.Default.Send(pageType, MessengerTokenEnum.LoginJumpPage);
+            Messenger.Default.Send(pageType, MessengerTokenEnum.JumpPage);
         }
         #endregion
 
@@ -291,6 +290,7 @@ namespace WelriLix.ViewModels.Login
         private void GetUpdate(string centerAddress)
         {
             UpdateDetection.UpdateDetectionHelper updateDetectionHelper = new UpdateDetection.UpdateDetectionHelper();
+            updateDetectionHelper.IsFromCenterUpdate = true;
             updateDetectionHelper.UpdateDetectionCompleted += HelperOnUpdateDetectionCompleted;
             updateDetectionHelper.UpdateDetectionHint += HelperOnUpdateDetectionHint;
             updateDetectionHelper.GetDependProVersionCode(DataService.Instance.ServerUrl, _companyCodeInfo.CompanyVersion, centerAddress, true);
@@ -557,8 +557,8 @@ namespace WelriLix.ViewModels.Login
                 Text = text,
                 IsCanCancel = isCanCancel
             };
-            Messenger.Default.Send(param, MessengerTokenEnum.ModuleLoginingView);
-            JumpPage(LoginPageType.LoginingView);
+            Messenger.Default.Send(param, MessengerTokenEnum.ShowLoginingText);
+            JumpPage(LoginPageType.Logining);
         }
 
         public void LoginSuccess(UserInitDataModel initModel)
@@ -602,21 +602,21 @@ namespace WelriLix.ViewModels.Login
                                                       out HeaderManage.Size100Dir, out HeaderManage.Size50Dir);
                 UpdateHelper.UpdateDb();
                 // Switches to the main view before the history data is loaded into it.
-                Messenger.Default.Send(true, MessengerTokenEnum.ChangeModel);//到MainView
+                Messenger.Default.Send(true, MessengerTokenEnum.CloseLoginView);//到MainView
                 //进入页面Dataset加载数据
                 OrganDataHelper.SetHistoryData();
                 GroupFactory.SetHistoryData();
                 OnLineRefreshDataHelper.GetHistory();
                 // Resolving the control model creates the ChatHistoryListControlModel instance in
                 // the container.
-                SimpleIoc.Default.GetInstance<ChatHistoryListControlModel>();
+                InitChatHistoryList();
                 ChangedSkinCommand changedSkinCommand = new ChangedSkinCommand();
                 changedSkinCommand.Execute(AppInitProxy.Instance.Skin);
                 Messenger.Default.Send(true, MessengerTokenEnum.MainWindowShow);
 
                 // Posted to the synchronization context because this method can run on a worker
                 // thread.
-                SyncContextPost(() => Messenger.Default.Send(string.Empty, MessengerTokenEnum.LoginToMainView));
+                SyncContextPost(() => Messenger.Default.Send(string.Empty, MessengerTokenEnum.LoginConnectSuccess));
                 OnLineRefreshDataHelper.SetProgramProxy();
                 OnLineRefreshDataHelper.StartLoadOnlineData();
                 XMPPServerProxy.Instance.StartCheckConnect();
@@ -659,7 +659,7 @@ namespace WelriLix.ViewModels.Login
                     return;
                 }
                 // Any status other than Receive, including a timeout, counts as a failed login.
-                if (result.Status == IqReceiveStatus.Receive)
+                if (result.Status == IqReceiveStatus.Success)
                 {
                     var initModel = result.UserState as UserInitDataModel;
                     InitDataSuccess(initModel);
@@ -796,5 +796,10 @@ namespace WelriLix.ViewModels.Login
             }
             XMPPServerProxy.Instance.Login(_loginUserNo, _loginPassword);
         }
+
+        /// <summary>
+        /// 最近会话列表（实现在 LoginTypeBaseModel.Chat.cs）
+        /// </summary>
+        partial void InitChatHistoryList();
     } //end LoginTypeBaseModel
 }

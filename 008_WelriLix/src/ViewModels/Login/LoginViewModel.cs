@@ -8,16 +8,12 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using ManageLiteAV.Api.Model;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.Common;
 using WelriLix.Common.Common;
 using WelriLix.Common.Http;
-using WelriLix.DataAccess.Cache;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.Common;
-using WelriLix.PlainObject.Common.SearchModel;
-using WelriLix.PlainObject.Customer;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Login;
 using WelriLix.PlainObject.Login.JsonModels;
@@ -25,11 +21,8 @@ using WelriLix.PlainObject.MvcModel;
 using WelriLix.proxys;
 using WelriLix.Service;
 using WelriLix.Services;
-using WelriLix.Ui.View.Dialogs;
-using WelriLix.Ui.View.Login;
-using WelriLix.Ui.View.Tools;
+using DataService = WelriLix.Service.DataService;
 using WelriLix.ViewModels.Common;
-using WelriLix.ViewModels.Common.ImageConvertHelpers;
 using Image = System.Drawing.Image;
 
 namespace WelriLix.ViewModels.Login
@@ -251,7 +244,7 @@ namespace WelriLix.ViewModels.Login
         /// </summary>
         private void DownloadOnDownloadCompleted(object sender, DownloadCompletedEventArgs e)
         {
-            if (e.Status == DownloadStatus.Completed)
+            if (e.Status == DownloadStatus.Success)
             {
                 string path = e.FileName;
 
@@ -302,11 +295,11 @@ namespace WelriLix.ViewModels.Login
             // Reopens the server page and passes along the current login way, so cancelling the
             // page returns to it.
             Messenger.Default.Register<LoginWay>(this, MessengerTokenEnum.UpdateServerAddress, UpdateServerAddress);
-            Messenger.Default.Register<UserLoginEventArgs>(this, MessengerTokenEnum.LoginStatusValueChange, UserLoginStatusChange);
-            Messenger.Default.Register<LoginPageType>(this, MessengerTokenEnum.LoginPageJump, JumpPage);
+            Messenger.Default.Register<UserLoginEventArgs>(this, MessengerTokenEnum.LoginStatus, UserLoginStatusChange);
+            Messenger.Default.Register<LoginPageType>(this, MessengerTokenEnum.JumpPage, JumpPage);
             Messenger.Default.Register<bool>(this, MessengerTokenEnum.LoginReadTimeOut, LoginReadTimeOut);
             Messenger.Default.Register<bool>(this, MessengerTokenEnum.SaveUserInfo, SaveUserInfo);
-            Messenger.Default.Register<bool>(this, MessengerTokenEnum.CancelDoLogin, CancelLogin);
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.CancelLogin, CancelLogin);
         }
 
         /// <summary>
@@ -338,7 +331,7 @@ namespace WelriLix.ViewModels.Login
         private void NoticeServerAddressToLogin(ServerAddressInfo addressInfo)
         {
             DataService.Instance.Init(addressInfo.Address);
-            Messenger.Default.Send(addressInfo, MessengerTokenEnum.RefreshServerAddress);
+            Messenger.Default.Send(addressInfo, MessengerTokenEnum.ServerAddressLoad);
         }
 
         /// <summary>
@@ -347,7 +340,7 @@ namespace WelriLix.ViewModels.Login
         private void LoadServerSetPage(LoginWay? loginWay)
         {
             _serverAddressSetControlModel.Load(loginWay);
-            PageType = LoginPageType.ServerSetPage;
+            PageType = LoginPageType.ServerAddressSet;
         }
 
         private void UpdateServerAddress(LoginWay loginWay)
@@ -419,7 +412,7 @@ namespace WelriLix.ViewModels.Login
             }
             if (addressInfo.LoginRule.IsAllowMobile)
             {
-                LoadPage(LoginWay.SmsCode, false);
+                LoadPage(LoginWay.Sms, false);
                 return;
             }
             LoadPage(LoginWay.Account, false);
@@ -439,9 +432,9 @@ namespace WelriLix.ViewModels.Login
             {
                 LoadPage(LoginWay.Account, isAutoStart);
             }
-            else if (loginWay == LoginWay.SmsCode && addressInfo.LoginRule.IsAllowMobile)
+            else if (loginWay == LoginWay.Sms && addressInfo.LoginRule.IsAllowMobile)
             {
-                LoadPage(LoginWay.SmsCode, isAutoStart);
+                LoadPage(LoginWay.Sms, isAutoStart);
             }
             else if (loginWay == LoginWay.ScanCode && addressInfo.LoginRule.IsAllowScanCode == true)
             {
@@ -485,11 +478,11 @@ namespace WelriLix.ViewModels.Login
                 case UserLoginStatus.Error:
                     curModel.LoginError("登录失败，请稍候重试");
                     break;
-                case UserLoginStatus.ConnectError:
+                case UserLoginStatus.ConnectServerError:
                     curModel.LoginError("连接服务器失败或者超时，请稍后登录");
                     break;
                 // Statuses not listed here are ignored.
-                case UserLoginStatus.Authenticate:
+                case UserLoginStatus.LoginSuccess:
                     curModel.InitData();
                     break;
             }

@@ -36,7 +36,7 @@ namespace WelriLix.ViewModels.Login
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<LoginngTextShowParam>(this, MessengerTokenEnum.LoginingToken, ShowLoingText);
+            Messenger.Default.Register<LoginngTextShowParam>(this, MessengerTokenEnum.ShowLoginingText, ShowLoingText);
         }
 
         private void ShowLoingText(LoginngTextShowParam param)
@@ -50,7 +50,7 @@ namespace WelriLix.ViewModels.Login
         /// </summary>
         private void Cancel()
         {
-            Messenger.Default.Send(true, MessengerTokenEnum.LoginCancelToken);
+            Messenger.Default.Send(true, MessengerTokenEnum.CancelLogin);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Login;
-using WelriLix.Ui.View.Login;
 using WelriLix.ViewModels.Common;
 
 namespace WelriLix.ViewModels.Login
@@ -59,7 +58,7 @@ namespace WelriLix.ViewModels.Login
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<MuticAccountParam>(this, MessengerTokenEnum.SelectMuticAcount,
+            Messenger.Default.Register<MuticAccountParam>(this, MessengerTokenEnum.JumpMuticPage,
                 MuticAccountLoad);
         }
 
@@ -105,7 +104,7 @@ namespace WelriLix.ViewModels.Login
 
         private void MuticAccountSelectCompleted(MuticAccountParam param)
         {
-            Messenger.Default.Send(param, MessengerTokenEnum.SelectMuticAcountCompleted);
+            Messenger.Default.Send(param, MessengerTokenEnum.MuticAccountSelectCompleted);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace WelriLix.ViewModels.Login
         /// <returns>页面类型</returns>
         public override LoginPageType GetPageType()
         {
-            return LoginPageType.ScanCode;
+            return LoginPageType.ScanCodeLogin;
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace WelriLix.ViewModels.Login
                     return;
                 }
 
-                Status = ScanCodeStatus.AwaitScan;
+                Status = ScanCodeStatus.LoadingSuccess;
                 ShowScanCode(scanCode.Result.Base64Data);
 
                 while (true)
@@ -260,7 +260,7 @@ namespace WelriLix.ViewModels.Login
         /// <param name="info">登录信息</param>
         private void SetUserShowInfo(ScanCodeResultInfo info)
         {
-            Status = ScanCodeStatus.AwaitLogin;
+            Status = ScanCodeStatus.ScanSuccess;
 
             // The info may be null. The name is then cleared and the default picture is shown.
             ShowName = info?.ShowName;

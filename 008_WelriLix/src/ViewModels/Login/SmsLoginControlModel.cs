@@ -6,12 +6,12 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using WelriLix.mvc.common;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Login;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.Service;
 using WelriLix.Services;
+using DataService = WelriLix.Service.DataService;
 
 namespace WelriLix.ViewModels.Login
 {
@@ -125,7 +125,7 @@ namespace WelriLix.ViewModels.Login
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<MuticAccountParam>(this, MessengerTokenEnum.LoginPage, MuticAccountSelectCompleted);
+            Messenger.Default.Register<MuticAccountParam>(this, MessengerTokenEnum.MuticAccountSelectCompleted, MuticAccountSelectCompleted);
         }
         public override void Load(bool isAutoStart)
         {
@@ -369,7 +369,7 @@ namespace WelriLix.ViewModels.Login
             // Sent on the UI context; the page jump itself is done by the caller.
             SyncContextPost(() =>
             {
-                Messenger.Default.Send(param, MessengerTokenEnum.MuticAccountSmsLoginPage);
+                Messenger.Default.Send(param, MessengerTokenEnum.JumpMuticPage);
             });
 
         }
@@ -409,7 +409,7 @@ namespace WelriLix.ViewModels.Login
             });
             Task.Factory.StartNew(() =>
             {
-                DataService.Instance.ValidAutoLoginPwd(account.Account, account.Password, LoginWay.SmsDynamicCode, WelriLix.mvc.Common.Update.UpdateHelper.ShowVersion);
+                DataService.Instance.ValidAutoLoginPwd(account.Account, account.Password, LoginWay.Sms, WelriLix.mvc.Common.Update.UpdateHelper.ShowVersion, false);
             });
 
         }
@@ -430,12 +430,12 @@ namespace WelriLix.ViewModels.Login
 
         public override LoginWay GetLoginWay()
         {
-            return LoginWay.SmsDynamicCode;
+            return LoginWay.Sms;
         }
 
         public override LoginPageType GetPageType()
         {
-            return LoginPageType.Sms;
+            return LoginPageType.SmsLogin;
         }
 
         protected override void ConnectOpenfire()
@@ -489,7 +489,7 @@ namespace WelriLix.ViewModels.Login
             }
             //将多账户通过消息传递给多账户选择登录页面
             JumpMuticAccountPage(temp.Result.AccountList);
-            JumpPage(LoginPageType.MuticAccountSmsLoginPage);
+            JumpPage(LoginPageType.MuticAccountSelect);
         }
 
         public override bool SaveLoginInfo()

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using WelriLix.mvc.common;
 using WelriLix.PlainObject.Enum;
 using WelriLix.ViewModels.Common;
 

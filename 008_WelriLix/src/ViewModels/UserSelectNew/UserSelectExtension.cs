@@ -6,14 +6,11 @@ using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
-using WelriLix.ViewModels.UserSelectNew.MeetingUserSelect;
 using WelriLix.ViewModels.UserSelectNew.NodeItem;
-using WelriLix.Views;
-using WelriLix.Views.UserSelectNew;
 
 namespace WelriLix.ViewModels.UserSelectNew
 {
-    public static class UserSelectExtension
+    public static partial class UserSelectExtension
     {
         public static IEnumerable<NodeItemBase> GetNodeTree()
         {
@@ -258,40 +255,6 @@ namespace WelriLix.ViewModels.UserSelectNew
                     stack.Push(children);
                 }
             }
-        }
-        public static KeyValuePair<bool, IEnumerable<PropertyNodeItem>> SelectUsers_Meeting(IEnumerable<PropertyNodeItem> users)
-        {
-            var model = new UserMultiSelectModel_Meeting();
-            model.Init(users);
-            return SelectUsers(model);
-        }
-        public static KeyValuePair<bool, IEnumerable<PropertyNodeItem>> SelectUsers(IEnumerable<PropertyNodeItem> users)
-        {
-            var model = new UserMultiSelectModel();
-            model.Init(users);
-            return SelectUsers(model);
-        }
-        public static KeyValuePair<bool, IEnumerable<PropertyNodeItem>> SelectUsers(UserMultiSelectModel model)
-        {
-            // Blocks until the dialog closes.
-            CommonWindowBase.ShowDialogOnOwner(new MultiUserSelectView { DataContext = model });
-            // On cancel the value is null, so callers must check Key before reading Value.
-            if (!model.GetIsConfirm()) return new KeyValuePair<bool, IEnumerable<PropertyNodeItem>>(false, null);
-            return new KeyValuePair<bool, IEnumerable<PropertyNodeItem>>(true, model.GetSelectValues());
-        }
-        public static KeyValuePair<bool, PropertyNodeItem> SelectUser_Meeting()
-        {
-            return SelectUser(new UserSelectModel_Meeting());
-        }
-        public static KeyValuePair<bool, PropertyNodeItem> SelectUser()
-        {
-            return SelectUser(new UserSelectModel());
-        }
-        public static KeyValuePair<bool, PropertyNodeItem> SelectUser(UserSelectModel model)
-        {
-            CommonWindowBase.ShowDialogOnOwner(new UserSelectView { DataContext = model });
-            if (!model.GetIsConfirm()) return new KeyValuePair<bool, PropertyNodeItem>(false, null);
-            return new KeyValuePair<bool, PropertyNodeItem>(true, model.GetSelectValue());
         }
     }
 }

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WelriLix.Common;
 using WelriLix.PlainObject;
-using WelriLix.PlainObject.Constant;
-using WelriLix.PlainObject.RequestData;
 using WelriLix.Services;
 
 namespace WelriLix.Views.Login

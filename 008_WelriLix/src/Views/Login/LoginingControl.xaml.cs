@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using WelriLix.Tools;
 
 
 namespace WelriLix.Views.Login

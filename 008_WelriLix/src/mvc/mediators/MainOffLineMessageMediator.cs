@@ -55,7 +55,7 @@ namespace WelriLix.mvc.mediators
             {
                 switch (arg.Status)
                 {
-                    case IqReceiveStatus.ReceiveOK:     //数据接收OK
+                    case IqReceiveStatus.Success:     //数据接收OK
                         System.Threading.Tasks.Task.Factory.StartNew((obj) =>
                         {
                             // arg.UserState is passed as the task state. If it is not a

@@ -109,7 +109,7 @@ namespace WelriLix.mvc.mediators
         {
             try
             {
-                if (arg.Status == IqReceiveStatus.OK)
+                if (arg.Status == IqReceiveStatus.Success)
                 {
                     // isEdit is set before Close is marshalled to the UI thread, so WindowOnClosed
                     // reports true.

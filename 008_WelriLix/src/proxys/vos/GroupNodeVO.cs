@@ -85,7 +85,7 @@ namespace WelriLix.proxys.vos
 
         public bool RefreshContextMenu { get; set; }
 
-        private GroupUserRole _userRole = GroupUserRole.Member;
+        private GroupUserRole _userRole = GroupUserRole.User;
 
         /// <summary>
         /// 群角色
@@ -98,13 +98,13 @@ namespace WelriLix.proxys.vos
                 _userRole = value;
                 switch (value)
                 {
-                    case GroupUserRole.Creater:
+                    case GroupUserRole.Create:
                         Icon = creater;
                         break;
-                    case GroupUserRole.Admin:
+                    case GroupUserRole.Administrator:
                         Icon = admin;
                         break;
-                    case GroupUserRole.Member:
+                    case GroupUserRole.User:
                         Icon = defaultImg;
                         break;
                 }

@@ -1,6 +1,5 @@
 using WelriLix.Common.Extend;
 using WelriLix.mvc.proxys.GroupInfoDir;
-using WelriLix.proxys.Handlers;
 using WelriLix.proxys.vos;
 using WelriLix.PlainObject;
 

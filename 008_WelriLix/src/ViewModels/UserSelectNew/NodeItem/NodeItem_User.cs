@@ -1,4 +1,3 @@
-using WelriLix.proxys.Handlers;
 using WelriLix.proxys.vos;
 
 namespace WelriLix.ViewModels.UserSelectNew.NodeItem

@@ -5,7 +5,6 @@ using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.proxys;
 using WelriLix.Services.FileService;
-using WelriLix.ThreeTools.File.Download;
 
 namespace WelriLix.mvc.Common.Header
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
-using WelriLix.Config;
 using WelriLix.mvc.proxys;
 using WelriLix.Services.FileService;
 

@@ -5,19 +5,13 @@ using System.Windows.Documents;
 using System.Windows.Controls;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Enum;
-using WelriLix.ServicesInterface;
 using WelriLix.Common;
 using agsXMPP.protocol.client;
-using WelriLix.PlainObject.DbEntity;
 using WelriLix.facd;
-using WelriLix.PlainObject.NotifacationConst;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Ui.Controls.WPF.Controls;
-using WelriLix.PlainObject.EventArgModel;
-using WelriLix.Ui.Controls.WPF.Windows;
 using WelriLix.proxys;
 using agsXMPP;
-using WelriLix.PlainObject.Config;
 using WelriLix.Common.Http;
 using WelriLix.PlainObject;
 using WelriLix.Common.Receive;
@@ -25,19 +19,6 @@ using CommonJson;
 
 namespace WelriLix.mvc.Common.ProcessProcotol
 {
-    class HistoryParam
-    {
-        public HistoryParam()
-        {
-            // Each instance gets its own 32-digit hex key ("N" format has no hyphens), so two
-            // HistoryParam objects never share a Key.
-            Key =Guid.NewGuid().ToString("N");
-        }
-        public string TargetId { get; set; }
-        public string Key { get; set; }
-        public string LastServerMessageId { get; set; }
-        public MessageType MsgType { get; set; }
-    }
     /// <summary>
     /// Shared plumbing for one chat window. InitWindow, InitMyMessageBox and InitViewMessageBox
     /// must run before the shortcut, screenshot and send methods, which use _window, _myMessageBox

@@ -20,8 +20,6 @@ using WelriLix.Ui.Controls.WPF.Controls;
 using System.Drawing.Imaging;
 using WelriLix.Services;
 using Image = System.Drawing.Image;
-using WelriLix.PlainObject.com.agree;
-using WelriLix.Helper;
 
 namespace WelriLix.mvc.Common.ProcessProcotol
 {

@@ -35,7 +35,7 @@ namespace WelriLix.mvc.proxys.GroupDir
                     RefreshGroup(arg.UserState as agsXMPP.protocol.iq.group.Group);
                     break;
                 case IqReceiveStatus.Fail:
-                case IqReceiveStatus.Timeout:
+                case IqReceiveStatus.TimeOut:
                     LogHelper.WriteLog("获取群组信息超时或失败");
                     break;
             }

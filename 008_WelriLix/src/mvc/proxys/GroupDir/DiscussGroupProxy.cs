@@ -79,7 +79,7 @@ namespace WelriLix.mvc.proxys.GroupDir
             // The first member with the CreateUser role wins; later ones are not checked.
             foreach (var m in models)
             {
-                if (m.UserRole == PlainObject.Enum.GroupUserRole.CreateUser)
+                if (m.UserRole == PlainObject.Enum.GroupUserRole.Create)
                 {
                     return GroupFactory.GetUserNo(m);
                 }

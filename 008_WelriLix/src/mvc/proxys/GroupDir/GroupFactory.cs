@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using WelriLix.Common;
 using WelriLix.Common.Common;
-using WelriLix.Common.Discuss;
 using WelriLix.Common.Receive;
 using WelriLix.DataAccess.Db;
 using WelriLix.DataAccess.Sqlite;
@@ -17,7 +16,7 @@ using WelriLix.ViewModels.UserSelectNew.NodeItem;
 
 namespace WelriLix.mvc.proxys.GroupDir
 {
-    public static class GroupFactory
+    public static partial class GroupFactory
     {
         //注意 默认组必须第二个
         private static readonly List<GroupProxyBase> _groupProxyLst = new List<GroupProxyBase>()
@@ -225,7 +224,7 @@ namespace WelriLix.mvc.proxys.GroupDir
                                GroupName = groupName
                            };
             AppFacde.GetInstance().SendNotification("_groupChanged", argp);
-            WelriLix.proxys.MessageCatcheProxy.Instance.Remove(groupName);
+            RemoveMessageCache(groupName);
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(groupName, WelriLix.PlainObject.Enum.MessengerTokenEnum.RemoveChatLinkText);
             return result;
         }
@@ -281,7 +280,7 @@ namespace WelriLix.mvc.proxys.GroupDir
         public static bool GetGroupIsAdmin(this GroupInfoModelBase model)
         {
             var admin = model.Members.FirstOrDefault(m => m.GetUserNo() == UserProxy.Instance.CurrentUserNo);
-            return admin != null && admin.UserRole != GroupUserRole.Member;
+            return admin != null && admin.UserRole != GroupUserRole.User;
         }
         public static GroupInfoModelBase GetGroupFromUsers(string groupType, IEnumerable<string> userIds)
         {
@@ -364,5 +363,10 @@ namespace WelriLix.mvc.proxys.GroupDir
                 }
             }
         }
+
+        /// <summary>
+        /// 清除群的消息缓存（实现在 GroupFactory.Chat.cs）
+        /// </summary>
+        static partial void RemoveMessageCache(string groupName);
     }
 }

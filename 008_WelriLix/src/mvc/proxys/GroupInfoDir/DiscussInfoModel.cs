@@ -35,7 +35,7 @@ namespace WelriLix.mvc.proxys.GroupInfoDir
             foreach (var model in models)
             {
                 // Returns the first Owner found; later owners are ignored.
-                if (model.UserRole == GroupUserRole.Owner)
+                if (model.UserRole == GroupUserRole.Create)
                 {
                     return model.GetUserNo();
                 }

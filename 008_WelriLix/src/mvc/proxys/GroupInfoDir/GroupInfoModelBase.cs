@@ -344,7 +344,7 @@ namespace WelriLix.mvc.proxys.GroupInfoDir
                 GroupName = GroupName,
                 UserJid = removeUser.Jid,
             };
-            Messenger.Default.Send(args, MessengerTokenEnum.MemberChanged);
+            Messenger.Default.Send(args, MessengerTokenEnum.GroupMemberChanged);
             AppFacde.GetInstance().SendNotification("_memberChanged", args);
             Task.Factory.StartNew(() =>
             {
@@ -366,7 +366,7 @@ namespace WelriLix.mvc.proxys.GroupInfoDir
             Group.NaturalName = subject;
             SetNodeName();
             //发送群主题改变通知
-            Messenger.Default.Send(GroupName, MessengerTokenEnum.GroupSubjectNode);
+            Messenger.Default.Send(GroupName, MessengerTokenEnum.ChangeSubject);
             AppFacde.GetInstance().SendNotification("_subjectChanged", GroupName);
             Task.Factory.StartNew(() =>
             {
@@ -451,7 +451,7 @@ namespace WelriLix.mvc.proxys.GroupInfoDir
                 UserJid = jid,
                 UserRole = role,
             };
-            Messenger.Default.Send(args, MessengerTokenEnum.MemberChanged);
+            Messenger.Default.Send(args, MessengerTokenEnum.GroupMemberChanged);
             AppFacde.GetInstance().SendNotification("_memberChanged", args);
             return member;
         }

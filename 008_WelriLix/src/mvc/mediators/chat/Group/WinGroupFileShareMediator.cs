@@ -1110,7 +1110,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                                                     }
                                                     break;
                                                 }
-                                            case IqReceiveStatus.Timeout://超时
+                                            case IqReceiveStatus.TimeOut://超时
                                             case IqReceiveStatus.Failure://失败
                                                 {
                                                     DispatcherHelper.Invoke(() =>

@@ -4,7 +4,6 @@ using WelriLix.Common;
 using WelriLix.Common.Receive.msginfo;
 using WelriLix.mediators;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.mvc.proxys.ThirdMessage;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;

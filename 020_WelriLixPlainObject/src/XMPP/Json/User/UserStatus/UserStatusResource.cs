@@ -21,5 +21,10 @@ namespace WelriLix.PlainObject.XMPP.Json.User.UserStatus
         public string Resource { get; set; }
 
         public UserState UserState { get; set; }
+
+        /// <summary>
+        /// 服务器返回的状态文字
+        /// </summary>
+        public string UserStatus { get; set; }
     }
 }

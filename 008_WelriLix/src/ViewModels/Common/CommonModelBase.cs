@@ -1,0 +1,191 @@
+using System;
+using System.Threading;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
+using WelriLix.mvc.Common.Dialog;
+
+namespace WelriLix.ViewModels.Common
+{
+    /// <summary>
+    /// 项目基类
+    /// </summary>
+    public class CommonModelBase : ViewModelBase
+    {
+        #region Field
+
+        /// <summary>
+        /// Captured once, on the thread that runs the constructor. Without a context the actions
+        /// run on the calling thread.
+        /// </summary>
+        private readonly SynchronizationContext _synContext;
+
+        private string _errorHint;
+
+        private string _hint;
+
+        private bool _isShowLoading;
+
+        private string _loadingText;
+
+        #endregion Field
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        protected CommonModelBase()
+        {
+            // 获取UI界面SynchronizationContext对象
+            _synContext = SynchronizationContext.Current;
+
+            // 注册所有事件
+            RegisterEvent();
+
+            // 注册所有消息
+            RegisterMessenger();
+
+            // 初始化
+            Initialize();
+        }
+
+        /// <summary>
+        /// 错误提示
+        /// </summary>
+        public string ErrorHint
+        {
+            get { return _errorHint; }
+            set { Set(() => ErrorHint, ref _errorHint, value); }
+        }
+
+        /// <summary>
+        /// 提示（非错误）
+        /// </summary>
+        public string Hint
+        {
+            get { return _hint; }
+            set { Set(() => Hint, ref _hint, value); }
+        }
+
+        /// <summary>
+        /// 是否显示加载中
+        /// </summary>
+        public bool IsShowLoading
+        {
+            get { return _isShowLoading; }
+            set { Set(() => IsShowLoading, ref _isShowLoading, value); }
+        }
+
+        /// <summary>
+        /// 加载中的文字
+        /// </summary>
+        public string LoadingText
+        {
+            get { return _loadingText; }
+            set { Set(() => LoadingText, ref _loadingText, value); }
+        }
+
+        /// <summary>
+        /// 异步
+        /// </summary>
+        /// <param name="action"></param>
+        protected void SyncContextPost(Action action)
+        {
+            SyncContextPost((object state) => action(), null);
+        }
+
+        /// <summary>
+        /// 异步
+        /// </summary>
+        /// <param name="d"></param>
+        /// <param name="state"></param>
+        protected void SyncContextPost(SendOrPostCallback d, object state)
+        {
+            if (_synContext == null)
+            {
+                d(state);
+                return;
+            }
+            _synContext.Post(d, state);
+        }
+
+        /// <summary>
+        /// 同步
+        /// </summary>
+        /// <param name="action"></param>
+        protected void SyncContextSend(Action action)
+        {
+            if (_synContext == null)
+            {
+                action();
+                return;
+            }
+            _synContext.Send((object state) => action(), null);
+        }
+
+        /// <summary>
+        /// 显示错误提示
+        /// </summary>
+        protected void ShowErrorHint(string hint)
+        {
+            SyncContextPost(() => ErrorHint = hint);
+        }
+
+        /// <summary>
+        /// 显示成功提示，清除错误提示
+        /// </summary>
+        protected void ShowSuccessHint(string hint)
+        {
+            SyncContextPost(() =>
+            {
+                ErrorHint = string.Empty;
+                Hint = hint;
+            });
+        }
+
+        /// <summary>
+        /// 清除错误提示
+        /// </summary>
+        protected void ClearErrorHint()
+        {
+            ShowErrorHint(string.Empty);
+        }
+
+        /// <summary>
+        /// 提示框，确定返回true
+        /// </summary>
+        protected bool ShowDialog(string text, string caption = "提示", string okButtonStr = null)
+        {
+            return DialogHelper.ShowDialog(null, text, caption, okButtonStr);
+        }
+
+        /// <summary>
+        /// 子类重载，注册需要的事件
+        /// </summary>
+        protected virtual void RegisterEvent()
+        {
+        }
+
+        /// <summary>
+        /// 子类重载，注册需要的消息传递器
+        /// </summary>
+        protected virtual void RegisterMessenger()
+        {
+        }
+
+        /// <summary>
+        /// 清理注册的消息传递器
+        /// </summary>
+        public override void Cleanup()
+        {
+            // Removes every Messenger registration of this instance before the base cleanup runs.
+            Messenger.Default.Unregister(this);
+            base.Cleanup();
+        }
+
+        /// <summary>
+        /// 给基本属性赋初值和注册相关事件
+        /// </summary>
+        protected virtual void Initialize()
+        {
+        }
+    }
+}
