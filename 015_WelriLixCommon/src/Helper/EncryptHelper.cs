@@ -24,6 +24,19 @@ namespace WelriLix.Common
             }
         }
 
+        /// <summary>
+        /// DES解密，与Encode相反（密钥的前8个字节同时作向量，输入为Base64）
+        /// </summary>
+        public string Decode(string data, string key)
+        {
+            byte[] keyBytes = Encoding.UTF8.GetBytes(key.PadRight(8).Substring(0, 8));
+            using (ICryptoTransform decryptor = des.CreateDecryptor(keyBytes, keyBytes))
+            {
+                byte[] input = Convert.FromBase64String(data);
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(input, 0, input.Length));
+            }
+        }
+
         public void Dispose()
         {
             des.Dispose();
