@@ -42,6 +42,8 @@ namespace ExamQueCollect.ViewModel.Tests
                 Assert.True(platform.QuestionService.AddQuestion(info));
 
                 // The chapter's list takes in the questions of its sections, and the counts go up the tree.
+                // The list is updated through a posted callback, so it is waited for.
+                SpinWait.SpinUntil(() => model.QuestionItems.Any(m => m.QuestionId == info.Id), TimeSpan.FromSeconds(10));
                 var item = Assert.Single(model.QuestionItems, m => m.QuestionId == info.Id);
                 Assert.Equal(countBefore + 1, specialty.QuestionCount);
 
