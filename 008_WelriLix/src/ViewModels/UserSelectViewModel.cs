@@ -13,9 +13,7 @@ using WelriLix.ViewModels.MainTree;
 using WelriLix.mediators;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
-using WelriLix.PlainObject.deple;
 using WelriLix.Common;
-using WelriLix.PlainObject.model;
 using WelriLix.mvc.proxys.GroupDir;
 
 namespace WelriLix.ViewModels
@@ -155,11 +153,11 @@ namespace WelriLix.ViewModels
         // 广播接收人选择确定后的回调
         public Action<UserSelectViewModel> Action { get; set; }
 
-        public UserSelectViewModel(UserSelectType userSelectType,List<string> lstUser, string groupId,List<string> lstOrgan, List<string> lstGroupMembers = null)
+        public UserSelectViewModel(UserSelectType userSelectType, List<string> lstUser = null, string groupId = null, List<string> organs = null, List<string> membersList = null)
         {
             _lstUser = new List<string>();
             _lstOldUser = new List<string>();
-            _lstGroupMembers = lstGroupMembers;
+            _lstGroupMembers = membersList;
             _userSelectType = userSelectType;
             var users = lstUser ?? new List<string>();
             var currentUserNo = UserProxy.Instance.CurrentUserNo;
@@ -170,7 +168,7 @@ namespace WelriLix.ViewModels
                     _lstOrgan = new List<string>();
                     // Each organisation passed in is expanded into its individual users right
                     // away, and _lstOrgan stays empty, so create modes keep only user IDs.
-                    foreach (var organ in lstOrgan ?? new List<string>())
+                    foreach (var organ in organs ?? new List<string>())
                     {
                         OrganizationDataProxy.Instance.GetAllUserNode(organ).ToList()
                             .ForEach(item => users.Add(item.id));
@@ -203,8 +201,8 @@ namespace WelriLix.ViewModels
                     break;
                 case UserSelectType.NoticeAdd:// 广播
                     _lstOrgan = new List<string>();
-                    if (lstOrgan != null)
-                       lstOrgan.ForEach(_lstOrgan.Add);
+                    if (organs != null)
+                       organs.ForEach(_lstOrgan.Add);
                     users.ForEach(_lstUser.Add);
                     break;
             }

@@ -34,6 +34,14 @@ namespace WelriLix.Views
                     }
                 };
             }
+            window.DataContextChanged += (sender, e) =>
+            {
+                var model = e.NewValue as WelriLix.ViewModels.Common.CommonModelBase;
+                if (model != null)
+                {
+                    model.CloseAction = window.Close;
+                }
+            };
             window.Closed += (sender, e) =>
             {
                 (window.DataContext as ICleanup)?.Cleanup();

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using WelriLix.core;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
-using WelriLix.ui;
 
 namespace WelriLix.mediators
 {
@@ -20,33 +19,6 @@ namespace WelriLix.mediators
     /// </summary>
     public class GroupUserSelectorMediator : PopUpMangerMediator
     {
-        /// <summary>
-        /// 用户选择器类型
-        /// </summary>
-        public enum UserSelectType
-        {
-            /// <summary>
-            /// 创建群
-            /// </summary>
-            GroupCreate,
-            /// <summary>
-            /// 创建讨论组
-            /// </summary>
-            DiscussCreate,
-            /// <summary>
-            /// 通知新增
-            /// </summary>
-            NoticeAdd,
-            /// <summary>
-            /// 添加群成员
-            /// </summary>
-            GroupAdd,
-            /// <summary>
-            /// 添加讨论组成员
-            /// </summary>
-            DiscussAdd
-        }
-
         /// <summary>
         /// 混写名称
         /// </summary>

@@ -68,6 +68,27 @@ namespace WelriLix.proxys
         }
 
         /// <summary>
+        /// 群最大人数
+        /// </summary>
+        public int GroupMaxUserCount
+        {
+            get { return _initData == null ? 0 : _initData.GroupMaxUserCount; }
+        }
+
+        /// <summary>
+        /// 讨论组最大人数
+        /// </summary>
+        public int DisgroupMaxUserCount
+        {
+            get { return _initData == null ? 0 : _initData.DisgroupMaxUserCount; }
+        }
+
+        /// <summary>
+        /// 广播最大接收人数（服务器初始化数据不下发此值，不限）
+        /// </summary>
+        public int NoticeMaxUserCount { get; set; } = int.MaxValue;
+
+        /// <summary>
         /// 服务器下发的地址，没有时返回空并记录日志
         /// </summary>
         public string GetServer(AddressKeyEnum key, string description)

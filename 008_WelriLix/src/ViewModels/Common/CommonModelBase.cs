@@ -158,6 +158,19 @@ namespace WelriLix.ViewModels.Common
         }
 
         /// <summary>
+        /// 关闭所在窗口（窗口经 CommonWindowBase.RegisterWindow 注册时由其设置）
+        /// </summary>
+        public Action CloseAction { get; set; }
+
+        /// <summary>
+        /// 关闭
+        /// </summary>
+        public virtual void Close()
+        {
+            CloseAction?.Invoke();
+        }
+
+        /// <summary>
         /// 子类重载，注册需要的事件
         /// </summary>
         protected virtual void RegisterEvent()

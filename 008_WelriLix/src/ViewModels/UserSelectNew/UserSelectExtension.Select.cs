@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WelriLix.proxys.vos;
-using WelriLix.ViewModels.UserSelectNew.MeetingUserSelect;
 using WelriLix.Views;
 using WelriLix.Views.UserSelectNew;
 
@@ -8,12 +7,6 @@ namespace WelriLix.ViewModels.UserSelectNew
 {
     public static partial class UserSelectExtension
     {
-        public static KeyValuePair<bool, IEnumerable<PropertyNodeItem>> SelectUsers_Meeting(IEnumerable<PropertyNodeItem> users)
-        {
-            var model = new UserMultiSelectModel_Meeting();
-            model.Init(users);
-            return SelectUsers(model);
-        }
         public static KeyValuePair<bool, IEnumerable<PropertyNodeItem>> SelectUsers(IEnumerable<PropertyNodeItem> users)
         {
             var model = new UserMultiSelectModel();
@@ -27,10 +20,6 @@ namespace WelriLix.ViewModels.UserSelectNew
             // On cancel the value is null, so callers must check Key before reading Value.
             if (!model.GetIsConfirm()) return new KeyValuePair<bool, IEnumerable<PropertyNodeItem>>(false, null);
             return new KeyValuePair<bool, IEnumerable<PropertyNodeItem>>(true, model.GetSelectValues());
-        }
-        public static KeyValuePair<bool, PropertyNodeItem> SelectUser_Meeting()
-        {
-            return SelectUser(new UserSelectModel_Meeting());
         }
         public static KeyValuePair<bool, PropertyNodeItem> SelectUser()
         {
