@@ -7,17 +7,11 @@ using WelriLix.PlainObject.Meeting.MeetingInfo;
 using ManageLiteAV.liteav;
 using WelriLix.PlainObject.Enum;
 using WelriLix.Services;
-using WelriLix.Services.DataAccess;
 using WelriLix.PlainObject;
 using ManageLiteAV.liteav.rtmp;
-using WelriLix.Utilitys;
-using WelriLix.Services.Basic;
-using WelriLix.x02_business_logic_layer.basic.directdataaccess;
-using WelriLix.x01_data_access_layer.basic.sqlite;
 using System.Windows.Markup;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Drawing.Imaging;
-using DCSoft.RTF;
 
 namespace WelriLix
 {

@@ -13,7 +13,6 @@ using System.Threading;
 using System.Diagnostics;
 using WelriLix.Common;
 using WelriLix.PlainObject;
-using WelriLix.Extensions;
 using WelriLix.Ui.Controls.WPF.Controls;
 using WelriLix.ViewModels.Live;
 using WelriLix.Views;

@@ -1,8 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 using WelriLix.Common;
-using WelriLix.Common.Meet;
-using WelriLix.PlainObject.MvcModel.MettingCenter;
 using WelriLix.ViewModels.Meeting;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
 

@@ -20,8 +20,6 @@ using WelriLix.mvc;
 using WelriLix.mvc.Common;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.Dialog;
-using WelriLix.mvc.mediators;
-using WelriLix.mvc.mediators.AppCenter;
 using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
@@ -38,20 +36,18 @@ using WelriLix.ViewModels;
 using WelriLix.Common.Receive;
 using WelriLix.core;
 using WelriLix.Views.MainDiscuss;
-using WelriLix.Views.ChatHistory;
 using WelriLix.ViewModels.Common;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
-using WelriLix.ViewModels.Notice;
 using UpdateDetection;
 using WelriLix.mvc.Common.Update;
 using agsXMPP;
 using WelriLix.Services;
 using WelriLix.ViewModels.Live;
-using agsXMPP.protocol.iq.roster;
 using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
-using Json_PersionInOrOutMetting__Result = WelriLix.PlainObject.Live.Json_PersionInOrOutMetting_Result;
+using WelriLix.Views.Live;
+using WelriLix.PlainObject.MessageParam;
 
 namespace WelriLix.mediators
 {

@@ -134,5 +134,9 @@ namespace WelriLix.PlainObject.Enum
         /// 用户加载完毕
         /// </summary>
         UserLoadCompleted = 22313,
+        /// <summary>
+        /// 会议即将开始通知
+        /// </summary>
+        NoticeStart = 31,
     }
 }

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using ManageLiteAV;
 using Microsoft.DirectX.DirectSound;
 using Newtonsoft.Json;
-using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,15 +18,8 @@ using WelriLix.Common.Common;
 using WelriLix.Common.Common.LiveCommonHelper;
 using WelriLix.Common.Common.Meeting;
 using WelriLix.DataAccess;
-using WelriLix.Global;
-using WelriLix.Models.Common;
-using WelriLix.PlainObject.BLL.Facilityc;
-using WelriLix.Services.CommonServices;
-using WelriLix.Services.Facilityc;
-using WelriLix.Ui.Controls.YNMessageDialog;
 using WelriLix.ViewModels.Common;
 using WelriLix.Views;
-using WelriLix.Views.Chat;
 
 namespace WelriLix.ViewModels.Facilityc
 {

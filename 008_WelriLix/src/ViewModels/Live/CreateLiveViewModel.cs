@@ -336,7 +336,7 @@ namespace WelriLix.ViewModels.Live
         /// 设置主持人列表
         /// </summary>
         /// <param name="info"></param>
-        private void SetPresenterItems(GroupInfoDir.GroupInfoModelBase info)
+        private void SetPresenterItems(mvc.proxys.GroupInfoDir.GroupInfoModelBase info)
         {
             // The member count from the presenter list is kept and later sent as usersCount. It is
             // only updated when the group resolves.

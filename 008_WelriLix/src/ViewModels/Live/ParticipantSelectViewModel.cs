@@ -230,7 +230,7 @@ namespace WelriLix.ViewModels.Live
         {
             // The whole view model is the payload, carrying GroupId and Key to whoever listens on
             // this token.
-            Messenger.Default.Send<ParticipantSelectViewModel>(this, MessengerTokenEnum.ParticipantsEnd);
+            Messenger.Default.Send<ParticipantSelectViewModel>(this, MessengerTokenEnum.ParticipantSelectViewCompleted);
         }
         #endregion
     }

@@ -17,11 +17,11 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         public void StartCheck(string speakerId)
         {
-            _checkKey = Guid.NewGuid().ToString();
+            var checkKey = _checkKey = Guid.NewGuid().ToString();
 
             _speakerId = speakerId;
 
-            Task.Factory.StartNew(CheckTask);
+            Task.Factory.StartNew(() => CheckTask(checkKey));
         }
 
         public void CancelCheck()
@@ -29,11 +29,10 @@ namespace WelriLix.ViewModels.Live
             _checkKey = string.Empty;
         }
 
-        private void CheckTask()
+        private void CheckTask(string checkKey)
         {
-            // Captured once; if the key stays the same for 10000 ms, the event fires with the
-            // current speaker id.
-            var checkKey = _checkKey;
+            // The key is taken when the check starts; if it stays the same for 10000 ms, the
+            // event fires with the current speaker id.
             var watch = new Stopwatch();
             //超时时间10S
             watch.Start();

@@ -9,7 +9,6 @@ using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
 using WelriLix.Services;
-using WelriLix.ViewModels.Meeting.Float;
 using WelriLix.ViewModels.Meeting.MeetingRoom;
 using WelriLix.ViewModels.Meeting.MeetingSchedule;
 using WelriLix.ViewModels.Meeting.MeetingUser;
@@ -26,7 +25,6 @@ using System.Linq;
 using WelriLix.Common.Login;
 using WelriLix.Common.Receive;
 using WelriLix.mvc.Common.ClassInfo;
-using WelriLix.mvc.Common.ClassInfo.INotifies;
 
 namespace WelriLix.ViewModels.Meeting
 {

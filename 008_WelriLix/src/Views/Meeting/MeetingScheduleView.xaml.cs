@@ -1,6 +1,5 @@
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using WelriLix.Model;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.ViewModels.Meeting.MeetingSchedule;
 

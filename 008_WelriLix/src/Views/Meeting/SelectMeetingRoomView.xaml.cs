@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using AxMICROSOFTYNLib;
-using WelriLix.Framework.Interop;
 using WelriLix.PlainObject.Meeting;
 
 namespace WelriLix.Views.Meeting

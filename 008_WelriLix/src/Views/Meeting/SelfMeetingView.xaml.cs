@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using WelriLix.Modules.VideoMainWindowDLL;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.ViewModels.Meeting;
 using WelriLix.ViewModels.Meeting.MeetingSchedule;
-using WelriLix.Views.Activities;
 namespace WelriLix.Views.Meeting
 {
     /// <summary>

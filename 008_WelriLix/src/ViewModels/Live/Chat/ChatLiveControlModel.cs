@@ -6,15 +6,11 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using WelriLix.Common.Global;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MessageParam;
-using WelriLix.PlainObject.MvcModel.Group;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.Services;
 using WelriLix.ViewModels.Common;
-using WelriLix.ViewModels.Picture;
-using WelriLix.ViewModels.Server;
 
 namespace WelriLix.ViewModels.Live.Chat
 {
@@ -70,7 +66,7 @@ namespace WelriLix.ViewModels.Live.Chat
 
         private void OpenLive()
         {
-            // Waits 100 ms on a worker thread, then posts the GoToLive message back through the
+            // Waits 100 ms on a worker thread, then posts the OpenLiveMainView message back through the
             // synchronization context, so the command returns before the message is handled.
             Task.Factory.StartNew(delegate
             {
@@ -78,7 +74,7 @@ namespace WelriLix.ViewModels.Live.Chat
                 SyncContextPost(delegate
                 {
                     // Relies on Init having set _video and _groupId.
-                    Messenger.Default.Send(new LiveMessageParam() { MettingId = _video.MettingId, GroupId = _groupId }, MessengerTokenEnum.GoToLive);
+                    Messenger.Default.Send(new LiveMessageParam() { MettingId = _video.MettingId, GroupId = _groupId }, MessengerTokenEnum.OpenLiveMainView);
                 });
             });
         }
@@ -93,32 +89,32 @@ namespace WelriLix.ViewModels.Live.Chat
             
             string formatStr = null;
             // Create, edit and start-notice cards show the planned start time instead of the send
-            // time. StartVoice and FinishMetting keep the send time. An action type with no case
+            // time. Start and Stop keep the send time. An action type with no case
             // changes neither the status nor the hint.
             switch (video.ActionType)
             {
-                case LiveActionType.CreateMetting:
+                case LiveActionType.Create:
                     StatusStr = "新的直播会议";
                     sendTime = video.MeetingStartTime;
                     formatStr = "预计在{0}开始";
                     break;
-                case LiveActionType.EditMetting:
+                case LiveActionType.Edit:
                     StatusStr = "会议信息变更";
                     sendTime = video.MeetingStartTime;
                     formatStr = "预计在{0}开始";
                     break;
                 // formatStr stays null here, so no time hint is written.
-                case LiveActionType.EndMetting:
+                case LiveActionType.Cancel:
                     StatusStr = "会议已取消";
                     IsShowStatusHint = false;
                     IsStatusEnd = true;
                     break;
-                case LiveActionType.StartVoice:
+                case LiveActionType.Start:
                     StatusStr = "会议已开始";
 
                     formatStr = "会议已在{0}开始";
                     break;
-                case LiveActionType.FinishMetting:
+                case LiveActionType.Stop:
                     StatusStr = "会议已结束";
                     formatStr = "会议已在{0}结束";
                     IsStatusEnd = true;

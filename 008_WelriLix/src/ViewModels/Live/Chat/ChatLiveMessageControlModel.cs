@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using WelriLix.Common.Global;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel.Message;
@@ -40,7 +39,7 @@ namespace WelriLix.ViewModels.Live.Chat
         /// action types in the first group. Notices, call responses, stop actions, unlisted types
         /// and commands without video data are dropped.
         /// </summary>
-        public void ShowMessage(IChatMessageModel model, Common.Receive.ClientMessageData data)
+        public void ShowMessage(IChatMessageModel model, WelriLix.Common.Receive.ClientMessageData data)
         {
             // MsgType is a string, so it is compared with the enum's numeric value written as
             // text.
@@ -53,11 +52,11 @@ namespace WelriLix.ViewModels.Live.Chat
                 // Values with no matching case fall into default and are not shown.
                 switch ((LiveActionType)data.Video.ActionType)
                 {
-                    case LiveActionType.CreateMetting://新建会议
-                    case LiveActionType.EditMetting://会议变更
-                    case LiveActionType.EndMetting://会议取消
-                    case LiveActionType.StartVoice://开始发言
-                    case LiveActionType.FinishMetting://结束会议
+                    case LiveActionType.Create://新建会议
+                    case LiveActionType.Edit://会议变更
+                    case LiveActionType.Cancel://会议取消
+                    case LiveActionType.Start://开始发言
+                    case LiveActionType.Stop://结束会议
                     case LiveActionType.AddDispatch://任务下发
                     case LiveActionType.EditDispatch://任务变更
                     case LiveActionType.CancelDispatch://任务取消

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WelriLix.Events;
 using WelriLix.PlainObject.Enum;
 using WelriLix.Services;
-using WelriLix.ThreeTools;
 using WelriLix.ViewModels.ChatHistory;
-using WelriLix.ViewModels.RightWin;
-using WelriLix.ViewModels.Server;
 
 namespace WelriLix.ViewModels.Live.Chat
 {

@@ -3,7 +3,6 @@ using WelriLix.ViewModels.Meeting.MeetingRoom;
 using WelriLix.proxys;
 using System.Linq;
 using WelriLix.PlainObject.Meeting;
-using BaseViewModel;
 namespace WelriLix.ViewModels.Meeting.MeetingSchedule
 {
     /// <summary>

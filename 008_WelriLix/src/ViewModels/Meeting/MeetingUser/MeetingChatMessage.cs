@@ -5,18 +5,13 @@ using System.Linq;
 using System.Windows;
 using WelriLix.Common;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.mvc.View;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.proxys;
 using WelriLix.ViewModels.Meeting;
-using WelriLix.PlainObject.Response.Meeting;
 using System.Threading.Tasks;
 using System.Threading;
-using WelriLix.Services.OpenWeb;
-using WelriLix.DataAccess.Dao.Meeting;
 using xmppExt = CenterMeetingLibrary.XmppExtensions;
-using WelriLix.PlainObject.MvcModel.Message.XmppMessage;
 
 namespace WelriLix.ViewModels.Meeting.MeetingUser
 {

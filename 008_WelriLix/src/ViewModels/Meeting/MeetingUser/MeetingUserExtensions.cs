@@ -1,4 +1,3 @@
-using CommonHelper.Json;
 using GalaSoft.MvvmLight.Threading;
 using Newtonsoft.Json;
 using System;

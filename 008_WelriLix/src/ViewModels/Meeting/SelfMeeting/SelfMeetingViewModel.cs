@@ -7,7 +7,6 @@ using WelriLix.PlainObject.Meeting;
 using WelriLix.Services;
 using WelriLix.ViewModels.Common;
 using WelriLix.ViewModels.Meeting.MeetingRoom;
-using WelriLix.Views.Meeting.SelfMeeting;
 
 namespace WelriLix.ViewModels.Meeting.SelfMeeting
 {

@@ -8,7 +8,6 @@ using WelriLix.proxys.vos;
 using WelriLix.ViewModels.Common;
 using WelriLix.ViewModels.Meeting.MeetingRoom;
 using WelriLix.ViewModels.UserSelectNew;
-using WelriLix.ViewModels.Wait_Department;
 
 namespace WelriLix.ViewModels.Meeting.ShowItemControlModel
 {

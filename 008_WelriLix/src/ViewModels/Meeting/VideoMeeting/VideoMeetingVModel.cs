@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight;
 using ManageLiteAV;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Threading.Tasks;
 using System;
 using System.Linq;
@@ -13,14 +13,9 @@ using System.Windows.Input;
 using WelriLix.PlainObject;
 using GalaSoft.MvvmLight.Command;
 using System.Timers;
-using WelriLix.PlainObject.Config;
-using WelriLix.PlainObject.Meeting.PlayFlow;
 using WelriLix.Common.Common;
 using WelriLix.Common.Common.Meeting;
 using WelriLix.Common;
-using WelriLix.ViewModels.Meeting.VideoMeetingManageMeeting;
-using WelriLix.ViewModels.Meeting.VideoMeetingManageUser;
-using WelriLix.CustomControl;
 
 
 namespace WelriLix.ViewModels.Meeting.VideoMeeting

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
-using WelriLix.Resources;
 using System.Windows.Input;
 using System.Windows.Controls;
 

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
-using WelriLix.Views.Group;
 using System.Windows.Media;
 using System.Timers;
 using System.Windows.Threading;

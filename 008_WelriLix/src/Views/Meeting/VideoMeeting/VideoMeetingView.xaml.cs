@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
-using WelriLix.ViewModels.Group;
 using CenterMeetingLibrary;
 using System.Windows.Threading;
 

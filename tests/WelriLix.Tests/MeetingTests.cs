@@ -1,0 +1,97 @@
+using System;
+using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MessageParam;
+using WelriLix.PlainObject.MvcModel.Message;
+using WelriLix.ViewModels.Live;
+using WelriLix.ViewModels.Live.Chat;
+using Xunit;
+
+namespace WelriLix.Tests
+{
+    public class MeetingTests
+    {
+        [Fact]
+        public void LiveCardOfACreatedLiveShowsItsPlannedStartAndOpensTheLiveWindow()
+        {
+            var card = new ChatLiveControlModel();
+            var video = new VideoVo
+            {
+                ActionType = LiveActionType.Create,
+                MettingId = "m-1",
+                Subject = "周会",
+                MeetingStartTime = "2026-12-14 09:30:00"
+            };
+            card.Init(video, "2026-12-13 08:00:00", "group-1");
+
+            Assert.Equal("新的直播会议", card.StatusStr);
+            Assert.Equal("周会", card.Subject);
+            Assert.Equal("预计在12月14日9点30分开始", card.Hint);
+            Assert.False(card.IsStatusEnd);
+
+            // The card's open command is heard where the main window opens the live window.
+            var recipient = new object();
+            LiveMessageParam opened = null;
+            var received = new ManualResetEventSlim();
+            Messenger.Default.Register<LiveMessageParam>(recipient, MessengerTokenEnum.OpenLiveMainView, p =>
+            {
+                opened = p;
+                received.Set();
+            });
+            try
+            {
+                card.OpenLiveCommand.Execute(null);
+                Assert.True(received.Wait(TimeSpan.FromSeconds(5)));
+                Assert.Equal("m-1", opened.MettingId);
+                Assert.Equal("group-1", opened.GroupId);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+        }
+
+        [Fact]
+        public void LiveCardOfACancelledLiveEndsWithoutATimeHint()
+        {
+            var card = new ChatLiveControlModel();
+            card.Init(new VideoVo { ActionType = LiveActionType.Cancel, Subject = "周会" }, "2026-12-13 08:00:00", "group-1");
+
+            Assert.Equal("会议已取消", card.StatusStr);
+            Assert.True(card.IsStatusEnd);
+            Assert.False(card.IsShowStatusHint);
+            Assert.True(string.IsNullOrEmpty(card.Hint));
+        }
+
+        [Fact]
+        public void SpeakTimeOutFiresOnceForTheLatestSpeakerAndNotAfterCancel()
+        {
+            var check = new SpeakTimeOutCheck();
+            int count = 0;
+            string timedOut = null;
+            var fired = new ManualResetEventSlim();
+            check.SpeakTimeOut += id =>
+            {
+                Interlocked.Increment(ref count);
+                timedOut = id;
+                fired.Set();
+            };
+
+            check.StartCheck("alice");
+            Thread.Sleep(200);
+            // A new check replaces the running one, which then ends without raising the event.
+            check.StartCheck("bob");
+            Assert.True(fired.Wait(TimeSpan.FromSeconds(20)));
+            Thread.Sleep(500);
+            Assert.Equal("bob", timedOut);
+            Assert.Equal(1, count);
+
+            fired.Reset();
+            check.StartCheck("carol");
+            check.CancelCheck();
+            Assert.False(fired.Wait(TimeSpan.FromSeconds(11)));
+            Assert.Equal(1, count);
+        }
+    }
+}
