@@ -2,10 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using WelriLix.Manager;
 using WelriLix.PlainObject;
-using WelriLix.Services.XmppChatService;
-using WelriLix.util;
 using WelriLix.proxys;
 
 namespace WelriLix

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
-using WelriLix.Ui.Controls.WPF.Controls.Label;
 using WelriLix.ctrol;
 
 namespace WelriLix

@@ -2,7 +2,6 @@ using WelriLix.PlainObject;
 using System.Windows;
 using System.Windows.Controls;
 using WelriLix.DataAccess;
-using WelriLix.Common.Language;
 using WelriLix.Common;
 
 namespace WelriLix

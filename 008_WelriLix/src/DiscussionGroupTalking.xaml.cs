@@ -6,11 +6,8 @@ using agsXMPP.protocol.client;
 using WelriLix.DataAccess;
 using WelriLix.PlainObject;
 using WelriLix.Services;
-using WelriLix.Views.History;
 using WelriLix.mvc.core;
-using WelriLix.mvc.Controller;
 using WelriLix.mvc.Model;
-using WelriLix.Common.Language;
 using WelriLix.Ui.Controls.WPF.Controls;
 using WelriLix.Common;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using WelriLix.Common.Language;
 using WelriLix.mvc.ViewModel;
 
 namespace WelriLix

@@ -1,21 +1,15 @@
 using System.Timers;
-using WelriLix.ExternalService;
-using WelriLix.Views.Meeting_Live;
-using WelriLix.WirteData;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using WelriLix.DataAccess;
-using WelriLix.Manage;
 using WelriLix.PlainObject;
-using WelriLix.mvc.core;
-using WelriLix.Proccessor;
 using WelriLix.mediators;
 using WelriLix.Ui.Controls.WPF.Controls;
-using WelriLix.Subject.PublicClass.Object.PrjTargetObject;
 using WelriLix.mvc.ViewModel.GroupFileShareViewModel;
 
+using WelriLix.mvc.core;
 namespace WelriLix
 {
     /// <summary>

@@ -1,12 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using WelriLix.Services;
-using WelriLix.Manage;
 using WelriLix.DataAccess;
 using WelriLix.PlainObject;
-using WelriLix.WirteData;
-using WelriLix.Mediators;
-using WelriLix.Event;
 using WelriLix.Models;
 
 namespace WelriLix

@@ -7,15 +7,12 @@ using System.Web;
 using System.Windows.Media.Imaging;
 using System.Drawing;
 using System.Drawing.Imaging;
-using WelriLix.Common.CoreTools.FileTools;
 using System.Collections.Generic;
 using WelriLix.Common.Http;
 using Newtonsoft.Json;
 using System.Timers;
 using WelriLix.PlainObject.File;
 using System.Text;
-using WelriLix.Services.File;
-using WelriLix.ThreeTools.Json;
 using WelriLix.Ui.Controls;
 using GalaSoft.MvvmLight.Messaging;
 

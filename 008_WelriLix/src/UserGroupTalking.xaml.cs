@@ -3,27 +3,14 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Ionic.Utils;
-using WelriLix.Attributes;
 using WelriLix.Common;
-using WelriLix.Common.Log;
-using WelriLix.Common.Log.LogModel;
-using WelriLix.Common.Utility;
 using WelriLix.core;
 using WelriLix.DataAccess;
-using WelriLix.DataAccess.GlobalCache;
-using WelriLix.DataAccess.SQLiteDb;
 using WelriLix.mediators;
 using WelriLix.PlainObject;
-using WelriLix.PlainObject.Enums;
-using WelriLix.Reachability;
 using WelriLix.Services;
 using WelriLix.Ui.Controls.WPF.Controls;
 using WelriLix.Ui.Controls.WPF.Controls.TextBox;
-using WelriLix.util.chatMessageSubProcess;
-using WelriLix.Views.Services;
-using WelriLix.XmppProcess;
-using WelriLix.XmppProcess.Mina.ChatMessageHandler;
 using DataRowView = System.Data.DataRowView;
 
 namespace WelriLix

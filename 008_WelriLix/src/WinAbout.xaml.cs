@@ -6,9 +6,7 @@ using System.Diagnostics;
 using System.Security.Cryptography;
 using WelriLix.DataAccess;
 using WelriLix.Services;
-using WelriLix.Common.Log;
 using WelriLix.Common;
-using WelriLix.Views.Services;
 
 
 namespace WelriLix

@@ -3,11 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using WelriLix.Common;
-using WelriLix.Common.Log;
 using WelriLix.PlainObject;
 using WelriLix.Services;
 using WelriLix.DataAccess;
-using WelriLix.Views.Services;
 
 namespace WelriLix
 {

@@ -14,7 +14,6 @@ using GalaSoft.MvvmLight.Messaging;
 using WelriLix.ViewModels.Common;
 using WelriLix.Common.Receive;
 using WelriLix.proxys;
-using WelriLix.PlainObject.BaseModel;
 namespace WelriLix
 {
     /// <summary>
@@ -210,7 +209,7 @@ namespace WelriLix
             {
                 switch (arg.Status)
                 {
-                    case DownloadStatus.Cancel:
+                    case DownloadStatus.CancelDownload:
                         // The cancel status is written to the store before the view changes.
                         FilePrecessDeglate(this, FileProcessAction.取消接收文件);
                         FileStatus = (int)FileStatusEnum.Cancel;

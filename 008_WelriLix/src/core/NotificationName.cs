@@ -41,6 +41,7 @@ namespace WelriLix.Common
         AppCenter,
         AppCentor,
         CREATE_GROUP,
+        ChangeSkin,
         ChatTalk,
         CloseWindowTip,
         DicussGroupTalkwin,

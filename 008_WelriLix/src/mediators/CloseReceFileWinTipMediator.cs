@@ -1,8 +1,6 @@
 using WelriLix.core;
-using WelriLix.facde;
 using WelriLix.proxys;
 using System.Windows;
-using WelriLix.two;
 
 namespace WelriLix.mediators
 {

@@ -42,16 +42,12 @@ using WelriLix.Views.ChatHistory;
 using WelriLix.ViewModels.Common;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
-using WelriLix.ViewModels.Notice;
 using UpdateDetection;
 using WelriLix.mvc.Common.Update;
 using agsXMPP;
 using WelriLix.Services;
-using WelriLix.ViewModels.Live;
-using agsXMPP.protocol.iq.roster;
 using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
-using Json_PersionInOrOutMetting__Result = WelriLix.PlainObject.Live.Json_PersionInOrOutMetting_Result;
 
 namespace WelriLix.mediators
 {
@@ -71,17 +67,17 @@ namespace WelriLix.mediators
 
         private void BtnAppCentorOnClick(object sender, RoutedEventArgs routedEventArgs)
         {
-            var window = _popWindowMangerProxy.GetWindow(POPWindowType.AppCenter.ToString());
+            var window = _popWindowMangerProxy.GetWindow(POPWindowType.WinAppCenter.ToString());
             if (window == null)
             {
                 // The app center window is created only when an address is configured. An empty
                 // lookup shows a hint and creates nothing.
-                if (string.IsNullOrEmpty(AppInitProxy.Instance.GetServer(AddressKeyEnum.appCenterAddress, "应用中心")))
+                if (string.IsNullOrEmpty(AppInitProxy.Instance.GetServer(AddressKeyEnum.V8CenterMenuUrl, "应用中心")))
                 {
                     this.ShowDialog("获取应用中心信息失败。", "提示");
                     return;
                 }
-                window = _popWindowMangerProxy.CreateInstance(POPWindowType.AppCenter, POPWindowType.AppCenter.ToString());
+                window = _popWindowMangerProxy.CreateInstance(POPWindowType.WinAppCenter, POPWindowType.WinAppCenter.ToString());
                 AppCenterMediator appCenterMediator = new AppCenterMediator(window as WinAppCenter);
                 this._facde.RegistMediator(appCenterMediator);
             }
@@ -128,8 +124,8 @@ namespace WelriLix.mediators
         void skinButton_Click(object sender, EventArgs e)
         {
 
-            Window win = _popWindowMangerProxy.CreateInstance(POPWindowType.WinChangeSkin, POPWindowType.WinChangeSkin.ToString());
-            var chatMediator = new ChangeSkinMediator(POPWindowType.WinChangeSkin.ToString(), win);
+            Window win = _popWindowMangerProxy.CreateInstance(POPWindowType.ChangeSkin, POPWindowType.ChangeSkin.ToString());
+            var chatMediator = new ChangeSkinMediator(POPWindowType.ChangeSkin.ToString(), win);
             _facde.RegistMediator(chatMediator);
             win.Show();
         }

@@ -21,7 +21,6 @@ using WelriLix.mvc.Common;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.Dialog;
 using WelriLix.mvc.mediators;
-using WelriLix.mvc.mediators.AppCenter;
 using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
@@ -38,7 +37,7 @@ using WelriLix.ViewModels;
 using WelriLix.Common.Receive;
 using WelriLix.core;
 using WelriLix.Views.MainDiscuss;
-using WelriLix.Views.ChatHistory;
+using WelriLix.ViewModels.MainDiscuss;
 using WelriLix.ViewModels.Common;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
@@ -48,10 +47,7 @@ using WelriLix.mvc.Common.Update;
 using agsXMPP;
 using WelriLix.Services;
 using WelriLix.ViewModels.Live;
-using agsXMPP.protocol.iq.roster;
-using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
-using Json_PersionInOrOutMetting__Result = WelriLix.PlainObject.Live.Json_PersionInOrOutMetting_Result;
 
 namespace WelriLix.mediators
 {

@@ -1,5 +1,4 @@
 using agsXMPP;
-using MainApplication.Resource;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -10,32 +9,13 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using WelriLix.Common;
-using WelriLix.Common.Enum;
 using WelriLix.Common.Receive;
 using WelriLix.Common.Request;
-using WelriLix.DataAccess.Chat;
-using WelriLix.DataAccess.Common;
-using WelriLix.DataAccess.Common.DataType;
-using WelriLix.DataAccess.HistoryLog;
-using WelriLix.DataAccess.Json;
 using WelriLix.DataAccess.XMPP;
-using WelriLix.Manager;
-using WelriLix.PlainObject.Enums;
-using WelriLix.Protocol;
-using WelriLix.Protocol.Utils;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
-using WelriLix.ThreeTools;
-using WelriLix.ThreeTools.Commands;
-using WelriLix.ThreeTools.FileTran.Receive;
-using WelriLix.UIControls;
-using WelriLix.ViewCtrls.Forms;
-using WelriLix.ViewCtrls.Popforms;
 using WelriLix.core;
-using WelriLix.mvc.Common.ProcotolComm;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.Common.Receive.WorkNotice;
-using WelriLix.ViewCtrls.SubForms;
 
 namespace WelriLix.mediators
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AgsXmpp.Xml.Dom;
+using agsXMPP.Xml.Dom;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
@@ -20,7 +20,6 @@ using WelriLix.facd;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.mediators.chat;
 using WelriLix.mvc.mediators.chat.Group;
-using WelriLix.mvc.mediators.chat.Project;
 using WelriLix.mvc.proxys.FileProxy;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
@@ -281,7 +280,7 @@ namespace WelriLix.mediators
                     lstFileId.Remove(e.FileId);
                     showmsg = "文件下载完成！";
                     break;
-                case FileDownloadStatus.Failed:
+                case FileDownloadStatus.DownloadFail:
                     lstFileId.Remove(e.FileId);
                     showmsg = "文件下载失败!";
                     break;

@@ -6,13 +6,11 @@ using System.Threading;
 using WelriLix.Common;
 using WelriLix.core;
 using WelriLix.DataAccess.XMPP;
-using WelriLix.mvc.views;
 using WelriLix.proxys;
 using System.Windows;
 using System.Windows.Controls;
 
 using Timer = System.Timers.Timer;
-using WelriLix.Theme;
 
 namespace WelriLix.mediators
 {
@@ -488,7 +486,7 @@ namespace WelriLix.mediators
 
             bool aotuCler;
             // A missing or unreadable value parses as false, so the box then shows unchecked.
-            bool.TryParse(appInit.GetAppParameter("isAutoClearTemp".Trim()), out aotuCler);
+            bool.TryParse(appInit.GetParameterValue("isAutoClearTemp".Trim()), out aotuCler);
             if (aotuCler)
             {
                 ui.cbAutoClearTemp.IsChecked = true;

@@ -6,6 +6,7 @@ using WelriLix.DataAccess.Sqlite;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.Sqlite;
+using WelriLix.mvc.Common.HotKey;
 
 namespace WelriLix.proxys
 {
@@ -187,6 +188,47 @@ namespace WelriLix.proxys
                     ? action
                     : CloseMainAction.Default;
             }
+        }
+
+        /// <summary>
+        /// 热键：阅读消息（默认 Ctrl+Alt+Z）
+        /// </summary>
+        public HotKeyValue HotKeyValueReadMessage
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYREADMESSAGE, HotKeyType.ReadMessage,
+                    new HotKeyValue(true, false, true, System.Windows.Input.Key.Z));
+            }
+        }
+
+        /// <summary>
+        /// 热键：打开消息盒子（默认无）
+        /// </summary>
+        public HotKeyValue HotkeyOpenMessageBox
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYOPENMESSAGEBOX, HotKeyType.OpenMessageBox,
+                    new HotKeyValue { IsNull = true });
+            }
+        }
+
+        /// <summary>
+        /// 热键：截屏（默认 Ctrl+Alt+A）
+        /// </summary>
+        public HotKeyValue HotKeyScreenShot
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYSCREENSHOT, HotKeyType.ScreenShot,
+                    new HotKeyValue(true, false, true, System.Windows.Input.Key.A));
+            }
+        }
+
+        private HotKeyValue GetHotKey(string parameterName, HotKeyType type, HotKeyValue defaultHotKey)
+        {
+            return new HotKeyValue(type, defaultHotKey) { KeyDb = GetParameterValue(parameterName) };
         }
 
         /// <summary>

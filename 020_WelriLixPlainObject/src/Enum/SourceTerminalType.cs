@@ -13,6 +13,14 @@ namespace WelriLix.PlainObject.Enum
         /// 移动教导
         /// </summary>
         Drareren = 1,
-        SMEsis = 2
+        SMEsis = 2,
+        /// <summary>
+        /// 网页
+        /// </summary>
+        web = 3,
+        /// <summary>
+        /// 桌面应用（应用中心中本机安装的工具）
+        /// </summary>
+        desktop = 4
     }
 }

@@ -15,7 +15,6 @@ using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.Services;
-using WelriLix.Ui.Controls.Dialog.FillInDialog;
 using WelriLix.ViewModels.Common;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.proxys;
@@ -169,7 +168,7 @@ namespace WelriLix.ViewModels.ChatHistory
                 {
                     MettingId = obj.Metting.MettingId,
                     GroupId = obj.Metting.GroupId
-                }, MessengerTokenEnum.SystemMessage_OpenLive));
+                }, MessengerTokenEnum.OpenLiveMainView));
             });
         }
 
@@ -238,8 +237,8 @@ namespace WelriLix.ViewModels.ChatHistory
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<VideoVo>(this, MessengerTokenEnum.Message_ModifyMetting, EditLiveInfoComplete);
-            Messenger.Default.Register<VideoVo>(this, MessengerTokenEnum.Message_LiveStatusChanged, LiveStatusChanged2);
+            Messenger.Default.Register<VideoVo>(this, MessengerTokenEnum.EditLiveInfoComplete, EditLiveInfoComplete);
+            Messenger.Default.Register<VideoVo>(this, MessengerTokenEnum.SendLiveStatusMessage, LiveStatusChanged2);
         }
 
         private void LiveStatusChanged2(VideoVo obj)

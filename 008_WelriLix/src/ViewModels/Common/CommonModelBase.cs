@@ -48,6 +48,28 @@ namespace WelriLix.ViewModels.Common
         }
 
         /// <summary>
+        /// 构造函数：isInitialize 为 false 时由子类在设好自己的字段后调用 BaseInitialize
+        /// </summary>
+        protected CommonModelBase(bool isInitialize)
+        {
+            _synContext = SynchronizationContext.Current;
+            if (isInitialize)
+            {
+                BaseInitialize();
+            }
+        }
+
+        /// <summary>
+        /// 注册事件、消息并初始化
+        /// </summary>
+        protected void BaseInitialize()
+        {
+            RegisterEvent();
+            RegisterMessenger();
+            Initialize();
+        }
+
+        /// <summary>
         /// 错误提示
         /// </summary>
         public string ErrorHint

@@ -636,9 +636,11 @@ namespace WelriLix.ViewModels.Login
         {
             // SimpleIoc does not allow registering the same type twice, so the old factory, which
             // holds the previous user's credentials, is removed first.
-            SimpleIoc.Default.Unregister<ServiceClient>();
+            SimpleIoc.Default.Unregister<AbstractService>();
             // Each resolve creates a new client with this user's server, number and password.
-            SimpleIoc.Default.Register<ServiceClient>(() =>
+            // Registered as AbstractService, the type V8Service, PDCAService and the other
+            // platform services resolve.
+            SimpleIoc.Default.Register<AbstractService>(() =>
             {
                 return new ServiceClient(thirdserver, userno, password);
             });

@@ -17,7 +17,6 @@ using WelriLix.proxys;
 using WelriLix.Services.FileService;
 using WelriLix.ViewModels.Common;
 using File = WelriLix.PlainObject.MvcModel.Message.Filevo;
-using WelriLix.Common.File;
 
 namespace WelriLix.ViewModels.Notice
 {
@@ -238,16 +237,16 @@ namespace WelriLix.ViewModels.Notice
 
         #region 事件
 
-        private void DownloadOnDownloadProgress(object sender, DownloadProgressEventArgs arg)
+        private void DownloadOnDownloadProgress(object sender, FileDownloadService.DownloadProgressEventArgs arg)
         {
             Progress = arg.DownloadPercent;
         }
 
-        private void DownloadOnDownloadCompleted(object sender, DownloadCompletedEventArgs arg)
+        private void DownloadOnDownloadCompleted(object sender, FileDownloadService.DownloadCompletedEventArgs arg)
         {
             switch (arg.Status)
             {
-                case WelriLix.Common.Http.DownloadStatus.DownloadCompleted:
+                case WelriLix.Common.Http.DownloadStatus.Success:
                     this.FilePath = arg.FileName;
                     DownloadStatus = FileDownloadStatus.DownloadCompleted;
                     // The record is saved only after success, and it lets later loads of this
@@ -256,12 +255,11 @@ namespace WelriLix.ViewModels.Notice
                     break;
                 // All failure statuses map to one failed state, and any other status leaves the
                 // current state as it is.
-                case WelriLix.Common.Http.DownloadStatus.FileIsNoExist:
-                case WelriLix.Common.Http.DownloadStatus.FileDownloadException:
-                case WelriLix.Common.Http.DownloadStatus.Failed:
-                case WelriLix.Common.Http.DownloadStatus.GetFileSizeFailed:
-                case WelriLix.Common.Http.DownloadStatus.ServerError:
-                    DownloadStatus = FileDownloadStatus.DownloadFaild;
+                case WelriLix.Common.Http.DownloadStatus.FileNotExists:
+                case WelriLix.Common.Http.DownloadStatus.IoException:
+                case WelriLix.Common.Http.DownloadStatus.Fail:
+                case WelriLix.Common.Http.DownloadStatus.CreateFail:
+                    DownloadStatus = FileDownloadStatus.DownloadFail;
                     break;
             }
         }
@@ -275,7 +273,7 @@ namespace WelriLix.ViewModels.Notice
             info.size = this.FileSize.ToString();
             info.sourceUrl = filePath;
             info.mtime = DateTime.Now.ToString(DateTimeUtil.DateFormat2);
-            info.status = ((int)FileStatusEnum.FileDownloadComplete).ToString();
+            info.status = ((int)FileStatusEnum.Received).ToString();
             FileProxy.GetInstance().Insert(info);
         }
         #endregion

@@ -9,7 +9,6 @@ using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.Common.Receive.msginfo;
 using WelriLix.facd;
-using WelriLix.mvc.model.ChatWindow;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;

@@ -12,7 +12,6 @@ using System;
 using System.IO;
 using System.Threading;
 using WelriLix.Common.Http;
-using WelriLix.Common.ViewSer;
 using System.Windows.Input;
 
 namespace WelriLix.ViewModels.Notice

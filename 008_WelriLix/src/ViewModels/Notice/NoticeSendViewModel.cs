@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using GalaSoft.MvvmLight.Command;
 using System.Linq;
 using WelriLix.PlainObject.MvcModel.Message;
-using WelriLix.Services.Utils;
 using WelriLix.proxys;
 using WelriLix.Common.Receive;
 using WelriLix.DataAccess.XMPP;
 using WelriLix.Common.Request;
 using Newtonsoft.Json;
-using WelriLix.Common.ViewSer;
 
 namespace WelriLix.ViewModels.Notice
 {

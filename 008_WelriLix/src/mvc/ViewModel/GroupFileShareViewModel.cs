@@ -24,8 +24,6 @@ using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.FileProxy;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
-using WelriLix.mvc.Utils.support;
-using WelriLix.mvc.view;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
@@ -362,7 +360,7 @@ namespace WelriLix.mvc.ViewModel
             this.isShowUpload = isUserGroup;
             this.targetId = targetId;
             this.isAdmin = isAdmin;
-            this.fileCompareType = ShareFileCompareType.TimeSort;
+            this.fileCompareType = ShareFileCompareType.UploadTimeDown;
             this.lstFileItems = new List<FileShareDownloadItemModel>();
             this.fileItems = new ObservableCollection<FileShareDownloadItemModel>();
             this.uploadFileItems = new ObservableCollection<FileShareUploadItemModel>();
@@ -382,7 +380,7 @@ namespace WelriLix.mvc.ViewModel
         public GroupFileShareViewModel(string pid)
         {
             this.targetId = pid;
-            this.fileCompareType = ShareFileCompareType.TimeSort;
+            this.fileCompareType = ShareFileCompareType.UploadTimeDown;
             this.lstFileItems = new List<FileShareDownloadItemModel>();
             this.fileItems = new ObservableCollection<FileShareDownloadItemModel>();
             this.uploadFileItems = new ObservableCollection<FileShareUploadItemModel>();
@@ -689,7 +687,7 @@ namespace WelriLix.mvc.ViewModel
 
         private void CancelFailStatus(FileShareDownloadItemModel info)
         {
-            this.fileDownloadProxy.UpdateStatus(info.FileId, FileDownloadStatus.Normal);
+            this.fileDownloadProxy.UpdateStatus(info.FileId, FileDownloadStatus.NotDownload);
         }
 
         private void ReTryDownload(FileShareDownloadItemModel info)
@@ -844,16 +842,16 @@ namespace WelriLix.mvc.ViewModel
             }
             // Rebuilding always resets to no search and newest first. Any earlier search text or
             // sort is dropped.
-            this.SearchInfo(string.Empty, ShareFileCompareType.TimeSort);
+            this.SearchInfo(string.Empty, ShareFileCompareType.UploadTimeDown);
         }
 
         public void SearchTextChanged(string text)
         {
             this.IsSelfChecked = false;
-            this.SearchInfo(text, ShareFileCompareType.TimeSort);
+            this.SearchInfo(text, ShareFileCompareType.UploadTimeDown);
         }
 
-        private void SearchInfo(string text, ShareFileCompareType compareType = ShareFileCompareType.TimeSort)
+        private void SearchInfo(string text, ShareFileCompareType compareType = ShareFileCompareType.UploadTimeDown)
         {
             // The match is case-sensitive and ordinal. Empty or null text keeps every file.
             List<FileShareDownloadItemModel> lstSearch = (from m in this.lstFileItems
@@ -924,7 +922,7 @@ namespace WelriLix.mvc.ViewModel
             }
             else
             {
-                compareType = ((this.fileCompareType == ShareFileCompareType.TimeSort) ? ShareFileCompareType.TimeSort_Reverse : ShareFileCompareType.TimeSort);
+                compareType = ((this.fileCompareType == ShareFileCompareType.UploadTimeDown) ? ShareFileCompareType.TimeSort_Reverse : ShareFileCompareType.UploadTimeDown);
             }
             // Re-sorts only what is shown now, so the current search and own-files filter are
             // kept.
@@ -958,11 +956,11 @@ namespace WelriLix.mvc.ViewModel
                     // Double-click opens the file only after a finished download. While it is
                     // waiting or downloading it shows a notice, and otherwise it asks the user to
                     // download first.
-                    if (status == FileDownloadStatus.WaitDownload || status == FileDownloadStatus.Downloading)
+                    if (status == FileDownloadStatus.StartDownload || status == FileDownloadStatus.Downloading)
                     {
                         this.BubbleShowMessage("文件下载中...");
                     }
-                    else if (status == FileDownloadStatus.DownloadSuccess)
+                    else if (status == FileDownloadStatus.DownloadCompleted)
                     {
                         this.OpenFile(info);
                     }
@@ -1132,7 +1130,7 @@ namespace WelriLix.mvc.ViewModel
                         info.FileTime = item.mtime;
                         // Every restored entry is shown as failed, so the user can retry or remove
                         // it.
-                        info.Status = FileUploadStatus.FailUpload;
+                        info.Status = FileUploadStatus.UploadFail;
                         this.uploadFileItems.Add(info);
                     }
                 }
@@ -1219,7 +1217,7 @@ namespace WelriLix.mvc.ViewModel
                         // is grouped by FileTime (see the constructor), so one batch shows as one
                         // group. RetryUpload reuses the same value.
                         info.FileTime = now;
-                        info.Status = FileUploadStatus.WaitUpload;
+                        info.Status = FileUploadStatus.StartUpload;
                         FileInfo f = new FileInfo(fileName);
                         long size = f.Length;
                         // 1073741824 is 1024 × 1024 × 1024 bytes. A file of exactly that size
@@ -1227,7 +1225,7 @@ namespace WelriLix.mvc.ViewModel
                         bool flag3 = size > 1073741824L;
                         if (flag3)
                         {
-                            info.Status = FileUploadStatus.MaxFileSizeError;
+                            info.Status = FileUploadStatus.SizeOutRange;
                             info.FailMessage = errorText;
                             canUpload = false;
                             hasError = true;
@@ -1290,12 +1288,12 @@ namespace WelriLix.mvc.ViewModel
                     FileUploadStatus fileUploadStatus = arg.FileUploadStatus;
                     // WaitUpload adds the id to the set of pending uploads. Fail, Success and
                     // Cancel remove it. IsUploading and Close both depend on this set.
-                    if (fileUploadStatus == FileUploadStatus.WaitUpload)
+                    if (fileUploadStatus == FileUploadStatus.StartUpload)
                     {
                         this.lstUploadFileId.Add(arg.FileId);
                         this.CheckIsHaveFileUploading();
                     }
-                    else if (fileUploadStatus == FileUploadStatus.FailUpload || fileUploadStatus == FileUploadStatus.UploadSuccess || fileUploadStatus == FileUploadStatus.CancelUpload)
+                    else if (fileUploadStatus == FileUploadStatus.UploadFail || fileUploadStatus == FileUploadStatus.UploadSuccess || fileUploadStatus == FileUploadStatus.CancelUpload)
                     {
                         this.lstUploadFileId.Remove(arg.FileId);
                         this.CheckIsHaveFileUploading();
@@ -1309,7 +1307,7 @@ namespace WelriLix.mvc.ViewModel
                         info.FilePath = find.FilePath;
                         info.FileSize = find.FileSize;
                         info.FileTime = find.FileTime;
-                        info.Status = FileDownloadStatus.Normal;
+                        info.Status = FileDownloadStatus.NotDownload;
                         info.UserNo = UserProxy.Instance.CurrentUserNo;
                         info.UploadName = UserProxy.Instance.CurrentUser.UserName;
                         DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -1331,7 +1329,7 @@ namespace WelriLix.mvc.ViewModel
                     string tips = string.Empty;
                     FileUploadStatus fileUploadStatus3 = arg.FileUploadStatus;
                     FileUploadStatus fileUploadStatus4 = fileUploadStatus3;
-                    if (fileUploadStatus4 != FileUploadStatus.FailUpload)
+                    if (fileUploadStatus4 != FileUploadStatus.UploadFail)
                     {
                         if (fileUploadStatus4 == FileUploadStatus.UploadSuccess)
                         {

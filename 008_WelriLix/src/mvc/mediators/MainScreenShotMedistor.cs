@@ -14,7 +14,7 @@ namespace WelriLix.mvc.mediators
     /// <summary>
     /// 主界面截图
     /// </summary>
-    public class MainScreenShotMedistor : MediatorBase
+    public partial class MainScreenShotMedistor : MediatorBase
     {
         private MainWindow1 window;
 
@@ -48,12 +48,10 @@ namespace WelriLix.mvc.mediators
         }
         #endregion
 
-        private void OpenShieldMessageSetWindow()
-        {
-            ShieldSetView view = new ShieldSetView();
-            view.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            view.ShowDialog();
-        }
+        /// <summary>
+        /// 屏蔽设置窗口（MainScreenShotMedistor.Shield.cs，随群组部分构建）
+        /// </summary>
+        partial void OpenShieldMessageSetWindow();
 
         public void ScreenShot()
         {
@@ -88,7 +86,7 @@ namespace WelriLix.mvc.mediators
                     //如果退出截屏 什么东西都不要传过去，因为事件没有了
                     else
                     {
-                        // Cancel sends null so listeners on ScreenshotJpgComplete are still
+                        // Cancel sends null so listeners on ScreenShotCompleted are still
                         // notified.
                         ScreenShotCompleted(null);
                     }
@@ -112,7 +110,7 @@ namespace WelriLix.mvc.mediators
         private void ScreenShotCompleted(Image img)
         {
             // A null image means the capture was cancelled or failed.
-            Messenger.Default.Send(img,MessengerTokenEnum.ScreenshotJpgComplete);
+            Messenger.Default.Send(img,MessengerTokenEnum.ScreenShotCompleted);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using WelriLix.mediators;
-using WelriLix.mvc.core;
-using WelriLix.mvc.proxys.login;
 using WelriLix.mvc.Common.Update;
 using WelriLix.proxys;
 

@@ -34,7 +34,7 @@ namespace WelriLix.mvc.mediators.AppCenter
         /// Dispose passes this same name to PopWindowMangerProxy, so the registration and the
         /// release use one key.
         /// </summary>
-        private static string mediatorName = POPWindowType.应用中心.ToString();
+        private static string mediatorName = POPWindowType.WinAppCenter.ToString();
         #endregion
         #region Class Variable
 

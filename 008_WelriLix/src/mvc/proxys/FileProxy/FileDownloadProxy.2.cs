@@ -51,12 +51,12 @@ namespace WelriLix.mvc.proxys.FileProxy
         /// <summary>
         /// 下载进度变化事件
         /// </summary>
-        public event DownloadProgressHandel DownloadProgress;
+        public event FileDownloadService.DownloadProgressHandel DownloadProgress;
 
         /// <summary>
         /// 下载完成事件
         /// </summary>
-        public event DownloadCompletedHandel DownloadCompleted;
+        public event FileDownloadService.DownloadCompletedHandel DownloadCompleted;
 
         /// <summary>
         /// 文件删除事件
@@ -127,7 +127,7 @@ namespace WelriLix.mvc.proxys.FileProxy
                         var model = lstFileInfoModel.FirstOrDefault(m => m.status == 101.ToString());
                         if (model != null)
                         {
-                            arg.FileDownloadStatus = WelriLix.PlainObject.Enum.FileDownloadStatus.Success;
+                            arg.FileDownloadStatus = WelriLix.PlainObject.Enum.FileDownloadStatus.DownloadCompleted;
                             arg.TargetId = model.key;
                             arg.FileName = model.sourceUrl;
                             arg.ShowName = model.name;
@@ -166,15 +166,15 @@ namespace WelriLix.mvc.proxys.FileProxy
             DownloadArg arg = GetFileDownloadStatus(id, fileId);
             arg.TargetId = targetId;
 
-            if (arg.FileDownloadStatus == FileDownloadStatus.NotDownload || arg.FileDownloadStatus == FileDownloadStatus.Failed)
+            if (arg.FileDownloadStatus == FileDownloadStatus.NotDownload || arg.FileDownloadStatus == FileDownloadStatus.DownloadFail)
             {
                 arg.ShowName = showName;
                 arg.FileName = fileName;
                 lock (downloadLock)
                 {
-                    // CheckIsOpreate only accepts arguments in DownloadWating, so the status must
+                    // CheckIsOpreate only accepts arguments in StartDownload, so the status must
                     // be set before StartOpreate enqueues the argument.
-                    arg.FileDownloadStatus = FileDownloadStatus.DownloadWating;
+                    arg.FileDownloadStatus = FileDownloadStatus.StartDownload;
                 }
                 arg.FileSize = fileSize;
                 StartOpreate(arg);
@@ -240,7 +240,7 @@ namespace WelriLix.mvc.proxys.FileProxy
             // Only a running download has a service to cancel, and its completion event then sets
             // the final status. A waiting one is just marked NotDownload, which makes the queue
             // drop it when it is dequeued.
-            if (arg.FileDownloadStatus == FileDownloadStatus.DownloadIng)
+            if (arg.FileDownloadStatus == FileDownloadStatus.Downloading)
             {
                 arg.HttpDownload.Cancel();
             }
@@ -268,7 +268,7 @@ namespace WelriLix.mvc.proxys.FileProxy
                 return false;
             }
 
-            if (arg.FileDownloadStatus == FileDownloadStatus.DownloadWating)
+            if (arg.FileDownloadStatus == FileDownloadStatus.StartDownload)
             {
                 return true;
             }
@@ -303,7 +303,7 @@ namespace WelriLix.mvc.proxys.FileProxy
 
             lock (downloadLock)
             {
-                arg.FileDownloadStatus = FileDownloadStatus.DownloadIng;
+                arg.FileDownloadStatus = FileDownloadStatus.Downloading;
             }
 
             if (FileDownloadStatusChanged != null)
@@ -321,7 +321,7 @@ namespace WelriLix.mvc.proxys.FileProxy
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DownloadOnDownloadProgress(object sender, DownloadProgressEventArgs e)
+        private void DownloadOnDownloadProgress(object sender, FileDownloadService.DownloadProgressEventArgs e)
         {
             if (DownloadProgress != null)
             {
@@ -334,31 +334,31 @@ namespace WelriLix.mvc.proxys.FileProxy
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DownloadOnDownloadCompleted(object sender, DownloadCompletedEventArgs e)
+        private void DownloadOnDownloadCompleted(object sender, FileDownloadService.DownloadCompletedEventArgs e)
         {
             // Frees the queue slot taken in StartThread, whatever the outcome.
             AddCount(-1);
             DownloadArg arg = GetFileDownloadStatus(e.Key, e.FileId);
 
-            FileDownloadStatus status = FileDownloadStatus.Success;
+            FileDownloadStatus status = FileDownloadStatus.DownloadCompleted;
 
-            // Cancel returns to NotDownload so the download can be started again. FileNotFond and
-            // every other outcome become Failed, which DownloadFile also allows to restart. Only
+            // Cancel returns to NotDownload so the download can be started again. FileNotExists and
+            // every other outcome become DownloadFail, which DownloadFile also allows to restart. Only
             // Success is written to the database.
             switch (e.Status)
             {
-                case DownloadStatus.Cancel:
+                case DownloadStatus.CancelDownload:
                     status = FileDownloadStatus.NotDownload;
                     break;
-                case DownloadStatus.FileNotFond:
-                    status = FileDownloadStatus.Failed;
+                case DownloadStatus.FileNotExists:
+                    status = FileDownloadStatus.DownloadFail;
                     break;
                 case DownloadStatus.Success:
-                    status = FileDownloadStatus.Success;
+                    status = FileDownloadStatus.DownloadCompleted;
                     SaveDb(arg.ShowName, arg.FileId, arg.FileName, e.FileSize, arg.TargetId);
                     break;
                 default:
-                    status = FileDownloadStatus.Failed;
+                    status = FileDownloadStatus.DownloadFail;
                     break;
             }
 

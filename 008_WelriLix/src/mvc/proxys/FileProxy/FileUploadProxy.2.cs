@@ -13,7 +13,7 @@ namespace WelriLix.mvc.proxys.FileProxy
 {
     /// <summary>
     /// Upload side of the queue. It keeps one UploadArg per content id and starts it while its
-    /// status is Wating. The outcome is recorded in the local file table and raised as events.
+    /// status is StartUpload. The outcome is recorded in the local file table and raised as events.
     /// </summary>
     public class FileUploadProxy : QueueProxy
     {
@@ -54,12 +54,12 @@ namespace WelriLix.mvc.proxys.FileProxy
         /// <summary>
         /// 上传进度变化事件
         /// </summary>
-        public event UploadProgressHandel UploadProgress;
+        public event FileUploadService.UploadProgressHandel UploadProgress;
 
         /// <summary>
         /// 上传完成事件
         /// </summary>
-        public event UploadCompletedHandel UploadCompleted;
+        public event FileUploadService.UploadCompletedHandel UploadCompleted;
 
         /// <summary>
         /// 文件上传状态变化
@@ -134,9 +134,9 @@ namespace WelriLix.mvc.proxys.FileProxy
         public UploadArg StartUploadFile(string fileName, string targetId, string uploadTime, string id, long fileSize)
         {
             UploadArg arg = CreateUploadArg(fileName, targetId, uploadTime, id, fileSize);
-            // The status must be Wating before the argument is enqueued, because CheckIsOpreate
+            // The status must be StartUpload before the argument is enqueued, because CheckIsOpreate
             // only accepts that status.
-            ChangedUploadStatus(arg, FileUploadStatus.Wating);
+            ChangedUploadStatus(arg, FileUploadStatus.StartUpload);
             StartOpreate(arg);
             return arg;
         }
@@ -228,7 +228,7 @@ namespace WelriLix.mvc.proxys.FileProxy
                 return false;
             }
 
-            if (arg.FileUploadStatus == FileUploadStatus.Wating)
+            if (arg.FileUploadStatus == FileUploadStatus.StartUpload)
             {
                 return true;
             }
@@ -301,17 +301,17 @@ namespace WelriLix.mvc.proxys.FileProxy
                 arg.HttpUpload = null;
             }
 
-            FileUploadStatus uploadStatus = FileUploadStatus.UploadFailed;
+            FileUploadStatus uploadStatus = FileUploadStatus.UploadFail;
             // On Success: stores the returned FileId, runs UploadSuccess, then records status 100
-            // with the size the service reported. NotFond and every other outcome record status 10
+            // with the size the service reported. FileNotExists and every other outcome record status 10
             // with the size given at start. Cancel writes no record.
             switch (e.Status)
             {
-                case UploadStatus.Cancel:
-                    uploadStatus = FileUploadStatus.Cancel;
+                case UploadStatus.CancelUpload:
+                    uploadStatus = FileUploadStatus.CancelUpload;
                     break;
                 case UploadStatus.Success:
-                    uploadStatus = FileUploadStatus.Success;
+                    uploadStatus = FileUploadStatus.UploadSuccess;
                     arg.FileId = e.FileId;
                     if (arg.UploadSuccess != null)
                     {
@@ -320,9 +320,9 @@ namespace WelriLix.mvc.proxys.FileProxy
                     string showName = Path.GetFileName(e.FileName);
                     this.SaveDb(showName, e.FileId, e.FileName, e.FileSize, 100, arg.TargetId, arg.UploadTime);
                     break;
-                case UploadStatus.NotFond:
+                case UploadStatus.FileNotExists:
                 default:
-                    uploadStatus = FileUploadStatus.UploadFailed;
+                    uploadStatus = FileUploadStatus.UploadFail;
                     string showName1 = Path.GetFileName(e.FileName);
                     this.SaveDb(showName1, e.FileId, e.FileName, arg.FileSize, 10, arg.TargetId, arg.UploadTime);
                     break;

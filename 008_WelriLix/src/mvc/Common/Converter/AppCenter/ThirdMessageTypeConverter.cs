@@ -11,18 +11,18 @@ namespace WelriLix.mvc.Common.Converter.AppCenter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Null becomes "255" before parsing; text that fails to parse keeps Unknow.
+            // Null becomes "255" before parsing; text that fails to parse keeps None.
             var s = "255";
             if (value != null)
                 s = value.ToString();
-            ThirdMessageType t = ThirdMessageType.Unknow;
+            ThirdMessageType t = ThirdMessageType.None;
             Enum.TryParse(s.ToString(), out t);
             // Only system and notice messages have their own text; every other type, including
             // failed parses, reads as an unknown message.
             switch (t)
             {
-                case ThirdMessageType.SystemMessage: return "系统消息";
-                case ThirdMessageType.NoticeMessage: return "通知公告";
+                case ThirdMessageType.System: return "系统消息";
+                case ThirdMessageType.Notice: return "通知公告";
                 default: return "未知消息";
             }
         }

@@ -19,26 +19,26 @@ namespace WelriLix.mvc.Common.Converter.GroupShare
                 return null;
             if (value == null)
                 return null;
-            ShareFileCompareType t = ShareFileCompareType.InfoDownType;
+            ShareFileCompareType t = ShareFileCompareType.UploadNameDown;
             // Text that fails to parse keeps InfoDownType, so unknown values show the type column
             // sorted down.
             Enum.TryParse(value.ToString(), out t);
             var p = parameter.ToString();
             switch (t)
             {
-                case ShareFileCompareType.InfoDownSize:
+                case ShareFileCompareType.FileSizeDown:
                     return p == "2" ? "down" : "none";
-                case ShareFileCompareType.InfoUpSize:
+                case ShareFileCompareType.FileSizeUp:
                     return p == "2" ? "up" : "none";
-                case ShareFileCompareType.InfoDownTime:
+                case ShareFileCompareType.UploadTimeDown:
                     return p == "3" ? "down" : "none";
-                case ShareFileCompareType.InfoUpTime:
+                case ShareFileCompareType.UploadTimeUp:
                     return p == "3" ? "up" : "none";
-                case ShareFileCompareType.InfoUpType:
+                case ShareFileCompareType.UploadNameUp:
                     return p == "1" ? "up" : "none";
                 // InfoDownType and any unlisted value share this branch; for example parameter 1
                 // gives down, parameter 2 gives none.
-                case ShareFileCompareType.InfoDownType:
+                case ShareFileCompareType.UploadNameDown:
                 default:
                     return p == "1" ? "down" : "none";
             }

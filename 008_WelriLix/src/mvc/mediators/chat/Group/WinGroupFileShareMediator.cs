@@ -411,7 +411,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                             ReadGroupFileInfo();
                             break;
 
-                        case UploadStatus.Cancel:
+                        case UploadStatus.CancelUpload:
                             progress.OprateText = "重新上传";
                             progress.ProgressResultStr = "取消上传";
                             break;
@@ -518,7 +518,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                             SaveDb(progress.FileName, model.FileId, fileName, model.FileSize, 101);
                             break;
 
-                        case DownloadStatus.Cancel:
+                        case DownloadStatus.CancelDownload:
                             model.IsNotDownloading = true;
                             progress.OprateText = "重新下载";
                             progress.ProgressResultStr = "取消下载";

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Windows;
+using WelriLix.ViewModels.Notice;
+
+namespace WelriLix.Views
+{
+    /// <summary>
+    /// NoticeSendView.xaml 的交互逻辑：发送广播
+    /// </summary>
+    public partial class NoticeSendView : Window
+    {
+        /// <summary>
+        /// 发送广播，members 为预选的接收人
+        /// </summary>
+        public NoticeSendView(List<string> members)
+        {
+            InitializeComponent();
+            CommonWindowBase.RegisterWindow(this, true);
+            var model = new NoticeSendViewModel();
+            DataContext = model;
+            model.SetNoticeUser(members);
+        }
+    }
+}
