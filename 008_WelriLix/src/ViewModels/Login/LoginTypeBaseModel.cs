@@ -644,6 +644,15 @@ namespace WelriLix.ViewModels.Login
             {
                 return new ServiceClient(thirdserver, userno, password);
             });
+            // The file services (group share, notices, avatars) are resolved without caching over
+            // a factory of this user's client.
+            SimpleIoc.Default.Unregister<WelriLix.Services.FileService.FileServiceFactory>();
+            SimpleIoc.Default.Register<WelriLix.Services.FileService.FileServiceFactory>();
+            if (!SimpleIoc.Default.IsRegistered<WelriLix.Services.FileService.FileUploadService>())
+            {
+                SimpleIoc.Default.Register<WelriLix.Services.FileService.FileUploadService>();
+                SimpleIoc.Default.Register<WelriLix.Services.FileService.FileDownloadService>();
+            }
             V8Service.Instance.Init();
         }
 
