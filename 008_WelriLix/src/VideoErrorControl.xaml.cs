@@ -22,35 +22,35 @@ namespace WelriLix
         private void SetVideoErrorTypel(object newValue)
         {
             
-            // LoadMeeting shows only the animated image and returns early, skipping the shared
+            // Load shows only the animated image and returns early, skipping the shared
             // tail below. Every other case falls through to that tail, which hides the image and
             // shows the text. A value with no case keeps the old text and retry button but still
             // shows the text.
             switch ((VideoErrorType)newValue)
             {
-                case VideoErrorType.LoadMeeting:
+                case VideoErrorType.Load:
                        
                     this.gifImage.Visibility = Visibility.Visible;
                     this.tb_ErrorContrnt.Visibility = Visibility.Collapsed;
                     this.but_Retry.Visibility = Visibility.Collapsed;
                     return;
-                case VideoErrorType.NoDefaultFacility:
+                case VideoErrorType.VideoNoPlug:
                     this.tb_ErrorContrnt.Text = "没有接入摄像头";
                     this.but_Retry.Visibility = Visibility.Collapsed;
                     break;
-                case VideoErrorType.FiledError:
+                case VideoErrorType.VideoLostAndError:
                     this.tb_ErrorContrnt.Text = "摄像头异常或已被拔出";
                     this.but_Retry.Visibility = Visibility.Visible;
                     break;
-                case VideoErrorType.CloseError:
+                case VideoErrorType.VideoStopped:
                     this.tb_ErrorContrnt.Text = "已关闭视频";
                     this.but_Retry.Visibility = Visibility.Collapsed;
                     break;
-                case VideoErrorType.PushError:
+                case VideoErrorType.RTMPServerError:
                     this.tb_ErrorContrnt.Text = "推送音视频失败";
                     this.but_Retry.Visibility = Visibility.Visible;
                     break;
-                case VideoErrorType.OutOfMemoryError:
+                case VideoErrorType.PCConditionError:
                     this.tb_ErrorContrnt.Text = "可用内存不足,请清理内存后重新发言";
                     this.but_Retry.Visibility = Visibility.Visible;
                     break;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
-using ManageLiteAV.liteav;
 
 namespace WelriLix
 {

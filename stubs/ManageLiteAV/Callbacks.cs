@@ -1,5 +1,6 @@
 // Stand-in for the ManageLiteAV video SDK: the callback interfaces the program implements.
 using System;
+using System.Collections.Generic;
 
 namespace ManageLiteAV
 {
@@ -56,6 +57,6 @@ namespace ManageLiteAV
 
     public interface ITXLivePlayerListener
     {
-        void onEventCallback(int eventId, IntPtr userdata);
+        void onEventCallback(int eventId, Dictionary<string, string> paramsDic, IntPtr pUserData);
     }
 }

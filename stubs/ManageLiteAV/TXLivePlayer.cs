@@ -1,6 +1,7 @@
 // Stand-in for the ManageLiteAV video SDK: the live player. It plays nothing; it tells its listener
 // that playback began when asked to play, and that it ended when stopped.
 using System;
+using System.Collections.Generic;
 
 namespace ManageLiteAV
 {
@@ -34,7 +35,7 @@ namespace ManageLiteAV
                 return -1;
             }
             PlayUrl = url;
-            _listener?.onEventCallback(PLAY_EVT_PLAY_BEGIN, _userData);
+            _listener?.onEventCallback(PLAY_EVT_PLAY_BEGIN, new Dictionary<string, string>(), _userData);
             return 0;
         }
 
@@ -45,7 +46,7 @@ namespace ManageLiteAV
                 return;
             }
             PlayUrl = null;
-            _listener?.onEventCallback(PLAY_EVT_PLAY_END, _userData);
+            _listener?.onEventCallback(PLAY_EVT_PLAY_END, new Dictionary<string, string>(), _userData);
         }
 
         public void setRenderFrame(IntPtr hwnd)

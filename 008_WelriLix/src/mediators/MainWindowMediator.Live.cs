@@ -134,9 +134,9 @@ namespace WelriLix.mediators
             if (result.Result != null)
             {
                 // Entry is refused only when both conditions hold. A reply with IsAllowEnter false
-                // but Client equal to LiveClientType.Windows still opens the window. Any other
+                // but Client equal to LiveClientType.PC still opens the window. Any other
                 // client with IsAllowEnter false shows result.Message and stops.
-                if (!result.Result.IsAllowEnter && result.Result.Client != LiveClientType.Windows)
+                if (!result.Result.IsAllowEnter && result.Result.Client != LiveClientType.PC)
                 {
                     ShowMessage(result.Message);
                     return;

@@ -39,19 +39,19 @@ namespace WelriLix.proxys
                 // IsLiveTemplateMessage treats this same set, plus FindResult, as non-template.
                 case LiveActionType.Create:
                 case LiveActionType.Cancel:                     //会议取消
-                case LiveActionType.NotifyWeb:                  //会议开始
+                case LiveActionType.Start:                  //会议开始
                 case LiveActionType.Stop:                       //会议结束
                 case LiveActionType.NeedFind:
                     isNoSend = true;
                     isSaveDb = true;
                     break;
                 // In-room state changes are flagged isNoSend but are not saved.
-                case LiveActionType.Enter:                      //进入房间
-                case LiveActionType.Exit:                       //退出房间
+                case LiveActionType.UserEnter:                      //进入房间
+                case LiveActionType.UserLeave:                       //退出房间
                 case LiveActionType.PresenterChange:                             //主持人变更
                 case LiveActionType.Pause:                      //暂停会议
                 case LiveActionType.SpeakStart:                             //开始发言
-                case LiveActionType.MeetingContinue:                              //继续会议
+                case LiveActionType.Continue:                              //继续会议
                 case LiveActionType.UpdateStreams:
                     isNoSend = true;
                     isSaveDb = false;
@@ -63,15 +63,15 @@ namespace WelriLix.proxys
                 case LiveActionType.RefuseInvitePresenter:                              //拒绝邀请成为主持人
                 case LiveActionType.HandAsk:                             //申请发言
                 case LiveActionType.InviteSpeak:
-                case LiveActionType.InviteSpeakAccept:                              //接受发言邀请
-                case LiveActionType.InviteSpeakRefuse:                              //拒绝发言邀请
+                case LiveActionType.AcceptInviteSpeak:                              //接受发言邀请
+                case LiveActionType.RefuseInviteSpeak:                              //拒绝发言邀请
                 case LiveActionType.ReadySpeakEnd:                              //准备结束发言
-                case LiveActionType.CancelInviteSpeak:
+                case LiveActionType.InviteSpeakCancel:
                 case LiveActionType.SpeakClose:                              //主持人关闭对方的发言
-                case LiveActionType.CancelInvitePresenter:                              //取消成为主持人邀请
+                case LiveActionType.InvitePresenterCancel:                              //取消成为主持人邀请
                 case LiveActionType.HandAskCancel:                              //取消申请发言
-                case LiveActionType.SpeakHandleFail:                              //发言时出现异常
-                case LiveActionType.Agree:                              //同意发言
+                case LiveActionType.SpeakFail:                              //发言时出现异常
+                case LiveActionType.AgreeSpeak:                              //同意发言
                     isNoSend = false;
                     isSaveDb = false;
                     break;
@@ -132,7 +132,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.MeetingContinue,
+                ActionType = LiveActionType.Continue,
                 MettingId = mettingId,
                 NowStreamId = streamId
             };
@@ -149,7 +149,7 @@ namespace WelriLix.proxys
         /// <param name="stopTime">结束时间</param>
         public static void SendStopLiveMessage(string mettingId, string presenterId, string groupId, string subject, string stopTime)
         {
-            // The stop time travels in MeetingStartTime. Status Finish is sent together with the
+            // The stop time travels in MeetingStartTime. Status End is sent together with the
             // Stop action.
             var video = new VideoVo
             {
@@ -158,7 +158,7 @@ namespace WelriLix.proxys
                 Presenter = presenterId,
                 Subject = subject,
                 MeetingStartTime = stopTime,
-                Status = MeetingStatus.Finish
+                Status = MeetingStatus.End
             };
             SendLiveMsg(groupId, video, "会议已结束");
         }
@@ -180,7 +180,7 @@ namespace WelriLix.proxys
             // first Speaker.
             var video = new VideoVo
             {
-                ActionType = LiveActionType.NotifyWeb,
+                ActionType = LiveActionType.Start,
                 MettingId = mettingId,
                 Presenter = presenterId,
                 MeetingStartTime = startTime,
@@ -188,7 +188,7 @@ namespace WelriLix.proxys
                 NowStreamId = streamId,
                 Streams = streams,
                 Speaker = presenterId,
-                Status = MeetingStatus.Start
+                Status = MeetingStatus.Running
             };
             SendLiveMsg(groupId, video, "会议已开始");
         }
@@ -202,7 +202,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.InviteSpeakAccept,
+                ActionType = LiveActionType.AcceptInviteSpeak,
                 MettingId = mettingId
             };
             // Replies from an audience member go to the presenter's id rather than the group:
@@ -219,7 +219,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.InviteSpeakRefuse,
+                ActionType = LiveActionType.RefuseInviteSpeak,
                 MettingId = mettingId
             };
             SendLiveMsg(presenterId, video, string.Format("{0}放弃发言", UserProxy.Instance.GetUserName()));
@@ -252,7 +252,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.CancelInviteSpeak,
+                ActionType = LiveActionType.InviteSpeakCancel,
                 MettingId = mettingId
             };
             SendLiveMsg(speaker, video, string.Format("主持人{0}取消邀请{1}发言",
@@ -305,7 +305,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.Agree,
+                ActionType = LiveActionType.AgreeSpeak,
                 MettingId = mettingId
             };
             SendLiveMsg(speakerId, video,string.Format("主持人同意{0}发言",UserProxy.Instance.GetUserName(speakerId)));
@@ -322,7 +322,7 @@ namespace WelriLix.proxys
             string userNo = UserProxy.Instance.CurrentUserNo;
             var video = new VideoVo
             {
-                ActionType = LiveActionType.SpeakHandleFail,
+                ActionType = LiveActionType.SpeakFail,
                 MettingId = mettingId,
                 Speaker = userNo
             };
@@ -402,14 +402,14 @@ namespace WelriLix.proxys
         /// <param name="enterTime">进入时间</param>
         public static void SendUserEnterMessage(string mettingId, string groupId, string enterTime)
         {
-            // Only the enter message sets Client, to LiveClientType.Main, and only it carries
+            // Only the enter message sets Client, to LiveClientType.PC, and only it carries
             // EnterTime.
             var video = new VideoVo
             {
-                ActionType = LiveActionType.Enter,
+                ActionType = LiveActionType.UserEnter,
                 MettingId = mettingId,
                 EnterTime = enterTime,
-                Client = LiveClientType.Main
+                Client = LiveClientType.PC
             };
             // CurrentUser must be non-null here and in every other method that reads
             // CurrentUser.UserName, or a NullReferenceException is thrown.
@@ -425,7 +425,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.Exit,
+                ActionType = LiveActionType.UserLeave,
                 MettingId = mettingId
             };
             SendLiveMsg(groupId, video, string.Format("{0}退出会议室", UserProxy.Instance.CurrentUser.UserName));
@@ -511,7 +511,7 @@ namespace WelriLix.proxys
         {
             var video = new VideoVo
             {
-                ActionType = LiveActionType.CancelInvitePresenter,
+                ActionType = LiveActionType.InvitePresenterCancel,
                 MettingId = mettingId
             };
             SendLiveMsg(userNo, video, string.Format("{0}取消邀请您成为新的会议主持人",
@@ -542,7 +542,7 @@ namespace WelriLix.proxys
             {
                 case LiveActionType.Create:
                 case LiveActionType.Cancel:
-                case LiveActionType.NotifyWeb:
+                case LiveActionType.Start:
                 case LiveActionType.Stop:
                 case LiveActionType.NeedFind:
                 case LiveActionType.FindResult:

@@ -138,5 +138,88 @@ namespace WelriLix.PlainObject.Enum
         /// 会议即将开始通知
         /// </summary>
         NoticeStart = 31,
+        /// <summary>
+        /// 查找会议（网页端）
+        /// </summary>
+        NeedFind = 32,
+        /// <summary>
+        /// 查找会议的结果
+        /// </summary>
+        FindResult = 33,
+        /// <summary>
+        /// 任务下发
+        /// </summary>
+        AddDispatch = 34,
+        /// <summary>
+        /// 任务变更
+        /// </summary>
+        EditDispatch = 35,
+        /// <summary>
+        /// 任务取消
+        /// </summary>
+        CancelDispatch = 36,
+        /// <summary>
+        /// 任务取消提醒
+        /// </summary>
+        RemoveDispatch = 37,
+        /// <summary>
+        /// 呼叫成员发言|摁铃
+        /// </summary>
+        BellVoice = 38,
+        /// <summary>
+        /// 呼叫成员发言，开启音视频
+        /// </summary>
+        BellAVideo = 39,
+        /// <summary>
+        /// 呼叫成员发言，开启屏幕共享
+        /// </summary>
+        BellSVideo = 40,
+        /// <summary>
+        /// 呼叫成员发言|摁铃---响应
+        /// </summary>
+        BellVoiceRsp = 41,
+        /// <summary>
+        /// 呼叫成员发言，开启音视频---响应
+        /// </summary>
+        BellAVideoRsp = 42,
+        /// <summary>
+        /// 呼叫成员发言，开启屏幕共享---响应
+        /// </summary>
+        BellSVideoRsp = 43,
+        /// <summary>
+        /// 停止屏幕共享
+        /// </summary>
+        StopSVideo = 44,
+        /// <summary>
+        /// 停止音视频
+        /// </summary>
+        StopAVideo = 45,
+        /// <summary>
+        /// 结束发言
+        /// </summary>
+        StopVoice = 46,
+        // 音视频通话的指令（聊天记录中的通话消息）
+        发起单人音频 = 101,
+        发起单人视频 = 102,
+        发起群音频 = 103,
+        发起群视频 = 104,
+        邀请加入 = 105,
+        请求加入 = 106,
+        拒绝加入 = 107,
+        发送音频指令 = 108,
+        发送视频指令 = 109,
+        发送网音频指令 = 110,
+        发送网音频同意请求指令 = 111,
+        发送网音频拒绝请求指令 = 112,
+        发送信息 = 113,
+        单人通话邀请 = 114,
+        单人通话取消 = 115,
+        单人通话拒绝 = 116,
+        群邀请 = 117,
+        群取消 = 118,
+        群拒绝 = 119,
+        大版本_发送视频邀请 = 120,
+        大版本_发送视频取消邀请 = 121,
+        大版本_发送视频指令 = 122,
     }
 }

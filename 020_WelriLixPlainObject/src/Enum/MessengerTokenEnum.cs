@@ -291,6 +291,18 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 显示消息控件
         /// </summary>
-        ShowMessageControl
+        ShowMessageControl,
+        /// <summary>
+        /// 设置直播会议聊天的目标群（直播窗口的聊天区）
+        /// </summary>
+        SetGroupTargetId,
+        /// <summary>
+        /// 把聊天消息显示到直播窗口的聊天区（后接窗口的消息键）
+        /// </summary>
+        ShowChatMessageToWindow,
+        /// <summary>
+        /// 直播会议消息（转给打开的直播窗口）
+        /// </summary>
+        LiveMessage
     }
 }

@@ -93,7 +93,7 @@ namespace WelriLix.ViewModels.Live
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<ParticipantSelectViewModel>(this, MessengerTokenEnum.ParticipantSelectViewCompletedToken, ParticipantSelectViewCompleted);
+            Messenger.Default.Register<ParticipantSelectViewModel>(this, MessengerTokenEnum.ParticipantSelectViewCompleted, ParticipantSelectViewCompleted);
         }
         /// <summary>
         /// 选择主持人搜索控件
@@ -196,7 +196,7 @@ namespace WelriLix.ViewModels.Live
                 Set(() => StartTimeType, ref _startTimeType, value);
                 // The date picker is shown only while the type is Specified; OpenDateSelect can
                 // also show it directly.
-                IsSelectStartTime = (value == LiveStartTimeType.Specified);
+                IsSelectStartTime = (value == LiveStartTimeType.Custom);
             }
         }
 
@@ -248,7 +248,7 @@ namespace WelriLix.ViewModels.Live
             _key = model.Key;
             // The key is stored before sending, so the completion reply can be matched to this
             // request.
-            Messenger.Default.Send(model, MessengerTokenEnum.SendParticipantSelectViewToken);
+            Messenger.Default.Send(model, MessengerTokenEnum.OpenParticipantSelectView);
         }
         /// <summary>
         /// 参会人选择完成
@@ -393,7 +393,7 @@ namespace WelriLix.ViewModels.Live
             Subject = _mettingInfo.Subject;
             // Edits always show the start type as Specified, so the stored start time is displayed
             // and sent back as a fixed time.
-            StartTimeType = LiveStartTimeType.Specified;
+            StartTimeType = LiveStartTimeType.Custom;
             // DateTime.Parse uses the current culture and throws if the stored text cannot be
             // parsed.
             StartTime = DateTime.Parse(_mettingInfo.MettingStartTime);
@@ -447,14 +447,14 @@ namespace WelriLix.ViewModels.Live
             var vo = new VideoVo()
             {
                 Subject = _subject,
-                ActionType = _isCreateLive ? LiveActionType.Create : LiveActionType.Modify,
+                ActionType = _isCreateLive ? LiveActionType.Create : LiveActionType.Edit,
                 MettingId = _mettingId,
                 Presenter = _presenter,
                 GroupId = _groupId,
                 MettingStartTimeType = _startTimeType,
                 MeetingStartTime = startTime,
                 MettingExpectedTime = _time,
-                Status = MeetingStatus.ToBegin
+                Status = MeetingStatus.NoStart
             };
 
             #region 设置请求参数
@@ -505,7 +505,7 @@ namespace WelriLix.ViewModels.Live
             {
                 if (!_isCreateLive)
                 {
-                    Messenger.Default.Send(vo, MessengerTokenEnum.EditLiveMessageToken);
+                    Messenger.Default.Send(vo, MessengerTokenEnum.EditLiveInfoComplete);
 
                 }
                 else if (_startTimeType == LiveStartTimeType.Now)
@@ -541,7 +541,7 @@ namespace WelriLix.ViewModels.Live
             SyncContextPost(() =>
             {
                 Messenger.Default.Send(new LiveMessageParam() { MettingId = _mettingId, GroupId = _groupId },
-                MessengerTokenEnum.OpenLiveWindowToken);
+                MessengerTokenEnum.OpenLiveMainView);
             });
         }
         /// <summary>
@@ -595,7 +595,7 @@ namespace WelriLix.ViewModels.Live
             string timeFormat = "yyyy-MM-dd HH:mm:00";
             switch (StartTimeType)
             {
-                case LiveStartTimeType.Specified:
+                case LiveStartTimeType.Custom:
                     var time = StartTime;
                     // A specified time already in the past is raised to now, so editing a meeting
                     // whose start has passed resends the current time.
@@ -604,13 +604,13 @@ namespace WelriLix.ViewModels.Live
                     return time.ToString(timeFormat);
                 case LiveStartTimeType.Now:
                     return now.ToString(timeFormat);
-                case LiveStartTimeType.After30Minute:
+                case LiveStartTimeType.Minute30:
                     return now.AddMinutes(30).ToString(timeFormat);
-                case LiveStartTimeType.After1Hour:
+                case LiveStartTimeType.Minute60:
                     return now.AddMinutes(60).ToString(timeFormat);
-                case LiveStartTimeType.After5Minute:
+                case LiveStartTimeType.Minute5:
                     return now.AddMinutes(5).ToString(timeFormat);
-                case LiveStartTimeType.After10Minute:
+                case LiveStartTimeType.Minute10:
                     return now.AddMinutes(10).ToString(timeFormat);
             }
             // An unlisted start type yields an empty string, which is then sent as the start time.

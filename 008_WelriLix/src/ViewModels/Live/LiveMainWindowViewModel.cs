@@ -575,7 +575,7 @@ namespace WelriLix.ViewModels.Live
         protected override void RegisterMessenger()
         {
             base.RegisterMessenger();
-            Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ReceiveLiveMessage);
+            Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.LiveMessage, ReceiveLiveMessage);
         }
 
         /// <summary>

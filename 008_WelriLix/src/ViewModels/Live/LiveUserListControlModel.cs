@@ -153,7 +153,7 @@ namespace WelriLix.ViewModels.Live
             base.RegisterMessenger();
             // Member changes for every group arrive on this token, so GroupMemberChanged filters
             // on the group set by Init.
-            Messenger.Default.Register<WelriLix.proxys.MemberChangedArgs>(this,PlainObject.Enum.MessengerTokenEnum.LiveGroupMemberChanged,GroupMemberChanged);
+            Messenger.Default.Register<WelriLix.proxys.MemberChangedArgs>(this,PlainObject.Enum.MessengerTokenEnum.GroupMemberChanged,GroupMemberChanged);
         }
         private void GroupMemberChanged(WelriLix.proxys.MemberChangedArgs arg)
         {
@@ -566,6 +566,11 @@ namespace WelriLix.ViewModels.Live
     /// </summary>
     public class LiveUserItemModel : CommonModelBase, IComparable
     {
+        /// <summary>
+        /// 所在的参会人列表
+        /// </summary>
+        public LiveUserListControlModel Parent { get; set; }
+
 
         public ICommand ShowInfoCommand { get; set; }
 
@@ -679,7 +684,7 @@ namespace WelriLix.ViewModels.Live
         {
             // Members on the home client get a dialog instead; no flag is set and no message is
             // sent.
-            if (this._clientType == PlainObject.Enum.LiveClientType.home)
+            if (this._clientType == PlainObject.Enum.LiveClientType.Web)
             {
                 this.ShowDialog("此用户没有使用Messenger客户端进入会议，无法响应您的请求");
                 return;
@@ -719,7 +724,7 @@ namespace WelriLix.ViewModels.Live
         {           
             // The icon and client type are refreshed on every call, including repeats. The entry
             // time is set only on the first entry.
-            Icon = WelriLix.mvc.proxys.UserIconProxy.Instance.GetUserFrame(UserNo, PlainObject.Enum.UserState.normal, PlainObject.Enum.ImageSize._Image, false);
+            Icon = WelriLix.mvc.proxys.UserIconProxy.Instance.GetUserFrame(UserNo, PlainObject.Enum.UserState.Online, PlainObject.Enum.ImageSize.Size40, false);
             this._clientType = clientType;
             if (_isEnterLive)
                 return false;
@@ -736,7 +741,7 @@ namespace WelriLix.ViewModels.Live
         public bool LeaveLive()
         {
             // The offline icon is set even when the member was not entered.
-            Icon = WelriLix.mvc.proxys.UserIconProxy.Instance.GetUserFrame(UserNo, PlainObject.Enum.UserState.offline, PlainObject.Enum.ImageSize._Image, false);
+            Icon = WelriLix.mvc.proxys.UserIconProxy.Instance.GetUserFrame(UserNo, PlainObject.Enum.UserState.Offline, PlainObject.Enum.ImageSize.Size40, false);
             if (_isEnterLive == false)
                 return false;
             // Leaving also drops a raised hand and the speaking state.

@@ -24,6 +24,11 @@ namespace WelriLix.ViewModels.Live.Chat
         public System.Windows.Input.ICommand ShowFontSetCommand { get; set; }
 
         /// <summary>
+        /// 接收转发消息的窗口的键（与 ShowChatMessageToWindow 拼成消息令牌）
+        /// </summary>
+        public string MessageKey { get; set; }
+
+        /// <summary>
         /// 设置主窗口的targetId
         /// </summary>
         /// <param name="groupId"></param>
@@ -43,7 +48,7 @@ namespace WelriLix.ViewModels.Live.Chat
         {
             // MsgType is a string, so it is compared with the enum's numeric value written as
             // text.
-            if (data.MsgType == ((int)MessageType.CmdMessage).ToString())
+            if (data.MsgType == ((int)ChatType.Live).ToString())
             {
                 if (data.Video == null)
                 {
