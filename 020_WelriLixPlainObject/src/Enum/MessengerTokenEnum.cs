@@ -303,6 +303,30 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 直播会议消息（转给打开的直播窗口）
         /// </summary>
-        LiveMessage
+        LiveMessage,
+        /// <summary>
+        /// 工作计划：刷新计划状态
+        /// </summary>
+        GetPlanState,
+        /// <summary>
+        /// 工作计划：切换日期页
+        /// </summary>
+        PDCATabSelectedChanger,
+        /// <summary>
+        /// 工作计划：取每日工作日志设置
+        /// </summary>
+        PDCAInitToken,
+        /// <summary>
+        /// 工作计划：新建任务
+        /// </summary>
+        PDCACreateTask,
+        /// <summary>
+        /// 工作计划：弹出保存的任务
+        /// </summary>
+        PopupMessageWindow,
+        /// <summary>
+        /// 工作计划：总结返回上一界面
+        /// </summary>
+        ReturnWindowParent
     }
 }

@@ -24,5 +24,10 @@ namespace WelriLix.Common.Login
         /// 用户类型（角色）
         /// </summary>
         public static int UserType { get; set; }
+
+        /// <summary>
+        /// 登录返回的 SmeUserId（工作计划接口用）
+        /// </summary>
+        public static string SmeUserNo { get; set; }
     }
 }

@@ -3,6 +3,7 @@ using System.Threading;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.mvc.Common.Dialog;
+using WelriLix.PlainObject.MvcModel.Bubble;
 
 namespace WelriLix.ViewModels.Common
 {
@@ -190,6 +191,19 @@ namespace WelriLix.ViewModels.Common
         public virtual void Close()
         {
             CloseAction?.Invoke();
+        }
+
+        /// <summary>
+        /// 主窗口的气泡提示：type 为提示样式（BubbleType），activeTime 为显示的毫秒数
+        /// </summary>
+        protected void ShowBubblingTip(string text, int type, int activeTime)
+        {
+            Messenger.Default.Send(new BubbleMsg { Text = text, Type = type, ActiveTime = activeTime }, "ShowBubble");
+        }
+
+        protected void ShowBubblingTip(string text, BubbleType type, int activeTime)
+        {
+            ShowBubblingTip(text, (int)type, activeTime);
         }
 
         /// <summary>

@@ -596,6 +596,7 @@ namespace WelriLix.ViewModels.Login
                 CommonDataHelper.UserNo = _loginUserNo;
                 CommonDataHelper.LoginUserName = _loginUserName;
                 CommonDataHelper.UserType = _userType;
+                CommonDataHelper.SmeUserNo = _smeUserId;
                 InitServiceClient(DataService.Instance.ServerUrl, UserProxy.Instance.ThirdUserNo, _loginPassword);
                 LoginUserHelper.CreateHeaderDirectory(UserProxy.Instance.CurrentUserNo,
                                                       out HeaderManage.DownloadDir, out HeaderManage.NomalDir,

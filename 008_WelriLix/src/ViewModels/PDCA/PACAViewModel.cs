@@ -15,17 +15,12 @@ using System.Windows;
 using WelriLix.PlainObject.MvcModel.PDCA.Models;
 using WelriLix.PlainObject.MvcModel.Bubble;
 using WelriLix.Common.Common.PDCA;
+using WelriLix.Common.Login;
 using System.Windows.Controls;
-using WelriLix.View.Common;
 using System.Windows.Input;
-using WelriLix.View.Common.Common;
-using WelriLix.View.PDCAPlan;
 using System.Windows.Media.Animation;
-using Microsoft.Practices.ServiceLocation;
 using WelriLix.Services;
 using GalaSoft.MvvmLight.Threading;
-using PDCAControl.Model;
-using WelriLix.Script;
 namespace WelriLix.ViewModels.PDCA
 {
     /// <summary>
@@ -112,7 +107,7 @@ namespace WelriLix.ViewModels.PDCA
         public ICommand TabItemSelectedChanger { get; private set; }
         public ICommand PDCARefreshCommand { get; private set; }
 
-        protected override void DataInitComplete(bool ok)
+        protected void DataInitComplete(bool ok)
         {
         }
 
@@ -542,9 +537,9 @@ namespace WelriLix.ViewModels.PDCA
         private void ShowPlanView(PlanItemModel obj, List<PDCAPlanItemEntity> lstdata, int planstate, bool isSucceed)
         {
             if (isSucceed)
-                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.Plan);
+                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.OnPlanView);
             else
-                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.OffLine);
+                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.ErrorView);
 
             obj.ItemVModel.OnPlanDataVModel.OnPlanData.ClearAllData();
             PDCAOnPlan onplandata = new PDCAOnPlan();     //当日计划数据
@@ -584,9 +579,9 @@ namespace WelriLix.ViewModels.PDCA
         private void ShowFillPlan(PlanItemModel obj, List<PDCAPlanItemEntity> lstdata, bool isSucceed)
         {
             if (isSucceed)
-                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.PlanData);
+                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.AddPlanView);
             else
-                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.OffLine);
+                obj.ItemVModel.OnPlanDataVModel.SetViewState(PDCAUIStatusEnum.ErrorView);
 
             PDCAPlanControlEntiy planData = new PDCAPlanControlEntiy();
             //数据补足

@@ -371,7 +371,7 @@ namespace WelriLix.ViewModels.PDCA
                     if (this.planData.ThisDate.Equals(DateTime.Now.ToString("yyyy-MM-dd")))
                     {
                         // 刷新任务状态内容
-                        Messenger.Default.Send("RefreshPDCAData", MessengerTokenEnum.RefreshPDCAData);
+                        Messenger.Default.Send("RefreshPDCAData", MessengerTokenEnum.RefreshTodayPDCAData);
                     }
                 }
                 // 重新获取下计划状态
@@ -547,7 +547,7 @@ namespace WelriLix.ViewModels.PDCA
             if (this.planData.ThisDate.Equals(DateTime.Now.ToString("yyyy-MM-dd")))
             {
                 // 刷新任务状态内容
-                Messenger.Default.Send("RefreshPDCAData", MessengerTokenEnum.RefreshPDCAData);
+                Messenger.Default.Send("RefreshPDCAData", MessengerTokenEnum.RefreshTodayPDCAData);
             }
             // 重新获取下计划状态
             Messenger.Default.Send((string)null, MessengerTokenEnum.GetPlanState);
@@ -833,7 +833,7 @@ namespace WelriLix.ViewModels.PDCA
         {
             switch (pdcaStatus)
             {
-                case PDCAUIStatusEnum.NotNetworkTipView:
+                case PDCAUIStatusEnum.ErrorView:
                     this.IsShowErrorTipView = true;
                     this.IsShowAddPlanView = false;
                     this.IsShowAddPDCAProject = false;

@@ -43,7 +43,7 @@ namespace WelriLix.ViewModels.PDCA
         {
             // Any message on the RefreshPDCAData token reloads today's list; the message text
             // itself is ignored.
-            Messenger.Default.Register<string>(this, MessengerTokenEnum.RefreshPDCAData, c =>
+            Messenger.Default.Register<string>(this, MessengerTokenEnum.RefreshTodayPDCAData, c =>
             {
                 LoadToday();
             });
@@ -83,8 +83,8 @@ namespace WelriLix.ViewModels.PDCA
                     _taskDataSource.Add(new PDCAPlanItemEntity()
                     {
                         Index = index++,
-                        IsImportant = task.IsImportant ?? false,
-                        IsUrgent = task.IsUrgent ?? false,
+                        IsImportant = task.IsImportant,
+                        IsUrgent = task.IsUrgent,
                         TaskName = task.TaskName,
                         CompleteState = task.CompleteState ?? 2,
                     });

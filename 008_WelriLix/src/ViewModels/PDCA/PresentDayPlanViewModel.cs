@@ -2,13 +2,11 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
-using WelriLix.Common.Common.Graphics;
 using WelriLix.Common.Common.PDCA;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel.Bubble;
 using WelriLix.PlainObject.MvcModel.PDCA;
 using WelriLix.PlainObject.MvcModel.PDCA.Models;
-using WelriLix.PlainObject.MvcModel.PDCA.Parameters;
 using WelriLix.Services.PDCA;
 using WelriLix.ViewModels.Common;
 using System;
@@ -210,9 +208,9 @@ namespace WelriLix.ViewModels.PDCA
                     // the same yyyy-MM-dd form that LoadToday uses.
                     if (thisDate.Equals(DateTime.Now.ToString("yyyy-MM-dd")))
                     {
-                        Messenger.Default.Send<string>("RefreshPDCAData", MessengerTokenEnum.RefreshPDCAData);
+                        Messenger.Default.Send<string>("RefreshPDCAData", MessengerTokenEnum.RefreshTodayPDCAData);
                     }
-                    Messenger.Default.Send<string>(null, MessengerTokenEnum.PDCA);
+                    Messenger.Default.Send<string>(null, MessengerTokenEnum.GetOnPDCADataCompleted);
                     return true;
                 }
             }

@@ -76,6 +76,15 @@ namespace WelriLix.PlainObject.MvcModel.PDCA.Models
             OnPropertyChanged("OnPlanData");
         }
 
+        /// <summary>
+        /// 通知属性已更改，属性由表达式给出（如 () => OnPlanData）
+        /// </summary>
+        public void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<System.Func<T>> propertyExpression)
+        {
+            var member = propertyExpression.Body as System.Linq.Expressions.MemberExpression;
+            OnPropertyChanged(member == null ? null : member.Member.Name);
+        }
+
         protected void OnPropertyChanged(string propertyName)
         {
             var handler = PropertyChanged;

@@ -122,6 +122,11 @@ namespace WelriLix.PlainObject.MvcModel.PDCA.Models
         public bool IsSelect { get { return isSelect; } set { isSelect = value; OnPropertyChanged("IsSelect"); } }
 
         /// <summary>
+        /// “添加任务”占位项的提交命令
+        /// </summary>
+        public System.Windows.Input.ICommand SubmitPlanCommand { get; set; }
+
+        /// <summary>
         /// 用服务端的任务明细填充本项，thisDate 是任务所在的日期（yyyy-MM-dd）
         /// </summary>
         public PDCAPlanItemEntity Convert(JSTXJObRecordDetailDTO dto, string thisDate)
