@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Concurrent;
+using System.IO;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel.Message;
+using WelriLix.Services.FFmpegOutput;
 using WelriLix.ViewModels.Live;
 using WelriLix.ViewModels.Live.Chat;
 using Xunit;
@@ -62,6 +65,55 @@ namespace WelriLix.Tests
             Assert.True(card.IsStatusEnd);
             Assert.False(card.IsShowStatusHint);
             Assert.True(string.IsNullOrEmpty(card.Hint));
+        }
+
+        [Fact]
+        public void LivePushStartsTheFFmpegOfTheSettingAndReportsItsErrorsAndExit()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+            {
+                return;
+            }
+            string dir = Path.Combine(Path.GetTempPath(), "w13push" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string oldPath = VideoDoretsshowWord.FFmpegPath;
+            try
+            {
+                // A stand-in for FFmpeg: it records its arguments, reports a device error and fails.
+                string argsFile = Path.Combine(dir, "args.txt");
+                string script = Path.Combine(dir, "ffmpeg.sh");
+                File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > '" + argsFile + "'\necho 'Could not find audio only device with name [mic]' >&2\nexit 1\n");
+                using (var chmod = System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\""))
+                {
+                    chmod.WaitForExit(10000);
+                }
+                VideoDoretsshowWord.FFmpegPath = script;
+
+                var messages = new BlockingCollection<object>();
+                new VideoDoretsshowWord().Push(new VideoConfig
+                {
+                    WindowName = "live-m-1",
+                    MicrophoneName = "mic",
+                    RTMPPath = "rtmp://127.0.0.1/live/m-1"
+                }, m => messages.Add(m));
+
+                Assert.True(messages.TryTake(out object pid, TimeSpan.FromSeconds(10)));
+                Assert.IsType<int>(pid);
+                Assert.True(messages.TryTake(out object error, TimeSpan.FromSeconds(10)));
+                Assert.Contains("audio", (string)error);
+                Assert.True(messages.TryTake(out object exit, TimeSpan.FromSeconds(10)));
+                Assert.Contains("exit: 1", (string)exit);
+
+                string args = File.ReadAllText(argsFile);
+                Assert.Contains("title=live-m-1", args);
+                Assert.Contains("audio=mic", args);
+                Assert.Contains("-f flv rtmp://127.0.0.1/live/m-1", args);
+            }
+            finally
+            {
+                VideoDoretsshowWord.FFmpegPath = oldPath;
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]

@@ -42,8 +42,17 @@ namespace WelriLix.Views
                     model.CloseAction = window.Close;
                 }
             };
+            window.Closing += (sender, e) =>
+            {
+                var model = window.DataContext as WelriLix.ViewModels.Common.CommonModelBase;
+                if (model != null && !model.Closing())
+                {
+                    e.Cancel = true;
+                }
+            };
             window.Closed += (sender, e) =>
             {
+                (window.DataContext as WelriLix.ViewModels.Common.CommonModelBase)?.CloseCompleted();
                 (window.DataContext as ICleanup)?.Cleanup();
             };
         }

@@ -194,6 +194,29 @@ namespace WelriLix.ViewModels.Common
         }
 
         /// <summary>
+        /// 所在窗口正在关闭时调用（窗口经 CommonWindowBase.RegisterWindow 注册），返回 false 则不关闭
+        /// </summary>
+        public virtual bool Closing()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// 所在窗口关闭后调用
+        /// </summary>
+        public virtual void CloseCompleted()
+        {
+        }
+
+        /// <summary>
+        /// 确认框，确定返回true
+        /// </summary>
+        protected bool ShowDialogResult(string text, string caption = "提示", string okButtonStr = null, string cancelButtonStr = null)
+        {
+            return DialogHelper.ShowDialogResult(null, text, caption, okButtonStr, cancelButtonStr);
+        }
+
+        /// <summary>
         /// 主窗口的气泡提示：type 为提示样式（BubbleType），activeTime 为显示的毫秒数
         /// </summary>
         protected void ShowBubblingTip(string text, int type, int activeTime)

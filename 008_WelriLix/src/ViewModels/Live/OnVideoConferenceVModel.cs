@@ -1,6 +1,3 @@
-using DirectX.Capture;
-using DirectX.Capture.extend.settings;
-using DirectX.Capture.extend.settings.devices;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -15,8 +12,6 @@ using WelriLix.Ui.Controls;
 using WelriLix.ViewModels.Common;
 using WelriLix.ViewModels.Facilityc;
 using WelriLix.Services.FFmpegOutput;
-using Drareren.Video;
-using Drareren.Video.Directshow;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -25,14 +20,12 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Drareren.Video.Filters;
-using Drareren.Video.Base.Common;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Linq;
 using Image = System.Drawing.Image;
 using Size = System.Drawing.Size;
 using Application = System.Windows.Application;
-using Drareren.Video.Base.Log;
 using System.Management;
 
 namespace WelriLix.ViewModels.Live
