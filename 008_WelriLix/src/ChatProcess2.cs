@@ -151,7 +151,7 @@ namespace WelriLix
             foreach (var item in datas)
             {
                 MessageParserType type = item.MessageParserType;
-                if (type == MessageParserType.text || type == MessageParserType.url)
+                if (type == MessageParserType.Text || type == MessageParserType.Url)
                 {
                     re.Add(item.Text);
                 }
@@ -560,7 +560,7 @@ namespace WelriLix
                         // Groups is indexed by name. A name that is absent from the combined
                         // pattern, or whose alternative did not match, has an empty Value, so the
                         // checks below pick out the one alternative that matched.
-                        Group g = m.Groups["aUrl"];
+                        System.Text.RegularExpressions.Group g = m.Groups["aUrl"];
                         if (!string.IsNullOrEmpty(g.Value))
                         {
                             string remark = m.Groups["aRemark"].Value;
@@ -671,19 +671,19 @@ namespace WelriLix
                 {
                     // Content is rebuilt in part order. Text, url and systemUser parts mark the
                     // message as having text, which decides whether a font style is attached.
-                    case MessageParserType.text:
-                    case MessageParserType.url:
+                    case MessageParserType.Text:
+                    case MessageParserType.Url:
                         txtSend.Append(item.Text);
                         hasText = true;
                         break;
                     case MessageParserType.NewLine:
                         txtSend.Append(EnterCode);
                         break;
-                    case MessageParserType.face:
+                    case MessageParserType.Face:
                         // Written as "[/code]" so that regexFace recognises it on decoding.
                         txtSend.AppendFormat("[/{0}]", item.FaceCode);
                         break;
-                    case MessageParserType.image:
+                    case MessageParserType.Image:
                         // Images and Files stay null unless at least one image or file part is
                         // present.
                         if (objdata.Images == null)
@@ -695,7 +695,7 @@ namespace WelriLix
                         txtSend.AppendFormat(@"<img key=""{0}"">", item.Imagevo.FileId);
                         objdata.Images.Add(item.Imagevo);
                         break;
-                    case MessageParserType.file:
+                    case MessageParserType.File:
                         if (objdata.Files == null)
                         {
                             objdata.Files = new List<Filevo>();
@@ -703,19 +703,19 @@ namespace WelriLix
                         txtSend.AppendFormat(@"<file key=""{0}"">", item.FileVo.FileId);
                         objdata.Files.Add(item.FileVo);
                         break;
-                    case MessageParserType.systemUser:
+                    case MessageParserType.FileReceipt:
                         txtSend.Append(item.Text);
                         hasText = true;
                         break;
-                    case MessageParserType.shake:
+                    case MessageParserType.Shake:
                         txtSend.Append("<shake>");
                         chatType = ChatType.shake;
                         break;
                     // An online-file part adds nothing to Content. It travels only in OnLineFile.
-                    case MessageParserType.onlineFile://在线文件传输
+                    case MessageParserType.OnLineFile://在线文件传输
                         objdata.OnLineFile = item.OnLineFile;
                         break;
-                    case MessageParserType.live://视频会议
+                    case MessageParserType.Video://视频会议
                         txtSend.Append(item.Text);
                         objdata.Video = item.Video;
                         break;
@@ -897,7 +897,7 @@ namespace WelriLix
             {
                 return null;
             }
-            bool isYou = action == ChatMesType.ChatOther;
+            bool isYou = action == ChatMesType.SendMeg;
             // When no name is given, it is looked up by sendNo, with "未知" used for unknown users.
             if (string.IsNullOrEmpty(sendName))
             {
@@ -924,39 +924,39 @@ namespace WelriLix
             {
                 switch (data.MessageParserType)
                 {
-                    case MessageParserType.face:
+                    case MessageParserType.Face:
                         document.AppendFace(p, data.FaceCode);
                         break;
-                    case MessageParserType.file:
+                    case MessageParserType.File:
                         document.AppendFile(p, data.FileVo, sendTime, isYou, sendNo, targetId, fileReceiveKey, isPcSend,isGroup);
                         break;
-                    case MessageParserType.systemUser:
+                    case MessageParserType.FileReceipt:
                         // A systemUser part displays without the sender header.
                         document.Blocks.Remove(headP);
                         document.AppendSystemMessage(p, data.Text, ResponseStatus.Success);
                         break;
-                    case MessageParserType.onlineFile:
+                    case MessageParserType.OnLineFile:
                         document.AppendOnLineFile(p, data.OnLineFile, sendTime, isYou, targetId, fileReceiveKey, isGroup);
                         break;
-                    case MessageParserType.image:
+                    case MessageParserType.Image:
                         document.AppendImage1(p, ImageSaveDir, data.Imagevo, SmallImageDir, sendTime, isYou, isSending, targetId, sendNo);
                         break;
                     case MessageParserType.NewLine:
                         document.AppendNewLine(p);
                         break;
-                    case MessageParserType.shake:
+                    case MessageParserType.Shake:
                         document.AppendShake(p, sendNo, targetId, isYou);
                         break;
-                    case MessageParserType.text:
+                    case MessageParserType.Text:
                         document.AppendText(p, data.Text, styleInfo);
                         break;
-                    case MessageParserType.url:
+                    case MessageParserType.Url:
                         document.AppendUrl(p, data.Text, data.Url);
                         break;
-                    case MessageParserType.voice:
+                    case MessageParserType.Voice:
                         document.AppendVoice(p, VoiceSaveDir, data.Voice, isYou);
                         break;
-                    case MessageParserType.live:
+                    case MessageParserType.Video:
                         // If the video part cannot be shown, the header is removed along with it.
                         if (!document.AppendVideo(p, data.Video, sendTime, targetId, data.Text))
                         {
@@ -1133,31 +1133,31 @@ namespace WelriLix
             {
                 switch (item.MessageParserType)
                 {
-                    case MessageParserType.voice:
+                    case MessageParserType.Voice:
                         sbText.Append("[语音]");
                         break;
-                    case MessageParserType.file:
-                    case MessageParserType.onlineFile:
+                    case MessageParserType.File:
+                    case MessageParserType.OnLineFile:
                         sbText.Append("[文件]");
                         break;
-                    case MessageParserType.face:
+                    case MessageParserType.Face:
                         sbText.Append("[表情]");
                         break;
-                    case MessageParserType.image:
+                    case MessageParserType.Image:
                         sbText.Append("[图片]");
                         break;
-                    case MessageParserType.shake:
+                    case MessageParserType.Shake:
                         sbText.Append("[窗口抖动]");
                         break;
-                    case MessageParserType.text:
-                    case MessageParserType.url:
-                    case MessageParserType.systemUser:
+                    case MessageParserType.Text:
+                    case MessageParserType.Url:
+                    case MessageParserType.FileReceipt:
                         sbText.Append(item.Text);
                         break;
                     case MessageParserType.NewLine:
                         sbText.Append("[回车]");
                         break;
-                    case MessageParserType.live:
+                    case MessageParserType.Video:
                         sbText.Append("[直播会议]");
                         break;
                     default:
@@ -1230,8 +1230,8 @@ namespace WelriLix
             // Nothing is opened when the group is unknown.
             if (groupInfoModel == null)
                 return;
-            // The first member with the pdirector role is used.
-            var pdirector = groupInfoModel.Members.FirstOrDefault(M => M.UserRole == GroupUserRole.pdirector);//获取详单用户
+            // The first member with the creator role, the project director, is used.
+            var pdirector = groupInfoModel.Members.FirstOrDefault(M => M.UserRole == GroupUserRole.Create);//获取详单用户
             var projectInfos = GroupFactory.GetUserNo(pdirector).Split('_');   //获取详单用户信息
             var projectInfos1 = GroupFactory.GetUserNo(pdirector).Split('_');   //获取详单用户信息
             if (projectInfos == null || projectInfos.Count() <= 0 || projectInfos1 == null || projectInfos1.Count() <= 0)
@@ -1300,7 +1300,7 @@ namespace WelriLix
                 MessageParserType type = item.MessageParserType;
                 switch (type)
                 {
-                    case MessageParserType.text:
+                    case MessageParserType.Text:
                         Run run1 = new Run();
                         run1.Text = item.Text;
                         p.Inlines.Add(run1);
@@ -1309,7 +1309,7 @@ namespace WelriLix
                         LineBreak br2 = new LineBreak();
                         p.Inlines.Add(br2);
                         break;
-                    case MessageParserType.url:
+                    case MessageParserType.Url:
                         Run run3 = new Run();
                         Hyperlink link3 = new Hyperlink(run3);
                         run3.Text = item.Text;
@@ -1322,7 +1322,7 @@ namespace WelriLix
                         };
                         p.Inlines.Add(link3);
                         break;
-                    case MessageParserType.amark:
+                    case MessageParserType.Amark:
                         Run run4 = new Run();
                         Hyperlink link4 = new Hyperlink(run4);
                         run4.Text = item.Text;
@@ -1357,7 +1357,7 @@ namespace WelriLix
                 MessageParserType type = item.MessageParserType;
                 switch (type)
                 {
-                    case MessageParserType.text:
+                    case MessageParserType.Text:
                         Run run1 = new Run();
                         run1.Text = item.Text;
                         p.Inlines.Add(run1);
@@ -1366,7 +1366,7 @@ namespace WelriLix
                         LineBreak br2 = new LineBreak();
                         p.Inlines.Add(br2);
                         break;
-                    case MessageParserType.url:
+                    case MessageParserType.Url:
                         Run run3 = new Run();
                         Hyperlink link3 = new Hyperlink(run3);
                         run3.Text = item.Text;
@@ -1377,7 +1377,7 @@ namespace WelriLix
                         };
                         p.Inlines.Add(link3);
                         break;
-                    case MessageParserType.amark:
+                    case MessageParserType.Amark:
                         Run run4 = new Run();
                         Hyperlink link4 = new Hyperlink(run4);
                         run4.Text = item.Text;
@@ -1437,7 +1437,7 @@ namespace WelriLix
                 switch (liveStatusType)
                 {
                     case MeetingStatus.Cancel:
-                    case MeetingStatus.Ended:
+                    case MeetingStatus.End:
                         return false;
                 }
             }
@@ -1464,7 +1464,7 @@ namespace WelriLix
                 {
                     case MeetingStatus.Cancel:
                         return "会议已取消";
-                    case MeetingStatus.Ended:
+                    case MeetingStatus.End:
                         return "会议已结束";
                     default:
                         break;

@@ -8,13 +8,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Controls.Primitives;
-using WelriLix.ViewModel;
-using WelriLix.Ui.Notification;
 using WelriLix.Common;
 using WelriLix.PlainObject;
-using WelriLix.Ui.Helpers;
 using WelriLix.Common.Receive;
-using WelriLix.Common.Req;
 
 namespace WelriLix
 {

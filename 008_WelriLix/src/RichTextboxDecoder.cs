@@ -46,7 +46,7 @@ namespace WelriLix
     /// 返回聊天对象内容富文本
     /// <para>文件信息：v1.0Class2014/9/16 10:25:45</para>
     /// </summary>
-    public class RichTextboxDecoder:Section
+    public partial class RichTextboxDecoder:Section
     {
         #region Ctor
         /// <summary>
@@ -68,7 +68,7 @@ namespace WelriLix
             _width = width - Margin.Left - Margin.Right - Padding.Left - Padding.Right;  
 
             //注册撤回消息
-            Messenger.Default.Register<Revoke>(this, MessengerTokenEnum.消息撤回,AppendRevokeMessage);
+            Messenger.Default.Register<Revoke>(this, MessengerTokenEnum.RevokeMessage,AppendRevokeMessage);
         }
         #endregion
         /// <summary>
@@ -139,11 +139,6 @@ namespace WelriLix
         public string SendName { get; set; }
 
         /// <summary>
-        /// 文件消息 对象
-        /// </summary>
-        public FileRecordItem FileRecordItem { get; set; }
-
-        /// <summary>
         /// 当前消息的设置
         /// </summary>
         public void InitStyle()
@@ -212,10 +207,10 @@ namespace WelriLix
         {            
             if (Imagevos == null || Imagevos.Count < 1)
                 return false;
-            var userType = isGroup ? FileUserType.Group : FileUserType.Single;
+            var userType = isGroup ? FileUserType.Group : FileUserType.P2P;
             var setting = LocalSettingProxy.GetInstance();
             var serverProxy = XMPPServerProxy.Instance;
-            var task = PostImage.UploadFile(Imagevos, targetId, userType, FileType.Image, serverProxy.GetLoginUser().UserName,
+            var task = PostImage.UploadFile(Imagevos, targetId, userType, WelriLix.PlainObject.Enum.FileType.Image, serverProxy.GetLoginUser().UserName,
                                 serverProxy.GetLoginUser().PassWord, setting.FileTranslateAddress, int.Parse(setting.FileTranslatePort));
             task.Start();
             return task.Result;
@@ -318,6 +313,20 @@ namespace WelriLix
         }
 
         /// <summary>
+        /// 在消息头后显示“查看上下文”，点击时执行显示上下文的操作（搜索结果中使用）
+        /// </summary>
+        public void ShowSyncContextText(Action showContext)
+        {
+            if (span == null)
+                return;
+            var run = new Run("查看上下文");
+            var hyperlink = new Hyperlink(run);
+            hyperlink.Click += (sender, e) => showContext();
+            span.Inlines.Add(new Run(" "));
+            span.Inlines.Add(hyperlink);
+        }
+
+        /// <summary>
         /// 显示发送超时
         /// </summary>
         public void SetSendTimeOut()
@@ -411,7 +420,7 @@ namespace WelriLix
                 return null;
             var imgExtend=new ImageExtendControl()
             {
-                ImageExtendType = ImageExtendType.face,
+                ImageExtendType = ImageExtendType.Face,
                 FaceCode = code,
                 Stretch = Stretch.None,
                 GifSource = image.FacePath
@@ -981,7 +990,7 @@ namespace WelriLix
         {
             var mEvent = new AutoResetEvent(false);
             var httpHelper = new HttpDownloadHelper();
-            var status = DownloadStatus.Failure;
+            var status = DownloadStatus.Fail;
             httpHelper.DownloadCompleted += (sender, args) =>
             {
                 status = args.Status;
@@ -1357,53 +1366,17 @@ namespace WelriLix
         /// <param name="fileReceiveKey"></param>
         /// <param name="isPcSend"></param>
         /// <param name="isGroup"></param>
-        public FileRecordItem AppendFile(Paragraph para, Filevo filevo, string sendTime, bool isSendMsg, string fromNo,
+        public void AppendFile(Paragraph para, Filevo filevo, string sendTime, bool isSendMsg, string fromNo,
             string toUserNO, string fileReceiveKey,bool isPcSend,bool isGroup)
         {
-            if (filevo == null) return null;
-            FileRecordItem fileRecordItem = new FileRecordItem();
-            fileRecordItem.Filevo = filevo;
-            fileRecordItem.FromNo = fromNo;
-            fileRecordItem.ToUserNo = toUserNO;
-            fileRecordItem.FileReceiveKey = fileReceiveKey;
-            List<fileInfoModel> filelist = FileProxy.GetInstance().GetFileInfo(filevo.FileId);
-            fileInfoModel model = null;
-            if (filelist != null)
-            {
-                model = filelist.FirstOrDefault();
-            }
-            if (model == null)
-            {
-                model = new fileInfoModel();
-                model.fileId = filevo.FileId;
-                model.fileType = filevo.FileType;
-                model.mtime = sendTime;
-                model.name = filevo.Name;
-                model.size = filevo.Size;
-                model.status = ((int)CommunicationStatus.Default).ToString();
-                FileProxy.GetInstance().Insert(model);
-            }
-            else
-            {
-                if ((isSendMsg && isPcSend))
-                {
-                    model.status = filevo.Status;
-                }
-                
-            }
-
-            if (string.IsNullOrEmpty(model.sourceUrl))
-            {
-                model.sourceUrl = ChatProcess2.FileSaveDir + filevo.Name;
-            }
-
-            fileRecordItem.SetFileInfo(model, !isPcSend && isSendMsg,isGroup);
-            fileRecordItem.HorizontalAlignment = HorizontalAlignment.Left;
-            fileRecordItem.Width = _width - para.Margin.Left - para.Margin.Right - para.Padding.Left - para.Padding.Right-30;
-            para.Inlines.Add(fileRecordItem);
-            FileRecordItem = fileRecordItem;
-            return fileRecordItem;
+            AppendFileRecord(para, filevo, sendTime, isSendMsg, fromNo, toUserNO, fileReceiveKey, isPcSend, isGroup);
         }
+
+        /// <summary>
+        /// 文件记录的显示在文件部分（RichTextboxDecoder.Files.cs）
+        /// </summary>
+        partial void AppendFileRecord(Paragraph para, Filevo filevo, string sendTime, bool isSendMsg, string fromNo,
+            string toUserNO, string fileReceiveKey, bool isPcSend, bool isGroup);
 
 
         /// <summary>
@@ -1417,19 +1390,13 @@ namespace WelriLix
         /// <param name="fileReceiveKey"></param>
         public void AppendOnLineFile(Paragraph para, OnLineFileVo filevo, string sendTime, bool isSendMsg, string targetId, string fileReceiveKey,bool isGroup)
         {
-            if (filevo == null) return;
-            if (filevo.SendInfo == null) return;
-            var fileControl=new FileRecordControl();
-            var fileControlModel=new FileRecordControlModel(filevo, isSendMsg, targetId, fileReceiveKey, isGroup);
-            fileControl.Unloaded+= (sender, args) =>
-            {
-                fileControlModel.Cleanup();
-            };
-            fileControl.DataContext = fileControlModel;
-            fileControl.HorizontalAlignment = HorizontalAlignment.Left;
-            fileControl.Width = _width - para.Margin.Left - para.Margin.Right - para.Padding.Left - para.Padding.Right - 30;
-            para.Inlines.Add(fileControl);
+            AppendOnLineFileRecord(para, filevo, sendTime, isSendMsg, targetId, fileReceiveKey, isGroup);
         }
+
+        /// <summary>
+        /// 在线文件的显示在文件部分（RichTextboxDecoder.Files.cs）
+        /// </summary>
+        partial void AppendOnLineFileRecord(Paragraph para, OnLineFileVo filevo, string sendTime, bool isSendMsg, string targetId, string fileReceiveKey, bool isGroup);
 
         /// <summary>
         /// 在线视频转发

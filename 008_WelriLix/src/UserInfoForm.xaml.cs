@@ -5,9 +5,7 @@ using System.Security.Permissions;
 using WelriLix.Common;
 using WelriLix.DataAccess;
 using WelriLix.Services;
-using WelriLix.Common.Log;
 using WelriLix;
-using WelriLix.Views.Services;
 
 namespace WelriLix
 {

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using WelriLix.Common;
 using WelriLix.PlainObject;
 using WelriLix.DataAccess;
-using WelriLix.Common.Log;
 using WelriLix.Services;
-using WelriLix.Views.Services;
 
 
 namespace WelriLix

@@ -94,15 +94,6 @@ namespace WelriLix
         }
 
 
-        #region 事件
-
-        /// <summary>
-        /// 群文件菜单项委托事件处理
-        /// </summary>
-        public event GroupFileMenuMessageHandel GroupFileMenuMessage;
-
-        #endregion
-
         #region 继承父接口
 
         MenuItem IChatWindowCommonElement.SpEnterSendMenuItem
@@ -346,6 +337,17 @@ namespace WelriLix
             get
             {
                 return btReturn;
+            }
+        }
+
+        /// <summary>
+        /// 搜索结果的上下文
+        /// </summary>
+        public Views.ChatHistory.MessageContextControl MsgContextControl
+        {
+            get
+            {
+                return MessageContextControl;
             }
         }
 

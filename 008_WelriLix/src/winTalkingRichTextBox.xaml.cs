@@ -3,7 +3,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
-using WelriLix.two;
 namespace WelriLix
 {
     public class winTalkingRichTextBox:IDisposable 

@@ -11,7 +11,7 @@ namespace WelriLix.Common.Common
     /// <summary>
     /// 图片格式转换
     /// </summary>
-    public static class ImageConvert
+    public static partial class ImageConvert
     {
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
         private static extern bool DeleteObject(IntPtr hObject);

@@ -65,6 +65,7 @@ namespace WelriLix.Common
         WinGroupFileShare,
         WinGroupFileShareView,
         WinSystemSettings,
+        Win_Talking,
         popPictureViewerWindow
     }
 }

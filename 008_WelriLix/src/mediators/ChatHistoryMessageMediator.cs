@@ -1,19 +1,16 @@
 using WelriLix.Common;
 using WelriLix.core;
 using WelriLix.mvc.Common.ClassInfo;
-using prv = WelriLix.Common.PreviewChatRecord;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Bussiness;
 using WelriLix.mvc.Common.ProcessProcotol;
 using agsXMPP.protocol.client;
 using WelriLix.PlainObject;
 using System.Windows.Threading;
 using WelriLix.Ui.Controls.WPF.Controls;
 using WelriLix.PlainObject.Sqlite;
-using WelriLix.Theme.Views;
 using WelriLix.Ui.Controls;
 
 namespace WelriLix.mediators
@@ -37,6 +34,7 @@ namespace WelriLix.mediators
         List<SearchData> lstSearchDataTemp = new List<SearchData>();
         int _pageCount = 20;
         int _curSearchPageIndex = -1;
+        int _curPageIndex;
 
         public ChatHistoryMessageMediator(ChatMediatorBase chatBase, IChatWindowCommonElement win, ref String targetid, ref bool isGroup)
         {
@@ -53,7 +51,7 @@ namespace WelriLix.mediators
             //搜索聊天记录
             chatWindow.NavigatorHistoryMeg.SearchMessage += new Ui.Controls.WPF.Controls.Navigator.SearchMessageEventHandler(NavigatorHistoryMeg_SearchMessage);
 
-            chatWindow.NavigatorHistoryMeg.btnMessageManage.Click += new RoutedEventHandler(BtnMessageInfo_Click);
+            chatWindow.BtnMessageInfo.Click += new RoutedEventHandler(BtnMessageInfo_Click);
             chatWindow.BtReturn.Click += new RoutedEventHandler(BtReturn_Click);
 
             // The message type picks the one-to-one or group history in the local store and stays
@@ -121,7 +119,7 @@ namespace WelriLix.mediators
             isSearch = false;
             SetSearchVisible(false);
 
-            GetPageData(PageType.LastPage);
+            GetPageData(PageType.Last);
         }
 
         public void GetPageData(PageType _pageType)
@@ -158,7 +156,7 @@ namespace WelriLix.mediators
                         isShowFirst = true;
                         break;
 
-                    case PageType.LastPage:
+                    case PageType.Last:
                     default:
                         haveMtime = null;
                         count = _pageCount;
@@ -299,9 +297,27 @@ namespace WelriLix.mediators
             }
             else
             {
-                GetPageData(e.PageType);
+                GetPageData(GetPageType(e.CurrentPageIndex));
             }
 
+        }
+
+        /// <summary>
+        /// 由翻到的页号得出翻页方式：首页、末页，或相对上次的页号向前、向后
+        /// </summary>
+        PageType GetPageType(int pageIndex)
+        {
+            PageType pageType;
+            if (pageIndex <= 1)
+                pageType = PageType.First;
+            else if (pageIndex >= chatWindow.NavigatorHistoryMeg.PageCount)
+                pageType = PageType.Last;
+            else if (pageIndex < _curPageIndex)
+                pageType = PageType.Previous;
+            else
+                pageType = PageType.Next;
+            _curPageIndex = pageIndex;
+            return pageType;
         }
 
         /// <summary>

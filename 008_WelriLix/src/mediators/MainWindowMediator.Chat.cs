@@ -21,7 +21,6 @@ using WelriLix.mvc.Common;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.Dialog;
 using WelriLix.mvc.mediators;
-using WelriLix.mvc.mediators.AppCenter;
 using WelriLix.mvc.proxys;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.mvc.proxys.GroupInfoDir;
@@ -37,21 +36,19 @@ using WelriLix.Service;
 using WelriLix.ViewModels;
 using WelriLix.Common.Receive;
 using WelriLix.core;
+using WelriLix.messagemanager;
 using WelriLix.Views.MainDiscuss;
 using WelriLix.Views.ChatHistory;
 using WelriLix.ViewModels.Common;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
-using WelriLix.ViewModels.Notice;
 using UpdateDetection;
 using WelriLix.mvc.Common.Update;
 using agsXMPP;
 using WelriLix.Services;
 using WelriLix.ViewModels.Live;
-using agsXMPP.protocol.iq.roster;
 using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
-using Json_PersionInOrOutMetting__Result = WelriLix.PlainObject.Live.Json_PersionInOrOutMetting_Result;
 
 namespace WelriLix.mediators
 {
@@ -296,23 +293,17 @@ namespace WelriLix.mediators
                 switch (type)
                 {
                     case POPWindowType.ChatTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ChatTalk, targetId);
+                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.Win_Talking, targetId);
                         med = new WinTalkingMediator(subwin as Win_Talking, targetId, targetId);
                         break;
-                    case POPWindowType.ProJectGroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ProJectGroupTalk, targetId);
-                        med = new UserGroupTalkingMediator(subwin as ProjectGroupTalking, targetId, targetId);
-                        break;
-                    case POPWindowType.GroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.GroupTalk, targetId);
-                        med = new UserGroupTalkingMediator(subwin as UserGroupTalking, targetId, targetId);
-                        break;
-                    case POPWindowType.DiscussionGroupTalk:
-                        subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.DiscussionGroupTalk, targetId);
-                        med = new DicussGroupTalkMediator(subwin as DiscussionGroupTalking, targetId, targetId);
-                        break;
                     default:
-                        return;
+                        // 群、项目群和讨论组的窗口
+                        CreateGroupWindow(type, targetId, ref subwin, ref med);
+                        if (med == null)
+                        {
+                            return;
+                        }
+                        break;
                 }
                 // The mediator is registered before the window is shown, so it is in place when
                 // the window first appears.
@@ -375,6 +366,9 @@ namespace WelriLix.mediators
 
         partial void HookChatHandlers()
         {
+            // 最近会话列表
+            _UI.historyList.DisplayMemberPath = "UserName";
+            _UI.historyList.ItemsSource = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ChatHistoryListControlModel>().HistoryItems;
             _UI.historyList.PreviewMouseLeftButtonDown += HistoryListOnPreviewMouseLeftButtonDown;
             facde.RegistMediator(new MainOffLineMessageMediator(_UI));
             AppNotifyIconMediator.ReadMessage += new AppNotifyIconMediator.ReadMessageHandel(MessagRecivedBoxMediatorOnReadMessageEvent);
@@ -386,11 +380,11 @@ namespace WelriLix.mediators
 
         partial void InitChatDirectories()
         {
-            ChatProcess2.TempSaveDir = proxys.UserProxy.Instance.GetUserTempFileDirectory();
-            ChatProcess2.FileSaveDir = proxys.UserProxy.Instance.GetReceiveFileDirectory();
-            ChatProcess2.ImageSaveDir = proxys.UserProxy.Instance.GetReceiveImageDirectory();
-            ChatProcess2.SmallImageDir = proxys.UserProxy.Instance.GetSmallImageDirectory();
-            ChatProcess2.VoiceSaveDir = proxys.UserProxy.Instance.GetReceiveVoiceImageDirectory();
+            ChatProcess2.TempSaveDir = proxys.UserProxy.Instance.GetUserTempFileDirectory(proxys.UserProxy.Instance.CurrentUserNo);
+            ChatProcess2.FileSaveDir = proxys.UserProxy.Instance.GetReceiveFileDirectory(proxys.UserProxy.Instance.CurrentUserNo);
+            ChatProcess2.ImageSaveDir = proxys.UserProxy.Instance.GetReceiveImageDirectory(proxys.UserProxy.Instance.CurrentUserNo);
+            ChatProcess2.SmallImageDir = proxys.UserProxy.Instance.GetSmallImageDirectory(proxys.UserProxy.Instance.CurrentUserNo);
+            ChatProcess2.VoiceSaveDir = proxys.UserProxy.Instance.GetReceiveVoiceImageDirectory(proxys.UserProxy.Instance.CurrentUserNo);
         }
 
         /// <summary>

@@ -179,6 +179,7 @@ namespace WelriLix.mediators
                     // Message reading is switched on before the user info reload is requested.
                     XMPPServerProxy.Instance.IsReadMessage = true;
                     SendNotification(NotificationsEnum.loadUserInfo, proxys.UserProxy.Instance.CurrentUserNo);
+                    SendNotification(LocalCmdType.READOFFLINEMESSAGE);
                     break;
                 case "_showUserInfo":
                     showUserInfo(action.GetBody().ToString());
@@ -1001,6 +1002,7 @@ namespace WelriLix.mediators
         partial void RegistAppMediators();
         partial void OpenQuickReplySet();
         partial void OpenMessageManager(object args);
+        partial void CreateGroupWindow(POPWindowType type, string targetId, ref Window subwin, ref IMediator med);
         #endregion
     }
 }

@@ -32,6 +32,16 @@ namespace WelriLix.mediators
         private readonly MainWindow1 _main;
         private Forms.NotifyIcon _notifyIcon;
 
+        /// <summary>
+        /// 显示中的托盘（未读消息提示到这里）
+        /// </summary>
+        private static AppNotifyIconMediator _current;
+
+        /// <summary>
+        /// 最后一条提示的未读消息，点击提示时打开
+        /// </summary>
+        private IChatMessageModel _unreadMessage;
+
         public AppNotifyIconMediator(MainWindow1 ui)
             : base(MediatorNameTypeEnum.AppNotifyIconMediator.ToString(), ui)
         {
@@ -52,6 +62,30 @@ namespace WelriLix.mediators
                 Visible = true
             };
             _notifyIcon.DoubleClick += (sender, e) => ShowMain();
+            _notifyIcon.BalloonTipClicked += (sender, e) => OnReadMessage(_unreadMessage);
+            _current = this;
+        }
+
+        /// <summary>
+        /// 没有打开会话窗口时收到的消息：托盘提示，点击打开会话
+        /// </summary>
+        public static void ShowUnreadMessage(IChatMessageModel model)
+        {
+            var current = _current;
+            if (current == null)
+            {
+                return;
+            }
+            current._main.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (current._notifyIcon == null)
+                {
+                    return;
+                }
+                current._unreadMessage = model;
+                var user = UserProxy.Instance.GetUserBy(model.FromUserNo);
+                current._notifyIcon.ShowBalloonTip(3000, "新消息", user != null ? user.UserName : model.FromUserNo, Forms.ToolTipIcon.Info);
+            }));
         }
 
         /// <summary>
@@ -91,6 +125,10 @@ namespace WelriLix.mediators
 
         private void DisposeIcon()
         {
+            if (_current == this)
+            {
+                _current = null;
+            }
             if (_notifyIcon != null)
             {
                 _notifyIcon.Visible = false;

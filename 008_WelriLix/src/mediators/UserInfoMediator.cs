@@ -9,12 +9,7 @@ using WelriLix.core;
 using WelriLix.proxys;
 using WelriLix.Common.Receive;
 using WelriLix.Common;
-using WelriLix.Common.Send;
-using WelriLix.Common.Shock;
 using WelriLix.mvc.proxys;
-using MivaNor.Render;
-using WelriLix.services;
-using WelriLix.mvc.views;
 using WelriLix.DataAccess.XMPP;
 using WelriLix.PlainObject;
 using WelriLix.proxys.vos;
@@ -150,11 +145,11 @@ namespace WelriLix.mediators
       /// <param name="userNo">人员编号</param>
       private void LoadUserIcon(string userNo)
       {
-          UserState state = UserState.normal;
+          UserState state = UserState.Online;
           
           // The avatar is always requested in the normal state and middle size, whatever the
           // user's real state is.
-          var frame= UserIconProxy.Instance.GetUserFrame(userNo, state, ImageSize.middle, false);
+          var frame= UserIconProxy.Instance.GetUserFrame(userNo, state, WelriLix.PlainObject.Enum.ImageSize.Size80, false);
 
           getUI().heardImage.Source = frame;
       }

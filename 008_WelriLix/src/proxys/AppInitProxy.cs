@@ -13,7 +13,7 @@ namespace WelriLix.proxys
     /// <summary>
     /// 登录用户的初始化数据：服务器下发的初始化信息，以及保存在用户数据库 usersetting 表中的设置
     /// </summary>
-    public class AppInitProxy : ProxyBase
+    public partial class AppInitProxy : ProxyBase
     {
         private static AppInitProxy _instance;
 

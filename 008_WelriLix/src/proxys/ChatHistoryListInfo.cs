@@ -155,12 +155,12 @@ namespace WelriLix.proxys
         public ImageSource GetShowHeaderImgBig(MessageType type)
         {
             ImageSource img = null;
-            if (type == MessageType.chat)
+            if (type == agsXMPP.protocol.client.MessageType.chat)
             {
                 var state = UserStatusProxy.Instance.GetUserStatus(targetId);//获取目标用户的状态
-                img = mvc.proxys.UserIconProxy.Instance.GetUserFrame(this.targetId, state.UserState, ImageSize.Large, state.IsPhone);
+                img = mvc.proxys.UserIconProxy.Instance.GetUserFrame(this.targetId, state.UserState, WelriLix.PlainObject.Enum.ImageSize.Size126, state.IsPhone);
             }
-            else if (type == MessageType.groupchat)//群聊图标
+            else if (type == agsXMPP.protocol.client.MessageType.groupchat)//群聊图标
             {
                 var group = GroupFactory.GetGroupModel(this._targetId);
                 img = group == null ? null : group.Icon;
@@ -251,7 +251,7 @@ namespace WelriLix.proxys
             }
             var Model = _model;
             // Only groupMessageModel maps to groupchat, so notice models get the chat type.
-            Type = Model is groupMessageModel ? MessageType.groupchat : MessageType.chat;
+            Type = Model is groupMessageModel ? agsXMPP.protocol.client.MessageType.groupchat : agsXMPP.protocol.client.MessageType.chat;
             if (Model is noticeMessageModel)
             {
                 UserName = Model.Subject;

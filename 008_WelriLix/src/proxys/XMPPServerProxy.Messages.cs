@@ -32,7 +32,6 @@ using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.PlainObject.XMPP.Json.Group;
-using WelriLix.ViewModels.Meeting.MeetingUser;
 using Message = agsXMPP.protocol.client.Message;
 using STATE =agsXMPP.XmppConnectionState;
 
@@ -46,7 +45,7 @@ namespace WelriLix.proxys
             // UPDATE_MESSAGE_STATUS is broadcast.
             bool isSendSuccess = false;
 
-            if (e.SendStatus == MessageSendStatus.OK)//消息发送成功
+            if (e.SendStatus == MessageSendStatus.Success)//消息发送成功
             {
                 if (e.SrcUserState is IChatMessageModel)
                 {
@@ -202,9 +201,9 @@ namespace WelriLix.proxys
                 var received = msg.SelectSingleElement<agsXMPP.protocol.extensions.msgreceipts.Received>();
                 var msgId = received.GetAttribute("id");
                 var type = received.GetAttribute("type");
-                ReceiveReceiptType t = ReceiveReceiptType.OldMessage;
+                ReceiveReceiptType t = ReceiveReceiptType.Unknown;
                 // If the type attribute is missing or cannot be parsed, TryParse sets t to the
-                // enum's default value, so the OldMessage value given above does not survive.
+                // enum's default value, Unknown.
                 Enum.TryParse(type, out t);
                 MessageCatcheProxy.Instance.SetOtherResourceReceipt(msgId, t);
                 return;
@@ -235,14 +234,16 @@ namespace WelriLix.proxys
             }
             if (ChatProcess2.IsOnlineFileSend(clientMessage))
             {
-                HandelOnLineFileHandShakeMessage(model);
+                OnLineFileHandShake(model);
                 //在线文件的握手消息不显示在聊天界面,不缓存.
                 return;
             }
 
             #region 处理直播消息
 
-            if (XmppServerLive.IsLiveTemplateMessage(model, clientMessage))
+            bool isLiveTemplate = false;
+            CheckLiveTemplateMessage(model, clientMessage, ref isLiveTemplate);
+            if (isLiveTemplate)
             {
                 return;
             }
@@ -281,7 +282,7 @@ namespace WelriLix.proxys
         {
             // The cache is updated before the UI notice, and history is updated last.
             MessageCatcheProxy.Instance.RevokeMessage(revoke.ChatId,revoke.MsgId);
-            Messenger.Default.Send(revoke, MessengerTokenEnum.RECEIVE_REVOKE_MESSAGE);
+            Messenger.Default.Send(revoke, MessengerTokenEnum.RevokeMessage);
             ChatHistoryHelper.Instance.RevokeMessage(revoke.Type,revoke.MsgId);
         }
 
@@ -304,7 +305,7 @@ namespace WelriLix.proxys
             }
             if (ChatProcess2.IsLive(msg.Body))
             {
-                msg.Subject.HandleMeetingMessage(msg.Body);
+                HandleMeetingMessage(msg.Subject, msg.Body);
                 return;
             }
             if (CheckUserIsExist(model))
@@ -393,6 +394,11 @@ namespace WelriLix.proxys
         private ThirdMessageProxy _thirdMessageProxy;
 
         /// <summary>
+        /// 已开始读取离线消息
+        /// </summary>
+        public bool IsStartRead { get; set; }
+
+        /// <summary>
         /// 自动回复
         /// </summary>
         /// <param name="msg"></param>
@@ -454,7 +460,7 @@ namespace WelriLix.proxys
         /// 目前支持用户，讨论组，群聊
         /// 已知情况：断网或者弱网情况下，进入某个界面会获取聊天记录，此时某个邀请用户的时候，聊天瞬间的聊天记录可能会被请求到，但是被邀请用户邀请的消息迟到
         /// </summary>
-        private bool CheckUserIsExist(IChatMessageModel model)
+        public static bool CheckUserIsExist(IChatMessageModel model)
         {
             // A lookup that throws counts as missing, and any model type not listed is rejected.
             try

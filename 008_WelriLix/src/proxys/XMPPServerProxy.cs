@@ -1127,6 +1127,9 @@ namespace WelriLix.proxys
         partial void RegistMessenger();
         partial void AttachMessageReceipt();
         partial void DetachMessageReceipt();
+        partial void OnLineFileHandShake(IChatMessageModel model);
+        partial void HandleMeetingMessage(string subject, string body);
+        partial void CheckLiveTemplateMessage(IChatMessageModel model, ClientMessageData data, ref bool isLiveTemplate);
         #endregion
     }
 }

@@ -293,6 +293,18 @@ namespace WelriLix.PlainObject.Enum
         /// </summary>
         ShowMessageControl,
         /// <summary>
+        /// 文件消息重新发送
+        /// </summary>
+        FileReSendMsg,
+        /// <summary>
+        /// 消息进入缓存（收到、发出），打开的聊天窗口读取它
+        /// </summary>
+        ReceiveMessage,
+        /// <summary>
+        /// 消息发送状态更新（服务器回执或发送失败）
+        /// </summary>
+        UPDATE_MESSAGE_STATUS,
+        /// <summary>
         /// 设置直播会议聊天的目标群（直播窗口的聊天区）
         /// </summary>
         SetGroupTargetId,

@@ -7,6 +7,11 @@ namespace WelriLix.ViewModels.Login
     {
         partial void InitChatHistoryList()
         {
+            // 再次登录时已注册
+            if (!SimpleIoc.Default.IsRegistered<ChatHistoryListControlModel>())
+            {
+                SimpleIoc.Default.Register<ChatHistoryListControlModel>();
+            }
             SimpleIoc.Default.GetInstance<ChatHistoryListControlModel>();
         }
     }

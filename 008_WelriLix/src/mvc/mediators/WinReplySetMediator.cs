@@ -87,7 +87,7 @@ namespace WelriLix.mvc.mediators
         {
             // Enter commits the edited text to the selected reply. A TextBox that loses focus only
             // ends editing, through SetAllEditFalse, which saves whatever Message already holds.
-            if (e.Key == Key.Return)
+            if (e.Key == System.Windows.Input.Key.Return)
             {
                 TextBox txt = e.OriginalSource as TextBox;
                 if (txt != null)
@@ -160,7 +160,7 @@ namespace WelriLix.mvc.mediators
             messageReplyModel replyModel = new messageReplyModel();
             // The placeholder row is written to storage first, so the new item carries the id the
             // store assigned.
-            replyProxy.Insert("请输入回复消息", out replyModel);
+            replyProxy.Insert("请输入回复消息", ref replyModel);
             model.ID = replyModel.id;
             model.Message = replyModel.Message;
             lstReply.Add(model);

@@ -39,5 +39,17 @@ namespace WelriLix.PlainObject.MvcModel.Message
         /// </summary>
         [JsonIgnore]
         public string SendImageLocation { get; set; }
+
+        /// <summary>
+        /// 图片在所属消息中的序号（显示时编号）
+        /// </summary>
+        [JsonIgnore]
+        public int ImageIndex { get; set; }
+
+        /// <summary>
+        /// 新版文件服务器的下载地址，为空时按文件ID从文件服务器下载
+        /// </summary>
+        [JsonProperty("downloadUrl")]
+        public string DownloadUrl { get; set; }
     }
 }

@@ -120,22 +120,22 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             AppInitProxy proxy = AppInitProxy.Instance;
             switch (e.FontChangedType)
             {
-                case FontChangedType.字体名称:
+                case FontChangedType.FontFamily:
                     proxy.FontFamily = e.FontStyleInfo.FontFamily;
                     break;
-                case FontChangedType.字体大小:
+                case FontChangedType.FontSize:
                     proxy.FontSize = e.FontStyleInfo.FontSize;
                     break;
-                case FontChangedType.字体斜体:
+                case FontChangedType.IsItalic:
                     proxy.IsItalic = e.FontStyleInfo.IsItalic;
                     break;
-                case FontChangedType.字体下划非:
+                case FontChangedType.IsUnderline:
                     proxy.IsUnderline = e.FontStyleInfo.IsUnderline;
                     break;
-                case FontChangedType.字体颜色:
+                case FontChangedType.Foreground:
                     proxy.Foreground = e.FontStyleInfo.Foreground;
                     break;
-                case FontChangedType.字体粗体:
+                case FontChangedType.IsBold:
                     proxy.IsBold = e.FontStyleInfo.IsBold;
                     break;
             }
@@ -166,7 +166,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         /// </summary>
         public void RegisterScreenShotMessage()
         {
-            Messenger.Default.Register<System.Drawing.Image>(this, MessengerTokenEnum.截图完成通知,
+            Messenger.Default.Register<System.Drawing.Image>(this, MessengerTokenEnum.ScreenShotCompleted,
                                                              ScreenShotCompleted);
         }
         /// <summary>

@@ -163,12 +163,12 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             bool isImage = false;
             switch (firstData.MessageParserType)
             {
-                case MessageParserType.FACE:
+                case MessageParserType.Face:
                     //获取大表情的全路径
                     filePath = GetFaceFileName(firstData.FaceCode);
                     isImage = true;
                     break;
-                case MessageParserType.IMAGE:
+                case MessageParserType.Image:
                     filePath = firstData.Imagevo.ImageLocation;
                     isImage = true;
                     break;
@@ -218,18 +218,18 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                 {
                     switch (parserData.MessageParserType)
                     {
-                        case MessageParserType.TEXT:
+                        case MessageParserType.Text:
                             //必须使用\r，否则会连续换行
                             string textValues = parserData.Text.Replace("\r\n", "\r");
                             writer.WriteString(textValues, textInfo);
                             break;
-                        case MessageParserType.NEWLINE:
+                        case MessageParserType.NewLine:
                             writer.WriteLineBreak();
                             break;
-                        case MessageParserType.IMAGE:
+                        case MessageParserType.Image:
                             SetImageCopyData(parserData.Imagevo.ImageLocation,writer);
                             break;
-                        case MessageParserType.FACE:
+                        case MessageParserType.Face:
                             //获取大表情的全路径
                             string faceFileName = GetFaceFileName(parserData.FaceCode);
                             SetImageCopyData(faceFileName, writer);
@@ -612,7 +612,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             // Only one level of Span is flattened. A Span's direct children are yielded as they
             // are, so a Span nested inside another Span reaches ProcessSelectedInline as a Span
-            // and becomes UNKNOWN.
+            // and becomes None.
             if (inline is Span)
             {
                 Span span = (Span)inline;
@@ -635,7 +635,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                 Run run = (Run)inline;
 
                 string text = string.Empty;
-                // A Run that is empty or a single space gives an empty TEXT item, even when a
+                // A Run that is empty or a single space gives an empty Text item, even when a
                 // partial text was passed in.
                 if (string.IsNullOrEmpty(run.Text) || run.Text == " ")
                 {
@@ -672,7 +672,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                         //得到表情
                         switch (img.ImageExtendType)
                         {
-                            case ImageExtendType.FACE:
+                            case ImageExtendType.Face:
                                 return GetFaceDecode(img.FaceCode);
                             case ImageExtendType.Image:
                                 return GetImageDecode(img);
@@ -686,7 +686,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                     //得到表情
                     switch (img.ImageExtendType)
                     {
-                        case ImageExtendType.FACE:
+                        case ImageExtendType.Face:
                             return GetFaceDecode(img.FaceCode);
                         case ImageExtendType.Image:
                             return GetImageDecode(img);
@@ -697,11 +697,11 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                     return GetFaceDecode((container.Child as SymbolFace).Code);
                 }
             }
-            // Anything that is not recognised still produces an item, typed UNKNOWN. The copy and
+            // Anything that is not recognised still produces an item, typed None. The copy and
             // insert switches ignore it, so it never breaks the sequence.
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.UNKNOWN,
+                MessageParserType = MessageParserType.None,
             };
         }
         #endregion
@@ -722,7 +722,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             {
                 switch (parserData.MessageParserType)
                 {
-                    case MessageParserType.TEXT:
+                    case MessageParserType.Text:
                         //将某一行的文本拆分
                         IEnumerable<MessageParserData> datas = ChatProcess2.RegexTextValue(parserData.Text);
                         foreach (MessageParserData data in datas)
@@ -730,7 +730,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                             yield return data;
                         }
                         break;
-                    case MessageParserType.IMAGE:
+                    case MessageParserType.Image:
                         // This must run before CorrectSendData. It sets SendImageLocation, which
                         // CorrectImageData reads, and it clears ImageLocation.
                         SetSendImagePara(targetId, parserData.Imagevo);
@@ -754,7 +754,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             // same instance is yielded with its Imagevo changed in place.
             foreach (MessageParserData data in parserDatas)
             {
-                if (data.MessageParserType == MessageParserType.IMAGE)
+                if (data.MessageParserType == MessageParserType.Image)
                 {
                     CorrectImageData(data.Imagevo);
                     yield return data;
@@ -850,7 +850,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             if (collection != null && collection.Any())
             {
-                // A NEWLINE goes before every paragraph but the first, so the parts never start or
+                // A NewLine goes before every paragraph but the first, so the parts never start or
                 // end with a line break from paragraph boundaries. Blocks other than Paragraph,
                 // Sections included, are skipped here.
                 bool hasProcess = false;
@@ -920,7 +920,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.IMAGE,
+                MessageParserType = MessageParserType.Image,
                 Imagevo = imagevo,
                 Source=content
             };
@@ -935,7 +935,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.FACE,
+                MessageParserType = MessageParserType.Face,
                 FaceCode = faceCode,
                 Source=content
             };
@@ -950,7 +950,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.NEWLINE,
+                MessageParserType = MessageParserType.NewLine,
                 Source=content
             };
         }
@@ -964,7 +964,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         public static MessageParserData GetAmarkDecode(string text, string url,string content)
         {
             MessageParserData data = GetUrlDecode(text, url, content);
-            data.MessageParserType = MessageParserType.AMARK;
+            data.MessageParserType = MessageParserType.Amark;
             return data;
         }
 
@@ -977,7 +977,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.URL,
+                MessageParserType = MessageParserType.Url,
                 Text = text,
                 Url = url,
                 Source=content
@@ -992,7 +992,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.TEXT,
+                MessageParserType = MessageParserType.Text,
                 Text = text,
                 Source=content
             };
@@ -1006,7 +1006,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.SHAKE,
+                MessageParserType = MessageParserType.Shake,
                 Source=content
             };
         }
@@ -1020,7 +1020,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             // The content argument is not stored in this item.
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.FILEVO,
+                MessageParserType = MessageParserType.File,
                 FileVo = filevo
             };
         }
@@ -1043,7 +1043,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.FILE_RECEIPT,
+                MessageParserType = MessageParserType.FileReceipt,
                 Text = text
             };
         }
@@ -1060,7 +1060,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.ONLINE_FILE,
+                MessageParserType = MessageParserType.OnLineFile,
                 OnLineFile = fileVo
             };
         }
@@ -1075,7 +1075,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType=MessageParserType.VIDEO,
+                MessageParserType=MessageParserType.Video,
                 Video=video,
                 Text=content
             };
@@ -1090,7 +1090,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             return new MessageParserData()
             {
-                MessageParserType = MessageParserType.VOICE,
+                MessageParserType = MessageParserType.Voice,
                 Voice=voice
             };
         }
@@ -1285,7 +1285,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             {
                 return false;
             }
-            MessageParserData image = parserDatas.FirstOrDefault(m => m.MessageParserType == MessageParserType.IMAGE);
+            MessageParserData image = parserDatas.FirstOrDefault(m => m.MessageParserType == MessageParserType.Image);
             // A null list counts as having no image.
             return image != null;
         }
@@ -1303,7 +1303,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             if (parserDatas.Count > 0)
             {
                 MessageParserData lastData = parserDatas.Last();
-                if (lastData.MessageParserType == MessageParserType.NEWLINE)
+                if (lastData.MessageParserType == MessageParserType.NewLine)
                 {
                     parserDatas.Remove(lastData);
                 }
@@ -1336,7 +1336,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             foreach (RTFDomElement element in elementList)
             {
-                // Children are emitted before the element itself, so a paragraph's NEWLINE comes
+                // Children are emitted before the element itself, so a paragraph's NewLine comes
                 // after its text and images.
                 IEnumerable<MessageParserData> lstParserData = ParagerRtf(element.Elements);
                 foreach (MessageParserData data in lstParserData)
@@ -1392,17 +1392,17 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             {
                 switch (data.MessageParserType)
                 {
-                    case MessageParserType.IMAGE:
+                    case MessageParserType.Image:
                         InsertImage(rtb, data.Imagevo.ImageLocation);
                         break;
-                    case MessageParserType.FACE:
+                    case MessageParserType.Face:
                         InsertFace(rtb, data.FaceCode);
                         break;
-                    case MessageParserType.TEXT:
+                    case MessageParserType.Text:
                         InsertText(rtb, data.Text);
                         break;
-                    case MessageParserType.NEWLINE:
-                        // A NEWLINE part is inserted as Environment.NewLine text, which the box
+                    case MessageParserType.NewLine:
+                        // A NewLine part is inserted as Environment.NewLine text, which the box
                         // turns into a paragraph break.
                         InsertText(rtb, Environment.NewLine);
                         break;
@@ -1549,7 +1549,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
             InlineUIContainer container = new InlineUIContainer(
                 new ImageExtendControl()
                 {
-                    ImageExtendType = ImageExtendType.FACE,
+                    ImageExtendType = ImageExtendType.Face,
                     FaceCode = faceCode,
                     Stretch = System.Windows.Media.Stretch.None,
                     GifSource = facePath

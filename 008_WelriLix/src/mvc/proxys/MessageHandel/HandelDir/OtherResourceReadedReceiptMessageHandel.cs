@@ -25,8 +25,8 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
                 var received = msg.SelectSingleElement<agsXMPP.protocol.extensions.msgreceipts.Received>();
                 var id = received.GetAttribute("id");
                 var typeString = received.GetAttribute("type");
-                // An absent or unparsable type attribute falls back to Full.
-                var type = ReceiveReceiptType.Full;
+                // An absent or unparsable type attribute leaves Unknown (the enum default).
+                var type = ReceiveReceiptType.Unknown;
                 System.Enum.TryParse(typeString, out type);
                 MessageCatcheProxy.Instance.SetOtherResourceReceipt(id, type);
                 return true;

@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using WelriLix.agsXMPPNet.EventArg;
+using WelriLix.Common;
+using WelriLix.core;
+using WelriLix.mvc.Common.ProcessProcotol;
+using WelriLix.PlainObject;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MvcModel.Message;
+using WelriLix.PlainObject.Sqlite;
+using WelriLix.proxys;
+using AgsMessageType = agsXMPP.protocol.client.MessageType;
+
+namespace WelriLix.mediators
+{
+    /// <summary>
+    /// 聊天窗口（单聊、群、讨论组）的调停者基类：初始化窗口的输入、显示、字体、表情、图片、截图和快捷键，
+    /// 发送消息，显示缓存中的消息（打开时的未读和历史、之后收到的），发送状态，历史消息
+    /// </summary>
+    public abstract class ChatMediatorBase : PopUpMangerMediator
+    {
+        /// <summary>
+        /// 会话对象：用户编号或群名
+        /// </summary>
+        protected string _targetID;
+
+        protected bool _isGroupChat;
+
+        protected IChatWindowCommonElement chatWindow;
+
+        protected XMPPServerProxy _xmppserverpx;
+
+        protected UserProxy _userProxy;
+
+        private readonly ChatMessage _chatMessage;
+
+        /// <summary>
+        /// 发出的消息的显示（消息ID → 显示），用于更新发送状态
+        /// </summary>
+        private readonly Dictionary<string, RichTextboxDecoder> _sendingDecoders = new Dictionary<string, RichTextboxDecoder>();
+
+        protected ChatMediatorBase(string key, Window ui, string targetId)
+            : base(key, ui)
+        {
+            _targetID = targetId;
+            chatWindow = ui as IChatWindowCommonElement;
+            _xmppserverpx = XMPPServerProxy.Instance;
+            _userProxy = UserProxy.Instance;
+            _chatMessage = new ChatMessage(this, targetId);
+        }
+
+        /// <summary>
+        /// 本窗口接收文件的标识
+        /// </summary>
+        public string FileReceiveKey
+        {
+            get { return _chatMessage.FileReceiveKey; }
+        }
+
+        /// <summary>
+        /// 历史消息
+        /// </summary>
+        protected ChatHistoryMessageMediator HistoryMediator { get; private set; }
+
+        /// <summary>
+        /// 发送时的消息类型（单聊、群聊...）
+        /// </summary>
+        protected virtual ChatType GetCurChatType()
+        {
+            return ChatType.Single;
+        }
+
+        /// <summary>
+        /// 是否可以在线传文件
+        /// </summary>
+        protected virtual bool CheckIsFileTransfer()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// 在线传文件的初始化
+        /// </summary>
+        protected virtual void RegistFileTransfer()
+        {
+        }
+
+        protected override void RegistSubMediator()
+        {
+            base.RegistSubMediator();
+            HistoryMediator = new ChatHistoryMessageMediator(this, chatWindow, ref _targetID, ref _isGroupChat);
+            _facde.RegistMediator(HistoryMediator);
+        }
+
+        protected override void InitUI()
+        {
+            base.InitUI();
+            _chatMessage.Init(_viewUI as Window, chatWindow, _isGroupChat);
+            Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ReceiveMessage);
+            Messenger.Default.Register<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS, UpdateMessageStatus);
+            if (CheckIsFileTransfer())
+            {
+                RegistFileTransfer();
+            }
+            ShowCacheMessage();
+        }
+
+        public override void Dispose()
+        {
+            Messenger.Default.Unregister(this);
+            if (HistoryMediator != null && _facde != null)
+            {
+                _facde.RemoveMediator(HistoryMediator.Key);
+                HistoryMediator.Dispose();
+                HistoryMediator = null;
+            }
+            base.Dispose();
+        }
+
+        #region 显示消息
+
+        /// <summary>
+        /// 打开窗口时显示缓存中的历史消息和未读消息
+        /// </summary>
+        private void ShowCacheMessage()
+        {
+            MessageCacheInfo cache = MessageCatcheProxy.Instance.GetMessageCache(_targetID);
+            if (cache == null)
+            {
+                return;
+            }
+            Task.Factory.StartNew(() =>
+            {
+                var messages = cache.ReadHistoryMessage();
+                Messenger.Default.Send(_targetID, MessengerTokenEnum.MessageCacheUpdate);
+                return messages[0].Concat(messages[1]).ToList();
+            }).ContinueWith(task =>
+            {
+                if (task.Exception != null)
+                {
+                    LogHelper.WriteLog(GetType(), "读取缓存消息失败：" + task.Exception);
+                    return;
+                }
+                _viewUI.Dispatcher.BeginInvoke(new Action(() => ShowMessages(task.Result)));
+            });
+        }
+
+        /// <summary>
+        /// 缓存中有了本会话的消息（收到的或发出的）：读出并显示
+        /// </summary>
+        private void ReceiveMessage(IChatMessageModel model)
+        {
+            string targetId = model is noticeMessageModel ? null : model.TargetId;
+            if (targetId != _targetID)
+            {
+                return;
+            }
+            _viewUI.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                ShowMessages(MessageCatcheProxy.Instance.ReadMessage(_targetID));
+            }));
+        }
+
+        private void ShowMessages(List<IChatMessageModel> models)
+        {
+            if (!models.Any())
+            {
+                return;
+            }
+            RichTextboxDecoder last = null;
+            foreach (IChatMessageModel model in models)
+            {
+                RichTextboxDecoder decoder = ChatProcess2.Decode(model, chatWindow.ViewMessgeBox, FileReceiveKey);
+                if (decoder == null)
+                {
+                    continue;
+                }
+                last = decoder;
+                if (model.MessageType == ChatMesType.SendMeg && !string.IsNullOrEmpty(model.MsgId))
+                {
+                    _sendingDecoders[model.MsgId] = decoder;
+                }
+                else if (ChatProcess2.IsShake(model.Message))
+                {
+                    ShakeWindow();
+                }
+            }
+            if (last != null)
+            {
+                // 右键菜单的撤回针对最后一条消息
+                chatWindow.ViewMessgeBox.Document.Tag = last;
+            }
+            chatWindow.ViewMessgeBox.ScrollToEnd();
+        }
+
+        /// <summary>
+        /// 发出消息的服务器回执或发送失败
+        /// </summary>
+        private void UpdateMessageStatus(MessageReceiptEventArgs e)
+        {
+            RichTextboxDecoder decoder;
+            if (e.MsgId == null || !_sendingDecoders.TryGetValue(e.MsgId, out decoder))
+            {
+                return;
+            }
+            _viewUI.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (e.SendStatus == MessageSendStatus.Success)
+                {
+                    decoder.SetSendCompleted(true);
+                }
+                else
+                {
+                    decoder.SetSendTimeOut();
+                }
+                _sendingDecoders.Remove(e.MsgId);
+            }));
+        }
+
+        /// <summary>
+        /// 收到窗口抖动时抖动窗口
+        /// </summary>
+        private void ShakeWindow()
+        {
+            Window window = _viewUI as Window;
+            if (window == null || window.WindowState != WindowState.Normal)
+            {
+                return;
+            }
+            double left = window.Left;
+            int step = 0;
+            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(30) };
+            timer.Tick += (sender, e) =>
+            {
+                step++;
+                window.Left = step >= 12 ? left : left + (step % 2 == 0 ? 6 : -6);
+                if (step >= 12)
+                {
+                    timer.Stop();
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// 显示系统提示
+        /// </summary>
+        public void WriteMessage(string sysmsg, ResponseStatus status)
+        {
+            _viewUI.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                ChatProcess2.DecodeSystemMessage(sysmsg, chatWindow.ViewMessgeBox, status);
+                chatWindow.ViewMessgeBox.ScrollToEnd();
+            }));
+        }
+
+        #endregion
+
+        #region 发送消息
+
+        /// <summary>
+        /// 发送消息：先上传其中的图片，图片上传失败时消息记为发送失败
+        /// </summary>
+        public void SendMessage(params MessageParserData[] datas)
+        {
+            ChatType chatType = GetCurChatType();
+            List<MessageParserData> sendDatas = CopyDataHelper.CorrectSendData(datas).ToList();
+            string message = ChatProcess2.EncodeMessage(ref chatType, sendDatas);
+            List<Imagevo> images = sendDatas.Where(d => d.MessageParserType == MessageParserType.Image).Select(d => d.Imagevo).ToList();
+            AgsMessageType msgType = _isGroupChat ? AgsMessageType.groupchat : AgsMessageType.chat;
+            Task.Factory.StartNew(() =>
+            {
+                _xmppserverpx.SendMessage(message, _targetID, msgType, false, () => UploadImages(images));
+            });
+        }
+
+        private bool UploadImages(List<Imagevo> images)
+        {
+            if (!images.Any())
+            {
+                return true;
+            }
+            var setting = LocalSettingProxy.GetInstance();
+            var user = _xmppserverpx.GetLoginUser();
+            var task = PostImage.UploadFile(images, _targetID, _isGroupChat ? FileUserType.Group : FileUserType.P2P,
+                WelriLix.PlainObject.Enum.FileType.Image, user.UserName, user.PassWord,
+                setting.FileTranslateAddress, int.Parse(setting.FileTranslatePort));
+            task.Start();
+            return task.Result;
+        }
+
+        /// <summary>
+        /// 离线时不能发送
+        /// </summary>
+        protected bool GetUserIsOffLine()
+        {
+            return !_xmppserverpx.IsConnected();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// 窗口的输入、显示和工具栏（ChatMessageBase），发送和提示交回调停者
+        /// </summary>
+        private class ChatMessage : ChatMessageBase
+        {
+            private readonly ChatMediatorBase _mediator;
+
+            public ChatMessage(ChatMediatorBase mediator, string targetId)
+                : base(targetId)
+            {
+                _mediator = mediator;
+            }
+
+            public void Init(Window window, IChatWindowCommonElement element, bool isGroupChat)
+            {
+                _isGroupChat = isGroupChat;
+                InitWindow(window);
+                InitMyMessageBox(element.MyMessageBox);
+                InitViewMessageBox(element.ViewMessgeBox);
+                InitFont(element.Img_Font, element.FontColumn);
+                InitFace(element.Img_Biaoqing);
+                InitSendImage(element.Img_SendPic);
+                InitScreenShot(element.ScreenShot);
+                InitScreenShot(element.Img_ScreenShot);
+                InitScreenShotHide(element.Img_HideWin);
+                RegisterScreenShotMessage();
+                InitSendEnterMenuItem(element.SpEnterSendMenuItem);
+                InitSendCtrlEnterMenuItem(element.SpCtrlEnterSendMenuItem);
+                RegistSendShortKey();
+                RefreshSendMenuIcon();
+                RegistCloseShortKey();
+                InitSendMessageButton(element.SpSendMessage, null);
+                element.CloseButton.Click += (sender, e) => window.Close();
+                BindingCutRtbCommand(element.MyMessageBox);
+                BindingPastRtbCommand(element.MyMessageBox);
+                BindingCopyRtbCommand(element.MyMessageBox, element.ViewMessgeBox);
+            }
+
+            public override void WriteMessage(string sysmsg, ResponseStatus status)
+            {
+                _mediator.WriteMessage(sysmsg, status);
+            }
+
+            protected override bool GetUserIsOffLine()
+            {
+                return _mediator.GetUserIsOffLine();
+            }
+
+            public override void SendMessage(params MessageParserData[] datas)
+            {
+                _mediator.SendMessage(datas);
+            }
+        }
+    }
+}
