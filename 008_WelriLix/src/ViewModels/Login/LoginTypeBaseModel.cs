@@ -611,8 +611,7 @@ namespace WelriLix.ViewModels.Login
                 // Resolving the control model creates the ChatHistoryListControlModel instance in
                 // the container.
                 InitChatHistoryList();
-                ChangedSkinCommand changedSkinCommand = new ChangedSkinCommand();
-                changedSkinCommand.Execute(AppInitProxy.Instance.Skin);
+                ApplySkin();
                 Messenger.Default.Send(true, MessengerTokenEnum.MainWindowShow);
 
                 // Posted to the synchronization context because this method can run on a worker
@@ -631,6 +630,17 @@ namespace WelriLix.ViewModels.Login
                 XMPPServerProxy.Instance.LoginOut();
                 LoginError("加载用户数据失败，请确认当前系统用户权限。");
             }
+        }
+
+        /// <summary>
+        /// Applies the saved skin. In a method of its own because the skin command holds WPF types:
+        /// where WPF is missing (Mono) only this step fails, inside LoginSuccess's try, instead of
+        /// the whole of LoginSuccess.
+        /// </summary>
+        private void ApplySkin()
+        {
+            ChangedSkinCommand changedSkinCommand = new ChangedSkinCommand();
+            changedSkinCommand.Execute(AppInitProxy.Instance.Skin);
         }
 
         protected void InitServiceClient(string thirdserver, string userno, string password)
