@@ -17,7 +17,6 @@ using WelriLix.agsXMPPNet;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.facd;
 using WelriLix.PlainObject.Enum;
-using WelriLix.PlainObject.Login;
 using WelriLix.proxys;
 using WelriLix.Service;
 using WelriLix.ViewModels.Login;
@@ -27,8 +26,10 @@ namespace WelriLix.Tests
 {
     /// <summary>
     /// The account login of the login page (AccountLoginControlModel over LoginTypeBaseModel)
-    /// against the platform stand-in and prosody with the IM server's module, up to the user's
-    /// database made from the shipped schema script.
+    /// against the platform stand-in and prosody with the IM server's module, up to the switch to
+    /// the main view and the user's database made from the shipped schema script. (What LoginSuccess
+    /// does after that, filling the main view's lists and applying the skin, needs WPF, which Mono
+    /// lacks: there the login ends in LoginSuccess's catch.)
     /// </summary>
     public class LoginTests : IClassFixture<LoginTests.Servers>
     {
