@@ -8,6 +8,7 @@ namespace WelriLix
     {
         partial void ReleaseVideoMeeting()
         {
+            WelriLix.Common.Login.CommonDataHelper.MainForcedExit = true;
             if (WelriLix.Common.Common.Meeting.TXTRTCHelper.mTRTCCloud != null)
             {
                 WelriLix.Common.Common.Meeting.TXTRTCHelper.Disposed();

@@ -385,7 +385,9 @@ namespace WelriLix
             // is not drawn in both places.
             StopPlayer(false);
             winFull.KeyDown += winFull_KeyDown;
+            winFull.RTMPUrl = RTMPUrl;
             winFull.Show();
+            winFull.StartPlayer();
             // The token is built from LiveID, so only listeners for this live session receive the
             // fullscreen flag.
             Messenger.Default.Send<bool>(true, LiveID + "LiveMianDispaly");
@@ -496,6 +498,32 @@ namespace WelriLix
 
         }
         /// <summary>
+        /// 停止播放；isShowInit 时回到加载中的画面
+        /// </summary>
+        private void StopPlayer(bool isShowInit)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => StopPlayer(isShowInit)));
+                return;
+            }
+            IsOnPlay = false;
+            mPlayer.stopPlay();
+            videoPlayer.Visibility = System.Windows.Visibility.Hidden;
+            videoPlayerTip.Visibility = System.Windows.Visibility.Hidden;
+            sp_init.Visibility = isShowInit ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// 释放播放器（控件里的播放器之后可再次开始播放）
+        /// </summary>
+        private void Disposed()
+        {
+            StopPlayer(false);
+            mPlayer.Dispose();
+        }
+
+        /// <summary>
         /// 是否有视频源
         /// </summary>
         public bool IsExistVideoSource { get; set; }
@@ -553,6 +581,7 @@ namespace WelriLix
                     // The listener is registered again on every start. The IntPtr(1) user data
                     // comes back as pUserData in onEventCallback.
                     mPlayer.setListener(this, new IntPtr(1));
+                    mPlayer.setRenderFrame(winfrom_palyer.Handle);
                     mPlayer.startPlay(RTMPUrl.ToString(), TXEPlayType.PLAY_TYPE_LIVE_RTMP);
                     Console.WriteLine("####407##RTMP地址变更重新播放，RTMP地址：" + RTMPUrl.ToString());
                 }

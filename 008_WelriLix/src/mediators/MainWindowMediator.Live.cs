@@ -127,7 +127,7 @@ namespace WelriLix.mediators
             }
             if (GroupFactory.GetGroupModel(param.GroupId) == null)
             {
-                ShowMessage(ChatProcess2.GetErrorOpenLiveWindowStr(MeetingStatus.Deleted));
+                ShowMessage(ChatProcess2.GetErrorOpenLiveWindowStr(MeetingStatus.Cancel));
                 return;
             }
             Json_PersionInOrOutMetting result = new LiveMettingService().PersonInOrOutMetting(param.MettingId, param.GroupId, proxys.UserProxy.Instance.ThirdUserNo, true);

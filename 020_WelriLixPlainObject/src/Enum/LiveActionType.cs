@@ -198,6 +198,18 @@ namespace WelriLix.PlainObject.Enum
         /// 结束发言
         /// </summary>
         StopVoice = 46,
+        /// <summary>
+        /// 保存直播（录制）
+        /// </summary>
+        SaveLive = 47,
+        /// <summary>
+        /// 强制关闭发言
+        /// </summary>
+        ForceCloseSpeak = 48,
+        /// <summary>
+        /// 切换麦克风
+        /// </summary>
+        ChangeMic = 49,
         // 音视频通话的指令（聊天记录中的通话消息）
         发起单人音频 = 101,
         发起单人视频 = 102,

@@ -28,6 +28,14 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// PC硬件条件不满足
         /// </summary>
-        PCConditionError=5
+        PCConditionError=5,
+        /// <summary>
+        /// 没有错误，画面正常
+        /// </summary>
+        NoError=6,
+        /// <summary>
+        /// 拉流播放失败
+        /// </summary>
+        PlayError=7
     }
 }

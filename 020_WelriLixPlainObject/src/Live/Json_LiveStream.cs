@@ -21,5 +21,11 @@ namespace WelriLix.PlainObject.Live
         /// </summary>
         [JsonProperty("rtmpPushAddr")]
         public string RtmpPushAddr { get; set; }
+
+        /// <summary>
+        /// 是否屏幕共享的流
+        /// </summary>
+        [JsonProperty("isShareScreen")]
+        public bool IsShareScreen { get; set; }
     }
 }

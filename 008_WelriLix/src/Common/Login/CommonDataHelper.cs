@@ -11,6 +11,11 @@ namespace WelriLix.Common.Login
         public static string ThirdUrl { get; set; }
 
         /// <summary>
+        /// 主窗口已关闭、程序正在退出：其他窗口关闭时不再询问
+        /// </summary>
+        public static bool MainForcedExit { get; set; }
+
+        /// <summary>
         /// 登录的用户号
         /// </summary>
         public static string UserNo { get; set; }

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using WelriLix.Common;
 using WelriLix.Common.Extend;
+using WelriLix.Common.Login;
 using WelriLix.Common.Receive;
 using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.PlainObject.Common;
@@ -602,7 +603,7 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         private void EditLive()
         {
-            Messenger.Default.Send(_mettingInfo, MessengerTokenEnum.EditLiveWindows);
+            Messenger.Default.Send(_mettingInfo, MessengerTokenEnum.OpenEditLiveView);
         }
 
         /// <summary>
@@ -1001,22 +1002,22 @@ namespace WelriLix.ViewModels.Live
                 case LiveActionType.InviteSpeakCancel:
                     ReceiveInviteSpeakCancel(data);
                     break;
-                case LiveActionType.StartLive:
+                case LiveActionType.Start:
                     ReceiveStartLive(data);
                     break;
-                case LiveActionType.EditLive:
+                case LiveActionType.Edit:
                     ReceiveEditLive(data);
                     break;
-                case LiveActionType.StopLive:
+                case LiveActionType.Stop:
                     ReceiveStopLive(data);
                     break;
-                case LiveActionType.PauseLive:
+                case LiveActionType.Pause:
                     ReceivePauseLive(data);
                     break;
-                case LiveActionType.CancelLive:
+                case LiveActionType.Cancel:
                     ReceiveCancelLive(data);
                     break;
-                case LiveActionType.ContinueLive:
+                case LiveActionType.Continue:
                     ReceiveContinueLive(data);
                     break;
                 case LiveActionType.InvitePresenter:
@@ -1028,13 +1029,13 @@ namespace WelriLix.ViewModels.Live
                 case LiveActionType.RefuseInvitePresenter:
                     ReceiveRefuseInvitePresenter(model.FromUserNo, data);
                     break;
-                case LiveActionType.CancelInvitePresenter:
+                case LiveActionType.InvitePresenterCancel:
                     ReceiveCancelInvitePresenter(model.FromUserNo, data);
                     break;
-                case LiveActionType.ChangePresenter:
+                case LiveActionType.PresenterChange:
                     ReceivePresenterChanged(data.Video.Presenter);
                     break;
-                case LiveActionType.ReadySpeakEndPre:
+                case LiveActionType.ReadySpeakEnd:
                     ReceiveReadySpeakEnd();
                     break;
                 case LiveActionType.AgreeSpeak:
@@ -1246,8 +1247,8 @@ namespace WelriLix.ViewModels.Live
             {
                 _mettingInfo.MettingStartTime = data.Video.MeetingStartTime;
                 _mettingInfo.Streams = data.Video.Streams;
-                _mettingInfo.Status = MeetingStatus.Conducting;
-                ShowLiveStatus(MeetingStatus.Conducting);
+                _mettingInfo.Status = MeetingStatus.Running;
+                ShowLiveStatus(MeetingStatus.Running);
             }
             _nowStreamId = data.Video.NowStreamId;
             PullStream(_nowStreamId);
@@ -1845,7 +1846,7 @@ namespace WelriLix.ViewModels.Live
         /// <returns></returns>
         public override bool Closing()
         {
-            if (_mettingInfo.Status==MeetingStatus.Conducting)
+            if (_mettingInfo.Status==MeetingStatus.Running)
             {
                 if (_isPresenter)
                 {

@@ -19,6 +19,11 @@ namespace WelriLix.ViewModels.Live
     public class LiveUserListControlModel : CommonModelBase
     {
         /// <summary>
+        /// 所在的直播窗口
+        /// </summary>
+        public LiveMainWindowViewModel Parent { get; set; }
+
+        /// <summary>
         /// Raised by AgreeSpeak with the user number of the member the host let speak, after the
         /// agree message is sent and the ready state is set.
         /// </summary>

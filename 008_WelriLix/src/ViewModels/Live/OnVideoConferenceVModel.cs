@@ -77,7 +77,7 @@ namespace WelriLix.ViewModels.Live
         #endregion
 
         private FacilitycViewModel facilitycVModel;
-        private VideoErrorType videoErrorType = VideoErrorType.NoFacility;
+        private VideoErrorType videoErrorType = VideoErrorType.VideoNoPlug;
         private bool isDisplayInitUi = true;
         private string goButText = "立即发言";
         private bool IsClosePlugFlow; //关闭推进程
@@ -320,7 +320,7 @@ namespace WelriLix.ViewModels.Live
             // ReTryCommand pushes again instead of only re-checking devices.
             ClosePlugRTMPFlow(true);
             FacilitycVModel.CameraHelper.Stop();
-            VideoErrorType = VideoErrorType.PlugFlowError;
+            VideoErrorType = VideoErrorType.RTMPServerError;
             IsNormalDisplacyVideo = false;
             IsPCVideoError = true;
             this.OnPlugRTMPFlowResult(false, false);
@@ -445,7 +445,7 @@ namespace WelriLix.ViewModels.Live
             // After a play or push error, the retry flags are reset so the audio-name and
             // device-drop retries in PlugRTMPFlow can run again. Otherwise devices are only
             // re-checked. Both paths end in FacilityVerify.
-            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.PlugFlowError)
+            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.RTMPServerError)
             {
                 IsPCVideoError = false;
                 VideoErrorType = VideoErrorType.NoError;
@@ -548,7 +548,7 @@ namespace WelriLix.ViewModels.Live
                 // microphone switch.
                 ClosePlugRTMPFlow(false);
             }
-            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.PlugFlowError)
+            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.RTMPServerError)
             {
                 ReTryCommand();
             }
@@ -828,12 +828,12 @@ namespace WelriLix.ViewModels.Live
                 if (!string.IsNullOrEmpty(FacilitycVModel.CameraHelper.SeletecdVideoFacilityName)
                     && FacilitycVModel.CameraHelper.SeletecdVideoFacilityName.Contains("关闭"))
                 {
-                    VideoErrorType = VideoErrorType.CameraClose;
+                    VideoErrorType = VideoErrorType.VideoStopped;
                 }
                 else
                 {
                     
-                    VideoErrorType = VideoErrorType.NoFacility;
+                    VideoErrorType = VideoErrorType.VideoNoPlug;
                 }
                 Video2IsStopPullFlow = true;
                 IsDisplayParticipantUserPlayer = false;
@@ -1003,11 +1003,11 @@ namespace WelriLix.ViewModels.Live
                                     //没有检查出可用的摄像头
                                     if (FacilitycVModel.CameraHelper.SeletecdVideoFacilityIndex <= -1)
                                     {
-                                        VideoErrorType = VideoErrorType.NoFacility;
+                                        VideoErrorType = VideoErrorType.VideoNoPlug;
                                     }
                                     else
                                     {
-                                        VideoErrorType = VideoErrorType.CameraError;
+                                        VideoErrorType = VideoErrorType.VideoLostAndError;
                                     }
                                     IsNormalDisplacyVideo = false;
                                     IsPCVideoError = true;

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace WelriLix.Views.Live
@@ -7,9 +8,31 @@ namespace WelriLix.Views.Live
     /// </summary>
     public partial class VideoFullScreen : Window
     {
+        private readonly ManageLiteAV.TXLivePlayer _player = new ManageLiteAV.TXLivePlayer();
+
+        /// <summary>
+        /// 全屏播放的拉流地址
+        /// </summary>
+        public Uri RTMPUrl { get; set; }
+
         public VideoFullScreen()
         {
             InitializeComponent();
+            Closed += (sender, e) => _player.Dispose();
+        }
+
+        /// <summary>
+        /// 在全屏窗口中播放 RTMPUrl
+        /// </summary>
+        public void StartPlayer()
+        {
+            if (RTMPUrl == null)
+            {
+                return;
+            }
+            _player.setRenderFrame(winfrom_palyer.Handle);
+            _player.setRenderMode(ManageLiteAV.TXERenderMode.RENDER_MODE_ADJUST_RESOLUTION);
+            _player.startPlay(RTMPUrl.ToString(), ManageLiteAV.TXEPlayType.PLAY_TYPE_LIVE_RTMP);
         }
     }
 }
