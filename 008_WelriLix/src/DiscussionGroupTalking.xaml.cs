@@ -258,6 +258,11 @@ namespace WelriLix
        {
             get { return this.btnCreateMetting; }
         }
+        public WelriLix.Views.ChatHistory.MessageContextControl MsgContextControl
+        {
+            get { return this.MessageContextControl; }
+        }
+
 
         public System.Windows.Controls.Button BtnCreatePrjTask
         {

@@ -7,7 +7,7 @@ using WelriLix.DataAccess;
 using WelriLix.PlainObject;
 using WelriLix.mediators;
 using WelriLix.Ui.Controls.WPF.Controls;
-using WelriLix.mvc.ViewModel.GroupFileShareViewModel;
+using static WelriLix.mvc.ViewModel.GroupFileShareViewModel;
 
 using WelriLix.mvc.core;
 namespace WelriLix
@@ -249,6 +249,11 @@ namespace WelriLix
         {
             get { return this.btnCreateMetting; }
         }
+        public WelriLix.Views.ChatHistory.MessageContextControl MsgContextControl
+        {
+            get { return this.MessageContextControl; }
+        }
+
 
         public Button BtnCreatePrjTask
         {

@@ -230,6 +230,11 @@ namespace WelriLix
             get { return null; }
         }
 
+        public WelriLix.Views.Live.Chat.ChatWinMettingList MettingControl
+        {
+            get { return this.mettingControl; }
+        }
+
         #endregion
         /// <summary>
         /// 群文件被点击，操作的回调事件

@@ -25,7 +25,6 @@ namespace WelriLix
         private fileInfoModel fileModel = null;
         private bool isValidityDay = true;
         private bool _isPcSend = false;
-        private DownloadBackgroundWorker downloadWorker;
         private HttpDownloadHelper httpDownload;
         private int fileStatus = 0;
         private bool _isGroup= false;
@@ -189,7 +188,7 @@ namespace WelriLix
 
             httpDownload.IsCancelDownload = true;
         }
-        private void HttpDownloadOnDownloadProgress(object sender, DownloadProgressEventArgs arg)
+        private void HttpDownloadOnDownloadProgress(object sender, WelriLix.Common.Http.DownloadProgressEventArgs arg)
         {
             this.Dispatcher.BeginInvoke((Action)(() =>
             {

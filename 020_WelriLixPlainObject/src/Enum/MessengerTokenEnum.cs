@@ -339,6 +339,10 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 工作计划：总结返回上一界面
         /// </summary>
-        ReturnWindowParent
+        ReturnWindowParent,
+        /// <summary>
+        /// 广播：打开接收人选择
+        /// </summary>
+        UserSelectView_LoadDate
     }
 }

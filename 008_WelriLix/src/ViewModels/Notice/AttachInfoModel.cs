@@ -42,6 +42,16 @@ namespace WelriLix.ViewModels.Notice
             set { Set(() => FilePath, ref _filePath, value); }
         }
 
+        private bool _isError;
+        /// <summary>
+        /// 附件有错（过大），不能发送
+        /// </summary>
+        public bool IsError
+        {
+            get { return _isError; }
+            set { Set(() => IsError, ref _isError, value); }
+        }
+
         /// <summary>
         /// 错误类型 0:文件不存在 1：文件过大
         /// </summary>

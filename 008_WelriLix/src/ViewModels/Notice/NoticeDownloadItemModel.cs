@@ -27,7 +27,7 @@ namespace WelriLix.ViewModels.Notice
     {
         #region Property
 
-        private FileDownloadStatus _downloadStatus= FileDownloadStatus.New;
+        private FileDownloadStatus _downloadStatus= FileDownloadStatus.NotDownload;
         /// <summary>
         /// 下载状态
         /// </summary>
@@ -108,7 +108,7 @@ namespace WelriLix.ViewModels.Notice
             if(fileInfo==null)
             {
                 fm.FilePath = fm.FileName;
-                fm.DownloadStatus = FileDownloadStatus.New;
+                fm.DownloadStatus = FileDownloadStatus.NotDownload;
             }
             else
             {
@@ -164,7 +164,7 @@ namespace WelriLix.ViewModels.Notice
             }
             ShowDialog("文件不存在，请重新下载", "提示");
             this.FilePath = this.FileName;
-            this.DownloadStatus = FileDownloadStatus.New;
+            this.DownloadStatus = FileDownloadStatus.NotDownload;
             FileProxy.GetInstance().Delete(this.FileId);
         }
         /// <summary>
@@ -268,7 +268,7 @@ namespace WelriLix.ViewModels.Notice
         {
             var info = new fileInfoModel();
             info.fileId = this.FileId;
-            info.fileType = ((int)CmdFileTypeEnum.CmdFileTypeMsg).ToString();
+            info.fileType = ((int)WelriLix.PlainObject.Enum.FileType.Default).ToString();
             info.name = this.FileName;
             info.size = this.FileSize.ToString();
             info.sourceUrl = filePath;

@@ -233,7 +233,7 @@ namespace WelriLix.ViewModels.Notice
             this.Subject = model.Subject;
 
             var messageParserData = ChatProcess2.RegexTextValue(msgData.Content);
-            ChatProcess2.DecodeBoradcast(this._document, messageParserData, PlainObject.Enum.SourceTerminalType.Pc);
+            ChatProcess2.DecodeBoradcast(this._document, messageParserData, PlainObject.Enum.SourceTerminalType.desktop);
             // DateTime.Parse throws if Mtime is not a valid date.
             var sendTime = DateTime.Parse(model.Mtime);
             this.SendTime = sendTime.ToString(DateTimeUtil.DateFormat2);
@@ -289,7 +289,7 @@ namespace WelriLix.ViewModels.Notice
             this.SendName = msgData.SendName;
             this.Subject = model.Subject;
             var regexValue = ChatProcess2.RegexAmarkValue(msgData.Content);
-            ChatProcess2.DecodeBoradcast(this._document, regexValue, PlainObject.Enum.SourceTerminalType.Pc);
+            ChatProcess2.DecodeBoradcast(this._document, regexValue, PlainObject.Enum.SourceTerminalType.desktop);
             this.SendTime = DateTime.Parse(model.Mtime).ToString(DateTimeUtil.DateFormat2);
             this.ReceiveNames = msgData.Recevier;
         }
@@ -310,7 +310,7 @@ namespace WelriLix.ViewModels.Notice
             var thirdNo = msgData.UrlToSource.Equals("0")
                 ? UserProxy.Instance.CurrentUser.LoginName
                 : UserProxy.Instance.ThirdUserNo;
-            V8Service.Instance.OpenPage(msgData, thirdNo);
+            V8Service.Instance.OpenPage(msgData.Url, thirdNo, msgData.SourceTerminal);
         }
 
 

@@ -10,6 +10,7 @@ using WelriLix.mediators;
 using System.Collections.Generic;
 using WelriLix.proxys.vos;
 using WelriLix.proxys;
+using WelriLix.Common;
 
 namespace WelriLix.ViewModels.Notice
 {
@@ -189,7 +190,7 @@ namespace WelriLix.ViewModels.Notice
             }
             catch (Exception exp)
             {
-                Log("获取选择人员失败",exp);
+                LogHelper.WriteLog("获取选择人员失败", exp);
                 return false;
             }
         }

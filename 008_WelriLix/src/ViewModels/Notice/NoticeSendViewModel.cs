@@ -67,7 +67,7 @@ namespace WelriLix.ViewModels.Notice
         private void Send()
         {
             // Sending requires being online; the check happens before any upload starts.
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == WelriLix.PlainObject.Enum.UserState.OffLine)
+            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == WelriLix.PlainObject.Enum.UserState.Offline)
             {
                 ShowDialog("您当前状态为离线，不能发送广播。", "提示");
                 return;
@@ -140,7 +140,7 @@ namespace WelriLix.ViewModels.Notice
         {
             ClientMessageData clientMessageData = new ClientMessageData();
             clientMessageData.SendName = MyXmppObject.RegisterUser.UserNickName;
-            clientMessageData.MsgType = ((int)XmppMessageType.BROADCASTMsgType).ToString();
+            clientMessageData.MsgType = ((int)ChatType.BroadCast).ToString();
             clientMessageData.Content = content;
             clientMessageData.SendNo = UserProxy.Instance.CurrentUserNo;
             // A null file list (no attachments) is sent as an empty list, which also keeps the
@@ -158,13 +158,13 @@ namespace WelriLix.ViewModels.Notice
 
             //发送统计
             List<WelriLix.Common.Common.AnalysisMessageType> sendTypes = new List<WelriLix.Common.Common.AnalysisMessageType>();
-            sendTypes.Add(WelriLix.Common.Common.AnalysisMessageType.BroadCast);
+            sendTypes.Add(WelriLix.Common.Common.AnalysisMessageType.String);
             // A File statistic is recorded only when at least one attachment was sent.
             if (clientMessageData.Files.Any())
             {
                 sendTypes.Add(WelriLix.Common.Common.AnalysisMessageType.File);
             }
-            XMPPServerProxy.Instance.SendAnalysisMessage("", WelriLix.Common.Common.AnalysisChatType.BroadCast, sendTypes.ToArray());
+            XMPPServerProxy.Instance.SendAnalysisMessage("", WelriLix.Common.Common.AnalysisChatType.Broadcast, sendTypes.ToArray());
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
+using GalaSoft.MvvmLight.Messaging;
+using WelriLix.PlainObject.Enum;
+using WelriLix.ViewModels;
 using WelriLix.ViewModels.Notice;
 
 namespace WelriLix.Views
@@ -19,6 +22,10 @@ namespace WelriLix.Views
             var model = new NoticeSendViewModel();
             DataContext = model;
             model.SetNoticeUser(members);
+            // The receiver picker of the notice opens over this window.
+            Messenger.Default.Register<UserSelectViewModel>(this, MessengerTokenEnum.UserSelectView_LoadDate, selectModel =>
+                new UserSelectView { DataContext = selectModel, Owner = this }.ShowDialog());
+            Closed += (sender, e) => Messenger.Default.Unregister(this);
         }
     }
 }

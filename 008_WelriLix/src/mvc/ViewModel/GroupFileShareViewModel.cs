@@ -1,4 +1,4 @@
-using CommonHelper.Json;
+using CommonJson;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Win32;
@@ -730,7 +730,7 @@ namespace WelriLix.mvc.ViewModel
                         GroupFileShareViewModel.Json_ProjectFile revModel = new GroupFileShareViewModel.Json_ProjectFile();
                         try
                         {
-                            revModel = Json.ToObject<GroupFileShareViewModel.Json_ProjectFile>(jsonResult);
+                            revModel = jsonResult.JsonDeserializeObject<GroupFileShareViewModel.Json_ProjectFile>();
                         }
                         catch (Exception ex)
                         {

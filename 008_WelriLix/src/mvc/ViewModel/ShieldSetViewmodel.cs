@@ -158,7 +158,7 @@ namespace WelriLix.mvc.ViewModel
         private void LoadGroup()
         {
             var shieldGroup = AppInitProxy.Instance.ShieldGroup;
-            var list = GroupProxy.GetAllGroupInfoFrmDb(GroupDbType.GROUP);
+            var list = GroupProxy.GetAllGroupInfoFrmDb(GroupDbType.Group);
             // A null result from the database leaves both group lists empty rather than failing.
             if (list != null)
             {
@@ -188,7 +188,7 @@ namespace WelriLix.mvc.ViewModel
         private void LoadDiscuss()
         {
             var shieldDiscuss = AppInitProxy.Instance.ShieldDiscuss;
-            var list = GroupProxy.GetAllGroupInfoFrmDb(GroupDbType.DISCUSS);
+            var list = GroupProxy.GetAllGroupInfoFrmDb(GroupDbType.Discuss);
             if (list != null)
             {
                 foreach (var item in list)

@@ -29,7 +29,7 @@ namespace WelriLix.mvc.mediators
             };
         }
 
-        public override void RefreshUI(core.INotification action)
+        public override void RefreshUI(WelriLix.core.INotification action)
         {
             base.RefreshUI(action);
             switch (action.GetNotificationType())
