@@ -147,3 +147,117 @@ namespace WelriLix.Tests
         }
     }
 }
+
+namespace WelriLix.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using Newtonsoft.Json.Linq;
+    using WelriLix.PlainObject.Meeting;
+    using WelriLix.PlainObject.Meeting.MeetingInfo;
+    using DataService = WelriLix.Service.DataService;
+    using WelriLix.Services;
+    using WelriLix.ViewModels.Login;
+
+    /// <summary>
+    /// The meetings' platform calls (MeetingService) over the platform stand-in, logged in as the login page does.
+    /// </summary>
+    public class MeetingServiceTests : IClassFixture<MeetingServiceTests.Platform>
+    {
+        private const string UserNo = "teacher1";
+
+        public MeetingServiceTests(Platform platform)
+        {
+            platform.LogIn();
+        }
+
+        /// <summary>The platform stand-in with the meeting's accounts.</summary>
+        public class Platform : IDisposable
+        {
+            private readonly string _dir;
+
+            public Platform()
+            {
+                _dir = Path.Combine(Path.GetTempPath(), "welrilix-meeting-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(_dir);
+                string dataFile = Path.Combine(_dir, "platform.json");
+                File.WriteAllText(dataFile, new JObject
+                {
+                    ["accounts"] = new JArray(
+                        new JObject { ["userName"] = UserNo, ["password"] = "p@ss-1", ["userId"] = UserNo, ["name"] = "张老师" },
+                        new JObject { ["userName"] = "lisi", ["password"] = "p@ss-2", ["userId"] = "lisi", ["name"] = "李四" }),
+                    ["companyCodes"] = new JArray(new JObject { ["code"] = "1001", ["companyCode"] = "1001", ["companyName"] = "School" }),
+                }.ToString());
+                Server = new PlatformServer.Server(0, dataFile).Start();
+            }
+
+            public PlatformServer.Server Server { get; }
+
+            /// <summary>Logs in as the login page does (the services are process-wide).</summary>
+            public void LogIn()
+            {
+                DataService.Instance.Init("127.0.0.1:" + Server.Port + "/");
+                new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
+            }
+
+            public void Dispose()
+            {
+                Server.Dispose();
+                try { Directory.Delete(_dir, true); } catch { }
+            }
+        }
+
+        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
+        private class Login : AccountLoginControlModel
+        {
+            public void InitServices(string server, string userNo, string password)
+            {
+                InitServiceClient(server, userNo, password);
+            }
+        }
+
+        [Fact]
+        public void AScheduledMeetingIsListedWithItsAttendeesAndRunsFromSignInToEnd()
+        {
+            var service = new MeetingService();
+            var scheduled = service.ScheduleMeeting(new ScheduleMeetingInfo
+            {
+                Subject = "周例会",
+                MeetingStartTime = "2026-12-14 09:00:00",
+                MeetingEndTime = "2026-12-14 10:00:00",
+                Presenter = "teacher1",
+                Members = new List<string> { "teacher1", "lisi", "wangwu" },
+                PlaceList = new List<MeetingRoomInfoBase> { new MeetingRoomInfoBase { RoomId = "r1", RoomName = "一号会议室" } }
+            });
+            Assert.Equal(0, scheduled.Status);
+            string id = scheduled.Result.ToString();
+
+            MeetingInfo listed = service.GetAllMeetingPage(0, 0, 100).Result.Content.Single(m => m.MeetingId == id);
+            Assert.Equal("周例会", listed.Subject);
+            Assert.Equal(MeetingStatus.NoStart, listed.Status);
+            Assert.Equal(3, listed.MemberCount);
+            Assert.Equal(new[] { "lisi", "teacher1", "wangwu" },
+                service.GetMeetingMembers(id, 0, 2000).Result.Content.Select(m => m.GetId()).OrderBy(m => m));
+
+            // An overlapping slot finds the room and the attendee taken, and nobody else.
+            var conflicts = service.GetConflictInfo(new DateTime(2026, 12, 14, 9, 30, 0), new DateTime(2026, 12, 14, 11, 0, 0),
+                new[] { "lisi", "zhaoliu" }, new[] { "r1" }, null).Result;
+            Assert.Contains(conflicts, c => c.ConflictType == MeetingParamType.Room && c.ConflictId == "r1");
+            Assert.Contains(conflicts, c => c.ConflictType == MeetingParamType.User && c.ConflictId == "lisi");
+            Assert.DoesNotContain(conflicts, c => c.ConflictId == "zhaoliu");
+            Assert.Empty(service.GetConflictInfo(new DateTime(2026, 12, 14, 9, 30, 0), new DateTime(2026, 12, 14, 11, 0, 0),
+                new[] { "lisi" }, new[] { "r1" }, id).Result);
+
+            // Entering signs the user in once, however often the room is entered.
+            Assert.True(service.EnterMeeting(id));
+            Assert.True(service.EnterMeeting(id));
+            Assert.Single(service.GetSignUsers(id, 0, 2000).Result.Content);
+            Assert.True(service.StartMeeting(id, new List<string> { "teacher1" }));
+            Assert.Equal(MeetingStatus.Running, service.GetMeetingInfo(id, 0).Result.Status);
+            Assert.True(service.EndMeeting(id));
+            Assert.Equal(MeetingStatus.End, service.GetMeetingInfo(id, 0).Result.Status);
+
+            Assert.False(service.EnterMeeting("no-such-meeting"));
+        }
+    }
+}
