@@ -74,7 +74,7 @@ namespace WelriLix.Tests
                 Assert.Equal(UserLoginStatus.LoginSuccess, run.Login(OldPassword));
                 Assert.Equal(IqReceiveStatus.Success, run.UpdatePassword(NewPassword));
                 // The client's own credential for its next login is the new password.
-                Assert.Equal(NewPassword, run.RegisteredPassword());
+                Assert.Equal(NewPassword, run.RegisteredPassword(NewPassword));
                 run.LoginOut();
 
                 // The server changed the account's password: the old one is refused.
@@ -133,8 +133,14 @@ namespace WelriLix.Tests
                 return result.Status;
             }
 
-            public string RegisteredPassword()
+            /// <summary>The password the client logs in with next, once the IQ's reply has been handled.</summary>
+            public string RegisteredPassword(string expected)
             {
+                DateTime until = DateTime.Now + Wait;
+                while (MyXmppObject.RegisterUser.PassWord != expected && DateTime.Now < until)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
                 return MyXmppObject.RegisterUser.PassWord;
             }
 

@@ -16,6 +16,10 @@ using WelriLix.ViewModels.Login;
 using WelriLix.ViewModels.PDCA;
 using Xunit;
 
+// The program's services (SimpleIoc, DataService, V8Service, XMPPServerProxy) are process-wide
+// singletons that each test class sets up for its own servers.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WelriLix.Tests
 {
     /// <summary>
@@ -30,6 +34,7 @@ namespace WelriLix.Tests
         public WorkTests(Platform platform)
         {
             _platform = platform;
+            _platform.LogIn();
         }
 
         /// <summary>The platform stand-in with one account and two apps, the user logged in as the login page does.</summary>
@@ -52,6 +57,11 @@ namespace WelriLix.Tests
                     },
                 }.ToString());
                 Server = new PlatformServer.Server(0, dataFile).Start();
+            }
+
+            /// <summary>Logs in as the login page does (the services are process-wide, so each test logs in again).</summary>
+            public void LogIn()
+            {
                 DataService.Instance.Init("127.0.0.1:" + Server.Port + "/");
                 new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
             }
