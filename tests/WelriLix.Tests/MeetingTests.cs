@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
@@ -65,6 +66,35 @@ namespace WelriLix.Tests
             Assert.True(card.IsStatusEnd);
             Assert.False(card.IsShowStatusHint);
             Assert.True(string.IsNullOrEmpty(card.Hint));
+        }
+
+        [Fact]
+        public void TheLiveChatPanelShowsChatAndMeetingNoticesButNotRoomCommands()
+        {
+            var panel = new WelriLix.ViewModels.Live.Chat.ChatLiveMessageControlModel { MessageKey = "m-1" };
+            var recipient = new object();
+            var shown = new List<WelriLix.PlainObject.Sqlite.IChatMessageModel>();
+            Messenger.Default.Register<WelriLix.PlainObject.Sqlite.IChatMessageModel>(recipient,
+                MessengerTokenEnum.ShowChatMessageToWindow.ToString() + "m-1", m => shown.Add(m));
+            try
+            {
+                string live = ((int)ChatType.Live).ToString();
+                var text = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var created = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var speakerLeft = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var noVideo = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+
+                panel.ShowMessage(text, new WelriLix.Common.Receive.ClientMessageData { MsgType = "0" });
+                panel.ShowMessage(created, new WelriLix.Common.Receive.ClientMessageData { MsgType = live, Video = new VideoVo { ActionType = LiveActionType.Create } });
+                panel.ShowMessage(speakerLeft, new WelriLix.Common.Receive.ClientMessageData { MsgType = live, Video = new VideoVo { ActionType = LiveActionType.StopVoice } });
+                panel.ShowMessage(noVideo, new WelriLix.Common.Receive.ClientMessageData { MsgType = live });
+
+                Assert.Equal(new[] { text, created }, shown);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
         }
 
         [Fact]
