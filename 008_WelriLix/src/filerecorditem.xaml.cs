@@ -14,7 +14,6 @@ using GalaSoft.MvvmLight.Messaging;
 using WelriLix.ViewModels.Common;
 using WelriLix.Common.Receive;
 using WelriLix.proxys;
-using WelriLix.PlainObject.BaseModel;
 namespace WelriLix
 {
     /// <summary>
@@ -26,7 +25,6 @@ namespace WelriLix
         private fileInfoModel fileModel = null;
         private bool isValidityDay = true;
         private bool _isPcSend = false;
-        private DownloadBackgroundWorker downloadWorker;
         private HttpDownloadHelper httpDownload;
         private int fileStatus = 0;
         private bool _isGroup= false;
@@ -190,7 +188,7 @@ namespace WelriLix
 
             httpDownload.IsCancelDownload = true;
         }
-        private void HttpDownloadOnDownloadProgress(object sender, DownloadProgressEventArgs arg)
+        private void HttpDownloadOnDownloadProgress(object sender, WelriLix.Common.Http.DownloadProgressEventArgs arg)
         {
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
@@ -210,7 +208,7 @@ namespace WelriLix
             {
                 switch (arg.Status)
                 {
-                    case DownloadStatus.Cancel:
+                    case DownloadStatus.CancelDownload:
                         // The cancel status is written to the store before the view changes.
                         FilePrecessDeglate(this, FileProcessAction.取消接收文件);
                         FileStatus = (int)FileStatusEnum.Cancel;

@@ -41,6 +41,7 @@ namespace WelriLix.Common
         AppCenter,
         AppCentor,
         CREATE_GROUP,
+        ChangeSkin,
         ChatTalk,
         CloseWindowTip,
         DicussGroupTalkwin,
@@ -64,6 +65,7 @@ namespace WelriLix.Common
         WinGroupFileShare,
         WinGroupFileShareView,
         WinSystemSettings,
+        Win_Talking,
         popPictureViewerWindow
     }
 }

@@ -6,13 +6,14 @@ using WelriLix.DataAccess.Sqlite;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.Sqlite;
+using WelriLix.mvc.Common.HotKey;
 
 namespace WelriLix.proxys
 {
     /// <summary>
     /// 登录用户的初始化数据：服务器下发的初始化信息，以及保存在用户数据库 usersetting 表中的设置
     /// </summary>
-    public class AppInitProxy : ProxyBase
+    public partial class AppInitProxy : ProxyBase
     {
         private static AppInitProxy _instance;
 
@@ -66,6 +67,27 @@ namespace WelriLix.proxys
         {
             get { return _initData != null && _initData.MaxDiscussCanCreate > 0; }
         }
+
+        /// <summary>
+        /// 群最大人数
+        /// </summary>
+        public int GroupMaxUserCount
+        {
+            get { return _initData == null ? 0 : _initData.GroupMaxUserCount; }
+        }
+
+        /// <summary>
+        /// 讨论组最大人数
+        /// </summary>
+        public int DisgroupMaxUserCount
+        {
+            get { return _initData == null ? 0 : _initData.DisgroupMaxUserCount; }
+        }
+
+        /// <summary>
+        /// 广播最大接收人数（服务器初始化数据不下发此值，不限）
+        /// </summary>
+        public int NoticeMaxUserCount { get; set; } = int.MaxValue;
 
         /// <summary>
         /// 服务器下发的地址，没有时返回空并记录日志
@@ -166,6 +188,47 @@ namespace WelriLix.proxys
                     ? action
                     : CloseMainAction.Default;
             }
+        }
+
+        /// <summary>
+        /// 热键：阅读消息（默认 Ctrl+Alt+Z）
+        /// </summary>
+        public HotKeyValue HotKeyValueReadMessage
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYREADMESSAGE, HotKeyType.ReadMessage,
+                    new HotKeyValue(true, false, true, System.Windows.Input.Key.Z));
+            }
+        }
+
+        /// <summary>
+        /// 热键：打开消息盒子（默认无）
+        /// </summary>
+        public HotKeyValue HotkeyOpenMessageBox
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYOPENMESSAGEBOX, HotKeyType.OpenMessageBox,
+                    new HotKeyValue { IsNull = true });
+            }
+        }
+
+        /// <summary>
+        /// 热键：截屏（默认 Ctrl+Alt+A）
+        /// </summary>
+        public HotKeyValue HotKeyScreenShot
+        {
+            get
+            {
+                return GetHotKey(SettingParameterName.HOTKEYSCREENSHOT, HotKeyType.ScreenShot,
+                    new HotKeyValue(true, false, true, System.Windows.Input.Key.A));
+            }
+        }
+
+        private HotKeyValue GetHotKey(string parameterName, HotKeyType type, HotKeyValue defaultHotKey)
+        {
+            return new HotKeyValue(type, defaultHotKey) { KeyDb = GetParameterValue(parameterName) };
         }
 
         /// <summary>

@@ -291,6 +291,58 @@ namespace WelriLix.PlainObject.Enum
         /// <summary>
         /// 显示消息控件
         /// </summary>
-        ShowMessageControl
+        ShowMessageControl,
+        /// <summary>
+        /// 文件消息重新发送
+        /// </summary>
+        FileReSendMsg,
+        /// <summary>
+        /// 消息进入缓存（收到、发出），打开的聊天窗口读取它
+        /// </summary>
+        ReceiveMessage,
+        /// <summary>
+        /// 消息发送状态更新（服务器回执或发送失败）
+        /// </summary>
+        UPDATE_MESSAGE_STATUS,
+        /// <summary>
+        /// 设置直播会议聊天的目标群（直播窗口的聊天区）
+        /// </summary>
+        SetGroupTargetId,
+        /// <summary>
+        /// 把聊天消息显示到直播窗口的聊天区（后接窗口的消息键）
+        /// </summary>
+        ShowChatMessageToWindow,
+        /// <summary>
+        /// 直播会议消息（转给打开的直播窗口）
+        /// </summary>
+        LiveMessage,
+        /// <summary>
+        /// 工作计划：刷新计划状态
+        /// </summary>
+        GetPlanState,
+        /// <summary>
+        /// 工作计划：切换日期页
+        /// </summary>
+        PDCATabSelectedChanger,
+        /// <summary>
+        /// 工作计划：取每日工作日志设置
+        /// </summary>
+        PDCAInitToken,
+        /// <summary>
+        /// 工作计划：新建任务
+        /// </summary>
+        PDCACreateTask,
+        /// <summary>
+        /// 工作计划：弹出保存的任务
+        /// </summary>
+        PopupMessageWindow,
+        /// <summary>
+        /// 工作计划：总结返回上一界面
+        /// </summary>
+        ReturnWindowParent,
+        /// <summary>
+        /// 广播：打开接收人选择
+        /// </summary>
+        UserSelectView_LoadDate
     }
 }

@@ -11,6 +11,11 @@ namespace WelriLix.Common.Login
         public static string ThirdUrl { get; set; }
 
         /// <summary>
+        /// 主窗口已关闭、程序正在退出：其他窗口关闭时不再询问
+        /// </summary>
+        public static bool MainForcedExit { get; set; }
+
+        /// <summary>
         /// 登录的用户号
         /// </summary>
         public static string UserNo { get; set; }
@@ -24,5 +29,10 @@ namespace WelriLix.Common.Login
         /// 用户类型（角色）
         /// </summary>
         public static int UserType { get; set; }
+
+        /// <summary>
+        /// 登录返回的 SmeUserId（工作计划接口用）
+        /// </summary>
+        public static string SmeUserNo { get; set; }
     }
 }

@@ -3,6 +3,7 @@ using System.Threading;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.mvc.Common.Dialog;
+using WelriLix.PlainObject.MvcModel.Bubble;
 
 namespace WelriLix.ViewModels.Common
 {
@@ -44,6 +45,28 @@ namespace WelriLix.ViewModels.Common
             RegisterMessenger();
 
             // 初始化
+            Initialize();
+        }
+
+        /// <summary>
+        /// 构造函数：isInitialize 为 false 时由子类在设好自己的字段后调用 BaseInitialize
+        /// </summary>
+        protected CommonModelBase(bool isInitialize)
+        {
+            _synContext = SynchronizationContext.Current;
+            if (isInitialize)
+            {
+                BaseInitialize();
+            }
+        }
+
+        /// <summary>
+        /// 注册事件、消息并初始化
+        /// </summary>
+        protected void BaseInitialize()
+        {
+            RegisterEvent();
+            RegisterMessenger();
             Initialize();
         }
 
@@ -155,6 +178,55 @@ namespace WelriLix.ViewModels.Common
         protected bool ShowDialog(string text, string caption = "提示", string okButtonStr = null)
         {
             return DialogHelper.ShowDialog(null, text, caption, okButtonStr);
+        }
+
+        /// <summary>
+        /// 关闭所在窗口（窗口经 CommonWindowBase.RegisterWindow 注册时由其设置）
+        /// </summary>
+        public Action CloseAction { get; set; }
+
+        /// <summary>
+        /// 关闭
+        /// </summary>
+        public virtual void Close()
+        {
+            CloseAction?.Invoke();
+        }
+
+        /// <summary>
+        /// 所在窗口正在关闭时调用（窗口经 CommonWindowBase.RegisterWindow 注册），返回 false 则不关闭
+        /// </summary>
+        public virtual bool Closing()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// 所在窗口关闭后调用
+        /// </summary>
+        public virtual void CloseCompleted()
+        {
+        }
+
+        /// <summary>
+        /// 确认框，确定返回true
+        /// </summary>
+        protected bool ShowDialogResult(string text, string caption = "提示", string okButtonStr = null, string cancelButtonStr = null)
+        {
+            return DialogHelper.ShowDialogResult(null, text, caption, okButtonStr, cancelButtonStr);
+        }
+
+        /// <summary>
+        /// 主窗口的气泡提示：type 为提示样式（BubbleType），activeTime 为显示的毫秒数
+        /// </summary>
+        protected void ShowBubblingTip(string text, int type, int activeTime)
+        {
+            Messenger.Default.Send(new BubbleMsg { Text = text, Type = type, ActiveTime = activeTime }, "ShowBubble");
+        }
+
+        protected void ShowBubblingTip(string text, BubbleType type, int activeTime)
+        {
+            ShowBubblingTip(text, (int)type, activeTime);
         }
 
         /// <summary>

@@ -1,6 +1,3 @@
-using DirectX.Capture;
-using DirectX.Capture.extend.settings;
-using DirectX.Capture.extend.settings.devices;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -8,9 +5,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using WelriLix.Common;
-using WelriLix.Helper.Model.Configs;
-using WelriLix.Model.Configs;
-using WelriLix.Model.Dtos;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
 using WelriLix.proxys;
@@ -18,8 +12,6 @@ using WelriLix.Ui.Controls;
 using WelriLix.ViewModels.Common;
 using WelriLix.ViewModels.Facilityc;
 using WelriLix.Services.FFmpegOutput;
-using Drareren.Video;
-using Drareren.Video.Directshow;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -27,16 +19,13 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using WelriLix.ViewModels.Facilityce;
 using Drareren.Video.Filters;
-using Drareren.Video.Base.Common;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Linq;
 using Image = System.Drawing.Image;
 using Size = System.Drawing.Size;
 using Application = System.Windows.Application;
-using Drareren.Video.Base.Log;
 using System.Management;
 
 namespace WelriLix.ViewModels.Live
@@ -88,7 +77,7 @@ namespace WelriLix.ViewModels.Live
         #endregion
 
         private FacilitycViewModel facilitycVModel;
-        private VideoErrorType videoErrorType = VideoErrorType.NoFacility;
+        private VideoErrorType videoErrorType = VideoErrorType.VideoNoPlug;
         private bool isDisplayInitUi = true;
         private string goButText = "立即发言";
         private bool IsClosePlugFlow; //关闭推进程
@@ -331,7 +320,7 @@ namespace WelriLix.ViewModels.Live
             // ReTryCommand pushes again instead of only re-checking devices.
             ClosePlugRTMPFlow(true);
             FacilitycVModel.CameraHelper.Stop();
-            VideoErrorType = VideoErrorType.PlugFlowError;
+            VideoErrorType = VideoErrorType.RTMPServerError;
             IsNormalDisplacyVideo = false;
             IsPCVideoError = true;
             this.OnPlugRTMPFlowResult(false, false);
@@ -456,7 +445,7 @@ namespace WelriLix.ViewModels.Live
             // After a play or push error, the retry flags are reset so the audio-name and
             // device-drop retries in PlugRTMPFlow can run again. Otherwise devices are only
             // re-checked. Both paths end in FacilityVerify.
-            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.PlugFlowError)
+            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.RTMPServerError)
             {
                 IsPCVideoError = false;
                 VideoErrorType = VideoErrorType.NoError;
@@ -559,7 +548,7 @@ namespace WelriLix.ViewModels.Live
                 // microphone switch.
                 ClosePlugRTMPFlow(false);
             }
-            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.PlugFlowError)
+            if (VideoErrorType == VideoErrorType.PlayError || VideoErrorType == VideoErrorType.RTMPServerError)
             {
                 ReTryCommand();
             }
@@ -839,12 +828,12 @@ namespace WelriLix.ViewModels.Live
                 if (!string.IsNullOrEmpty(FacilitycVModel.CameraHelper.SeletecdVideoFacilityName)
                     && FacilitycVModel.CameraHelper.SeletecdVideoFacilityName.Contains("关闭"))
                 {
-                    VideoErrorType = VideoErrorType.CameraClose;
+                    VideoErrorType = VideoErrorType.VideoStopped;
                 }
                 else
                 {
                     
-                    VideoErrorType = VideoErrorType.NoFacility;
+                    VideoErrorType = VideoErrorType.VideoNoPlug;
                 }
                 Video2IsStopPullFlow = true;
                 IsDisplayParticipantUserPlayer = false;
@@ -1014,11 +1003,11 @@ namespace WelriLix.ViewModels.Live
                                     //没有检查出可用的摄像头
                                     if (FacilitycVModel.CameraHelper.SeletecdVideoFacilityIndex <= -1)
                                     {
-                                        VideoErrorType = VideoErrorType.NoFacility;
+                                        VideoErrorType = VideoErrorType.VideoNoPlug;
                                     }
                                     else
                                     {
-                                        VideoErrorType = VideoErrorType.CameraError;
+                                        VideoErrorType = VideoErrorType.VideoLostAndError;
                                     }
                                     IsNormalDisplacyVideo = false;
                                     IsPCVideoError = true;

@@ -596,6 +596,7 @@ namespace WelriLix.ViewModels.Login
                 CommonDataHelper.UserNo = _loginUserNo;
                 CommonDataHelper.LoginUserName = _loginUserName;
                 CommonDataHelper.UserType = _userType;
+                CommonDataHelper.SmeUserNo = _smeUserId;
                 InitServiceClient(DataService.Instance.ServerUrl, UserProxy.Instance.ThirdUserNo, _loginPassword);
                 LoginUserHelper.CreateHeaderDirectory(UserProxy.Instance.CurrentUserNo,
                                                       out HeaderManage.DownloadDir, out HeaderManage.NomalDir,
@@ -610,8 +611,7 @@ namespace WelriLix.ViewModels.Login
                 // Resolving the control model creates the ChatHistoryListControlModel instance in
                 // the container.
                 InitChatHistoryList();
-                ChangedSkinCommand changedSkinCommand = new ChangedSkinCommand();
-                changedSkinCommand.Execute(AppInitProxy.Instance.Skin);
+                ApplySkin();
                 Messenger.Default.Send(true, MessengerTokenEnum.MainWindowShow);
 
                 // Posted to the synchronization context because this method can run on a worker
@@ -632,16 +632,38 @@ namespace WelriLix.ViewModels.Login
             }
         }
 
+        /// <summary>
+        /// Applies the saved skin. In a method of its own because the skin command holds WPF types:
+        /// where WPF is missing (Mono) only this step fails, inside LoginSuccess's try, instead of
+        /// the whole of LoginSuccess.
+        /// </summary>
+        private void ApplySkin()
+        {
+            ChangedSkinCommand changedSkinCommand = new ChangedSkinCommand();
+            changedSkinCommand.Execute(AppInitProxy.Instance.Skin);
+        }
+
         protected void InitServiceClient(string thirdserver, string userno, string password)
         {
             // SimpleIoc does not allow registering the same type twice, so the old factory, which
             // holds the previous user's credentials, is removed first.
-            SimpleIoc.Default.Unregister<ServiceClient>();
+            SimpleIoc.Default.Unregister<AbstractService>();
             // Each resolve creates a new client with this user's server, number and password.
-            SimpleIoc.Default.Register<ServiceClient>(() =>
+            // Registered as AbstractService, the type V8Service, PDCAService and the other
+            // platform services resolve.
+            SimpleIoc.Default.Register<AbstractService>(() =>
             {
                 return new ServiceClient(thirdserver, userno, password);
             });
+            // The file services (group share, notices, avatars) are resolved without caching over
+            // a factory of this user's client.
+            SimpleIoc.Default.Unregister<WelriLix.Services.FileService.FileServiceFactory>();
+            SimpleIoc.Default.Register<WelriLix.Services.FileService.FileServiceFactory>();
+            if (!SimpleIoc.Default.IsRegistered<WelriLix.Services.FileService.FileUploadService>())
+            {
+                SimpleIoc.Default.Register<WelriLix.Services.FileService.FileUploadService>();
+                SimpleIoc.Default.Register<WelriLix.Services.FileService.FileDownloadService>();
+            }
             V8Service.Instance.Init();
         }
 

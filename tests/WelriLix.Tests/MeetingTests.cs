@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MessageParam;
+using WelriLix.PlainObject.MvcModel.Message;
+using WelriLix.Services.FFmpegOutput;
+using WelriLix.ViewModels.Live;
+using WelriLix.ViewModels.Live.Chat;
+using Xunit;
+
+namespace WelriLix.Tests
+{
+    public class MeetingTests
+    {
+        [Fact]
+        public void LiveCardOfACreatedLiveShowsItsPlannedStartAndOpensTheLiveWindow()
+        {
+            var card = new ChatLiveControlModel();
+            var video = new VideoVo
+            {
+                ActionType = LiveActionType.Create,
+                MettingId = "m-1",
+                Subject = "周会",
+                MeetingStartTime = "2026-12-14 09:30:00"
+            };
+            card.Init(video, "2026-12-13 08:00:00", "group-1");
+
+            Assert.Equal("新的直播会议", card.StatusStr);
+            Assert.Equal("周会", card.Subject);
+            Assert.Equal("预计在12月14日9点30分开始", card.Hint);
+            Assert.False(card.IsStatusEnd);
+
+            // The card's open command is heard where the main window opens the live window.
+            var recipient = new object();
+            LiveMessageParam opened = null;
+            var received = new ManualResetEventSlim();
+            Messenger.Default.Register<LiveMessageParam>(recipient, MessengerTokenEnum.OpenLiveMainView, p =>
+            {
+                opened = p;
+                received.Set();
+            });
+            try
+            {
+                card.OpenLiveCommand.Execute(null);
+                Assert.True(received.Wait(TimeSpan.FromSeconds(5)));
+                Assert.Equal("m-1", opened.MettingId);
+                Assert.Equal("group-1", opened.GroupId);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+        }
+
+        [Fact]
+        public void LiveCardOfACancelledLiveEndsWithoutATimeHint()
+        {
+            var card = new ChatLiveControlModel();
+            card.Init(new VideoVo { ActionType = LiveActionType.Cancel, Subject = "周会" }, "2026-12-13 08:00:00", "group-1");
+
+            Assert.Equal("会议已取消", card.StatusStr);
+            Assert.True(card.IsStatusEnd);
+            Assert.False(card.IsShowStatusHint);
+            Assert.True(string.IsNullOrEmpty(card.Hint));
+        }
+
+        [Fact]
+        public void TheLiveChatPanelShowsChatAndMeetingNoticesButNotRoomCommands()
+        {
+            var panel = new WelriLix.ViewModels.Live.Chat.ChatLiveMessageControlModel { MessageKey = "m-1" };
+            var recipient = new object();
+            var shown = new List<WelriLix.PlainObject.Sqlite.IChatMessageModel>();
+            Messenger.Default.Register<WelriLix.PlainObject.Sqlite.IChatMessageModel>(recipient,
+                MessengerTokenEnum.ShowChatMessageToWindow.ToString() + "m-1", m => shown.Add(m));
+            try
+            {
+                string live = ((int)ChatType.Live).ToString();
+                var text = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var created = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var speakerLeft = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+                var noVideo = new WelriLix.PlainObject.Sqlite.groupMessageModel();
+
+                panel.ShowMessage(text, new WelriLix.Common.Receive.ClientMessageData { MsgType = "0" });
+                panel.ShowMessage(created, new WelriLix.Common.Receive.ClientMessageData { MsgType = live, Video = new VideoVo { ActionType = LiveActionType.Create } });
+                panel.ShowMessage(speakerLeft, new WelriLix.Common.Receive.ClientMessageData { MsgType = live, Video = new VideoVo { ActionType = LiveActionType.StopVoice } });
+                panel.ShowMessage(noVideo, new WelriLix.Common.Receive.ClientMessageData { MsgType = live });
+
+                Assert.Equal(new[] { text, created }, shown);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+        }
+
+        [Fact]
+        public void LivePushStartsTheFFmpegOfTheSettingAndReportsItsErrorsAndExit()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+            {
+                return;
+            }
+            string dir = Path.Combine(Path.GetTempPath(), "w13push" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string oldPath = VideoDoretsshowWord.FFmpegPath;
+            try
+            {
+                // A stand-in for FFmpeg: it records its arguments, reports a device error and fails.
+                string argsFile = Path.Combine(dir, "args.txt");
+                string script = Path.Combine(dir, "ffmpeg.sh");
+                File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > '" + argsFile + "'\necho 'Could not find audio only device with name [mic]' >&2\nexit 1\n");
+                using (var chmod = System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\""))
+                {
+                    chmod.WaitForExit(10000);
+                }
+                VideoDoretsshowWord.FFmpegPath = script;
+
+                var messages = new BlockingCollection<object>();
+                new VideoDoretsshowWord().Push(new VideoConfig
+                {
+                    WindowName = "live-m-1",
+                    MicrophoneName = "mic",
+                    RTMPPath = "rtmp://127.0.0.1/live/m-1"
+                }, m => messages.Add(m));
+
+                Assert.True(messages.TryTake(out object pid, TimeSpan.FromSeconds(10)));
+                Assert.IsType<int>(pid);
+                Assert.True(messages.TryTake(out object error, TimeSpan.FromSeconds(10)));
+                Assert.Contains("audio", (string)error);
+                Assert.True(messages.TryTake(out object exit, TimeSpan.FromSeconds(10)));
+                Assert.Contains("exit: 1", (string)exit);
+
+                string args = File.ReadAllText(argsFile);
+                Assert.Contains("title=live-m-1", args);
+                Assert.Contains("audio=mic", args);
+                Assert.Contains("-f flv rtmp://127.0.0.1/live/m-1", args);
+            }
+            finally
+            {
+                VideoDoretsshowWord.FFmpegPath = oldPath;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void SpeakTimeOutFiresOnceForTheLatestSpeakerAndNotAfterCancel()
+        {
+            var check = new SpeakTimeOutCheck();
+            int count = 0;
+            string timedOut = null;
+            var fired = new ManualResetEventSlim();
+            check.SpeakTimeOut += id =>
+            {
+                Interlocked.Increment(ref count);
+                timedOut = id;
+                fired.Set();
+            };
+
+            check.StartCheck("alice");
+            Thread.Sleep(200);
+            // A new check replaces the running one, which then ends without raising the event.
+            check.StartCheck("bob");
+            Assert.True(fired.Wait(TimeSpan.FromSeconds(20)));
+            Thread.Sleep(500);
+            Assert.Equal("bob", timedOut);
+            Assert.Equal(1, count);
+
+            fired.Reset();
+            check.StartCheck("carol");
+            check.CancelCheck();
+            Assert.False(fired.Wait(TimeSpan.FromSeconds(11)));
+            Assert.Equal(1, count);
+        }
+    }
+}
+
+namespace WelriLix.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using Newtonsoft.Json.Linq;
+    using WelriLix.PlainObject.Meeting;
+    using WelriLix.PlainObject.Meeting.MeetingInfo;
+    using DataService = WelriLix.Service.DataService;
+    using WelriLix.Services;
+    using WelriLix.ViewModels.Login;
+
+    /// <summary>
+    /// The meetings' platform calls (MeetingService) over the platform stand-in, logged in as the login page does.
+    /// </summary>
+    public class MeetingServiceTests : IClassFixture<MeetingServiceTests.Platform>
+    {
+        private const string UserNo = "teacher1";
+
+        public MeetingServiceTests(Platform platform)
+        {
+            platform.LogIn();
+        }
+
+        /// <summary>The platform stand-in with the meeting's accounts.</summary>
+        public class Platform : IDisposable
+        {
+            private readonly string _dir;
+
+            public Platform()
+            {
+                _dir = Path.Combine(Path.GetTempPath(), "welrilix-meeting-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(_dir);
+                string dataFile = Path.Combine(_dir, "platform.json");
+                File.WriteAllText(dataFile, new JObject
+                {
+                    ["accounts"] = new JArray(
+                        new JObject { ["userName"] = UserNo, ["password"] = "p@ss-1", ["userId"] = UserNo, ["name"] = "张老师" },
+                        new JObject { ["userName"] = "lisi", ["password"] = "p@ss-2", ["userId"] = "lisi", ["name"] = "李四" }),
+                    ["companyCodes"] = new JArray(new JObject { ["code"] = "1001", ["companyCode"] = "1001", ["companyName"] = "School" }),
+                }.ToString());
+                Server = new PlatformServer.Server(0, dataFile).Start();
+            }
+
+            public PlatformServer.Server Server { get; }
+
+            /// <summary>Logs in as the login page does (the services are process-wide).</summary>
+            public void LogIn()
+            {
+                DataService.Instance.Init("127.0.0.1:" + Server.Port + "/");
+                new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
+            }
+
+            public void Dispose()
+            {
+                Server.Dispose();
+                try { Directory.Delete(_dir, true); } catch { }
+            }
+        }
+
+        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
+        private class Login : AccountLoginControlModel
+        {
+            public void InitServices(string server, string userNo, string password)
+            {
+                InitServiceClient(server, userNo, password);
+            }
+        }
+
+        [Fact]
+        public void AScheduledMeetingIsListedWithItsAttendeesAndRunsFromSignInToEnd()
+        {
+            var service = new MeetingService();
+            var scheduled = service.ScheduleMeeting(new ScheduleMeetingInfo
+            {
+                Subject = "周例会",
+                MeetingStartTime = "2026-12-14 09:00:00",
+                MeetingEndTime = "2026-12-14 10:00:00",
+                Presenter = "teacher1",
+                Members = new List<string> { "teacher1", "lisi", "wangwu" },
+                PlaceList = new List<MeetingRoomInfoBase> { new MeetingRoomInfoBase { RoomId = "r1", RoomName = "一号会议室" } }
+            });
+            Assert.Equal(0, scheduled.Status);
+            string id = scheduled.Result.ToString();
+
+            MeetingInfo listed = service.GetAllMeetingPage(0, 0, 100).Result.Content.Single(m => m.MeetingId == id);
+            Assert.Equal("周例会", listed.Subject);
+            Assert.Equal(MeetingStatus.NoStart, listed.Status);
+            Assert.Equal(3, listed.MemberCount);
+            Assert.Equal(new[] { "lisi", "teacher1", "wangwu" },
+                service.GetMeetingMembers(id, 0, 2000).Result.Content.Select(m => m.GetId()).OrderBy(m => m));
+
+            // An overlapping slot finds the room and the attendee taken, and nobody else.
+            var conflicts = service.GetConflictInfo(new DateTime(2026, 12, 14, 9, 30, 0), new DateTime(2026, 12, 14, 11, 0, 0),
+                new[] { "lisi", "zhaoliu" }, new[] { "r1" }, null).Result;
+            Assert.Contains(conflicts, c => c.ConflictType == MeetingParamType.Room && c.ConflictId == "r1");
+            Assert.Contains(conflicts, c => c.ConflictType == MeetingParamType.User && c.ConflictId == "lisi");
+            Assert.DoesNotContain(conflicts, c => c.ConflictId == "zhaoliu");
+            Assert.Empty(service.GetConflictInfo(new DateTime(2026, 12, 14, 9, 30, 0), new DateTime(2026, 12, 14, 11, 0, 0),
+                new[] { "lisi" }, new[] { "r1" }, id).Result);
+
+            // Entering signs the user in once, however often the room is entered.
+            Assert.True(service.EnterMeeting(id));
+            Assert.True(service.EnterMeeting(id));
+            Assert.Single(service.GetSignUsers(id, 0, 2000).Result.Content);
+            Assert.True(service.StartMeeting(id, new List<string> { "teacher1" }));
+            Assert.Equal(MeetingStatus.Running, service.GetMeetingInfo(id, 0).Result.Status);
+            Assert.True(service.EndMeeting(id));
+            Assert.Equal(MeetingStatus.End, service.GetMeetingInfo(id, 0).Result.Status);
+
+            Assert.False(service.EnterMeeting("no-such-meeting"));
+        }
+    }
+}
