@@ -88,7 +88,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                 {
                     var datas = data.ToList();
                     var now = DateTime.Now;
-                    RichTextboxDecoder decoder = ChatProcess2.Decode(datas, _viewMessgeBox, AppInitProxy.Instance.GetCurrentFontStyle(), now.ToString(DateTimeUtil.DateFormatAll), UserProxy.Instance.CurrentUserNo, ChatMesType.Send, UserProxy.Instance.CurrentUser.UserName, _targetId, true, FileReceiveKey, true, _isGroupChat, false);
+                    RichTextboxDecoder decoder = ChatProcess2.Decode(datas, _viewMessgeBox, AppInitProxy.Instance.GetCurrentFontStyle(), now.ToString(DateTimeUtil.DateFormatAll), UserProxy.Instance.CurrentUserNo, ChatMesType.SendMeg, UserProxy.Instance.CurrentUser.UserName, _targetId, true, FileReceiveKey, true, _isGroupChat, false);
                     SetIsBotton(true);//自己发消息，给拉到底部
                     if (isFail) return;//重新发送时，消息已添加，不需要往下执行
 
@@ -160,7 +160,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             _viewMessgeBox.Dispatcher.Invoke(new Action(() =>
             {
                 bool isbotton = GetIsBotton();
-                ChatProcess2.Decode(message, _viewMessgeBox, DateTime.Now.ToString(DateTimeUtil.DateFormatAll), sendNo, ChatMesType.Receive, null, _targetId, false, FileReceiveKey, _isGroupChat, false);
+                ChatProcess2.Decode(message, _viewMessgeBox, DateTime.Now.ToString(DateTimeUtil.DateFormatAll), sendNo, ChatMesType.ReceiveMeg, null, _targetId, false, FileReceiveKey, _isGroupChat, false);
                 if (isbotton)
                 {
                     SetIsBotton(true);
