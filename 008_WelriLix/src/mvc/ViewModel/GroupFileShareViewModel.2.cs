@@ -12,7 +12,7 @@ using System.Windows.Threading;
 using CommonJson;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using WelriLix.Common;
 using WelriLix.Common.Http;
@@ -299,7 +299,7 @@ namespace WelriLix.mvc.ViewModel
             isShowUpload = isUserGroup;
             this.targetId = targetId;
             this.isAdmin = isAdmin;
-            fileCompareType = ShareFileCompareType.UploadTime;
+            fileCompareType = ShareFileCompareType.UploadTimeDown;
             lstFileItems = new List<FileShareDownloadItemModel>();
             fileItems = new ObservableCollection<FileShareDownloadItemModel>();
             uploadFileItems = new ObservableCollection<FileShareUploadItemModel>();
@@ -315,7 +315,7 @@ namespace WelriLix.mvc.ViewModel
         public GroupFileShareViewModel(string pid)
         {
             targetId = pid;
-            fileCompareType = ShareFileCompareType.UploadTime;
+            fileCompareType = ShareFileCompareType.UploadTimeDown;
             lstFileItems = new List<FileShareDownloadItemModel>();
             fileItems = new ObservableCollection<FileShareDownloadItemModel>();
             uploadFileItems = new ObservableCollection<FileShareUploadItemModel>();
@@ -737,7 +737,7 @@ namespace WelriLix.mvc.ViewModel
             {
                 XMPPServerProxy.Instance.GetGroupShareFileList(targetId, (arg) =>
                     {
-                        if (arg.Status == IqReceiveStatus.SUCCESS)
+                        if (arg.Status == IqReceiveStatus.Success)
                         {
                             if (arg.UserState == null)
                             {
@@ -824,7 +824,7 @@ namespace WelriLix.mvc.ViewModel
         /// </summary>
         /// <param name="text"></param>
         /// <param name="compareType"></param>
-        private void SearchInfo(string text, ShareFileCompareType compareType = ShareFileCompareType.UploadTime)
+        private void SearchInfo(string text, ShareFileCompareType compareType = ShareFileCompareType.UploadTimeDown)
         {
             // The match is case-sensitive and ordinal. An empty or null text keeps every file.
             var cacheItems = lstFileItems.Where(m => string.IsNullOrEmpty(text) || m.FileName.Contains(text)).ToList();
@@ -841,24 +841,24 @@ namespace WelriLix.mvc.ViewModel
             Comparison<FileShareDownloadItemModel> comp = null;
             switch (type)
             {
-                case ShareFileCompareType.UploadTimeDesc:
+                case ShareFileCompareType.UploadTimeUp:
                     // With (a, b) the order is ascending, oldest first.
                     comp = (a, b) => a.UploadTime.CompareTo(b.UploadTime);
                     break;
-                case ShareFileCompareType.FileSize:
+                case ShareFileCompareType.FileSizeDown:
                     // The parameters are swapped to (b, a), so this sorts descending, largest
                     // first. The same pattern applies to UploadName and to the default case.
                     comp = (b, a) => a.FileSize.CompareTo(b.FileSize);
                     break;
-                case ShareFileCompareType.FileSizeDesc:
+                case ShareFileCompareType.FileSizeUp:
                     comp = (a, b) => a.FileSize.CompareTo(b.FileSize);
                     break;
-                case ShareFileCompareType.UploadName:
+                case ShareFileCompareType.UploadNameDown:
                     // UploadName is compared with the culture-aware string CompareTo. A null
                     // UploadName on the left-hand item throws.
                     comp = (b, a) => a.UploadName.CompareTo(b.UploadName);
                     break;
-                case ShareFileCompareType.UploadNameDesc:
+                case ShareFileCompareType.UploadNameUp:
                     comp = (a, b) => a.UploadName.CompareTo(b.UploadName);
                     break;
                 default:
@@ -885,8 +885,8 @@ namespace WelriLix.mvc.ViewModel
             // click on another column starts from the base type. Any name other than FileSize or
             // UploadName is treated as the upload-time column.
             var compareType = compareName=="FileSize"?
-                (fileCompareType == ShareFileCompareType.FileSize?ShareFileCompareType.FileSizeDesc:ShareFileCompareType.FileSize)
-                : (compareName =="UploadName"? (fileCompareType == ShareFileCompareType.UploadName?ShareFileCompareType.UploadNameDesc:ShareFileCompareType.UploadName):(fileCompareType == ShareFileCompareType.UploadTime?ShareFileCompareType.UploadTimeDesc:ShareFileCompareType.UploadTime));
+                (fileCompareType == ShareFileCompareType.FileSizeDown?ShareFileCompareType.FileSizeUp:ShareFileCompareType.FileSizeDown)
+                : (compareName =="UploadName"? (fileCompareType == ShareFileCompareType.UploadNameDown?ShareFileCompareType.UploadNameUp:ShareFileCompareType.UploadNameDown):(fileCompareType == ShareFileCompareType.UploadTimeDown?ShareFileCompareType.UploadTimeUp:ShareFileCompareType.UploadTimeDown));
 
             // The visible items are re-sorted, so the current search and "my files" filter are
             // kept.
@@ -926,11 +926,11 @@ namespace WelriLix.mvc.ViewModel
             // the user to download first.
             switch (info.Status)
             {
-                case FileDownloadStatus.WaitDownload:
+                case FileDownloadStatus.StartDownload:
                 case FileDownloadStatus.Downloading:
                     BubbleShowMessage("文件下载中...");
                     break;
-                case FileDownloadStatus.Success:
+                case FileDownloadStatus.DownloadCompleted:
                     //预览文件
                     OpenFile(info);
                     break;
@@ -1201,14 +1201,14 @@ namespace WelriLix.mvc.ViewModel
                 item.FileName = fileName1;
                 item.FilePath = fileName;
                 item.FileTime = time;
-                item.Status = FileUploadStatus.ReadyUpload;
+                item.Status = FileUploadStatus.StartUpload;
 
                 var fileInfo = new System.IO.FileInfo(fileName);
                 var fileLength = fileInfo.Length;
                 // 1073741824 bytes is 1 GiB. Larger files are listed as too big and never sent.
                 if (fileLength > 1073741824L)
                 {
-                    item.Status = FileUploadStatus.FileTooBigelt;
+                    item.Status = FileUploadStatus.SizeOutRange;
                     item.FailMessage = allowMaxSizeMessage;
                     uploadStatus = false;
                     showDialogMessage = true;
@@ -1273,11 +1273,11 @@ namespace WelriLix.mvc.ViewModel
 
             switch (arg.FileUploadStatus)
             {
-                case FileUploadStatus.ReadyUpload:
+                case FileUploadStatus.StartUpload:
                     lstUploadFileId.Add(arg.Id);
                     CheckIsHaveFileUploading();
                     break;
-                case FileUploadStatus.UploadCancel:                
+                case FileUploadStatus.CancelUpload:                
                 case FileUploadStatus.UploadFail:
                 case FileUploadStatus.UploadSuccess:
                     lstUploadFileId.Remove(arg.Id);
@@ -1385,7 +1385,7 @@ namespace WelriLix.mvc.ViewModel
         {
             // Only the file-not-found case changes the message here. Status changes come through
             // FileUploadStatusChanged.
-            if (e.Status == UploadStatus.FileNotFound)
+            if (e.Status == UploadStatus.FileNotExists)
             {
                 var item = uploadFileItems.FirstOrDefault(m => m.Id == e.Key);
                 if (item != null)

@@ -416,7 +416,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                             progress.ProgressResultStr = "取消上传";
                             break;
 
-                        case UploadStatus.FileOccupy:
+                        case UploadStatus.Occupy:
                             progress.OprateText = "重新上传";
                             progress.ProgressResultStr = "上传失败,文件被占用";
                             break;
@@ -442,7 +442,7 @@ namespace WelriLix.mvc.mediators.chat.Group
             info.UserNo = MyXmppObject.RegisterUser.UserName;
             info.Password = MyXmppObject.RegisterUser.PassWord;
             info.Licensee = targetId;
-            info.FileUserType = FileUserType.file_user_group;
+            info.FileUserType = FileUserType.GroupShare;
             info.FilePath = fileName;
             info.FileType = FileType.FILE;
             ILocalSetting setting = LocalSettingProxy.GetInstance();
@@ -523,7 +523,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                             progress.OprateText = "重新下载";
                             progress.ProgressResultStr = "取消下载";
                             break;
-                        case DownloadStatus.CreateFileFailure:
+                        case DownloadStatus.CreateFail:
                             model.IsNotDownloading = true;
                             progress.OprateText = "重新下载";
                             progress.ProgressResultStr = "下载失败,创建文件失败";
@@ -1111,7 +1111,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                                                     break;
                                                 }
                                             case IqReceiveStatus.TimeOut://超时
-                                            case IqReceiveStatus.Failure://失败
+                                            case IqReceiveStatus.Fail://失败
                                                 {
                                                     DispatcherHelper.Invoke(() =>
                                                     {
