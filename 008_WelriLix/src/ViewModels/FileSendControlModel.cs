@@ -245,7 +245,7 @@ namespace WelriLix.ViewModels
             // the wait does not touch the helper.
             Hint = "等待对方接收...";
             IsOnlineSend = true;
-            _onLineFileSendStatus = OnLineFileSendStatus.未开始;
+            _onLineFileSendStatus = OnLineFileSendStatus.DisConnect;
             var key = SendHandShakeCheck();
             OnLineSendTimeoutCheck(key);
         }
@@ -329,7 +329,7 @@ namespace WelriLix.ViewModels
             // Runs on its own task because Connect waits on the network.
             Task.Factory.StartNew(() =>
             {
-                _onLineFileSendStatus = OnLineFileSendStatus.与WEB交换穿透信息;
+                _onLineFileSendStatus = OnLineFileSendStatus.Connecting;
                 _sendHelper = FileTransferFactory.CreateP2pSendHelper(info.Id, info.Key);
                 var isSucessConnect = _sendHelper.Connect(info.Address, info.Port);
                 // The user switched to offline while Connect was running. OffLineSend already ran,
@@ -341,20 +341,20 @@ namespace WelriLix.ViewModels
                         _sendHelper.Close();
                     }
                     _sendHelper = null;
-                    _onLineFileSendStatus = OnLineFileSendStatus.无;
+                    _onLineFileSendStatus = OnLineFileSendStatus.Close;
                     return;
                 }
                 if (isSucessConnect)
                 {
                     // Subscribed before HandShake starts, so its completion cannot be missed.
                     _sendHelper.HandshakeCompleted += SendHelperOnHandshakeCompleted;
-                    _onLineFileSendStatus = OnLineFileSendStatus.与接收方通讯;
+                    _onLineFileSendStatus = OnLineFileSendStatus.HandShakeing;
                     _sendHelper.HandShake(_filePath);
                 }
                 else
                 {
                     _sendHelper = null;
-                    _onLineFileSendStatus = OnLineFileSendStatus.无;
+                    _onLineFileSendStatus = OnLineFileSendStatus.Close;
                     OffLineSend();
                 }
             });
@@ -371,7 +371,7 @@ namespace WelriLix.ViewModels
             {
                 SendFileSizeStr = HttpHelper.GetByteSizeStr(0);
                 IsSending = true;
-                _onLineFileSendStatus = OnLineFileSendStatus.发送文件;
+                _onLineFileSendStatus = OnLineFileSendStatus.Sending;
                 Hint = "对方正在接收...";
             }
         }
@@ -456,7 +456,7 @@ namespace WelriLix.ViewModels
                         DisposeOnLine();
                         break;
                     }
-                    _onLineFileSendStatus = OnLineFileSendStatus.准备发送;
+                    _onLineFileSendStatus = OnLineFileSendStatus.WaitReceive;
                     // Transfer events are subscribed only after a successful handshake.
                     _sendHelper.FileStartSend += SendHelperOnFileStartSend;
                     _sendHelper.FileTransferCompleted += SendHelperOnFileTransferCompleted;
@@ -473,7 +473,7 @@ namespace WelriLix.ViewModels
                     {
                         OffLineSend();
                     }
-                    _onLineFileSendStatus = OnLineFileSendStatus.无;
+                    _onLineFileSendStatus = OnLineFileSendStatus.Close;
                     DisposeOnLine();
                     break;
             }
@@ -487,18 +487,18 @@ namespace WelriLix.ViewModels
         private void HandOffLineSend()
         {
             // OffLineSend clears IsOnlineSend first, which makes the pending online callbacks stop
-            // on their own checks. Only in 准备发送 and 发送文件 is the helper already past the handshake
+            // on their own checks. Only in WaitReceive and Sending is the helper already past the handshake
             // and has to be told directly.
             OffLineSend();
             switch (_onLineFileSendStatus)
             {
-                case OnLineFileSendStatus.未开始:
-                case OnLineFileSendStatus.与WEB交换穿透信息:
-                case OnLineFileSendStatus.与接收方通讯:
-                case OnLineFileSendStatus.无:
+                case OnLineFileSendStatus.DisConnect:
+                case OnLineFileSendStatus.Connecting:
+                case OnLineFileSendStatus.HandShakeing:
+                case OnLineFileSendStatus.Close:
                     break;
-                case OnLineFileSendStatus.准备发送:
-                case OnLineFileSendStatus.发送文件:
+                case OnLineFileSendStatus.WaitReceive:
+                case OnLineFileSendStatus.Sending:
                     _sendHelper.HandOfflineSend();
                     break;
             }
