@@ -1,4 +1,4 @@
-// Stand-in for the platform's web API: the scheduled-meeting routes 008's MeetingService calls (schedule, list, details, members, sign-in, conflicts, start, end).
+// Stand-in for the platform's web API: the scheduled-meeting routes 008's MeetingService calls (schedule, list, details, members, sign-in, conflicts, rooms, start, end).
 namespace PlatformServer
 {
     using System;
@@ -21,6 +21,7 @@ namespace PlatformServer
             MapUser("third/meeting/getMeetingMembers.htm", (r, u) => WithMeeting(r, m => Reply(0, "", Page(Members(m), r))));
             MapUser("third/meeting/getSignUsers.htm", (r, u) => WithMeeting(r, m => Reply(0, "", Page(((JArray)m["signUsers"]).Select(s => s.DeepClone()), r))));
             MapUser("third/meeting/getConflictInfo.htm", Conflicts);
+            MapUser("third/meeting/getMeetingRooms.htm", Rooms);
             MapUser("third/meeting/updateMeetingUsers.htm", (r, u) => WithMeeting(r, m =>
             {
                 m["members"] = new JArray(Ids(r["userIds"]));
@@ -187,6 +188,42 @@ namespace PlatformServer
                 }
             }
             return Reply(0, "", result);
+        }
+
+        private Response Rooms(Request r, string user)
+        {
+            if (!DateTime.TryParse(r["startTime"], out DateTime start) || !DateTime.TryParse(r["endTime"], out DateTime end))
+            {
+                return Reply(1, "时间不正确");
+            }
+            var rooms = new Dictionary<string, JObject>();
+            foreach (JObject m in _server.Data.List(Meetings).OfType<JObject>())
+            {
+                int status = (int?)m["status"] ?? 2;
+                bool busy = status != 3 && status != 4
+                    && DateTime.TryParse((string)m["meetingStartTime"], out DateTime mStart)
+                    && DateTime.TryParse((string)m["meetingEndTime"], out DateTime mEnd)
+                    && mStart < end && mEnd > start;
+                foreach (JObject place in ((m["placeList"] as JArray) ?? new JArray()).OfType<JObject>())
+                {
+                    string id = (string)place["roomId"];
+                    if (string.IsNullOrEmpty(id))
+                    {
+                        continue;
+                    }
+                    if (!rooms.TryGetValue(id, out JObject room))
+                    {
+                        room = (JObject)place.DeepClone();
+                        room["hasConflict"] = 0;
+                        rooms[id] = room;
+                    }
+                    if (busy)
+                    {
+                        room["hasConflict"] = 1;
+                    }
+                }
+            }
+            return Reply(0, "", new JArray(rooms.Values));
         }
 
         private static JObject Conflict(int type, string id, JObject meeting)

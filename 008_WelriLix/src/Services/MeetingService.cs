@@ -91,6 +91,17 @@ namespace WelriLix.Services
         }
 
         /// <summary>
+        /// 会议室，及其在这段时间内是否已被其他会议占用
+        /// </summary>
+        public Json_GetMeetingRooms GetMeetingRooms(DateTime startTime, DateTime endTime)
+        {
+            Hashtable ht = GetSubmitBaseParams();
+            ht["startTime"] = startTime.ToString("yyyy-MM-dd HH:mm:ss");
+            ht["endTime"] = endTime.ToString("yyyy-MM-dd HH:mm:ss");
+            return QueryStrPostWebService<Json_GetMeetingRooms>("third/meeting/getMeetingRooms.htm?", ht);
+        }
+
+        /// <summary>
         /// 修改参会人（第三方用户号）
         /// </summary>
         public bool UpdateMeetingUsers(string meetingId, List<string> userIds)

@@ -80,6 +80,16 @@ namespace WelriLix.proxys
         }
 
 
+        /// <summary>
+        /// The account of a third-party number: the number with the current account's suffix,
+        /// so "1002" gives "1002_shop" when the current account is "1001_shop".
+        /// </summary>
+        public static string GetUserNoFromThirdNo(string thirdNo)
+        {
+            int index = _currentUserNo == null ? -1 : _currentUserNo.IndexOf('_');
+            return index < 0 || thirdNo == null ? thirdNo : thirdNo + _currentUserNo.Substring(index);
+        }
+
         public static bool IsCurUser(string userNo) {
             return _currentUserNo == userNo;
         }

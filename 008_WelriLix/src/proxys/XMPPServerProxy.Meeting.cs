@@ -9,7 +9,7 @@ namespace WelriLix.proxys
         /// </summary>
         partial void HandleMeetingMessage(string subject, string body)
         {
-            subject.HandleMeetingMessage(body);
+            MeetingUserExtensions.HandleMeetingMessage(subject, body);
         }
     }
 }

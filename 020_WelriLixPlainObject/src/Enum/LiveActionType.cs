@@ -210,6 +210,10 @@ namespace WelriLix.PlainObject.Enum
         /// 切换麦克风
         /// </summary>
         ChangeMic = 49,
+        /// <summary>
+        /// 会议室主题变化（主席台名单）
+        /// </summary>
+        SubjectChanged = 50,
         // 音视频通话的指令（聊天记录中的通话消息）
         发起单人音频 = 101,
         发起单人视频 = 102,

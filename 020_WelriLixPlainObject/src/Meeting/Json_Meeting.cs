@@ -38,4 +38,11 @@ namespace WelriLix.PlainObject.Meeting
     public class Json_GetConflictInfo : Json_ResposeResultBase<List<ConflictInfo>>
     {
     }
+
+    /// <summary>
+    /// 会议室及其在查询时段内是否被占用
+    /// </summary>
+    public class Json_GetMeetingRooms : Json_ResposeResultBase<List<SelectMeetingRoomInfo>>
+    {
+    }
 }

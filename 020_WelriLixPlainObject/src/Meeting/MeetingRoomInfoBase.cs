@@ -1,11 +1,12 @@
 namespace WelriLix.PlainObject.Meeting
 {
     using Newtonsoft.Json;
+    using WelriLix.PlainObject.Common;
 
     /// <summary>
     /// 会议地点
     /// </summary>
-    public class MeetingRoomInfoBase
+    public class MeetingRoomInfoBase : IGetId, IGetName
     {
         [JsonProperty("roomId")]
         public string RoomId { get; set; }
@@ -15,6 +16,16 @@ namespace WelriLix.PlainObject.Meeting
 
         [JsonProperty("areaName")]
         public string AreaName { get; set; }
+
+        public string GetId()
+        {
+            return RoomId;
+        }
+
+        public string GetName()
+        {
+            return RoomName;
+        }
     }
 
     /// <summary>

@@ -95,6 +95,20 @@ namespace WelriLix.Common.Login
             return userNode;
         }
 
+        /// <summary>
+        /// 不在机构树中的用户节点（会议人员、学生）
+        /// </summary>
+        public static PropertyNodeItem CreateItem(User user)
+        {
+            var userNode = new UserPropertyNodeItem
+            {
+                IsExpanded = false,
+                Status = UserState.Hidden
+            };
+            userNode.UpdateUser(user);
+            return userNode;
+        }
+
         public static IEnumerable<PropertyNodeItem> CalcUserTree1(IEnumerable<PropertyNodeItem> orgItems, IEnumerable<User> users, IEnumerable<Rel> rels)
         {
             foreach (var relsGroup in rels.GroupBy(rel => rel.OrgNo).Select(g => g))

@@ -98,6 +98,16 @@ namespace WelriLix.ViewModels.Common
         }
 
         /// <summary>
+        /// 加载是否出错
+        /// </summary>
+        public bool IsError
+        {
+            get { return _isError; }
+            set { Set(() => IsError, ref _isError, value); }
+        }
+        private bool _isError;
+
+        /// <summary>
         /// 加载中的文字
         /// </summary>
         public string LoadingText

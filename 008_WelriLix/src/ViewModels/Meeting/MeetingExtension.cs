@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using WelriLix.Common.Extend;
-using WelriLix.DataAccess.XMPP.MyXmppObject;
+using static WelriLix.DataAccess.XMPP.MyXmppObject;
 using WelriLix.mvc.Common.Dialog;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
@@ -635,7 +635,7 @@ namespace WelriLix.ViewModels.Meeting
         /// </summary>
         /// <param name="meetingId"></param>
         /// <returns></returns>
-        public static IEnumerable<MeetingMemberInfo> GetMeetingMembers(string meetingId)
+        public static IEnumerable<MeetingMemberInfo> GetMeetingMembers(this string meetingId)
         {
             // This is an iterator, so no request is sent until the result is enumerated, and each
             // new enumeration fetches everything again.
@@ -698,7 +698,7 @@ namespace WelriLix.ViewModels.Meeting
         /// </summary>
         /// <param name="meetingId">会议ID</param>
         /// <returns></returns>
-        public static IEnumerable<SignInUserInfo> GetSignUsers(string meetingId)
+        public static IEnumerable<SignInUserInfo> GetSignUsers(this string meetingId)
         {
             var service = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MeetingService>();
             int pageIndex = 0;

@@ -18,6 +18,14 @@ namespace WelriLix.Views.Meeting
             // Called after InitializeComponent, so the XAML content already exists when the window
             // is registered.
             CommonWindowBase.RegisterWindow(this, true);
+            // The model closes the dialog when a room is confirmed or the pick is cancelled.
+            DataContextChanged += (sender, args) =>
+            {
+                if (args.NewValue is ViewModels.Meeting.SelectMeetingRoomViewModel model)
+                {
+                    model.CloseAction = Close;
+                }
+            };
         }
     }
 }

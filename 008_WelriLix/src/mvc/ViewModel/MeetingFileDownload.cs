@@ -1,6 +1,6 @@
 namespace WelriLix.mvc.ViewModel
 {
-    using GroupFileShareViewModel;
+    using static GroupFileShareViewModel;
     using System.Linq.Expressions;
     using System.Windows.Media;
     using WelriLix.PlainObject.Enum;

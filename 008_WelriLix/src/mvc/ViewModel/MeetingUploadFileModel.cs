@@ -1,6 +1,6 @@
 namespace WelriLix.mvc.ViewModel
 {
-    using GroupFileShareViewModel;
+    using static GroupFileShareViewModel;
     using System.Windows.Media;
 
     /// <summary>

@@ -59,6 +59,19 @@ namespace WelriLix.mvc.proxys
         }
 
         /// <summary>
+        /// 用户头像；没有头像文件时按 isGirl 取默认头像（会议人员的性别由调用方给出）
+        /// </summary>
+        public BitmapFrame GetUserFrame(string userNo, UserState state, ImageSize size, bool isPhone, Func<bool> isGirl)
+        {
+            BitmapFrame frame = LoadUserFile(userNo) ?? GetUserDefaultFrame(isGirl);
+            if (state == UserState.Offline || state == UserState.Hidden)
+            {
+                frame = ToGray(frame);
+            }
+            return frame;
+        }
+
+        /// <summary>
         /// 默认头像
         /// </summary>
         public BitmapFrame GetUserDefaultFrame(Func<bool> isGirl)

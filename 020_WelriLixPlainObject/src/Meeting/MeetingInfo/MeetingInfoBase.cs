@@ -73,5 +73,11 @@ namespace WelriLix.PlainObject.Meeting.MeetingInfo
         /// </summary>
         [JsonProperty("client")]
         public string Client { get; set; }
+
+        /// <summary>
+        /// 是否同时创建会议任务
+        /// </summary>
+        [JsonProperty("isCreatTask")]
+        public bool? IsCreatTask { get; set; }
     }
 }

@@ -66,5 +66,11 @@ namespace WelriLix.PlainObject.MvcModel.Message
 
         [JsonProperty("addUserIds")]
         public List<string> AddUserIds { get; set; }
+
+        /// <summary>
+        /// 添加的会议人员（含姓名、性别、头像）
+        /// </summary>
+        [JsonProperty("addUsers")]
+        public List<MeetingAddUserInfo> AddUsers { get; set; }
     }
 }

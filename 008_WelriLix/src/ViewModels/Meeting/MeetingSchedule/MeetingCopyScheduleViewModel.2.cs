@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using WelriLix.Core.ViewModels;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.proxys;
@@ -106,8 +105,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
         protected override void InitCreateVideoRightCompleted()
         {
             base.InitCreateVideoRightCompleted();
-            // A meeting with no type falls back to YN.
-            SelectMeetingFromType = _meetingInfo.MeetingType ?? MeetingFromType.YN;
+            // A meeting with no type falls back to the video meeting.
+            SelectMeetingFromType = _meetingInfo.MeetingType ?? MeetingFromType.VideoMeeging;
         }
     }
 }

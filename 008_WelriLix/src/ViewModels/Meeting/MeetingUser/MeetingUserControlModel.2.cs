@@ -151,7 +151,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             switch (param.Key)
             {
                 //举手
-                case LiveActionType.HandSpeak:
+                case LiveActionType.HandAsk:
                     int handSpeakIndex;
                     MeetingUserItemModel handSpeakItem = GetItemModel((string)param.Value, out handSpeakIndex);
                     if (handSpeakItem == null)
@@ -169,7 +169,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     SyncContextSend(() => UserItems.Move(handSpeakIndex, 0));
                     return;
                 //取消举手
-                case LiveActionType.HandSpeakCancel:
+                case LiveActionType.HandAskCancel:
                     int cancelHandSpeakIndex;
                     MeetingUserItemModel cancelHandSpeakItem = GetItemModel((string)param.Value, out cancelHandSpeakIndex);
                     if (cancelHandSpeakItem == null)
@@ -201,12 +201,12 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     UserGroupModel.TotalCount += addItems.Count;
                     return;
                 //退出
-                case LiveActionType.Loginout:
+                case LiveActionType.UserLeave:
                     string loginOutUserId = (string)param.Value;
                     UserLeave(loginOutUserId);
                     return;
                 //进入
-                case LiveActionType.EnterMeeting:
+                case LiveActionType.UserEnter:
                     string enterUserId = (string)param.Value;
                     UserEnter(enterUserId);
                     return;
@@ -216,7 +216,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     UpdateSpeak(subject);
                     return;
                 //更新语音状态
-                case LiveActionType.UpdateVoiceStatus:
+                case LiveActionType.SetVoice:
                     KeyValuePair<string, bool> voiceDataInfo = (KeyValuePair<string, bool>)param.Value;
                     MeetingUserItemModel voiceItem = GetSpeakItemModel(voiceDataInfo.Key, out int _);
                     if (voiceItem == null)
@@ -226,7 +226,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     voiceItem.IsVoice = voiceDataInfo.Value;
                     return;
                 //添加结束
-                case LiveActionType.AddFinish:
+                case LiveActionType.UserLoadCompleted:
                     UserAddCompleted();
                     return;
             }
@@ -316,7 +316,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                 }
 
                 SyncContextSend(() => UserItems.Add(item));
-                Sort(LiveActionType.EnterMeeting, userId);
+                Sort(LiveActionType.UserEnter, userId);
             }
         }
 
@@ -813,7 +813,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         {
             if (!IsMeetingRun)
             {
-                if (_meetingInfo.Status == MeetingStatus.Completed)
+                if (_meetingInfo.Status == MeetingStatus.End)
                 {
                     ShowDialog("会议未开始，无法邀请上台");
                 }
@@ -855,7 +855,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         {
             string message = MeetingUserExtensions.GetHandSpeakMessage(_meetingInfo.MeetingId);
             XmppExtensions.SendPrivateMessage(_xmppClient, message, _presenterId);
-            Sort(LiveActionType.HandSpeak, UserProxy.Instance.CurrentUserNo);
+            Sort(LiveActionType.HandAsk, UserProxy.Instance.CurrentUserNo);
         }
 
         /// <summary>
@@ -868,7 +868,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             {
                 return;
             }
-            Sort(LiveActionType.HandSpeak, userId);
+            Sort(LiveActionType.HandAsk, userId);
         }
 
         /// <summary>
@@ -905,7 +905,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         {
             string message = MeetingUserExtensions.GetCancelHandSpeakMessage(_meetingInfo.MeetingId);
             XmppExtensions.SendPrivateMessage(_xmppClient, message, _presenterId);
-            Sort(LiveActionType.HandSpeakCancel, UserProxy.Instance.CurrentUserNo);
+            Sort(LiveActionType.HandAskCancel, UserProxy.Instance.CurrentUserNo);
         }
         
         private void ReceiveCancelHandSpeak(string userId)
@@ -914,7 +914,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             {
                 return;
             }
-            Sort(LiveActionType.HandSpeakCancel, userId);
+            Sort(LiveActionType.HandAskCancel, userId);
         }
 
         #endregion
@@ -1126,7 +1126,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         /// <param name="isVoice"></param>
         public void SetUserVoice(string userId, bool isVoice)
         {
-            Sort(LiveActionType.UpdateVoiceStatus, new KeyValuePair<string, bool>(userId, isVoice));
+            Sort(LiveActionType.SetVoice, new KeyValuePair<string, bool>(userId, isVoice));
         }
 
         //主动设置声音状态消息
@@ -1151,7 +1151,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             {
                 return;
             }
-            if (_loadedMeetingStatus != MeetingStatus.Completed || !IsMeetingRun)
+            if (_loadedMeetingStatus != MeetingStatus.End || !IsMeetingRun)
             {
                 return;
             }
@@ -1406,7 +1406,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
         private void XmppClientOnOnRemoveUser(string userId)
         {
-            Sort(LiveActionType.Loginout, userId);
+            Sort(LiveActionType.UserLeave, userId);
         }
 
         private void XmppClientOnOnMessage(string userId, string msg, bool isPrivate)
@@ -1437,7 +1437,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             }
             switch (data.Video.ActionType)
             {
-                case LiveActionType.HandSpeak:
+                case LiveActionType.HandAsk:
                     ReceiveHandSpeak(userId);
                     return;
                 case LiveActionType.AddUser:
@@ -1449,20 +1449,20 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     }
                     ReceiveAddUser(data.Video.AddUserIds);
                     return;
-                case LiveActionType.HandSpeakCancel:
+                case LiveActionType.HandAskCancel:
                     ReceiveCancelHandSpeak(userId);
                     return;
-                case LiveActionType.ForceStop:
+                case LiveActionType.ForceCloseSpeak:
                     ReceiveForceStopSpeak();
                     return;
-                case LiveActionType.Agree:
+                case LiveActionType.AgreeSpeak:
                     ReceiveAgreeSpeak();
                     return;
-                case LiveActionType.SpeakInvite:
+                case LiveActionType.InviteSpeak:
                     ReceiveInviteSpeak();
                     return;
                 //处理结束会议
-                case LiveActionType.End:
+                case LiveActionType.Stop:
                     ReceiveEndMeeting();
                     return;
             }
@@ -1470,7 +1470,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
         private void XmppClientOnOnAddUserCompleted()
         {
-            Sort(LiveActionType.AddFinish, null);
+            Sort(LiveActionType.UserLoadCompleted, null);
 
             CheckSubjectReceiveTimeout();
         }
@@ -1485,7 +1485,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
         private void XmppClientOnOnAddUser(string userId)
         {
-            Sort(LiveActionType.EnterMeeting, userId);
+            Sort(LiveActionType.UserEnter, userId);
         }
 
         private void XmppClientOnOnLoginResult(UserLoginStatus status)
@@ -1493,7 +1493,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             switch (status)
             {
                 //未注册，重新注册
-                case UserLoginStatus.UnAccount:
+                case UserLoginStatus.AuthError:
 
                     if (MeetingExtension.RegistCenterUser())
                     {
@@ -1505,7 +1505,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     LoginCenterError();
                     break;
                 //断线
-                case UserLoginStatus.Disconnect:
+                case UserLoginStatus.ConnectServerError:
                     LogHelper.WriteLog("连接云端服务器失败");
                     if (_isLoginCompleted)
                     {
@@ -1515,11 +1515,11 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     LoginCenterError();
                     break;
                 //别处登录
-                case UserLoginStatus.Conflict:
+                case UserLoginStatus.LoginOtherPlace:
                     LoginOtherPlace();
                     break;
                 //登录成功
-                case UserLoginStatus.LoginSucceed:
+                case UserLoginStatus.LoginSuccess:
                     _isLoginCompleted = true;
                     //没到进入房间在收到的话认为是非法的，而且受到removeAll标志
                     InitReceiveSubjectKey();
@@ -1527,8 +1527,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     LoginSuccess();
                     break;
                 //身份验证错误，预期的意外报错
-                case UserLoginStatus.NotAuthorizedError:
-                case UserLoginStatus.ElseError:
+                case UserLoginStatus.ServerClose:
+                case UserLoginStatus.Close:
                     StartReconnect();
                     break;
                 default:

@@ -5,8 +5,6 @@ using System.Linq;
 using WelriLix.Common.Receive;
 using WelriLix.mvc.Common;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.mvc.Proxy.PersonWebService;
-using WelriLix.mvc.ProxyService.Servies;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Meeting;
@@ -17,7 +15,7 @@ using WelriLix.proxys;
 using WelriLix.Services;
 using WelriLix.ViewModels.UserSelectNew;
 using WelriLix.ViewModels.UserSelectNew.NodeItem;
-using WelriLix.ViewModels.UserSelectNew.Share;
+using WelriLix.ViewModels.Meeting.ReadMeeting;
 
 namespace WelriLix.ViewModels.Meeting.MeetingUser
 {
@@ -139,7 +137,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         public static string GetHandSpeakMessage(string meetingId)
         {
             var meetingContent = $"{UserProxy.Instance.GetUserName()}申请发言";
-            var video = new VideoVo { ActionType = LiveActionType.发言请求, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.HandAsk, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
 
@@ -151,7 +149,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         public static string GetCancelHandSpeakMessage(string meetingId)
         {
             var meetingContent = $"{UserProxy.Instance.GetUserName()}取消申请发言";
-            var video = new VideoVo { ActionType = LiveActionType.发言请求撤销, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.HandAskCancel, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
 
@@ -165,7 +163,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             // This text is the same as the cancel-request message. Only ActionType 取消会议发言 tells
             // the two notices apart.
             var meetingContent = $"{UserProxy.Instance.GetUserName()}取消申请发言";
-            var video = new VideoVo { ActionType = LiveActionType.取消会议发言, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.SpeakClose, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
 
@@ -176,7 +174,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         public static string GetForceStopSpeakMessage(string meetingId)
         {
             var meetingContent = $"主持人{UserProxy.Instance.GetUserName()}强制对您结束了发言";
-            var video = new VideoVo { ActionType = LiveActionType.强制取消会议发言, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.ForceCloseSpeak, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
 
@@ -187,7 +185,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         public static string GetAgreeSpeakMessage(string meetingId)
         {
             var meetingContent = $"主持人{UserProxy.Instance.GetUserName()}同意了您的发言申请";
-            var video = new VideoVo { ActionType = LiveActionType.同意会议发言, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.AgreeSpeak, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
 
@@ -198,7 +196,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         public static string GetInviteSpeakMessage(string meetingId)
         {
             var meetingContent = $"主持人{UserProxy.Instance.GetUserName()}已邀请您上主席台,你可以发言了";
-            var video = new VideoVo { ActionType = LiveActionType.邀请发言, MettingId = meetingId };
+            var video = new VideoVo { ActionType = LiveActionType.InviteSpeak, MettingId = meetingId };
             return GetMeetingMessage(video, meetingContent);
         }
         #endregion
@@ -214,7 +212,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             var meetingContent = $"主持人{UserProxy.Instance.GetUserName()}添加了人员";
             var video = new VideoVo
             {
-                ActionType = LiveActionType.添加会议用户,
+                ActionType = LiveActionType.AddUser,
                 MettingId = meetingId,
                 AddUserIds = users.Select(m => m.GetId()).ToList(),
                 AddUsers = users.Select(m => CreateAddMeetingUserInfo(m)).ToList()
@@ -234,7 +232,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             // 构造广播消息
             var video = new VideoVo
             {
-                ActionType = LiveActionType.开始会议,
+                ActionType = LiveActionType.Start,
                 MettingId = meetingInfo.MeetingId,
                 MeetingStartTime = meetingInfo.MeetingStartTime,
                 MeetingEndTime = meetingInfo.MeetingEndTime,
@@ -281,7 +279,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         /// <param name="bodyMsg"></param>
         public static void HandleMeetingMessage(string subject, string bodyMsg)
         {
-            ClientMessageData msgObj = WelriLix.Common.Receive.ChatProcess2.GetMessageData(bodyMsg);
+            ClientMessageData msgObj = ChatProcess2.GetMessageData(bodyMsg);
             if (msgObj?.Video == null)
             {
                 return;
@@ -289,9 +287,9 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
             // A start notice first shows the floating info in the waiting state and then passes
             // the meeting id on. Other action types reach this method but do nothing here.
-            if (msgObj.Video.ActionType == LiveActionType.开始会议)
+            if (msgObj.Video.ActionType == LiveActionType.Start)
             {
-                MeetingExtension.ShowMeetingFloatInfo(msgObj.Video.MettingId, subject, msgObj.Content, MeetingStatus.等待中, false);
+                MeetingExtension.ShowMeetingFloatInfo(msgObj.Video.MettingId, subject, msgObj.Content, MeetingStatus.NoStart, false);
                 MeetingExtension.ReceiveStartMeeting(msgObj.Video.MettingId);
             }
         }
@@ -308,7 +306,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             var meetingContent = $"主持人{UserProxy.Instance.GetUserName()}结束了会议";
             var video = new VideoVo
             {
-                ActionType = LiveActionType.结束会议,
+                ActionType = LiveActionType.Stop,
                 MettingId = meetingId,
             };
             return GetMeetingMessage(video, meetingContent);
@@ -317,13 +315,13 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
         #region 消息处理
         /// <summary>
-        /// Every meeting notice goes out as a 指令消息 chat message. The VideoVo carries the action and
+        /// Every meeting notice goes out as a meeting chat message (ChatType.MeetingType). The VideoVo carries the action and
         /// the content string is the text shown to the receiver.
         /// </summary>
         private static string GetMeetingMessage(VideoVo video, string content)
         {
             var chatmsgdata = CopyDataHelper.GetVideoDecode(video, content);
-            var chatmsg = ChatProcess2.EncodeMessage(ChatType.指令消息, chatmsgdata);
+            var chatmsg = ChatProcess2.EncodeMessage(ChatType.MeetingType, chatmsgdata);
             return chatmsg;
         }
         #endregion

@@ -202,7 +202,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         private BitmapFrame CreateIcon(string gender,bool isOnline)
         {
             return UserIconProxy.Instance.GetUserFrame(GetId(), isOnline ? UserState.Online : UserState.Offline,
-                ImageSize.Big100 - 2, false, () =>
+                ImageSize.Size80, false, () =>
                 {
                     if (gender == null)
                     {

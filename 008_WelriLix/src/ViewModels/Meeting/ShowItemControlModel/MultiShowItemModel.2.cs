@@ -112,7 +112,7 @@ namespace WelriLix.ViewModels.Meeting.ShowItemControlModel
                 return;
             // The copy is taken with ToList so the Contains overload with an id comparer can be
             // used; the same id is never added twice.
-            if (!_selectItems.ToList().Contains(item, IdEquality.Default))
+            if (!_selectItems.ToList().Contains(item, IdEquality.Instance))
             {
                 Add(item);
                 OnShowItemValueChanged();

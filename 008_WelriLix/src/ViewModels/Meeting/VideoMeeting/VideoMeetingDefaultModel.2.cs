@@ -15,9 +15,7 @@ using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.PlainObject.Meeting.VideoMeeting;
 using WelriLix.Services;
-using WelriLix.Services.Audio;
 using WelriLix.Ui.Controls;
-using WelriLix.ViewModels.Meeting.VideoMeeting.ViewAnimation;
 using WelriLix.Views.Meeting.VideoMeeting;
 using System.Management;
 using System.Threading;
@@ -174,8 +172,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                     {
                         TXTRTCHelper.mTRTCCloud.setMixTranscodingConfig(null);
                         Disposed();
-                        MeetingStatusEnum = MeetingStatus.Ending;
-                        _meetingInfo.Status = MeetingStatus.Ending;
+                        MeetingStatusEnum = MeetingStatus.End;
+                        _meetingInfo.Status = MeetingStatus.End;
                         SetMeetingEndDateTime();
                     }));
                 });
@@ -205,8 +203,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                     {
                         TXTRTCHelper.mTRTCCloud.setMixTranscodingConfig(null);
                         Disposed();
-                        MeetingStatusEnum = MeetingStatus.Ending;
-                        _meetingInfo.Status = MeetingStatus.Ending;
+                        MeetingStatusEnum = MeetingStatus.End;
+                        _meetingInfo.Status = MeetingStatus.End;
                         SetMeetingEndDateTime();
                     }));
                     // This is queued after the synchronous Invoke above, so the close notice and
@@ -351,7 +349,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         /// </summary>
         protected void InitDeviceList()
         {
-            if (MeetingStatusEnum == MeetingStatus.Starting || MeetingStatusEnum == MeetingStatus.Using)
+            if (MeetingStatusEnum == MeetingStatus.Starting || MeetingStatusEnum == MeetingStatus.Running)
             {
                 try
                 {
@@ -410,7 +408,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         {
             try
             {
-                if (MeetingStatusEnum == MeetingStatus.Using)
+                if (MeetingStatusEnum == MeetingStatus.Running)
                 {
                     if (!IsPresenter)
                     {
@@ -424,7 +422,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                         Messenger.Default.Send(true, "CloseVideoMeetingHint" + MeetingId);
                     }
                 }
-                else if (MeetingStatusEnum == MeetingStatus.Ending)
+                else if (MeetingStatusEnum == MeetingStatus.End)
                 {
                     ExitRoom();
                 }
@@ -589,9 +587,9 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                 {
                     SpeakButtonContent = IsPresenter ? "结束会议" : "结束发言";
                 }
-                if (MeetingStatusEnum != MeetingStatus.Using)
+                if (MeetingStatusEnum != MeetingStatus.Running)
                 {
-                    MeetingStatusEnum = MeetingStatus.Using;
+                    MeetingStatusEnum = MeetingStatus.Running;
                 }
                 // This sends an experimental SDK JSON command whose effect is not visible here. It
                 // must stay as one exact string.
@@ -1288,7 +1286,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
 
         protected void SetMeetingEndDateTime()
         {
-            MeetingStatusEnum = MeetingStatus.Ending;
+            MeetingStatusEnum = MeetingStatus.End;
             _meetingInfo.MeetingEndTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             CurtainControlModel.MettingLiveStatusChanged(MeetingStatusEnum);
         }

@@ -117,7 +117,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                 CurtainControlModel.Init(json_OneMetting, IsPresenter);
                 // The debug preview is hidden only once the meeting is running; for other states
                 // it is left as it was.
-                if (MeetingStatusEnum == MeetingStatus.Start)
+                if (MeetingStatusEnum == MeetingStatus.Running)
                 {
                     IsDisplayDebugForeshow = false;
                 }

@@ -145,8 +145,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                         TXTRTCHelper.mTRTCCloud.setMixTranscodingConfig(null);
                     }
                     Disposed();
-                    MeetingStatusEnum = MeetingStatus.Closed;
-                    _meetingInfo.Status = MeetingStatus.Closed;
+                    MeetingStatusEnum = MeetingStatus.End;
+                    _meetingInfo.Status = MeetingStatus.End;
                     SetMeetingEndDateTime();
                 });
             }
@@ -179,7 +179,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             {
                 // The status must be Started before SetView, because SetView does nothing for
                 // other statuses.
-                MeetingStatusEnum = MeetingStatus.Started;
+                MeetingStatusEnum = MeetingStatus.Running;
                 VerifyDevice();
                 //关闭声音测试，及延迟测试
                 TestPalyVoice(true);
@@ -209,7 +209,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                 IsSpeak = obj;
                 InitAudienceSpeedTest();
                 //开启检测设备
-                if (MeetingStatusEnum == MeetingStatus.Started)
+                if (MeetingStatusEnum == MeetingStatus.Running)
                 {
                     // This runs inside a try block so that a failed device check still lets
                     // SetCurtainInfo run.
@@ -364,12 +364,12 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             // nothing else.
             SpeakButtonContent = "申请上台";
             //如果为开始状态，切本人为发言则开启发言，否则开启流拉取
-            if (MeetingStatusEnum != MeetingStatus.Closed && MeetingStatusEnum == MeetingStatus.Started && isSpeak)
+            if (MeetingStatusEnum != MeetingStatus.End && MeetingStatusEnum == MeetingStatus.Running && isSpeak)
             {
                 Console.WriteLine("*****************************************用户开发发言");
                 StartVideoMeeting();
             }
-            else  if (MeetingStatusEnum == MeetingStatus.Started)
+            else  if (MeetingStatusEnum == MeetingStatus.Running)
             {
                 //拉取流
                 StartPullFlow();
@@ -392,7 +392,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             if (IsPresenter&&_isEnterStartMeeting)
             {
                 //管理员进入会议且，会议未开始则立马开启会议
-                if (_meetingInfo.Status == MeetingStatus.Scheduled)
+                if (_meetingInfo.Status == MeetingStatus.NoStart)
                 {
                     SyncContextPost(StartMeetingCommand);
                 }

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using System.CodeDom;
 using WelriLix.ViewModels.Meeting;
 using WelriLix.ViewModels.Common;
-using WelriLix.Near.NearCommon;
 
 namespace WelriLix.Views.Meeting.MeetingUser
 {

@@ -11,7 +11,6 @@ using GalaSoft.MvvmLight.Messaging;
 using ManageLiteAV;
 using WelriLix.Common;
 using WelriLix.Services;
-using WelriLix.Theme.VM;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
 using Forms = System.Windows.Forms;
 using Rectangle = System.Windows.Shapes.Rectangle;
