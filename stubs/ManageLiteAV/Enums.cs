@@ -6,6 +6,8 @@ namespace ManageLiteAV
         ERR_NULL = 0,
         ERR_CAMERA_OCCUPIED = -1316,
         ERR_MIC_OCCUPIED = -1319,
+        CaptureCameraDeviceUnavaliable = ERR_CAMERA_OCCUPIED,
+        ErrAudioRecoding = ERR_MIC_OCCUPIED,
     }
 
     public enum TXLiteAVWarning
@@ -21,6 +23,8 @@ namespace ManageLiteAV
         TRTCLogLevel_Warn = 3,
         TRTCLogLevel_Error = 4,
         TRTCLogLevel_None = 6,
+        Verbose = TRTCLogLevel_Verbose,
+        Info = TRTCLogLevel_Info,
     }
 
     public enum TRTCQuality
@@ -32,6 +36,13 @@ namespace ManageLiteAV
         TRTCQuality_Bad = 4,
         TRTCQuality_Vbad = 5,
         TRTCQuality_Down = 6,
+        Unknown = TRTCQuality_Unknown,
+        Excellent = TRTCQuality_Excellent,
+        Good = TRTCQuality_Good,
+        Poor = TRTCQuality_Poor,
+        Bad = TRTCQuality_Bad,
+        Vbad = TRTCQuality_Vbad,
+        Down = TRTCQuality_Down,
     }
 
     public enum TRTCVideoStreamType
@@ -39,12 +50,17 @@ namespace ManageLiteAV
         TRTCVideoStreamTypeBig = 0,
         TRTCVideoStreamTypeSmall = 1,
         TRTCVideoStreamTypeSub = 2,
+        Big = TRTCVideoStreamTypeBig,
+        Small = TRTCVideoStreamTypeSmall,
+        Sub = TRTCVideoStreamTypeSub,
     }
 
     public enum TRTCVideoFillMode
     {
         TRTCVideoFillMode_Fill = 0,
         TRTCVideoFillMode_Fit = 1,
+        Fill = TRTCVideoFillMode_Fill,
+        Fit = TRTCVideoFillMode_Fit,
     }
 
     public enum TRTCDeviceType
@@ -84,5 +100,12 @@ namespace ManageLiteAV
     {
         RENDER_MODE_ADJUST_RESOLUTION = 0,
         RENDER_MODE_FULL_FILL_SCREEN = 1,
+    }
+
+    public enum TRTCScreenCaptureSourceType
+    {
+        Unknown = -1,
+        Window = 0,
+        Screen = 1,
     }
 }

@@ -176,6 +176,61 @@ namespace ManageLiteAV
         {
         }
 
+        /// <summary>Whether the local microphone is capturing.</summary>
+        public bool IsLocalAudio { get; private set; }
+
+        public void startLocalAudio()
+        {
+            IsLocalAudio = true;
+        }
+
+        public void stopLocalAudio()
+        {
+            IsLocalAudio = false;
+        }
+
+        public void muteLocalAudio(bool mute)
+        {
+        }
+
+        public void muteLocalVideo(bool mute)
+        {
+        }
+
+        public void muteAllRemoteAudio(bool mute)
+        {
+        }
+
+        public void enableCustomVideoCapture(bool enable)
+        {
+        }
+
+        public void startSpeakerDeviceTest(string testAudioFilePath)
+        {
+        }
+
+        public void stopSpeakerDeviceTest()
+        {
+        }
+
+        public void startMicDeviceTest(uint interval)
+        {
+        }
+
+        public void stopMicDeviceTest()
+        {
+        }
+
+        public void selectScreenCaptureTarget(TRTCScreenCaptureSourceInfo source, RECT captureRect, bool captureMouse, bool highlightWindow)
+        {
+        }
+
+        public void startScreenCapture(IntPtr rendHwnd)
+        {
+            IsScreenCapture = true;
+            Raise(c => c.onScreenCaptureStarted());
+        }
+
         public void stopScreenCapture()
         {
             if (IsScreenCapture)
@@ -185,9 +240,13 @@ namespace ManageLiteAV
             }
         }
 
-        public TRTCScreenCaptureSourceInfo[] getScreenCaptureSources(ref SIZE thumbSize, ref SIZE iconSize)
+        public ITRTCScreenCaptureSourceList getScreenCaptureSources(ref SIZE thumbSize, ref SIZE iconSize)
         {
-            return new TRTCScreenCaptureSourceInfo[0];
+            // One source: the primary screen.
+            return new TRTCScreenCaptureSourceList(new[]
+            {
+                new TRTCScreenCaptureSourceInfo { type = TRTCScreenCaptureSourceType.Screen, sourceName = "Screen" }
+            });
         }
 
         public void stopSpeedTest()

@@ -9,7 +9,7 @@ namespace ManageLiteAV
         public TRTCQuality quality;
     }
 
-    public struct TRTCVolumeInfo
+    public class TRTCVolumeInfo
     {
         public string userId;
         public uint volume;
@@ -31,7 +31,15 @@ namespace ManageLiteAV
         public uint rtt;
     }
 
-    public struct SIZE
+    public class RECT
+    {
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
+    }
+
+    public class SIZE
     {
         public int cx;
         public int cy;
@@ -39,8 +47,30 @@ namespace ManageLiteAV
 
     public class TRTCScreenCaptureSourceInfo
     {
+        public TRTCScreenCaptureSourceType type;
         public IntPtr sourceId;
         public string sourceName;
+    }
+
+    public interface ITRTCScreenCaptureSourceList
+    {
+        uint getCount();
+        TRTCScreenCaptureSourceInfo getSourceInfo(uint index);
+        void release();
+    }
+
+    internal class TRTCScreenCaptureSourceList : ITRTCScreenCaptureSourceList
+    {
+        private readonly TRTCScreenCaptureSourceInfo[] _sources;
+
+        public TRTCScreenCaptureSourceList(TRTCScreenCaptureSourceInfo[] sources)
+        {
+            _sources = sources;
+        }
+
+        public uint getCount() { return (uint)_sources.Length; }
+        public TRTCScreenCaptureSourceInfo getSourceInfo(uint index) { return _sources[index]; }
+        public void release() { }
     }
 
     public class TRTCParams

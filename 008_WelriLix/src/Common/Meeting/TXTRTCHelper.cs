@@ -15,6 +15,16 @@ namespace WelriLix.Common.Common.Meeting
         public static ITRTCCloud mTRTCCloud;
 
         /// <summary>
+        /// The bounds of the screen that holds the window (the primary screen for a window not
+        /// shown yet), in pixels.
+        /// </summary>
+        public static System.Windows.Rect GetPrimaryScreenBounds(IntPtr hwnd)
+        {
+            var bounds = System.Windows.Forms.Screen.FromHandle(hwnd).Bounds;
+            return new System.Windows.Rect(bounds.X, bounds.Y, bounds.Width, bounds.Height);
+        }
+
+        /// <summary>
         /// Leaves the room and releases the shared instance.
         /// </summary>
         public static void Disposed()

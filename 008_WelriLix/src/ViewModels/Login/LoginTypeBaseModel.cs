@@ -664,6 +664,9 @@ namespace WelriLix.ViewModels.Login
                 SimpleIoc.Default.Register<WelriLix.Services.FileService.FileUploadService>();
                 SimpleIoc.Default.Register<WelriLix.Services.FileService.FileDownloadService>();
             }
+            // The meetings' platform calls, over this user's client.
+            SimpleIoc.Default.Unregister<WelriLix.Services.MeetingService>();
+            SimpleIoc.Default.Register<WelriLix.Services.MeetingService>();
             V8Service.Instance.Init();
         }
 

@@ -62,6 +62,14 @@ namespace WelriLix.ViewModels.Meeting
         }
 
         /// <summary>
+        /// 打开会议编辑页面，参会人为这些第三方用户号（群聊里安排会议）
+        /// </summary>
+        public static void ScheduleMeeting(IEnumerable<string> thirdUserNos)
+        {
+            ScheduleMeeting(thirdUserNos.Select(OrganizationDataProxy.GetThirdUser).Where(m => m != null).ToList());
+        }
+
+        /// <summary>
         /// 打开会议编辑页面，并完成数据的预生成
         /// </summary>
         /// <param name="model">会议室Model</param>

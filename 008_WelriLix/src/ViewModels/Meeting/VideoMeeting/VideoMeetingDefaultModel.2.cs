@@ -344,12 +344,12 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
 
 
         /// <summary>
-        /// Sets up the shared SDK instance only while the meeting is Starting or Using. If that
+        /// Sets up the shared SDK instance only while the meeting is not started or running. If that
         /// setup throws, this returns after a dialog and no devices are initialised.
         /// </summary>
         protected void InitDeviceList()
         {
-            if (MeetingStatusEnum == MeetingStatus.Starting || MeetingStatusEnum == MeetingStatus.Running)
+            if (MeetingStatusEnum == MeetingStatus.NoStart || MeetingStatusEnum == MeetingStatus.Running)
             {
                 try
                 {

@@ -320,7 +320,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                         InitDeviceList();
                     });
                     // LoadDataComplete is sent only after UserModel has loaded the meeting.
-                    UserModel.Loaded(_meetingInfo, this);
+                    UserModel.Loaded(_meetingInfo, this, IsPresenter);
                     SyncContextSend(() =>
                     {
                         IsShowLoading = false;
