@@ -17,7 +17,7 @@ namespace WelriLix.Tests
     /// <summary>
     /// The group file share: a file shared to a group goes up through the upload queue to the
     /// platform stand-in and comes back down through the download queue, each recorded in the
-    /// user's database.
+    /// user's database. The program runs in a domain of its own (its services are process-wide).
     /// </summary>
     public class GroupTests : IClassFixture<GroupTests.Platform>
     {
@@ -30,7 +30,7 @@ namespace WelriLix.Tests
             _platform = platform;
         }
 
-        /// <summary>The platform stand-in, the user's database made from the shipped schema, and the file services registered as the login does.</summary>
+        /// <summary>The platform stand-in and the program's domain, logged in to it.</summary>
         public class Platform : IDisposable
         {
             public Platform()
@@ -45,21 +45,100 @@ namespace WelriLix.Tests
                 }.ToString());
                 Server = new PlatformServer.Server(0, dataFile).Start();
 
-                SqliteConnectionDataSource.DataSource = Path.Combine(Dir, "WelriLix.db");
-                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
-
-                DataService.Instance.Init("127.0.0.1:" + Server.Port + "/");
-                new Login().InitServices(DataService.Instance.ServerUrl, "teacher1", "p@ss-1");
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
+                Domain = AppDomain.CreateDomain("groupshare", null, new AppDomainSetup { ApplicationBase = baseDirectory });
+                Run = (ShareRun)Domain.CreateInstanceAndUnwrap(typeof(ShareRun).Assembly.FullName, typeof(ShareRun).FullName);
+                Run.Init(Server.Port, Path.Combine(Dir, "WelriLix.db"));
             }
 
             public string Dir { get; }
 
             public PlatformServer.Server Server { get; }
 
+            public AppDomain Domain { get; }
+
+            public ShareRun Run { get; }
+
             public void Dispose()
             {
+                AppDomain.Unload(Domain);
                 Server.Dispose();
                 try { Directory.Delete(Dir, true); } catch { }
+            }
+        }
+
+        /// <summary>The program's side, in its own domain.</summary>
+        public class ShareRun : MarshalByRefObject
+        {
+            /// <summary>The user's database from the shipped schema and the file services registered as the login does.</summary>
+            public void Init(int platformPort, string database)
+            {
+                SqliteConnectionDataSource.DataSource = database;
+                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
+                DataService.Instance.Init("127.0.0.1:" + platformPort + "/");
+                new Login().InitServices(DataService.Instance.ServerUrl, "teacher1", "p@ss-1");
+            }
+
+            /// <summary>Shares a file as the share window does; its final status and the file id.</summary>
+            public Tuple<FileUploadStatus, string> Upload(string fileName, long size)
+            {
+                var statuses = new BlockingCollection<UploadArg>();
+                string id = Guid.NewGuid().ToString("N");
+                FileUploadProxy.FileUploadStatusChangedHandel onUpload = (s, a) => { if (a.Id == id) statuses.Add(a); };
+                FileUploadProxy.Instance.FileUploadStatusChanged += onUpload;
+                try
+                {
+                    FileUploadProxy.Instance.StartUploadFile(fileName, GroupId, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), id, size);
+                    UploadArg arg = Take(statuses, a => a.FileUploadStatus != FileUploadStatus.StartUpload && a.FileUploadStatus != FileUploadStatus.Uploading);
+                    return Tuple.Create(arg.FileUploadStatus, arg.FileId);
+                }
+                finally
+                {
+                    FileUploadProxy.Instance.FileUploadStatusChanged -= onUpload;
+                }
+            }
+
+            /// <summary>Downloads a shared file as the share window does; its final status.</summary>
+            public FileDownloadStatus Download(string fileId, string showName, string target, long size)
+            {
+                var statuses = new BlockingCollection<FileDownloadStatus>();
+                string id = Guid.NewGuid().ToString("N");
+                FileDownloadProxy.FileDownloadStatusChangedHandel onDownload = (s, a) => { if (a.Id == id) statuses.Add(a.FileDownloadStatus); };
+                FileDownloadProxy.Instance.FileDownloadStatusChanged += onDownload;
+                try
+                {
+                    FileDownloadProxy.Instance.DownloadFile(id, fileId, showName, FileDownloadProxy.Instance.GetFileName(target, true), size, GroupId);
+                    return Take(statuses, st => st != FileDownloadStatus.StartDownload && st != FileDownloadStatus.Downloading);
+                }
+                finally
+                {
+                    FileDownloadProxy.Instance.FileDownloadStatusChanged -= onDownload;
+                }
+            }
+
+            /// <summary>The file's records: "status|key|path" each.</summary>
+            public string[] Records(string fileId)
+            {
+                return new fileInfoDAL().GetFileInfo(fileId).Select(r => r.status + "|" + r.key + "|" + r.sourceUrl).ToArray();
+            }
+
+            /// <summary>How the download queue sees the file when it is asked again.</summary>
+            public FileDownloadStatus StatusOf(string fileId)
+            {
+                return FileDownloadProxy.Instance.GetFileDownloadStatus(Guid.NewGuid().ToString("N"), fileId).FileDownloadStatus;
+            }
+
+            private static T Take<T>(BlockingCollection<T> items, Func<T, bool> done)
+            {
+                T item;
+                while (items.TryTake(out item, Wait))
+                {
+                    if (done(item))
+                    {
+                        return item;
+                    }
+                }
+                throw new TimeoutException();
             }
         }
 
@@ -72,19 +151,6 @@ namespace WelriLix.Tests
             }
         }
 
-        private static T Take<T>(BlockingCollection<T> items, Func<T, bool> done)
-        {
-            T item;
-            while (items.TryTake(out item, Wait))
-            {
-                if (done(item))
-                {
-                    return item;
-                }
-            }
-            throw new TimeoutException();
-        }
-
         [Fact]
         public void ASharedFileUploadsAndDownloadsBackWhole()
         {
@@ -93,61 +159,25 @@ namespace WelriLix.Tests
             string source = Path.Combine(_platform.Dir, "方案.bin");
             File.WriteAllBytes(source, data);
 
-            var uploads = new BlockingCollection<FileUploadStatus>();
-            string uploadId = Guid.NewGuid().ToString("N");
-            FileUploadProxy.FileUploadStatusChangedHandel onUpload = (s, a) => { if (a.Id == uploadId) uploads.Add(a.FileUploadStatus); };
-            FileUploadProxy.Instance.FileUploadStatusChanged += onUpload;
-            UploadArg upload;
-            try
-            {
-                upload = FileUploadProxy.Instance.StartUploadFile(source, GroupId, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), uploadId, data.Length);
-                Assert.Equal(FileUploadStatus.UploadSuccess, Take(uploads, st => st != FileUploadStatus.StartUpload && st != FileUploadStatus.Uploading));
-            }
-            finally
-            {
-                FileUploadProxy.Instance.FileUploadStatusChanged -= onUpload;
-            }
-            Assert.False(string.IsNullOrEmpty(upload.FileId));
+            var upload = _platform.Run.Upload(source, data.Length);
+            Assert.Equal(FileUploadStatus.UploadSuccess, upload.Item1);
+            Assert.False(string.IsNullOrEmpty(upload.Item2));
 
-            var downloads = new BlockingCollection<FileDownloadStatus>();
-            string downloadId = Guid.NewGuid().ToString("N");
-            string target = FileDownloadProxy.Instance.GetFileName(Path.Combine(_platform.Dir, "down.bin"), true);
-            FileDownloadProxy.FileDownloadStatusChangedHandel onDownload = (s, a) => { if (a.Id == downloadId) downloads.Add(a.FileDownloadStatus); };
-            FileDownloadProxy.Instance.FileDownloadStatusChanged += onDownload;
-            try
-            {
-                FileDownloadProxy.Instance.DownloadFile(downloadId, upload.FileId, "方案.bin", target, data.Length, GroupId);
-                Assert.Equal(FileDownloadStatus.DownloadCompleted, Take(downloads, st => st != FileDownloadStatus.StartDownload && st != FileDownloadStatus.Downloading));
-            }
-            finally
-            {
-                FileDownloadProxy.Instance.FileDownloadStatusChanged -= onDownload;
-            }
+            string target = Path.Combine(_platform.Dir, "down.bin");
+            Assert.Equal(FileDownloadStatus.DownloadCompleted, _platform.Run.Download(upload.Item2, "方案.bin", target, data.Length));
             Assert.Equal(data, File.ReadAllBytes(target));
 
             // Both ends are in the user's file records; a later look at the file finds it downloaded.
-            var records = new fileInfoDAL().GetFileInfo(upload.FileId);
-            Assert.Contains(records, r => r.status == "100" && r.key == GroupId);
-            Assert.Contains(records, r => r.status == "101" && r.sourceUrl == target);
-            Assert.Equal(FileDownloadStatus.DownloadCompleted, FileDownloadProxy.Instance.GetFileDownloadStatus(Guid.NewGuid().ToString("N"), upload.FileId).FileDownloadStatus);
+            string[] records = _platform.Run.Records(upload.Item2);
+            Assert.Contains("100|" + GroupId + "|" + source, records);
+            Assert.Contains("101|" + GroupId + "|" + target, records);
+            Assert.Equal(FileDownloadStatus.DownloadCompleted, _platform.Run.StatusOf(upload.Item2));
         }
 
         [Fact]
         public void AMissingFileFailsToUpload()
         {
-            var uploads = new BlockingCollection<FileUploadStatus>();
-            string uploadId = Guid.NewGuid().ToString("N");
-            FileUploadProxy.FileUploadStatusChangedHandel onUpload = (s, a) => { if (a.Id == uploadId) uploads.Add(a.FileUploadStatus); };
-            FileUploadProxy.Instance.FileUploadStatusChanged += onUpload;
-            try
-            {
-                FileUploadProxy.Instance.StartUploadFile(Path.Combine(_platform.Dir, "missing.bin"), GroupId, "2026-01-01 08:00:00", uploadId, 10);
-                Assert.Equal(FileUploadStatus.UploadFail, Take(uploads, st => st != FileUploadStatus.StartUpload && st != FileUploadStatus.Uploading));
-            }
-            finally
-            {
-                FileUploadProxy.Instance.FileUploadStatusChanged -= onUpload;
-            }
+            Assert.Equal(FileUploadStatus.UploadFail, _platform.Run.Upload(Path.Combine(_platform.Dir, "missing.bin"), 10).Item1);
         }
     }
 }
