@@ -32,7 +32,6 @@ using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.PlainObject.XMPP.Json.Group;
-using WelriLix.ViewModels.Meeting.MeetingUser;
 using Message = agsXMPP.protocol.client.Message;
 using STATE =agsXMPP.XmppConnectionState;
 
