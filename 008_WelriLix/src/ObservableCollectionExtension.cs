@@ -24,5 +24,22 @@ namespace WelriLix
                 }
             }
         }
+
+        /// <summary>
+        /// 按给定的比较就地排序
+        /// </summary>
+        public static void Sort<T>(this ObservableCollection<T> collection, System.Comparison<T> comparison)
+        {
+            var sorted = collection.ToList();
+            sorted.Sort(comparison);
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                int index = collection.IndexOf(sorted[i]);
+                if (index != i)
+                {
+                    collection.Move(index, i);
+                }
+            }
+        }
     }
 }

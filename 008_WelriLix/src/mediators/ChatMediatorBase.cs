@@ -302,6 +302,67 @@ namespace WelriLix.mediators
             return !_xmppserverpx.IsConnected();
         }
 
+
+        /// <summary>
+        /// 发送消息；isFail：重新发送时消息已显示，不再发送
+        /// </summary>
+        public void SendMessage(bool isFail, params MessageParserData[] datas)
+        {
+            if (isFail)
+            {
+                return;
+            }
+            SendMessage(datas);
+        }
+
+        #endregion
+
+        #region 文件
+
+        /// <summary>
+        /// 发送文件前的检查
+        /// </summary>
+        protected virtual bool CheckIsSendFile(string[] files)
+        {
+            return files != null && files.Length > 0;
+        }
+
+        /// <summary>
+        /// 在线文件握手：发送方的请求（Type 1）或接收方的应答（Type 2），不进聊天记录
+        /// </summary>
+        public static void SendOnLineFileHandShage(OnLineFileVo fileVo, string toUserNo)
+        {
+            string message = ChatProcess2.EncodeMessage(ChatType.OnlineFile, CopyDataHelper.GetOnLineFileHandShakeDecode(fileVo));
+            XMPPServerProxy.Instance.SendMessage(message, toUserNo, AgsMessageType.chat, true, null);
+        }
+
+        /// <summary>
+        /// 文件接收完成后给发送方的回执
+        /// </summary>
+        public static void SendFileReceiptMessage(Filevo filevo, string fromNo, string toUserNo)
+        {
+            string message = ChatProcess2.EncodeMessage(ChatType.FileStatus, CopyDataHelper.GetFileReceiptDecode(filevo));
+            XMPPServerProxy.Instance.SendMessage(message, fromNo, AgsMessageType.chat, true, null);
+        }
+
+        /// <summary>
+        /// 自己发出的在线文件（或未发出的离线文件）记入本会话：缓存（窗口显示）和本地聊天记录
+        /// </summary>
+        public void SaveOnlineFile(OnLineFileVo fileVo, DateTime time)
+        {
+            IChatMessageModel model = new chatMessageModel()
+            {
+                FromUserNo = _userProxy.CurrentUserNo,
+                ToUserNo = _targetID,
+                MessageType = ChatMesType.SendMeg,
+                Message = ChatProcess2.EncodeMessage(ChatType.OnlineFile, CopyDataHelper.GetOnLineFileHandShakeDecode(fileVo)),
+                MsgId = Guid.NewGuid().ToString("N"),
+                Mtime = time.ToString("yyyy-MM-dd HH:mm:ss")
+            };
+            MessageCatcheProxy.Instance.InCacheReadMessage(model);
+            ChatHistoryHelper.Instance.InsertLocalMessage(model);
+        }
+
         #endregion
 
         /// <summary>

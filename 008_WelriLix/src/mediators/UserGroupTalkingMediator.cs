@@ -228,7 +228,7 @@ namespace WelriLix.mediators
                         // The model's FileSize is multiplied by 1024 before it is passed to the
                         // download proxy, so "12" becomes 12288.
                         info.FileSize = Convert.ToInt64(m.FileSize) * 1024;
-                        var args = fileDownloadProxy.GetFileDownloadStatus(info.FileId);
+                        var args = fileDownloadProxy.GetFileDownloadStatus(info.FileId, info.FileId);
                         info.SetStatus(args.FileDownloadStatus);
                         info.FilePath = args.FileName;
                         // lstFile is the ItemsSource of lvwGroupFileShare, so each add is
@@ -273,10 +273,9 @@ namespace WelriLix.mediators
             switch (e.FileDownloadStatus)
             {
                 case FileDownloadStatus.Downloading:
-                case FileDownloadStatus.Transfering:
                     showmsg = "文件下载中...";
                     break;
-                case FileDownloadStatus.Completed:
+                case FileDownloadStatus.DownloadCompleted:
                     lstFileId.Remove(e.FileId);
                     showmsg = "文件下载完成！";
                     break;
@@ -382,8 +381,7 @@ namespace WelriLix.mediators
             // FilePath and lstFileId are set before DownloadFile starts. Status events raised
             // during that call then find the entry and show their notices.
             lstFileId.Add(info.FileId);
-            // The flag tells the proxy whether the download belongs to a project group.
-            var status = fileDownloadProxy.DownloadFile(info.FileId, info.FileName, fileName, info.FileSize, _targetID, this._viewUI is ProjectGroupTalking, null);
+            var status = fileDownloadProxy.DownloadFile(info.FileId, info.FileId, info.FileName, fileName, info.FileSize, _targetID);
             info.SetStatus(status);
         }
 
@@ -788,9 +786,7 @@ namespace WelriLix.mediators
                     return;
                 case IqReceiveStatus.TimeOut:
                     break;
-                case IqReceiveStatus.ParaError:
-                    break;
-                case IqReceiveStatus.ServerError:
+                case IqReceiveStatus.Fail:
                     break;
             }
             bool isSetAdmin = (bool)arg.SrcUserState;

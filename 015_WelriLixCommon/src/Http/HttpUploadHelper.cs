@@ -167,6 +167,10 @@ namespace WelriLix.Common.Http
                     up.UploadSizeStr = HttpHelper.GetByteSizeStr(progressUploadSize);
                     up.UploadPercent = fileSize <= 0 ? 100 : (int)(progressUploadSize * 100 / fileSize);
                     up.UploadSpeed = string.Format("{0}/s", HttpHelper.GetByteSizeStr(progressUploadSize - backUploadSize));
+                    long speedSize = progressUploadSize - backUploadSize;
+                    long remainSize = fileSize - progressUploadSize;
+                    long remainTime = remainSize <= 0 ? 0 : (speedSize == 0 ? 3600 * 24 * 100 : remainSize / speedSize);
+                    up.RemainTimeStr = HttpHelper.GetTimeStr(TimeSpan.FromSeconds(remainTime));
                     backUploadSize = progressUploadSize;
                     if (UploadProgress != null)
                     {

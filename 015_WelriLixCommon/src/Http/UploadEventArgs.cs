@@ -46,5 +46,10 @@ namespace WelriLix.Common.Http
         public int UploadPercent { get; set; }
 
         public string UploadSpeed { get; set; }
+
+        /// <summary>
+        /// 剩余时间，如 "00:01:20"
+        /// </summary>
+        public string RemainTimeStr { get; set; }
     }
 }

@@ -362,7 +362,7 @@ namespace WelriLix.mvc.mediators
         /// </summary>
         private void RefreshMember(List<Member> users)
         {
-            base.RefreshMember(users, _listUsers, _membersList, UpdateUserCount);
+            RefreshMember(users, _listUsers, _membersList, UpdateUserCount);
         }
 
         /// <summary>
@@ -390,6 +390,80 @@ namespace WelriLix.mvc.mediators
         protected virtual void RefreshMemberHint(string userNo, bool add)
         {
 
+        }
+
+        /// <summary>
+        /// 用成员清单重建成员列表
+        /// </summary>
+        private void RefreshMember(List<Member> users, ObservableCollection<GroupNodeVO> listUsers, List<string> membersList, Action updateCount)
+        {
+            listUsers.Clear();
+            membersList.Clear();
+            foreach (var member in users)
+            {
+                AddMember(member.UserNo, member.UserRole, listUsers, membersList);
+            }
+            updateCount();
+        }
+
+        /// <summary>
+        /// 增加或移出一个成员，返回成员列表是否改变
+        /// </summary>
+        private bool RefreshMember(string uid, bool add, ObservableCollection<GroupNodeVO> listUsers, List<string> membersList, GroupUserRole userRole)
+        {
+            if (add)
+            {
+                return AddMember(uid, userRole, listUsers, membersList);
+            }
+            membersList.Remove(uid);
+            var node = listUsers.FirstOrDefault(m => m.userNode.id == uid);
+            if (node == null)
+            {
+                return false;
+            }
+            listUsers.Remove(node);
+            return true;
+        }
+
+        private bool AddMember(string userNo, GroupUserRole userRole, ObservableCollection<GroupNodeVO> listUsers, List<string> membersList)
+        {
+            if (string.IsNullOrEmpty(userNo) || membersList.Contains(userNo))
+            {
+                return false;
+            }
+            var nodes = OrganizationDataProxy.Instance.GetNode(userNo);
+            PropertyNodeItem userNode = nodes != null ? nodes.FirstOrDefault() : null;
+            if (userNode == null)
+            {
+                var user = _userProxy.GetUserBy(userNo);
+                if (user == null)
+                {
+                    return false;
+                }
+                userNode = WelriLix.Common.Login.OrganDataHelper.CreateItem(user);
+            }
+            membersList.Add(userNo);
+            listUsers.Add(new GroupNodeVO { userNode = userNode, DisplayName = userNode.DisplayName, UserRole = userRole });
+            return true;
+        }
+
+        /// <summary>
+        /// 选择要加入的成员（现有成员不能去掉），确定后由 GroupMemberChangedCommand 加入
+        /// </summary>
+        protected void GroupAddUser(UserSelectType selectType, List<string> members)
+        {
+            var view = new WelriLix.Views.UserSelectView();
+            view.DataContext = new WelriLix.ViewModels.UserSelectViewModel(selectType, members.ToList(), _targetID, membersList: members);
+            view.ShowActivated = true;
+            ShowWindow(view);
+        }
+
+        /// <summary>
+        /// 打开和成员的单聊窗口
+        /// </summary>
+        private void OpenChat(string userNo)
+        {
+            SendNotification(WelriLix.core.LocalCmdType.OPEN_CHAT_WIN, userNo);
         }
 
         /// <summary>

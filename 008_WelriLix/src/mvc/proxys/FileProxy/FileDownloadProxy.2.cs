@@ -92,6 +92,43 @@ namespace WelriLix.mvc.proxys.FileProxy
             Init();
         }
 
+        private string downloadDir;
+        private string defaultDownloadDir;
+        /// <summary>
+        /// Falls back to ChatProcess2.FileSaveDir when the configured save-as path is empty or the
+        /// folder no longer exists. The check runs on every read.
+        /// </summary>
+        public string DefaultDownloadDir
+        {
+            get
+            {
+                defaultDownloadDir = WelriLix.proxys.AppInitProxy.Instance.FileSaveAsPath;
+                if (string.IsNullOrEmpty(defaultDownloadDir) || !Directory.Exists(defaultDownloadDir))
+                {
+                    defaultDownloadDir = ChatProcess2.FileSaveDir;
+                }
+                return defaultDownloadDir;
+            }
+        }
+
+
+        /// <summary>
+        /// Keeps the first folder it resolves. Setting it also stores the value as the save-as
+        /// path.
+        /// </summary>
+        public string SaveAsDir
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(downloadDir))
+                {
+                    downloadDir = DefaultDownloadDir;
+                }
+                return downloadDir;
+            }
+            set { downloadDir = value; WelriLix.proxys.AppInitProxy.Instance.FileSaveAsPath = value; }
+        }
+
         /// <summary>
         /// 类初始化
         /// </summary>

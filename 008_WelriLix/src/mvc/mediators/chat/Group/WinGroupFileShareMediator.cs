@@ -32,6 +32,7 @@ using WelriLix.Services;
 using WelriLix.Views;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using MessageBox = System.Windows.MessageBox;
+using FileType = WelriLix.PlainObject.Enum.FileType;
 
 namespace WelriLix.mvc.mediators.chat.Group
 {
@@ -444,9 +445,9 @@ namespace WelriLix.mvc.mediators.chat.Group
             info.Licensee = targetId;
             info.FileUserType = FileUserType.GroupShare;
             info.FilePath = fileName;
-            info.FileType = FileType.FILE;
+            info.FileType = FileType.Default;
             ILocalSetting setting = LocalSettingProxy.GetInstance();
-            string url = GetFileURL.getUploadFileURL(setting.FileTranslateAddress, setting.FileTranslatePort, info.FileUserType, V8Service.Instance.ThirdUrl);
+            string url = GetFileURL.getUploadFileURL(setting.FileTranslateAddress, setting.FileTranslatePort, info.FileUserType);
             string requestData = WelriLix.Common.Request.RequestJsonFileSend.GetJsonValue(info);
             helper.StartUpload(info.FilePath, info.FileId,requestData,url);
             // The helper is stored on the row so closing the window can cancel the transfer.
@@ -457,7 +458,7 @@ namespace WelriLix.mvc.mediators.chat.Group
         {
             fileInfoModel model = new fileInfoModel();
             model.fileId = fileId;
-            model.fileType = ((int)FileType.FILE).ToString();
+            model.fileType = ((int)FileType.Default).ToString();
             model.key = fileId;
             model.name = fileName;
             model.size = fileSize.ToString();
