@@ -528,12 +528,20 @@ namespace WelriLix
         /// <param name="images"></param>
         /// <param name="regexValues"></param>
         /// <returns></returns>
+        /// <summary>
+        /// 把一个正则包成一组；一个方法而非lambda，解析消息就不必加载本类中带WPF类型的lambda缓存（Mono下没有WPF）
+        /// </summary>
+        private static string RegexGroup(string regex)
+        {
+            return string.Format("({0})", regex);
+        }
+
         private static List<MessageParserData> RegexValue(string parseData, List<Imagevo> images, params string[] regexValues)
         {
             // Each pattern is wrapped in its own group and joined with "|", so at any position the
             // pattern listed first wins. DecodeMessage lists image tokens first, then newline,
             // face and url. For example, ("a","b") becomes "(a)|(b)".
-            string regexStr = string.Join("|", regexValues.Select(st => string.Format("({0})", st)));
+            string regexStr = string.Join("|", regexValues.Select(RegexGroup));
             List<MessageParserData> datas = new List<MessageParserData>();
             // An empty parseData gives no matches and comes back as a single empty text part. A
             // null parseData throws ArgumentNullException.

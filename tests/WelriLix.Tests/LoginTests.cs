@@ -175,7 +175,9 @@ namespace WelriLix.Tests
                 }
             }
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql"));
-            Assert.Equal(Regex.Matches(script, @"CREATE TABLE (\w+)").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(n => n, StringComparer.Ordinal), tables);
+            // The schema script's tables, and those the upgrade steps (UpdateHelper.UpdateDb) add.
+            Assert.Equal(Regex.Matches(script, @"CREATE TABLE (\w+)").Cast<Match>().Select(m => m.Groups[1].Value)
+                .Concat(new[] { "chatVoice", "thirdMessage" }).OrderBy(n => n, StringComparer.Ordinal), tables);
             Assert.Contains("ServerDNS=" + _servers.Prosody.Host, outcome.Settings);
         }
 

@@ -33,11 +33,6 @@ namespace WelriLix.mediators
         private Forms.NotifyIcon _notifyIcon;
 
         /// <summary>
-        /// 显示中的托盘（未读消息提示到这里）
-        /// </summary>
-        private static AppNotifyIconMediator _current;
-
-        /// <summary>
         /// 最后一条提示的未读消息，点击提示时打开
         /// </summary>
         private IChatMessageModel _unreadMessage;
@@ -63,28 +58,28 @@ namespace WelriLix.mediators
             };
             _notifyIcon.DoubleClick += (sender, e) => ShowMain();
             _notifyIcon.BalloonTipClicked += (sender, e) => OnReadMessage(_unreadMessage);
-            _current = this;
+            Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ShowUnreadMessage);
         }
 
         /// <summary>
         /// 没有打开会话窗口时收到的消息：托盘提示，点击打开会话
         /// </summary>
-        public static void ShowUnreadMessage(IChatMessageModel model)
+        private void ShowUnreadMessage(IChatMessageModel model)
         {
-            var current = _current;
-            if (current == null)
+            // 会话窗口的调停者以目标ID注册
+            if (!MessageCatcheProxy.GetMessageIsReceive(model) || _facde.GetMediator(model.TargetId) != null)
             {
                 return;
             }
-            current._main.Dispatcher.BeginInvoke(new Action(() =>
+            _main.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (current._notifyIcon == null)
+                if (_notifyIcon == null)
                 {
                     return;
                 }
-                current._unreadMessage = model;
+                _unreadMessage = model;
                 var user = UserProxy.Instance.GetUserBy(model.FromUserNo);
-                current._notifyIcon.ShowBalloonTip(3000, "新消息", user != null ? user.UserName : model.FromUserNo, Forms.ToolTipIcon.Info);
+                _notifyIcon.ShowBalloonTip(3000, "新消息", user != null ? user.UserName : model.FromUserNo, Forms.ToolTipIcon.Info);
             }));
         }
 
@@ -125,10 +120,7 @@ namespace WelriLix.mediators
 
         private void DisposeIcon()
         {
-            if (_current == this)
-            {
-                _current = null;
-            }
+            Messenger.Default.Unregister(this);
             if (_notifyIcon != null)
             {
                 _notifyIcon.Visible = false;

@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.facd;
-using WelriLix.mediators;
 using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
@@ -19,8 +18,8 @@ namespace WelriLix.proxys
 {
     /// <summary>
     /// 消息缓存：每个会话（用户、群、公告）一个 MessageCacheInfo。
-    /// 收到的消息先进缓存，再通知打开的聊天窗口（ReceiveMessage）和最近会话列表（MessageCacheUpdate）；
-    /// 没有打开窗口时记为未读并提示到托盘。
+    /// 收到的消息先进缓存，再通知打开的聊天窗口和托盘（ReceiveMessage）以及最近会话列表（MessageCacheUpdate）；
+    /// 没有打开窗口时记为未读。
     /// </summary>
     public class MessageCatcheProxy
     {
@@ -217,7 +216,7 @@ namespace WelriLix.proxys
         }
 
         /// <summary>
-        /// 收到的消息进缓存：打开的窗口读取它，否则记为未读并提示到托盘
+        /// 收到的消息进缓存：打开的窗口读取它，否则记为未读（托盘提示）
         /// </summary>
         public void InCacheMessage(IChatMessageModel model)
         {
@@ -227,10 +226,6 @@ namespace WelriLix.proxys
             GetOrAddCache(model).WriteMessage(model, isReceive && !isOpen);
             Messenger.Default.Send(model, MessengerTokenEnum.ReceiveMessage);
             Messenger.Default.Send(targetId, MessengerTokenEnum.MessageCacheUpdate);
-            if (isReceive && !isOpen)
-            {
-                AppNotifyIconMediator.ShowUnreadMessage(model);
-            }
         }
 
         /// <summary>

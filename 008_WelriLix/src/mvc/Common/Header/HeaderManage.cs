@@ -25,6 +25,24 @@ namespace WelriLix.mvc.Common.Header
         //尺寸50
         public static string Size50Dir;
 
+        /// <summary>
+        /// 清除缓存的头像（各尺寸的头像文件），之后重新下载生成
+        /// </summary>
+        public static void ClearHeader()
+        {
+            foreach (string dir in new[] { DownloadDir, NomalDir, Size100Dir, Size50Dir })
+            {
+                if (string.IsNullOrEmpty(dir) || !Directory.Exists(dir))
+                {
+                    continue;
+                }
+                foreach (string file in Directory.GetFiles(dir))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
 
         /// <summary>
         /// This queue is not synchronized. Starting overlapping downloads on one instance lets

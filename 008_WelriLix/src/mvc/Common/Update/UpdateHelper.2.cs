@@ -5,6 +5,9 @@ using System.Threading.Tasks;
 using WelriLix.PlainObject;
 using System.Diagnostics;
 using WelriLix.Common;
+using WelriLix.DataAccess.Sqlite;
+using WelriLix.mvc.Common.Header;
+using WelriLix.proxys;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.Win32;
@@ -137,6 +140,51 @@ namespace WelriLix.mvc.Common.Update
 
         public static void UpdateDb()
         {
+            // Each pass applies the step that upgrades from version curDbver to the next one, and
+            // versions without a case only advance. Example: stored 3 and current 6 runs cases 3,
+            // 4 and 5, then stores 6.
+            var curDbver = AppInitProxy.Instance.DbVersion;
+            for (; curDbver < AppInitProxy.Instance.DbCurVersion; curDbver++)
+            {
+                switch (curDbver)
+                {
+                    case 1://更新版本2.8.0.8
+                        new userInfoDAL().UpdateDbVersion(curDbver);
+                        new OrganizationDAL().UpdateDbVersion(curDbver);
+                        new UsergroupDal().UpdateDbVersion(curDbver);
+                        new relativeDAL().UpdateDbVersion(curDbver);
+                        new usermemberDAL().UpdateDbVersion(curDbver);
+                        new usersettingDAL().UpdateDbVersion(curDbver);
+                        new noticeMessageDAL().UpdateDbVersion(curDbver);
+                        new messageReplyDAL().UpdateDbVersion(curDbver);
+                        new historyMessageDAL().UpdateDbVersion(curDbver);
+                        new groupMessageDAL().UpdateDbVersion(curDbver);
+                        new chatMessageDAL().UpdateDbVersion(curDbver);
+                        break;
+                    case 2://更新版本2.8.0.8
+                        FileProxy.GetInstance().CreateFileIdUniqueIndex();
+                        break;
+                    case 3://更新版本2.9.0.0 支持第三方用户创建表
+                        ThirdMessageDal.CreateTable();
+                        break;
+                    case 4://更新版本3.0.0.5 语音消息
+                        ChatVoiceDal.CreateTable();
+                        break;
+                    case 5://更新版本消息MsgId
+                        new noticeMessageDAL().InsertMsgIdColumn();
+                        new chatMessageDAL().InsertMsgIdColumn();
+                        new groupMessageDAL().InsertMsgIdColumn();
+                        break;
+                    case 6://更新图片压缩
+                        HeaderManage.ClearHeader();
+                        break;
+                    default:
+                        break;
+                }
+            }
+            // Reached only when every step succeeded. If a step throws, the stored version is not
+            // written here, and the pending steps run again next time.
+            AppInitProxy.Instance.DbVersion = curDbver;
         }
 
         public static KeyValuePair<bool, string> Uploading()

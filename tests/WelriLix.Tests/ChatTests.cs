@@ -1,0 +1,408 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using Newtonsoft.Json;
+using WelriLix.agsXMPPNet;
+using WelriLix.agsXMPPNet.EventArg;
+using WelriLix.Common;
+using WelriLix.Common.Receive;
+using WelriLix.facd;
+using WelriLix.mvc.Common.ProcessProcotol;
+using WelriLix.mvc.Common.Update;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MvcModel;
+using WelriLix.PlainObject.Sqlite;
+using WelriLix.PlainObject.XMPP;
+using WelriLix.proxys;
+using WelriLix.SQLite;
+using Xunit;
+using Message = agsXMPP.protocol.client.Message;
+using MessageType = agsXMPP.protocol.client.MessageType;
+
+namespace WelriLix.Tests
+{
+    /// <summary>
+    /// One-to-one chat through XMPPServerProxy against prosody with stubs/prosody's module: the
+    /// program (in a domain of its own, as teacher1) and another user's client (teacher2).
+    /// </summary>
+    public class ChatTests : IClassFixture<ChatTests.Servers>
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(40);
+        private const string Me = "teacher1";
+        private const string Other = "teacher2";
+        private const string Password = "chat-secret";
+        private readonly Servers _servers;
+
+        public ChatTests(Servers servers)
+        {
+            _servers = servers;
+        }
+
+        /// <summary>prosody, both accounts, the program logged in as teacher1 and teacher2's own client.</summary>
+        public class Servers : IDisposable
+        {
+            public Servers()
+            {
+                Prosody = new LoginTests.ModuleProsody();
+                Dir = Path.Combine(Path.GetTempPath(), "welrilix-chat-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Dir);
+                RegisterImUser(Me);
+                RegisterImUser(Other);
+
+                // The local settings need the program's base folder ending with a separator, as at
+                // the program's start, so the program runs in a domain of its own that has it.
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
+                Domain = AppDomain.CreateDomain("chat", null, new AppDomainSetup { ApplicationBase = baseDirectory });
+                Run = (ChatRun)Domain.CreateInstanceAndUnwrap(typeof(ChatRun).Assembly.FullName, typeof(ChatRun).FullName);
+                Assert.Equal(UserLoginStatus.LoginSuccess, Run.Login(Prosody.Host, Prosody.Port, Path.Combine(Dir, "WelriLix.db")));
+
+                OtherClient = new XmppClient();
+                OtherClient.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
+                var statuses = new BlockingCollection<UserLoginStatus>();
+                OtherClient.UserLoginResult += (sender, e) => statuses.Add(e.Status);
+                OtherClient.MessageReceived += msg => Received.Add(msg);
+                OtherClient.Login(Other, Password, false);
+                UserLoginStatus status;
+                while (statuses.TryTake(out status, Wait) && status != UserLoginStatus.LoginSuccess)
+                {
+                }
+                Assert.Equal(UserLoginStatus.LoginSuccess, status);
+                OtherClient.IsPauseReadMessage = false;
+                OtherClient.ChangeStatus(UserState.Online);
+            }
+
+            public LoginTests.ModuleProsody Prosody { get; }
+
+            public string Dir { get; }
+
+            public AppDomain Domain { get; }
+
+            public ChatRun Run { get; }
+
+            public XmppClient OtherClient { get; }
+
+            /// <summary>What teacher2's client receives.</summary>
+            public BlockingCollection<Message> Received { get; } = new BlockingCollection<Message>();
+
+            /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
+            private void RegisterImUser(string userNo)
+            {
+                var client = new XmppClient();
+                client.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
+                string auth = null;
+                var closed = new BlockingCollection<UserLoginStatus>();
+                client.Xmpp.OnWriteXml += (sender, xml) =>
+                {
+                    if (auth == null && xml.StartsWith("<auth"))
+                    {
+                        auth = xml;
+                    }
+                };
+                client.UserLoginResult += (sender, e) => closed.Add(e.Status);
+                client.Login(userNo, Password, false);
+                UserLoginStatus status;
+                while (closed.TryTake(out status, Wait) && status != UserLoginStatus.Close)
+                {
+                }
+                string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
+                Prosody.RegisterUser(userNo, plain.Split('\0')[2]);
+            }
+
+            public void Dispose()
+            {
+                try { OtherClient.LoginOut(); } catch { }
+                try { Run.LoginOut(); } catch { }
+                AppDomain.Unload(Domain);
+                Prosody.Dispose();
+                try { Directory.Delete(Dir, true); } catch { }
+            }
+        }
+
+        /// <summary>teacher2's client sends a chat message: its text in the messages' JSON body.</summary>
+        private string SendFromOther(string text)
+        {
+            string body = JsonConvert.SerializeObject(new ClientMessageData
+            {
+                Content = text,
+                MsgType = ((int)ChatType.Single).ToString(),
+                SendNo = Other,
+                SendName = "李四"
+            });
+            return _servers.OtherClient.SendMessage(body, Me, MessageType.chat, false, null).MsgId;
+        }
+
+        private Message TakeReceived(Func<Message, bool> match)
+        {
+            Message msg;
+            while (_servers.Received.TryTake(out msg, Wait))
+            {
+                if (match(msg))
+                {
+                    return msg;
+                }
+            }
+            throw new TimeoutException();
+        }
+
+        [Fact]
+        public void AMessageSentFromTheWindowReachesTheOtherUserAndIsStoredAndListedInTheRecentChats()
+        {
+            string msgId = _servers.Run.Send(Other, "明天上午九点开会 www.example.org");
+
+            Message received = TakeReceived(m => m.Id == msgId);
+            ClientMessageData data = ChatProcess2.GetMessageData(received.Body);
+            Assert.Equal("明天上午九点开会 www.example.org", data.Content);
+            Assert.Equal(((int)ChatType.Single).ToString(), data.MsgType);
+            Assert.Equal(Me, data.SendNo);
+
+            // Stored in the user's database (011) once the server acknowledged it, and it is the
+            // last message of the conversation in the recent chats.
+            Assert.Contains(msgId, _servers.Run.WaitStored(Other, msgId));
+            Assert.Equal(msgId, _servers.Run.LastMessageId(Other));
+        }
+
+        [Fact]
+        public void AReceivedMessageIsUnreadInTheRecentChatsUntilTheWindowReadsItAndItsSenderRevokesIt()
+        {
+            int unread = _servers.Run.UnreadCount(Other);
+            string msgId = SendFromOther("这条消息会撤回");
+
+            // No chat window is open: the conversation heads the recent chats with one more unread.
+            Assert.True(_servers.Run.WaitCached(Other, msgId, false), "the message did not reach the cache");
+            Assert.Equal(msgId, _servers.Run.LastMessageId(Other));
+            Assert.Equal(unread + 1, _servers.Run.UnreadCount(Other));
+            Assert.Contains(msgId, _servers.Run.WaitStored(Other, msgId));
+
+            // The chat window, when opened, reads what is unread.
+            Assert.Contains(msgId, _servers.Run.ReadAsWindow(Other));
+            Assert.Equal(0, _servers.Run.UnreadCount(Other));
+
+            _servers.OtherClient.RevokeMessage(Me, msgId, MessageType.chat, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+
+            Assert.True(_servers.Run.WaitCached(Other, msgId, true), "the revoke did not reach the cache");
+            Assert.True(_servers.Run.IsStoredRevoked(Other, msgId), "the stored message is not marked revoked");
+            Assert.DoesNotContain(msgId, _servers.Run.Search(Other, "撤回"));
+        }
+
+        [Fact]
+        public void HistorySearchFindsAMessageByItsText()
+        {
+            string wanted = SendFromOther("请把期末试卷发给我");
+            string other = SendFromOther("好的，收到");
+            Assert.True(_servers.Run.WaitCached(Other, other, false));
+            _servers.Run.WaitStored(Other, other);
+
+            List<string> found = _servers.Run.Search(Other, "期末");
+            Assert.Contains(wanted, found);
+            Assert.DoesNotContain(other, found);
+            Assert.Empty(_servers.Run.Search(Other, "不存在的内容"));
+        }
+
+        [Fact]
+        public void WhileAwayTheProgramAnswersWithTheDefaultAutoReplyOnce()
+        {
+            _servers.Run.SetAway("我现在不在，稍后回复");
+            try
+            {
+                SendFromOther("在吗？");
+
+                Message reply = TakeReceived(m => m.From.User == Me);
+                ClientMessageData data = ChatProcess2.GetMessageData(reply.Body);
+                Assert.Equal("[自动回复]我现在不在，稍后回复", data.Content);
+                Assert.True(ChatProcess2.IsAutoReply(data));
+            }
+            finally
+            {
+                _servers.Run.SetOnline();
+            }
+        }
+
+        /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
+        public class ChatRun : MarshalByRefObject
+        {
+            public UserLoginStatus Login(string imDomain, int port, string database)
+            {
+                // The user's database from the shipped schema, as the login makes it.
+                SqliteConnectionDataSource.DataSource = database;
+                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
+                UserProxy.Instance.CurrentUserNo = Me;
+                UpdateHelper.UpdateDb();
+
+                LocalSettingProxy setting = LocalSettingProxy.GetInstance();
+                AppFacde.GetInstance().RegistProxy(setting.Key, setting);
+                setting.ServerDNS = imDomain;
+                setting.ServerJID = "admin";
+                AppFacde.GetInstance().RegistProxy(XMPPServerProxy.Instance.Key, XMPPServerProxy.Instance);
+                AppFacde.GetInstance().RegistProxy(MessageReplyProxy.AUTOREPLY, new MessageReplyProxy(MessageReplyProxy.AUTOREPLY));
+                XMPPServerProxy.Instance.SetCompanyCodeInfo(new CompanyCodeInfo { LoginIp = "127.0.0.1", LoginPort = port, CompanyCode = "1001" });
+                XMPPServerProxy.Instance.InitUser(new UserData { UserName = Me, PassWord = Password });
+                // The organisation as the login loads it: both users are known.
+                UserProxy.Instance.CurrentUserNo = Me;
+                UserProxy.Instance.LoadUserDb(new List<User>
+                {
+                    new User { UserNo = Me, UserName = "张三" },
+                    new User { UserNo = Other, UserName = "李四" }
+                });
+
+                var statuses = new BlockingCollection<UserLoginStatus>();
+                Messenger.Default.Register<UserLoginEventArgs>(this, MessengerTokenEnum.LoginStatus, e => statuses.Add(e.Status));
+                XMPPServerProxy.Instance.Login(Me, Password);
+                UserLoginStatus status;
+                while (statuses.TryTake(out status, Wait))
+                {
+                    if (status == UserLoginStatus.LoginSuccess)
+                    {
+                        // As the login goes on: online, and the messages are read.
+                        XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+                        XMPPServerProxy.Instance.IsReadMessage = true;
+                        return status;
+                    }
+                    if (status == UserLoginStatus.AuthError || status == UserLoginStatus.ConnectServerError)
+                    {
+                        return status;
+                    }
+                }
+                throw new TimeoutException();
+            }
+
+            /// <summary>
+            /// Sends as the chat window does: the typed text split into its parts, encoded, sent
+            /// through XMPPServerProxy; returns once the server acknowledged it.
+            /// </summary>
+            public string Send(string target, string text)
+            {
+                var receipts = new BlockingCollection<MessageReceiptEventArgs>();
+                Messenger.Default.Register<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS, receipts.Add);
+                try
+                {
+                    var chatType = ChatType.Single;
+                    var datas = CopyDataHelper.CorrectSendData(ChatProcess2.RegexTextValue(text)).ToList();
+                    string message = ChatProcess2.EncodeMessage(ref chatType, datas);
+                    string msgId = XMPPServerProxy.Instance.SendMessage(message, target, MessageType.chat, false, null);
+                    MessageReceiptEventArgs receipt;
+                    while (receipts.TryTake(out receipt, Wait))
+                    {
+                        if (receipt.MsgId == msgId || (receipt.SrcUserState as IChatMessageModel)?.MsgId == msgId)
+                        {
+                            Assert.Equal(MessageSendStatus.Success, receipt.SendStatus);
+                            return msgId;
+                        }
+                    }
+                    throw new TimeoutException();
+                }
+                finally
+                {
+                    Messenger.Default.Unregister<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS);
+                }
+            }
+
+            /// <summary>The last message of the target's recent chat, null when it is not listed.</summary>
+            public string LastMessageId(string target)
+            {
+                if (!MessageCatcheProxy.Instance.GetAllHistoryMessage().Contains(target))
+                {
+                    return null;
+                }
+                return MessageCatcheProxy.Instance.GetMessageCache(target).LastModel.MsgId;
+            }
+
+            public int UnreadCount(string target)
+            {
+                MessageCacheInfo info = MessageCatcheProxy.Instance.GetMessageCache(target);
+                return info == null ? 0 : info.UnreadCount;
+            }
+
+            /// <summary>What the open chat window reads when a message comes in.</summary>
+            public List<string> ReadAsWindow(string target)
+            {
+                return MessageCatcheProxy.Instance.ReadMessage(target).Select(m => m.MsgId).ToList();
+            }
+
+            /// <summary>Waits until the message is the target's last cached one (and revoked, if asked).</summary>
+            public bool WaitCached(string target, string msgId, bool isRevoked)
+            {
+                DateTime until = DateTime.Now + Wait;
+                while (DateTime.Now < until)
+                {
+                    MessageCacheInfo info = MessageCatcheProxy.Instance.GetMessageCache(target);
+                    if (info != null && info.LastModel != null && info.LastModel.MsgId == msgId && info.LastModel.IsRevoke == isRevoked)
+                    {
+                        return true;
+                    }
+                    Thread.Sleep(50);
+                }
+                return false;
+            }
+
+            private static List<IChatMessageModel> Stored(string target)
+            {
+                return new MessageRecordProxy(MessageRecordProxy.WhisperMessageRecord).GetList(new userHistoryModel { UserNo = target });
+            }
+
+            /// <summary>The ids of the target's stored messages, once the given one is among them.</summary>
+            public List<string> WaitStored(string target, string msgId)
+            {
+                DateTime until = DateTime.Now + Wait;
+                List<string> ids;
+                do
+                {
+                    ids = Stored(target).Select(m => m.MsgId).ToList();
+                    if (ids.Contains(msgId))
+                    {
+                        break;
+                    }
+                    Thread.Sleep(50);
+                } while (DateTime.Now < until);
+                return ids;
+            }
+
+            public bool IsStoredRevoked(string target, string msgId)
+            {
+                DateTime until = DateTime.Now + Wait;
+                while (DateTime.Now < until)
+                {
+                    if (Stored(target).Any(m => m.MsgId == msgId && m.IsRevoke))
+                    {
+                        return true;
+                    }
+                    Thread.Sleep(50);
+                }
+                return false;
+            }
+
+            /// <summary>The message manager's search over the target's stored messages.</summary>
+            public List<string> Search(string target, string text)
+            {
+                var helper = new HistoryMessageHelper();
+                return Stored(target).Where(m => helper.CheckChatMessageIsSearch(text, m)).Select(m => m.MsgId).ToList();
+            }
+
+            /// <summary>Away, with auto reply on and the given default reply (the settings window's choices).</summary>
+            public void SetAway(string reply)
+            {
+                var proxy = (MessageReplyProxy)AppFacde.GetInstance().GetProxy(MessageReplyProxy.AUTOREPLY);
+                var model = new messageReplyModel();
+                proxy.Insert(reply, true, ref model);
+                AppInitProxy.Instance.IsAutoReply = true;
+                XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Leaveing);
+            }
+
+            public void SetOnline()
+            {
+                AppInitProxy.Instance.IsAutoReply = false;
+                XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+            }
+
+            public void LoginOut()
+            {
+                XMPPServerProxy.Instance.LoginOut();
+            }
+        }
+    }
+}
