@@ -20,6 +20,7 @@ using WelriLix.Views.Meeting.Float;
 using WelriLix.Views.Meeting.VideoMeeting;
 using CenterMeetingLibrary;
 using WelriLix.Common;
+using WelriLix.Common.Common.Meeting;
 using System.Collections.Generic;
 using System.Linq;
 using WelriLix.Common.Login;
@@ -612,18 +613,11 @@ namespace WelriLix.ViewModels.Meeting
         /// <summary>
         /// 中央会议
         /// </summary>
-        static CenterMeetingHelper centerHelper = null;
         public static CenterMeetingHelper CenterHelper
         {
             get
             {
-                // The helper is created on first use with the company code held at that moment.
-                // Later changes to the code are not picked up.
-                if (centerHelper == null)
-                {
-                    centerHelper = new CenterMeetingHelper(XMPPServerProxy.Instance.CompanyCodeInfo.Code);
-                }
-                return centerHelper;
+                return CenterMeetingConnection.Helper;
             }
         }
         #endregion

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WelriLix.DataAccess.XMPP;
 using WelriLix.Common;
+using WelriLix.Common.Common.Meeting;
 using WelriLix.Common.Extend;
 using WelriLix.Common.Receive;
 using WelriLix.PlainObject.Common;
@@ -1200,7 +1201,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         /// </summary>
         public void LoginCenterIm()
         {
-            _xmppClient = new CenterMeetingLibrary.XmppClient(RoomNo);
+            _xmppClient = CenterMeetingConnection.CreateXmppClient(RoomNo);
             _xmppClient.OnLoginResult += XmppClientOnOnLoginResult;
             _xmppClient.OnAddUser += XmppClientOnOnAddUser;
             _xmppClient.OnAddUserCompleted += XmppClientOnOnAddUserCompleted;

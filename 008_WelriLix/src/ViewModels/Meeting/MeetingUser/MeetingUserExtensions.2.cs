@@ -315,13 +315,14 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
 
         #region 消息处理
         /// <summary>
-        /// Every meeting notice goes out as a meeting chat message (ChatType.MeetingType). The VideoVo carries the action and
+        /// Every meeting notice goes out as a live-meeting command message (ChatType.LiveMeeting),
+        /// the type the receivers read as a meeting action. The VideoVo carries the action and
         /// the content string is the text shown to the receiver.
         /// </summary>
         private static string GetMeetingMessage(VideoVo video, string content)
         {
             var chatmsgdata = CopyDataHelper.GetVideoDecode(video, content);
-            var chatmsg = ChatProcess2.EncodeMessage(ChatType.MeetingType, chatmsgdata);
+            var chatmsg = ChatProcess2.EncodeMessage(ChatType.LiveMeeting, chatmsgdata);
             return chatmsg;
         }
         #endregion

@@ -21,6 +21,14 @@ using WelriLix.Views.Meeting.VideoMeeting;
 namespace WelriLix.ViewModels.Meeting.VideoMeeting
 {
     /// <summary>
+    /// 屏幕分享时的工具条窗口（模型只关闭它）
+    /// </summary>
+    public interface IScreenCaptureView
+    {
+        void Close();
+    }
+
+    /// <summary>
     /// 视频会议进行中的基础模型：会议信息与状态、与会人员（UserModel）、视频画面、网络信号、
     /// 发言（进 TRTC 房间推流）与观看（拉混流）、屏幕分享
     /// </summary>
@@ -38,9 +46,20 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         public MeetingService Service => SimpleIoc.Default.GetInstance<MeetingService>();
 
         /// <summary>
-        /// 与会人员与会议聊天
+        /// 与会人员与会议聊天（第一次用到时在界面线程上创建）
         /// </summary>
-        public MeetingUserControlModel UserModel { get; private set; }
+        public MeetingUserControlModel UserModel
+        {
+            get
+            {
+                if (_userModel == null)
+                {
+                    SyncContextSend(() => _userModel = _userModel ?? new MeetingUserControlModel());
+                }
+                return _userModel;
+            }
+        }
+        private MeetingUserControlModel _userModel;
 
         public MeetingStatus MeetingStatusEnum
         {
@@ -257,19 +276,16 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         }
         private bool _isScreenShare;
 
-        protected ScreenCaptureView _ScreenCaptureView;
+        /// <summary>
+        /// 屏幕分享时的工具条窗口
+        /// </summary>
+        protected IScreenCaptureView _ScreenCaptureView;
 
         public ICommand StartScreenCaptureICommand { get; private set; }
 
         public ICommand EndScreenCaptureICommand { get; private set; }
 
         #endregion
-
-        protected override void Initialize()
-        {
-            base.Initialize();
-            UserModel = new MeetingUserControlModel();
-        }
 
         protected override void RegisterEvent()
         {
@@ -418,13 +434,13 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         protected void StartVideoMeeting()
         {
             StopPullFlow();
-            AppInfo appInfo = MeetingExtension.GetVideoAppInfo();
+            AppInfo appInfo = CenterMeetingConnection.Helper.GetAppInfo(GetSystemUserID());
             uint.TryParse(_meetingInfo.RoomNo, out uint roomId);
             var param = new TRTCParams
             {
                 sdkAppId = appInfo?.SdkAppId ?? 0,
                 userId = GetSystemUserID(),
-                userSig = appInfo?.UserSign ?? MeetingExtension.GetVideoSign(),
+                userSig = appInfo?.UserSign ?? CenterMeetingConnection.Helper.GetSign(GetSystemUserID()),
                 roomId = roomId,
                 role = TRTCRoleType.TRTCRoleAnchor
             };
@@ -442,7 +458,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         /// </summary>
         protected void StartPullFlow()
         {
-            string url = MeetingExtension.CenterHelper.Meeting_Live_Address + _meetingInfo.RoomNo + ".flv";
+            string url = CenterMeetingConnection.Helper.Meeting_Live_Address + _meetingInfo.RoomNo + ".flv";
             mPlayer.setRenderFrame(MaxPreview);
             mPlayer.startPlay(url, TXEPlayType.PLAY_TYPE_LIVE_FLV);
         }
@@ -629,8 +645,9 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             TXTRTCHelper.mTRTCCloud.startScreenCapture(IntPtr.Zero);
             IsScreenCapture = true;
             IsShowVideo = false;
-            _ScreenCaptureView = new ScreenCaptureView { DataContext = this };
-            _ScreenCaptureView.Show();
+            var view = new ScreenCaptureView { DataContext = this };
+            view.Show();
+            _ScreenCaptureView = view;
         }
 
         /// <summary>

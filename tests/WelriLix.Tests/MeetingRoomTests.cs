@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using CenterMeetingLibrary;
+using ManageLiteAV;
+using Newtonsoft.Json.Linq;
+using TestShared;
+using WelriLix.Common;
+using WelriLix.Common.Common.Meeting;
+using WelriLix.Common.Receive;
+using WelriLix.mvc.Common.ProcessProcotol;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.Meeting;
+using WelriLix.PlainObject.Meeting.MeetingInfo;
+using WelriLix.proxys;
+using WelriLix.Services;
+using WelriLix.SQLite;
+using WelriLix.ViewModels.Login;
+using WelriLix.ViewModels.Meeting.VideoMeeting;
+using Xunit;
+using DataService = WelriLix.Service.DataService;
+
+namespace WelriLix.Tests
+{
+    /// <summary>
+    /// A scheduled meeting's room on the IM server (prosody with its muc) and its video meeting over the SDK stand-in,
+    /// logged in to the platform stand-in as the login page does.
+    /// </summary>
+    public class MeetingRoomTests : IClassFixture<MeetingRoomTests.Servers>, IDisposable
+    {
+        private const string UserNo = "teacher1";
+        private readonly Servers _servers;
+        private readonly List<XmppClient> _clients = new List<XmppClient>();
+
+        public MeetingRoomTests(Servers servers)
+        {
+            _servers = servers;
+            servers.LogIn();
+        }
+
+        public void Dispose()
+        {
+            _clients.ForEach(c => c.Dispose());
+        }
+
+        /// <summary>The platform stand-in with the meeting's accounts, and prosody with their IM accounts.</summary>
+        public class Servers : IDisposable
+        {
+            private readonly string _dir;
+
+            public Servers()
+            {
+                _dir = Path.Combine(Path.GetTempPath(), "welrilix-meetingroom-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(_dir);
+                string dataFile = Path.Combine(_dir, "platform.json");
+                File.WriteAllText(dataFile, new JObject
+                {
+                    ["accounts"] = new JArray(
+                        new JObject { ["userName"] = UserNo, ["password"] = "p@ss-1", ["userId"] = UserNo, ["name"] = "张老师" },
+                        new JObject { ["userName"] = "lisi", ["password"] = "p@ss-2", ["userId"] = "lisi", ["name"] = "李四" }),
+                    ["companyCodes"] = new JArray(new JObject { ["code"] = "1001", ["companyCode"] = "1001", ["companyName"] = "School" }),
+                }.ToString());
+                Platform = new PlatformServer.Server(0, dataFile).Start();
+                // The user's database, as a login creates it (the chat reads the user's font from it).
+                SqliteConnectionDataSource.DataSource = Path.Combine(_dir, "user.db");
+                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
+                Prosody = new ProsodyFixture("localhost", extraMuc: "muc_room_default_public_jids = true");
+                Prosody.RegisterUser(UserNo, "im-1");
+                Prosody.RegisterUser("lisi", "im-2");
+            }
+
+            public PlatformServer.Server Platform { get; }
+
+            public ProsodyFixture Prosody { get; }
+
+            /// <summary>Logs in as the login page does (the services are process-wide) and points the meetings at the stand-ins.</summary>
+            public void LogIn()
+            {
+                DataService.Instance.Init("127.0.0.1:" + Platform.Port + "/");
+                new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
+                UserProxy.Instance.CurrentUserNo = UserNo;
+                XMPPServerProxy.Instance.SetCompanyCodeInfo(new WelriLix.PlainObject.MvcModel.CompanyCodeInfo { Code = "1001", CompanyName = "School" });
+                CenterMeetingConnection.Helper.Meeting_Live_Address = Platform.BaseAddress + "live/";
+                CenterMeetingConnection.CenterImAddress = "127.0.0.1";
+                CenterMeetingConnection.CenterImServer = Prosody.Host;
+                CenterMeetingConnection.CenterImPort = Prosody.Port;
+            }
+
+            public void Dispose()
+            {
+                Prosody.Dispose();
+                Platform.Dispose();
+                try { Directory.Delete(_dir, true); } catch { }
+            }
+        }
+
+        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
+        private class Login : AccountLoginControlModel
+        {
+            public void InitServices(string server, string userNo, string password)
+            {
+                InitServiceClient(server, userNo, password);
+            }
+        }
+
+        private static string Schedule()
+        {
+            var scheduled = new MeetingService().ScheduleMeeting(new ScheduleMeetingInfo
+            {
+                Subject = "视频例会",
+                MeetingStartTime = "2026-12-14 09:00:00",
+                MeetingEndTime = "2026-12-14 10:00:00",
+                MeetingType = MeetingFromType.VideoMeeging,
+                Presenter = UserNo,
+                Members = new List<string> { UserNo, "lisi" }
+            });
+            Assert.Equal(0, scheduled.Status);
+            return scheduled.Result.ToString();
+        }
+
+        /// <summary>A member of the meeting's room with what its client raised, as text.</summary>
+        private class Member
+        {
+            public XmppClient Client;
+            public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
+            public readonly BlockingCollection<string> Messages = new BlockingCollection<string>();
+
+            /// <summary>Waits up to 15 s for an event, skipping others.</summary>
+            public bool WaitFor(string expected)
+            {
+                var until = DateTime.UtcNow.AddSeconds(15);
+                while (Events.TryTake(out string e, Math.Max(0, (int)(until - DateTime.UtcNow).TotalMilliseconds)))
+                {
+                    if (e == expected)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>Logs a member in through the meetings' client (the app's IM settings) and enters the room.</summary>
+        private Member Enter(string roomNo, string user, string password)
+        {
+            var m = new Member { Client = CenterMeetingConnection.CreateXmppClient(roomNo) };
+            _clients.Add(m.Client);
+            m.Client.OnLoginResult += s => m.Events.Add("login " + s);
+            m.Client.OnAddUser += u => m.Events.Add("add " + u);
+            m.Client.OnAddUserCompleted += () => m.Events.Add("added self");
+            m.Client.OnMessage += (from, text, isPrivate) => m.Messages.Add(from + "|" + text);
+            m.Client.Login(user, password);
+            Assert.True(m.WaitFor("login " + UserLoginStatus.LoginSuccess));
+            m.Client.EnterRoom();
+            Assert.True(m.WaitFor("added self"));
+            return m;
+        }
+
+        [Fact]
+        public void TheScheduledMeetingsRoomOpensAndAMembersChatMessageReachesTheOthers()
+        {
+            string meetingId = Schedule();
+            MeetingInfo meeting = new MeetingService().GetMeetingInfo(meetingId, 0).Result;
+            Assert.False(string.IsNullOrEmpty(meeting.RoomNo));
+
+            Member presenter = Enter(meeting.RoomNo, UserNo, "im-1");
+            Member member = Enter(meeting.RoomNo, "lisi", "im-2");
+            Assert.True(presenter.WaitFor("add lisi"));
+
+            // The member writes in the meeting chat as the meeting's chat box encodes it.
+            var type = ChatType.MeetingGroupMessage;
+            string body = ChatProcess2.EncodeMessage(ref type, new[] { new MessageParserData { MessageParserType = MessageParserType.Text, Text = "大家好" } });
+            member.Client.SendMessage(body);
+
+            Assert.True(presenter.Messages.TryTake(out string received, TimeSpan.FromSeconds(15)));
+            string[] parts = received.Split(new[] { '|' }, 2);
+            Assert.Equal("lisi", parts[0]);
+            ClientMessageData data = ChatProcess2.GetMessageData(parts[1]);
+            Assert.False(ChatProcess2.IsLive(data));
+            Assert.Equal(((int)ChatType.MeetingGroupMessage).ToString(), data.MsgType);
+            Assert.Equal("大家好", data.Content);
+        }
+
+        [Fact]
+        public void ThePresenterEntersTheVideoMeetingToSpeakAndLeavesItWhenTheMeetingEnds()
+        {
+            string meetingId = Schedule();
+            // Made off the test's context, so the model runs its work inline. Loading ends, after the SDK is ready,
+            // in the attendee list (MeetingUserControlModel), whose items hold WPF images and so don't load under Mono.
+            VideoMeetingVModel model = Task.Run(() => new VideoMeetingVModel(meetingId, false)).Result;
+
+            // Loading the meeting readies the SDK (the meeting is not started yet).
+            model.LoadedData();
+            Assert.True(SpinWait.SpinUntil(() => model.IsPresenter && TXTRTCHelper.mTRTCCloud != null, TimeSpan.FromSeconds(15)));
+            ITRTCCloud cloud = TXTRTCHelper.mTRTCCloud;
+
+            // The meeting starts: the presenter watches, then speaks from the room.
+            model.ReceiveStartMeeting();
+            Assert.True(SpinWait.SpinUntil(() => model.MeetingStatusEnum == MeetingStatus.Running, TimeSpan.FromSeconds(15)));
+            model.SetView(true);
+            Assert.True(model.MIsEnterSuccess);
+            Assert.Equal("结束会议", model.SpeakButtonContent);
+            Assert.NotNull(cloud.CurrentRoom);
+            Assert.Equal(UserNo, cloud.CurrentRoom.userId);
+            Assert.True(cloud.IsLocalAudio);
+
+            // The meeting ends: the model leaves the room and releases the devices.
+            model.ReceiveStopMeeting();
+            Assert.True(SpinWait.SpinUntil(() => model.MeetingStatusEnum == MeetingStatus.End, TimeSpan.FromSeconds(15)));
+            Assert.False(model.MIsEnterSuccess);
+            Assert.Null(cloud.CurrentRoom);
+            Assert.False(cloud.IsLocalAudio);
+            Assert.False(cloud.IsLocalPreview);
+        }
+    }
+}
