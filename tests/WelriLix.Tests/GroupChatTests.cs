@@ -14,6 +14,7 @@ using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.ctrol;
 using WelriLix.facd;
+using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.XMPP;
@@ -64,12 +65,14 @@ namespace WelriLix.Tests
                 OtherClient.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
                 var statuses = new BlockingCollection<UserLoginStatus>();
                 OtherClient.UserLoginResult += (sender, e) => statuses.Add(e.Status);
+                OtherClient.MessageReceived += msg => Received.Add(msg);
                 OtherClient.Login(Other, Password, false);
                 UserLoginStatus status;
                 while (statuses.TryTake(out status, Wait) && status != UserLoginStatus.LoginSuccess)
                 {
                 }
                 Assert.Equal(UserLoginStatus.LoginSuccess, status);
+                OtherClient.ChangeStatus(UserState.Online);
                 OtherClient.IsPauseReadMessage = false;
             }
 
@@ -82,6 +85,9 @@ namespace WelriLix.Tests
             public GroupRun Run { get; }
 
             public XmppClient OtherClient { get; }
+
+            /// <summary>The messages the other member's client received.</summary>
+            public BlockingCollection<agsXMPP.protocol.client.Message> Received { get; } = new BlockingCollection<agsXMPP.protocol.client.Message>();
 
             /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
             private void RegisterImUser(string userNo)
@@ -149,6 +155,8 @@ namespace WelriLix.Tests
                 {
                     if (status == UserLoginStatus.LoginSuccess)
                     {
+                        // As the login goes on: online, and the messages are read.
+                        XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
                         XMPPServerProxy.Instance.IsReadMessage = true;
                         return status;
                     }
@@ -175,6 +183,18 @@ namespace WelriLix.Tests
                     isGroup = true
                 };
                 AppFacde.GetInstance().SendNotification("_groupMemberChanged_iq", args);
+            }
+
+            /// <summary>
+            /// Sends to the group as the group window does (ChatMediatorBase.SendMessage): the
+            /// typed text split into its parts, encoded, sent through XMPPServerProxy as groupchat.
+            /// </summary>
+            public string SendGroupMessage(string group, string text)
+            {
+                var chatType = ChatType.GroupChat;
+                var datas = CopyDataHelper.CorrectSendData(ChatProcess2.RegexTextValue(text)).ToList();
+                string message = ChatProcess2.EncodeMessage(ref chatType, datas);
+                return XMPPServerProxy.Instance.SendMessage(message, group, agsXMPP.protocol.client.MessageType.groupchat, false, null);
             }
 
             public void LoginOut()
@@ -207,27 +227,57 @@ namespace WelriLix.Tests
             }
         }
 
-        [Fact]
-        public void AGroupMadeFromThePickedMembersIsInTheOtherMembersGroupList()
+        /// <summary>The group of that name in the other member's group list, once the server made it.</summary>
+        private WelriLix.Common.Receive.Group MadeGroup(string naturalName)
         {
-            _servers.Run.CreateGroup("初一数学组", Other);
-
-            // The other member's group list has it, once the server made it.
             WelriLix.Common.Receive.Group made = null;
             DateTime until = DateTime.Now + Wait;
             while (made == null && DateTime.Now < until)
             {
                 XmppIqReturnEventArgs list = Ask(_servers.OtherClient, () => _servers.OtherClient.GetGroupInfo());
                 Assert.Equal(IqReceiveStatus.Success, list.Status);
-                made = ((JsonUserGroup)list.UserState).LstGroup?.FirstOrDefault(g => g.NaturalName == "初一数学组");
+                made = ((JsonUserGroup)list.UserState).LstGroup?.FirstOrDefault(g => g.NaturalName == naturalName);
                 if (made == null)
                 {
                     Thread.Sleep(200);
                 }
             }
             Assert.NotNull(made);
+            return made;
+        }
+
+        [Fact]
+        public void AGroupMadeFromThePickedMembersIsInTheOtherMembersGroupList()
+        {
+            _servers.Run.CreateGroup("初一数学组", Other);
+
+            var made = MadeGroup("初一数学组");
             string group = made.GroupName;
             Assert.StartsWith("group_", group);
+        }
+
+        [Fact]
+        public void AGroupMessageReachesTheOtherMember()
+        {
+            _servers.Run.CreateGroup("初二语文组", Other);
+            string group = MadeGroup("初二语文组").GroupName;
+
+            string msgId = _servers.Run.SendGroupMessage(group, "明天交作业");
+
+            agsXMPP.protocol.client.Message received;
+            while (_servers.Received.TryTake(out received, Wait))
+            {
+                if (received.Id == msgId)
+                {
+                    // From the group's room, as its sender, with the text.
+                    Assert.Equal(agsXMPP.protocol.client.MessageType.groupchat, received.Type);
+                    Assert.Equal(group, received.From.User);
+                    Assert.Equal(Me, received.From.Resource);
+                    Assert.Equal("明天交作业", ChatProcess2.GetMessageData(received.Body).Content);
+                    return;
+                }
+            }
+            throw new TimeoutException("the group message did not arrive");
         }
     }
 }
