@@ -134,8 +134,8 @@ namespace WelriLix
 
         private void RegistMessenger()
         {
-            Messenger.Default.Register<bool>(this, (MessengerTokenEnum)MessengerTokenEnum.CancelFileReceive, SetFileReceiveCancel);
-            Messenger.Default.Register<GetFileReceiveCountParam>(this, (MessengerTokenEnum)MessengerTokenEnum.GetFileReceiveCount, GetFileReceivingCount);
+            Messenger.Default.Register<bool>(this, (MessengerTokenEnum)MessengerTokenEnum.SetFileReceiveCancel, SetFileReceiveCancel);
+            Messenger.Default.Register<GetFileReceiveCountParam>(this, (MessengerTokenEnum)MessengerTokenEnum.GetFileReceivingCount, GetFileReceivingCount);
             Messenger.Default.Register<State>(this, (MessengerTokenEnum)MessengerTokenEnum.UserStatusChanged, UserStatusChanged);
         }
         private void UserStatusChanged(State state)
@@ -213,10 +213,10 @@ namespace WelriLix
                         FilePrecessDeglate(this, FileProcessAction.取消接收文件);
                         FileStatus = (int)FileStatusEnum.Cancel;
                         break;
-                    case DownloadStatus.Completed:
+                    case DownloadStatus.Success:
                         FileStatus = 101;
                         break;
-                    case DownloadStatus.Error:
+                    case DownloadStatus.IoException:
                         FileStatus = (int)FileStatusEnum.DownloadSaveFileFailure;
                         break;
                     default:

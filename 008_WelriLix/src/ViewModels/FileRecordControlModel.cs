@@ -186,7 +186,7 @@ namespace WelriLix.ViewModels
             // comes back with FileReceiveHelper still null when no handler supplies one.
             var param = new OnLineReceiveParam();
             param.Key = _fileVo.SendInfo.Key;
-            Messenger.Default.Send(param, MessengerTokenEnum.GetFileReceiveHelperToken);
+            Messenger.Default.Send(param, MessengerTokenEnum.GetOnLineReceiveInfo);
 
             // A live transfer starts at status 0, waiting. Its event and message subscriptions
             // last until the transfer completes.
@@ -402,7 +402,7 @@ namespace WelriLix.ViewModels
             }
             catch (Exception ex)
             {
-                Log("打开文件夹失败", ex);
+                WelriLix.Common.LogHelper.WriteLog("打开文件夹失败", ex);
                 ShowDialog("打开文件夹失败", "提示", null);
             }
         }
@@ -420,7 +420,7 @@ namespace WelriLix.ViewModels
             }
             catch (Exception ex)
             {
-                Log("打开文件失败", ex);
+                WelriLix.Common.LogHelper.WriteLog("打开文件失败", ex);
                 ShowDialog("打开文件失败", "提示", null);
             }
         }
@@ -575,8 +575,8 @@ namespace WelriLix.ViewModels
         private void RegistPageSearchMessenger()
         {
             // Any ReceiveFileOut message cancels the receive; the bool it carries is ignored.
-            Messenger.Default.Register<bool>(this, MessengerTokenEnum.ReceiveFileOut, SetFileReceiveCancel);
-            Messenger.Default.Register<GetFileReceiveCountParam>(this, MessengerTokenEnum.GetFileReceiveCount,
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.SetFileReceiveCancel, SetFileReceiveCancel);
+            Messenger.Default.Register<GetFileReceiveCountParam>(this, MessengerTokenEnum.GetFileReceivingCount,
                 GetFileReceivingCount);
             Messenger.Default.Register<State>(this, MessengerTokenEnum.UserStatusChanged, UserStatusChanged);
         }
@@ -588,7 +588,7 @@ namespace WelriLix.ViewModels
             {
                 return;
             }
-            if (state.UserState != UserState.OffLine)
+            if (state.UserState != UserState.Offline)
             {
                 return;
             }
@@ -612,8 +612,8 @@ namespace WelriLix.ViewModels
 
         private void UnregisterPageSearchMessenger()
         {
-            Messenger.Default.Unregister<bool>(this, MessengerTokenEnum.ReceiveFileOut);
-            Messenger.Default.Unregister<GetFileReceiveCountParam>(this, MessengerTokenEnum.GetFileReceiveCount);
+            Messenger.Default.Unregister<bool>(this, MessengerTokenEnum.SetFileReceiveCancel);
+            Messenger.Default.Unregister<GetFileReceiveCountParam>(this, MessengerTokenEnum.GetFileReceivingCount);
             Messenger.Default.Unregister<State>(this, MessengerTokenEnum.UserStatusChanged);
         }
 

@@ -207,7 +207,7 @@ namespace WelriLix.ViewModels
             }
             catch (Exception ex)
             {
-                Log("初始化文件发送失败", ex);
+                LogHelper.WriteLog("初始化文件发送失败", ex);
                 return false;
             }
         }
@@ -447,7 +447,7 @@ namespace WelriLix.ViewModels
         {
             switch (arg.HandShakeStatus)
             {
-                case HandShakeStatus.成功:
+                case HandShakeStatus.Success:
                     // The user switched to offline while the helper's handshake was running, so
                     // the helper is told to stop online sending and is detached.
                     if (_isOnlineSend == false)
@@ -462,9 +462,8 @@ namespace WelriLix.ViewModels
                     _sendHelper.FileTransferCompleted += SendHelperOnFileTransferCompleted;
                     _sendHelper.FileTransferProgress += SendHelperOnFileTransferProgress;
                     break;
-                case HandShakeStatus.用户对方不在线:
-                case HandShakeStatus.超时:
-                case HandShakeStatus.出错:
+                case HandShakeStatus.NoResponse:
+                case HandShakeStatus.Error:
                 default:
                     LogHelper.WriteLog("在线连接握手出错：" + arg.HandShakeStatus.ToString());
                     // Falls back only if still online, because a manual switch has already started
@@ -571,9 +570,9 @@ namespace WelriLix.ViewModels
                 UserNo = DataAccess.XMPP.MyXmppObject.RegisterUser.UserName,
                 Password = DataAccess.XMPP.MyXmppObject.RegisterUser.PassWord,
                 Licensee = _targetId,
-                FileUserType = _isGroup?FileUserType.CHAT_RAGNE:FileUserType.C2C,
+                FileUserType = _isGroup?FileUserType.Group:FileUserType.P2P,
                 FilePath = _filePath,
-                FileType = FileType.USERHEAD
+                FileType = WelriLix.PlainObject.Enum.FileType.Default
             };
             var setting = proxys.LocalSettingProxy.GetInstance();
             var addressStr = GetFileURL.getUploadFileURL(setting.FileTranslateAddress, setting.FileTranslatePort, sendInfo.FileUserType);
@@ -596,24 +595,21 @@ namespace WelriLix.ViewModels
             FileTransferCompletedEventArgs args = new FileTransferCompletedEventArgs();
             args.IsStartSend = IsSending;
             args.IsOnlineSend = false;
-            // 超时, 异常 and 用户离线 are all reported as 超时, and any unlisted status is reported as 错误.
+            // A failed or broken upload is reported as TimeOut, and any unlisted status as Error.
             switch (arg.Status)
             {
-                case UploadStatus.超时:
-                case UploadStatus.异常:
-                    args.Status = FileTransferCompletedStatus.超时;
+                case UploadStatus.Fail:
+                case UploadStatus.IoException:
+                    args.Status = FileTransferCompletedStatus.TimeOut;
                     break;
-                case UploadStatus.用户离线:
-                    args.Status = FileTransferCompletedStatus.超时;
+                case UploadStatus.CancelUpload:
+                    args.Status = FileTransferCompletedStatus.CancelSend;
                     break;
-                case UploadStatus.取消:
-                    args.Status = FileTransferCompletedStatus.取消;
-                    break;
-                case UploadStatus.成功:
-                    args.Status = FileTransferCompletedStatus.成功;
+                case UploadStatus.Success:
+                    args.Status = FileTransferCompletedStatus.Success;
                     break;
                 default:
-                    args.Status = FileTransferCompletedStatus.错误;
+                    args.Status = FileTransferCompletedStatus.Error;
                     break;
             }
             // Raised before the helper is detached.

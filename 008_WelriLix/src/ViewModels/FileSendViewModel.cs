@@ -67,8 +67,8 @@ namespace WelriLix.ViewModels
             // The event is static and shared by all chats, so the handler filters by TargetId. It
             // is removed again in Cleanup.
             FileSendControlModel.FileTransferCompleted += FileSendControlModelOnFileTransferCompleted;
-            Messenger.Default.Register<OnLineRecevieFileInfo>(this, MessengerTokenEnum.ON_Receive_FILE_HANDSHAKE_TOKEN, OnLineFileHandShakeReturn);
-            Messenger.Default.Register<WelriLix.Common.Receive.State>(this, MessengerTokenEnum.User_State_Changed_TOKEN, UserStatusChanged);
+            Messenger.Default.Register<OnLineRecevieFileInfo>(this, MessengerTokenEnum.OnLineFileHandShakeReturn, OnLineFileHandShakeReturn);
+            Messenger.Default.Register<WelriLix.Common.Receive.State>(this, MessengerTokenEnum.UserStatusChanged, UserStatusChanged);
         }
 
         /// <summary>
@@ -102,19 +102,19 @@ namespace WelriLix.ViewModels
             int status = 0;
             switch (arg.Status)
             {
-                case FileTransferCompletedStatus.成功:
+                case FileTransferCompletedStatus.Success:
                     status = 100;//文件发送成功
                     break;
-                case FileTransferCompletedStatus.错误:
+                case FileTransferCompletedStatus.Error:
                     status = 10;//错误的  拒绝接收或者 对方取消接收   
                     break;
-                case FileTransferCompletedStatus.取消:
+                case FileTransferCompletedStatus.CancelSend:
                     status = 12;//已取消  自己点击取消 或者 断网
                     break;
-                case FileTransferCompletedStatus.失败:
+                case FileTransferCompletedStatus.HandOffline:
                     status = 2;//未接收  对方网络问题或者其他
                     break;
-                case FileTransferCompletedStatus.超时:
+                case FileTransferCompletedStatus.TimeOut:
                     status = 11;//已过期
                     break;
                 default:
@@ -191,7 +191,7 @@ namespace WelriLix.ViewModels
             }
             catch (Exception ex)
             {
-                Log("写文件状态失败", ex);
+                LogHelper.WriteLog("写文件状态失败", ex);
             }
         }
 
@@ -377,7 +377,7 @@ namespace WelriLix.ViewModels
             {
                 return;//不是收发双方变化
             }
-            if (state.UserState != UserState.离线)
+            if (state.UserState != UserState.Offline)
             {
                 return;//不是离线
             }

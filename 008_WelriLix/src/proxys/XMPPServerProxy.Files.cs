@@ -45,7 +45,7 @@ namespace WelriLix.proxys
         partial void RegistMessenger()
         {
             // Registered once, in the constructor, for the lifetime of the proxy.
-            Messenger.Default.Register<OnLineReceiveParam>(this, MessengerTokenEnum.RECEIVE_P2P_PORT,
+            Messenger.Default.Register<OnLineReceiveParam>(this, MessengerTokenEnum.GetOnLineReceiveInfo,
                 GetOnLineReceiveInfo);
         }
 
@@ -141,7 +141,7 @@ namespace WelriLix.proxys
                     receiveInfo.Time = model.Mtime;
 
                     //通知端口监听
-                    Messenger.Default.Send(receiveInfo, MessengerTokenEnum.ONLINE_FILE_HELPER);
+                    Messenger.Default.Send(receiveInfo, MessengerTokenEnum.OnLineFileHandShakeReturn);
                     LogHelper.WriteLog("在线文件发送获取到接收握手消息回执：" + System.Web.HttpUtility.HtmlDecode(model.Message));
                     break;
             }
@@ -201,21 +201,21 @@ namespace WelriLix.proxys
             int status = 0;
             switch (completedStatus)
             {
-                case FileTransferCompletedStatus.OK: status = 101;
+                case FileTransferCompletedStatus.Success: status = 101;
                     break;
-                case FileTransferCompletedStatus.File_0: status = 6;
-                    break;
-
-                case FileTransferCompletedStatus.File_2: status = 12;
+                case FileTransferCompletedStatus.Error: status = 6;
                     break;
 
-                case FileTransferCompletedStatus.Timeout: status = 2;
+                case FileTransferCompletedStatus.CancelSend: status = 12;
                     break;
 
-                case FileTransferCompletedStatus.FailByWrite: status = 7;
+                case FileTransferCompletedStatus.CancelReceive: status = 2;
                     break;
 
-                case FileTransferCompletedStatus.Aborted: status = 14;
+                case FileTransferCompletedStatus.IoException: status = 7;
+                    break;
+
+                case FileTransferCompletedStatus.HandOffline: status = 14;
                     break;
             }
             return status;
@@ -230,7 +230,7 @@ namespace WelriLix.proxys
             receiveHelper.FileReceiveBindCompleted -= ReceiveHelperOnFileReceiveBindCompleted;
             switch (arg.Status)
             {
-                case FileReceiveBindStatus.OK:
+                case FileReceiveBindStatus.Success:
                     var param =
                         _onLineReceiveLst.ToList().FirstOrDefault(m => m.Key == receiveHelper.GetKey());
                     if (param == null)
@@ -241,8 +241,8 @@ namespace WelriLix.proxys
                     MessageCatcheProxy.Instance.InCacheMessage(param.ChatMessageModel);
                     ChatHistoryHelper.Instance.InsertLocalMessage(param.ChatMessageModel);
                     break;
-                case FileReceiveBindStatus.Timeout:
-                case FileReceiveBindStatus.Fail:
+                case FileReceiveBindStatus.TimeOut:
+                case FileReceiveBindStatus.StartError:
                     //2秒超时权限，
                     _onLineReceiveLst.RemoveAll(m => m.Key == receiveHelper.GetKey());
                     break;

@@ -89,5 +89,9 @@ namespace WelriLix.Common.FileTransfer
         /// 对方离线
         /// </summary>
         HandOffline = 0x5,
+        /// <summary>
+        /// 超时（离线上传失败）
+        /// </summary>
+        TimeOut = 0x6,
     }
 }

@@ -51,5 +51,11 @@ namespace WelriLix.PlainObject.MvcModel.Message
 
         [JsonProperty("port")]
         public int Port { get; set; }
+
+        /// <summary>
+        /// 握手应答消息的时间（接收方收到时填入）
+        /// </summary>
+        [JsonIgnore]
+        public string Time { get; set; }
     }
 }
