@@ -47,11 +47,45 @@ namespace WelriLix.mediators
             return true;
         }
 
+        /// <summary>
+        /// 文件发送列表
+        /// </summary>
+        private FileSendViewModel _fileSendViewModel;
+
+        /// <summary>
+        /// 在线传文件：发送列表和发送文件按钮
+        /// </summary>
+        protected override void RegistFileTransfer()
+        {
+            base.RegistFileTransfer();
+            _fileSendViewModel = new FileSendViewModel(this, _targetID, _isGroupChat);
+            _ui.FileSendListView.ItemsSource = _fileSendViewModel.FileSendItems;
+            _ui.BtnSendFile.Click += BtnSendFileOnClick;
+        }
+
+        /// <summary>
+        /// 选择文件发送：对方在线时大文件在线发送，其余离线发送
+        /// </summary>
+        private void BtnSendFileOnClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Title = "请选择要发送的文件", Multiselect = true };
+            if (dialog.ShowDialog() != true || !CheckIsSendFile(dialog.FileNames))
+            {
+                return;
+            }
+            bool isOnline = UserStatusProxy.Instance.GetUserStatus(_userNo).UserState != WelriLix.PlainObject.Enum.UserState.Offline;
+            if (_fileSendViewModel.SendFile(new List<string>(dialog.FileNames), isOnline))
+            {
+                _ui.SendFileDockPanel.Visibility = Visibility.Visible;
+            }
+        }
+
         public override List<string> LstNotification()
         {
             List<string> lst = base.LstNotification();
             lst.Add(NotificationName._userStatusChange);
             lst.Add(NotificationName.UserHeaderChanged);
+            lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
             return lst;
         }
 
@@ -63,6 +97,14 @@ namespace WelriLix.mediators
                 case NotificationName._userStatusChange:
                 case NotificationName.UserHeaderChanged:
                     ShowUserInfo();
+                    break;
+                case LocalCmdType.CHANGE_CHAT_WINDOW_SISE:
+                    // 文件都发送完了：收起发送列表
+                    var args = action.GetBody() as ChangeChatWindowSizeArgs;
+                    if (args != null && args.targetId == _targetID && args.pageState == PageState.隐藏文件发送列表)
+                    {
+                        _ui.SendFileDockPanel.Visibility = Visibility.Collapsed;
+                    }
                     break;
             }
         }
@@ -81,6 +123,11 @@ namespace WelriLix.mediators
             _ui.ImgShakeWindow.Click -= ImgShakeWindowOnClick;
             _ui.BtnAddDiscussUser.Click -= BtnAddDiscussUserOnClick;
             _ui.HistoryTableControl.SelectionChanged -= HistoryTableOnSelectionChanged;
+            if (_fileSendViewModel != null)
+            {
+                _ui.BtnSendFile.Click -= BtnSendFileOnClick;
+                _fileSendViewModel.Cleanup();
+            }
             base.Dispose();
         }
 
