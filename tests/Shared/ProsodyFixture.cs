@@ -217,4 +217,25 @@ namespace TestShared
             return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
     }
+
+    /// <summary>prosody with the IM server's module, stubs/prosody/mod_jalneza.lua (and its data).</summary>
+    public class ModuleProsodyFixture : ProsodyFixture
+    {
+        public ModuleProsodyFixture() : base("localhost", new[] { "jalneza" }, new[] { ModuleFolder() })
+        {
+        }
+
+        private static string ModuleFolder()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string folder = Path.Combine(dir.FullName, "stubs", "prosody");
+                if (File.Exists(Path.Combine(folder, "mod_jalneza.lua")))
+                {
+                    return folder;
+                }
+            }
+            throw new DirectoryNotFoundException("stubs/prosody not found");
+        }
+    }
 }

@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
@@ -31,97 +29,16 @@ namespace WelriLix.Tests
     /// One-to-one chat through XMPPServerProxy against prosody with stubs/prosody's module: the
     /// program (in a domain of its own, as teacher1) and another user's client (teacher2).
     /// </summary>
-    public class ChatTests : IClassFixture<ChatTests.Servers>
+    public class ChatTests : IClassFixture<TwoUserServers<ChatTests.ChatRun>>
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(40);
-        private const string Me = "teacher1";
-        private const string Other = "teacher2";
-        private const string Password = "chat-secret";
-        private readonly Servers _servers;
+        private static readonly TimeSpan Wait = Im.Wait;
+        private const string Me = TwoUserRun.Me;
+        private const string Other = TwoUserRun.Other;
+        private readonly TwoUserServers<ChatRun> _servers;
 
-        public ChatTests(Servers servers)
+        public ChatTests(TwoUserServers<ChatRun> servers)
         {
             _servers = servers;
-        }
-
-        /// <summary>prosody, both accounts, the program logged in as teacher1 and teacher2's own client.</summary>
-        public class Servers : IDisposable
-        {
-            public Servers()
-            {
-                Prosody = new LoginTests.ModuleProsody();
-                Dir = Path.Combine(Path.GetTempPath(), "welrilix-chat-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Dir);
-                RegisterImUser(Me);
-                RegisterImUser(Other);
-
-                // The local settings need the program's base folder ending with a separator, as at
-                // the program's start, so the program runs in a domain of its own that has it.
-                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-                Domain = AppDomain.CreateDomain("chat", null, new AppDomainSetup { ApplicationBase = baseDirectory });
-                Run = (ChatRun)Domain.CreateInstanceAndUnwrap(typeof(ChatRun).Assembly.FullName, typeof(ChatRun).FullName);
-                Assert.Equal(UserLoginStatus.LoginSuccess, Run.Login(Prosody.Host, Prosody.Port, Path.Combine(Dir, "WelriLix.db")));
-
-                OtherClient = new XmppClient();
-                OtherClient.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
-                var statuses = new BlockingCollection<UserLoginStatus>();
-                OtherClient.UserLoginResult += (sender, e) => statuses.Add(e.Status);
-                OtherClient.MessageReceived += msg => Received.Add(msg);
-                OtherClient.Login(Other, Password, false);
-                UserLoginStatus status;
-                while (statuses.TryTake(out status, Wait) && status != UserLoginStatus.LoginSuccess)
-                {
-                }
-                Assert.Equal(UserLoginStatus.LoginSuccess, status);
-                OtherClient.IsPauseReadMessage = false;
-                OtherClient.ChangeStatus(UserState.Online);
-            }
-
-            public LoginTests.ModuleProsody Prosody { get; }
-
-            public string Dir { get; }
-
-            public AppDomain Domain { get; }
-
-            public ChatRun Run { get; }
-
-            public XmppClient OtherClient { get; }
-
-            /// <summary>What teacher2's client receives.</summary>
-            public BlockingCollection<Message> Received { get; } = new BlockingCollection<Message>();
-
-            /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
-            private void RegisterImUser(string userNo)
-            {
-                var client = new XmppClient();
-                client.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
-                string auth = null;
-                var closed = new BlockingCollection<UserLoginStatus>();
-                client.Xmpp.OnWriteXml += (sender, xml) =>
-                {
-                    if (auth == null && xml.StartsWith("<auth"))
-                    {
-                        auth = xml;
-                    }
-                };
-                client.UserLoginResult += (sender, e) => closed.Add(e.Status);
-                client.Login(userNo, Password, false);
-                UserLoginStatus status;
-                while (closed.TryTake(out status, Wait) && status != UserLoginStatus.Close)
-                {
-                }
-                string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
-                Prosody.RegisterUser(userNo, plain.Split('\0')[2]);
-            }
-
-            public void Dispose()
-            {
-                try { OtherClient.LoginOut(); } catch { }
-                try { Run.LoginOut(); } catch { }
-                AppDomain.Unload(Domain);
-                Prosody.Dispose();
-                try { Directory.Delete(Dir, true); } catch { }
-            }
         }
 
         /// <summary>teacher2's client sends a chat message: its text in the messages' JSON body.</summary>
@@ -224,51 +141,13 @@ namespace WelriLix.Tests
         }
 
         /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
-        public class ChatRun : MarshalByRefObject
+        public class ChatRun : TwoUserRun
         {
-            public UserLoginStatus Login(string imDomain, int port, string database)
+            protected override void Prepare()
             {
-                // The user's database from the shipped schema, as the login makes it.
-                SqliteConnectionDataSource.DataSource = database;
-                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
                 UserProxy.Instance.CurrentUserNo = Me;
                 UpdateHelper.UpdateDb();
-
-                LocalSettingProxy setting = LocalSettingProxy.GetInstance();
-                AppFacde.GetInstance().RegistProxy(setting.Key, setting);
-                setting.ServerDNS = imDomain;
-                setting.ServerJID = "admin";
-                AppFacde.GetInstance().RegistProxy(XMPPServerProxy.Instance.Key, XMPPServerProxy.Instance);
                 AppFacde.GetInstance().RegistProxy(MessageReplyProxy.AUTOREPLY, new MessageReplyProxy(MessageReplyProxy.AUTOREPLY));
-                XMPPServerProxy.Instance.SetCompanyCodeInfo(new CompanyCodeInfo { LoginIp = "127.0.0.1", LoginPort = port, CompanyCode = "1001" });
-                XMPPServerProxy.Instance.InitUser(new UserData { UserName = Me, PassWord = Password });
-                // The organisation as the login loads it: both users are known.
-                UserProxy.Instance.CurrentUserNo = Me;
-                UserProxy.Instance.LoadUserDb(new List<User>
-                {
-                    new User { UserNo = Me, UserName = "张三" },
-                    new User { UserNo = Other, UserName = "李四" }
-                });
-
-                var statuses = new BlockingCollection<UserLoginStatus>();
-                Messenger.Default.Register<UserLoginEventArgs>(this, MessengerTokenEnum.LoginStatus, e => statuses.Add(e.Status));
-                XMPPServerProxy.Instance.Login(Me, Password);
-                UserLoginStatus status;
-                while (statuses.TryTake(out status, Wait))
-                {
-                    if (status == UserLoginStatus.LoginSuccess)
-                    {
-                        // As the login goes on: online, and the messages are read.
-                        XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
-                        XMPPServerProxy.Instance.IsReadMessage = true;
-                        return status;
-                    }
-                    if (status == UserLoginStatus.AuthError || status == UserLoginStatus.ConnectServerError)
-                    {
-                        return status;
-                    }
-                }
-                throw new TimeoutException();
             }
 
             /// <summary>
@@ -399,10 +278,6 @@ namespace WelriLix.Tests
                 XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
             }
 
-            public void LoginOut()
-            {
-                XMPPServerProxy.Instance.LoginOut();
-            }
         }
     }
 }

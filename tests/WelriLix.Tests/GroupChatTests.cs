@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
@@ -31,142 +28,25 @@ namespace WelriLix.Tests
     /// against prosody with stubs/prosody's module: the program (in a domain of its own, as
     /// teacher1) and the other member's client (teacher2).
     /// </summary>
-    public class GroupChatTests : IClassFixture<GroupChatTests.Servers>
+    public class GroupChatTests : IClassFixture<TwoUserServers<GroupChatTests.GroupRun>>
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(40);
-        private const string Me = "teacher1";
-        private const string Other = "teacher2";
-        private const string Password = "group-secret";
-        private readonly Servers _servers;
+        private static readonly TimeSpan Wait = Im.Wait;
+        private const string Me = TwoUserRun.Me;
+        private const string Other = TwoUserRun.Other;
+        private readonly TwoUserServers<GroupRun> _servers;
 
-        public GroupChatTests(Servers servers)
+        public GroupChatTests(TwoUserServers<GroupRun> servers)
         {
             _servers = servers;
         }
 
-        /// <summary>prosody, both accounts, the program logged in as teacher1 and teacher2's own client.</summary>
-        public class Servers : IDisposable
-        {
-            public Servers()
-            {
-                Prosody = new LoginTests.ModuleProsody();
-                Dir = Path.Combine(Path.GetTempPath(), "welrilix-groupchat-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Dir);
-                RegisterImUser(Me);
-                RegisterImUser(Other);
-
-                // The local settings need the program's base folder ending with a separator, as at
-                // the program's start, so the program runs in a domain of its own that has it.
-                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-                Domain = AppDomain.CreateDomain("groupchat", null, new AppDomainSetup { ApplicationBase = baseDirectory });
-                Run = (GroupRun)Domain.CreateInstanceAndUnwrap(typeof(GroupRun).Assembly.FullName, typeof(GroupRun).FullName);
-                Assert.Equal(UserLoginStatus.LoginSuccess, Run.Login(Prosody.Host, Prosody.Port, Path.Combine(Dir, "WelriLix.db")));
-
-                OtherClient = new XmppClient();
-                OtherClient.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
-                var statuses = new BlockingCollection<UserLoginStatus>();
-                OtherClient.UserLoginResult += (sender, e) => statuses.Add(e.Status);
-                OtherClient.MessageReceived += msg => Received.Add(msg);
-                OtherClient.Login(Other, Password, false);
-                UserLoginStatus status;
-                while (statuses.TryTake(out status, Wait) && status != UserLoginStatus.LoginSuccess)
-                {
-                }
-                Assert.Equal(UserLoginStatus.LoginSuccess, status);
-                OtherClient.ChangeStatus(UserState.Online);
-                OtherClient.IsPauseReadMessage = false;
-            }
-
-            public LoginTests.ModuleProsody Prosody { get; }
-
-            public string Dir { get; }
-
-            public AppDomain Domain { get; }
-
-            public GroupRun Run { get; }
-
-            public XmppClient OtherClient { get; }
-
-            /// <summary>The messages the other member's client received.</summary>
-            public BlockingCollection<agsXMPP.protocol.client.Message> Received { get; } = new BlockingCollection<agsXMPP.protocol.client.Message>();
-
-            /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
-            private void RegisterImUser(string userNo)
-            {
-                var client = new XmppClient();
-                client.SetAddress(Prosody.Host, "admin@" + Prosody.Host, "Msg_PC", "127.0.0.1", Prosody.Port, "1001");
-                string auth = null;
-                var closed = new BlockingCollection<UserLoginStatus>();
-                client.Xmpp.OnWriteXml += (sender, xml) =>
-                {
-                    if (auth == null && xml.StartsWith("<auth"))
-                    {
-                        auth = xml;
-                    }
-                };
-                client.UserLoginResult += (sender, e) => closed.Add(e.Status);
-                client.Login(userNo, Password, false);
-                UserLoginStatus status;
-                while (closed.TryTake(out status, Wait) && status != UserLoginStatus.Close)
-                {
-                }
-                string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
-                Prosody.RegisterUser(userNo, plain.Split('\0')[2]);
-            }
-
-            public void Dispose()
-            {
-                try { OtherClient.LoginOut(); } catch { }
-                try { Run.LoginOut(); } catch { }
-                AppDomain.Unload(Domain);
-                Prosody.Dispose();
-                try { Directory.Delete(Dir, true); } catch { }
-            }
-        }
-
         /// <summary>The program's side, in its own domain.</summary>
-        public class GroupRun : MarshalByRefObject
+        public class GroupRun : TwoUserRun
         {
-            public UserLoginStatus Login(string imDomain, int port, string database)
+            protected override void Prepare()
             {
-                SqliteConnectionDataSource.DataSource = database;
-                SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
-
-                LocalSettingProxy setting = LocalSettingProxy.GetInstance();
-                AppFacde.GetInstance().RegistProxy(setting.Key, setting);
-                setting.ServerDNS = imDomain;
-                setting.ServerJID = "admin";
-                AppFacde.GetInstance().RegistProxy(XMPPServerProxy.Instance.Key, XMPPServerProxy.Instance);
                 // As App registers it at the start.
                 AppFacde.GetInstance().RegistCommand("_groupMemberChanged_iq", typeof(GroupMemberChangedCommand));
-                XMPPServerProxy.Instance.SetCompanyCodeInfo(new CompanyCodeInfo { LoginIp = "127.0.0.1", LoginPort = port, CompanyCode = "1001" });
-                XMPPServerProxy.Instance.InitUser(new UserData { UserName = Me, PassWord = Password });
-                UserProxy.Instance.CurrentUserNo = Me;
-                UserProxy.Instance.LoadUserDb(new List<User>
-                {
-                    new User { UserNo = Me, UserName = "张三" },
-                    new User { UserNo = Other, UserName = "李四" }
-                });
-
-                var statuses = new BlockingCollection<UserLoginStatus>();
-                Messenger.Default.Register<UserLoginEventArgs>(this, MessengerTokenEnum.LoginStatus, e => statuses.Add(e.Status));
-                XMPPServerProxy.Instance.Login(Me, Password);
-                UserLoginStatus status;
-                while (statuses.TryTake(out status, Wait))
-                {
-                    if (status == UserLoginStatus.LoginSuccess)
-                    {
-                        // As the login goes on: online, and the messages are read.
-                        XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
-                        XMPPServerProxy.Instance.IsReadMessage = true;
-                        return status;
-                    }
-                    if (status == UserLoginStatus.AuthError || status == UserLoginStatus.ConnectServerError)
-                    {
-                        return status;
-                    }
-                }
-                throw new TimeoutException();
             }
 
             /// <summary>
@@ -221,10 +101,6 @@ namespace WelriLix.Tests
                 }, true);
             }
 
-            public void LoginOut()
-            {
-                XMPPServerProxy.Instance.LoginOut();
-            }
         }
 
         private static XmppIqReturnEventArgs Ask(XmppClient client, Func<string> send)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
@@ -33,7 +32,7 @@ namespace WelriLix.Tests
     /// </summary>
     public class LoginTests : IClassFixture<LoginTests.Servers>
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(40);
+        private static readonly TimeSpan Wait = Im.Wait;
         private const string UserName = "zhang.san";
         private const string Password = "p@ss-1";
         private const string UserNo = "teacher1"; // the IM account, with a place in the module's organisation
@@ -53,7 +52,7 @@ namespace WelriLix.Tests
                 AppData = Path.Combine(Path.GetTempPath(), "welrilix-login-" + Guid.NewGuid().ToString("N"));
                 // The user's application data folder (ConfigService.GetAppDirectory), read once per process.
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
-                Prosody = new ModuleProsody();
+                Prosody = new ModuleProsodyFixture();
                 Directory.CreateDirectory(AppData);
                 string dataFile = Path.Combine(AppData, "platform.json");
                 File.WriteAllText(dataFile, new JObject
@@ -77,7 +76,7 @@ namespace WelriLix.Tests
 
             public string AppData { get; }
 
-            public ModuleProsody Prosody { get; }
+            public ModuleProsodyFixture Prosody { get; }
 
             public PlatformServer.Server Platform { get; }
 
@@ -89,26 +88,6 @@ namespace WelriLix.Tests
             }
         }
 
-        public class ModuleProsody : ProsodyFixture
-        {
-            public ModuleProsody() : base("localhost", new[] { "jalneza" }, new[] { ModuleFolder() })
-            {
-            }
-
-            private static string ModuleFolder()
-            {
-                for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                {
-                    string folder = Path.Combine(dir.FullName, "stubs", "prosody");
-                    if (File.Exists(Path.Combine(folder, "mod_jalneza.lua")))
-                    {
-                        return folder;
-                    }
-                }
-                throw new DirectoryNotFoundException("stubs/prosody not found");
-            }
-        }
-
         /// <summary>The login page's account model, with the user number and IM password it got from the platform.</summary>
         private class AccountLogin : AccountLoginControlModel
         {
@@ -117,40 +96,12 @@ namespace WelriLix.Tests
             public string LoginPassword => _loginPassword;
         }
 
-        /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
-        private void RegisterImUser()
-        {
-            var client = new XmppClient();
-            client.SetAddress(_servers.Prosody.Host, "admin@" + _servers.Prosody.Host, "Msg_PC", "127.0.0.1", _servers.Prosody.Port, "1001");
-            string auth = null;
-            var closed = new BlockingCollection<UserLoginStatus>();
-            client.Xmpp.OnWriteXml += (sender, xml) =>
-            {
-                if (auth == null && xml.StartsWith("<auth"))
-                {
-                    auth = xml;
-                }
-            };
-            client.UserLoginResult += (sender, e) => closed.Add(e.Status);
-            client.Login(UserNo, ImPassword, false);
-            UserLoginStatus status;
-            while (closed.TryTake(out status, Wait) && status != UserLoginStatus.Close)
-            {
-            }
-            string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
-            _servers.Prosody.RegisterUser(UserNo, plain.Split('\0')[2]);
-        }
-
         [Fact]
         public void AnAccountLoginSignsInOnThePlatformAndTheImServerAndMakesTheUsersDatabase()
         {
-            RegisterImUser();
-            // The program's paths (the config.ini template, the schema script) are built on the base
-            // directory, which ends with a separator when the program starts; the xunit domain's
-            // has none under Mono, so the login runs in a domain of its own that has it.
-            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-            AppDomain domain = AppDomain.CreateDomain("login", null, new AppDomainSetup { ApplicationBase = baseDirectory });
-            var run = (LoginRun)domain.CreateInstanceAndUnwrap(typeof(LoginRun).Assembly.FullName, typeof(LoginRun).FullName);
+            Im.RegisterImUser(_servers.Prosody, UserNo, ImPassword);
+            AppDomain domain;
+            var run = Im.InProgramDomain<LoginRun>("login", out domain);
 
             Outcome outcome = run.Login(_servers.Prosody.Host, _servers.Platform.Port);
 

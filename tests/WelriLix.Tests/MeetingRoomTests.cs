@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using CenterMeetingLibrary;
 using ManageLiteAV;
-using Newtonsoft.Json.Linq;
 using TestShared;
 using WelriLix.Common;
 using WelriLix.Common.Common.Meeting;
@@ -18,10 +17,8 @@ using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.proxys;
 using WelriLix.Services;
 using WelriLix.SQLite;
-using WelriLix.ViewModels.Login;
 using WelriLix.ViewModels.Meeting.VideoMeeting;
 using Xunit;
-using DataService = WelriLix.Service.DataService;
 
 namespace WelriLix.Tests
 {
@@ -47,62 +44,36 @@ namespace WelriLix.Tests
         }
 
         /// <summary>The platform stand-in with the meeting's accounts, and prosody with their IM accounts.</summary>
-        public class Servers : IDisposable
+        public class Servers : MeetingServiceTests.Platform
         {
-            private readonly string _dir;
-
             public Servers()
             {
-                _dir = Path.Combine(Path.GetTempPath(), "welrilix-meetingroom-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(_dir);
-                string dataFile = Path.Combine(_dir, "platform.json");
-                File.WriteAllText(dataFile, new JObject
-                {
-                    ["accounts"] = new JArray(
-                        new JObject { ["userName"] = UserNo, ["password"] = "p@ss-1", ["userId"] = UserNo, ["name"] = "张老师" },
-                        new JObject { ["userName"] = "lisi", ["password"] = "p@ss-2", ["userId"] = "lisi", ["name"] = "李四" }),
-                    ["companyCodes"] = new JArray(new JObject { ["code"] = "1001", ["companyCode"] = "1001", ["companyName"] = "School" }),
-                }.ToString());
-                Platform = new PlatformServer.Server(0, dataFile).Start();
                 // The user's database, as a login creates it (the chat reads the user's font from it).
-                SqliteConnectionDataSource.DataSource = Path.Combine(_dir, "user.db");
+                SqliteConnectionDataSource.DataSource = Path.Combine(Dir, "user.db");
                 SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
                 Prosody = new ProsodyFixture("localhost", extraMuc: "muc_room_default_public_jids = true");
                 Prosody.RegisterUser(UserNo, "im-1");
                 Prosody.RegisterUser("lisi", "im-2");
             }
 
-            public PlatformServer.Server Platform { get; }
-
             public ProsodyFixture Prosody { get; }
 
-            /// <summary>Logs in as the login page does (the services are process-wide) and points the meetings at the stand-ins.</summary>
-            public void LogIn()
+            /// <summary>Logs in as the login page does and points the meetings at the stand-ins.</summary>
+            public override void LogIn()
             {
-                DataService.Instance.Init("127.0.0.1:" + Platform.Port + "/");
-                new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
+                base.LogIn();
                 UserProxy.Instance.CurrentUserNo = UserNo;
                 XMPPServerProxy.Instance.SetCompanyCodeInfo(new WelriLix.PlainObject.MvcModel.CompanyCodeInfo { Code = "1001", CompanyName = "School" });
-                CenterMeetingConnection.Helper.Meeting_Live_Address = Platform.BaseAddress + "live/";
+                CenterMeetingConnection.Helper.Meeting_Live_Address = Server.BaseAddress + "live/";
                 CenterMeetingConnection.CenterImAddress = "127.0.0.1";
                 CenterMeetingConnection.CenterImServer = Prosody.Host;
                 CenterMeetingConnection.CenterImPort = Prosody.Port;
             }
 
-            public void Dispose()
+            public override void Dispose()
             {
                 Prosody.Dispose();
-                Platform.Dispose();
-                try { Directory.Delete(_dir, true); } catch { }
-            }
-        }
-
-        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
-        private class Login : AccountLoginControlModel
-        {
-            public void InitServices(string server, string userNo, string password)
-            {
-                InitServiceClient(server, userNo, password);
+                base.Dispose();
             }
         }
 

@@ -204,13 +204,11 @@ namespace WelriLix.Tests
         /// <summary>The platform stand-in with the meeting's accounts.</summary>
         public class Platform : IDisposable
         {
-            private readonly string _dir;
-
             public Platform()
             {
-                _dir = Path.Combine(Path.GetTempPath(), "welrilix-meeting-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(_dir);
-                string dataFile = Path.Combine(_dir, "platform.json");
+                Dir = Path.Combine(Path.GetTempPath(), "welrilix-meeting-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Dir);
+                string dataFile = Path.Combine(Dir, "platform.json");
                 File.WriteAllText(dataFile, new JObject
                 {
                     ["accounts"] = new JArray(
@@ -221,24 +219,26 @@ namespace WelriLix.Tests
                 Server = new PlatformServer.Server(0, dataFile).Start();
             }
 
+            public string Dir { get; }
+
             public PlatformServer.Server Server { get; }
 
             /// <summary>Logs in as the login page does (the services are process-wide).</summary>
-            public void LogIn()
+            public virtual void LogIn()
             {
                 DataService.Instance.Init("127.0.0.1:" + Server.Port + "/");
                 new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
             }
 
-            public void Dispose()
+            public virtual void Dispose()
             {
                 Server.Dispose();
-                try { Directory.Delete(_dir, true); } catch { }
+                try { Directory.Delete(Dir, true); } catch { }
             }
         }
 
         /// <summary>The login page's model, for the service registration it makes after a login.</summary>
-        private class Login : AccountLoginControlModel
+        internal class Login : AccountLoginControlModel
         {
             public void InitServices(string server, string userNo, string password)
             {
