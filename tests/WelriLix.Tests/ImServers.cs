@@ -77,12 +77,13 @@ namespace WelriLix.Tests
         /// <summary>
         /// Makes <typeparamref name="T"/> in a domain of its own: the local settings and the program's paths
         /// (the config.ini template, the schema script) are built on the base folder, which ends with a separator
-        /// when the program starts; the xunit domain's has none under Mono.
+        /// when the program starts; the xunit domain's has none under Mono. The domain ends with the test process:
+        /// Mono crashes unloading a domain whose IM connection's threads still run.
         /// </summary>
-        public static T InProgramDomain<T>(string name, out AppDomain domain)
+        public static T InProgramDomain<T>(string name)
         {
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-            domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = baseDirectory });
+            AppDomain domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = baseDirectory });
             return (T)domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
         }
     }
@@ -175,9 +176,7 @@ namespace WelriLix.Tests
             Directory.CreateDirectory(Dir);
             Im.RegisterImUser(Prosody, TwoUserRun.Me, TwoUserRun.Password);
             Im.RegisterImUser(Prosody, TwoUserRun.Other, TwoUserRun.Password);
-            AppDomain domain;
-            Run = Im.InProgramDomain<TRun>(name, out domain);
-            Domain = domain;
+            Run = Im.InProgramDomain<TRun>(name);
             Assert.Equal(UserLoginStatus.LoginSuccess, Run.LogInAsMe(Prosody.Host, Prosody.Port, Path.Combine(Dir, "WelriLix.db")));
             OtherClient = Im.LogIn(Prosody, TwoUserRun.Other, TwoUserRun.Password, Received);
         }
@@ -185,8 +184,6 @@ namespace WelriLix.Tests
         public ModuleProsodyFixture Prosody { get; }
 
         public string Dir { get; }
-
-        public AppDomain Domain { get; }
 
         public TRun Run { get; }
 
@@ -199,7 +196,6 @@ namespace WelriLix.Tests
         {
             try { OtherClient.LoginOut(); } catch { }
             try { Run.LoginOut(); } catch { }
-            AppDomain.Unload(Domain);
             Prosody.Dispose();
             try { Directory.Delete(Dir, true); } catch { }
         }

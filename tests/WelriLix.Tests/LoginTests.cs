@@ -100,8 +100,7 @@ namespace WelriLix.Tests
         public void AnAccountLoginSignsInOnThePlatformAndTheImServerAndMakesTheUsersDatabase()
         {
             Im.RegisterImUser(_servers.Prosody, UserNo, ImPassword);
-            AppDomain domain;
-            var run = Im.InProgramDomain<LoginRun>("login", out domain);
+            var run = Im.InProgramDomain<LoginRun>("login");
 
             Outcome outcome = run.Login(_servers.Prosody.Host, _servers.Platform.Port);
 

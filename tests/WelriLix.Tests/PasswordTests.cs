@@ -32,25 +32,17 @@ namespace WelriLix.Tests
         public void APasswordChangeGoesToTheImServerAndTheOldPasswordNoLongerLogsIn()
         {
             Im.RegisterImUser(_prosody, UserNo, OldPassword);
-            AppDomain domain;
-            var run = Im.InProgramDomain<PasswordRun>("password", out domain);
-            try
-            {
-                run.Init(_prosody.Host, _prosody.Port, UserNo, OldPassword);
+            var run = Im.InProgramDomain<PasswordRun>("password");
+            run.Init(_prosody.Host, _prosody.Port, UserNo, OldPassword);
 
-                Assert.Equal(UserLoginStatus.LoginSuccess, run.Login(UserNo, OldPassword));
-                Assert.Equal(IqReceiveStatus.Success, run.UpdatePassword(NewPassword));
-                // The client's own credential for its next login is the new password.
-                Assert.Equal(NewPassword, run.RegisteredPassword(NewPassword));
-                run.LoginOut();
+            Assert.Equal(UserLoginStatus.LoginSuccess, run.Login(UserNo, OldPassword));
+            Assert.Equal(IqReceiveStatus.Success, run.UpdatePassword(NewPassword));
+            // The client's own credential for its next login is the new password.
+            Assert.Equal(NewPassword, run.RegisteredPassword(NewPassword));
+            run.LoginOut();
 
-                // The server changed the account's password: the old one is refused.
-                Assert.Equal(UserLoginStatus.AuthError, run.Login(UserNo, OldPassword));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            // The server changed the account's password: the old one is refused.
+            Assert.Equal(UserLoginStatus.AuthError, run.Login(UserNo, OldPassword));
         }
 
         /// <summary>The program's IM side in a domain of its own: settings, XMPPServerProxy and UserProxy.</summary>
