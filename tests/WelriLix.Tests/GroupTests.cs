@@ -61,7 +61,8 @@ namespace WelriLix.Tests
 
             public void Dispose()
             {
-                AppDomain.Unload(Domain);
+                // The program's domain ends with the test process: unloading it under Mono while its
+                // threads run crashes the runtime.
                 Server.Dispose();
                 try { Directory.Delete(Dir, true); } catch { }
             }

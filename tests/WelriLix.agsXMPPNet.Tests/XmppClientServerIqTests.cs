@@ -23,35 +23,14 @@ namespace WelriLix.agsXMPPNet.Tests
     /// revoke, receipts) as the program's XMPPServerProxy sends them, answered by prosody on
     /// loopback with stubs/prosody/mod_jalneza.lua and its jalneza-data.json.
     /// </summary>
-    public class XmppClientServerIqTests : IClassFixture<XmppClientServerIqTests.Prosody>
+    public class XmppClientServerIqTests : IClassFixture<ModuleProsodyFixture>
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
-        private readonly Prosody _prosody;
+        private readonly ModuleProsodyFixture _prosody;
 
-        public XmppClientServerIqTests(Prosody prosody)
+        public XmppClientServerIqTests(ModuleProsodyFixture prosody)
         {
             _prosody = prosody;
-        }
-
-        /// <summary>prosody with the IM server's module loaded from stubs/prosody.</summary>
-        public class Prosody : ProsodyFixture
-        {
-            public Prosody() : base("localhost", new[] { "jalneza" }, new[] { ModuleFolder() })
-            {
-            }
-
-            private static string ModuleFolder()
-            {
-                for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                {
-                    string folder = Path.Combine(dir.FullName, "stubs", "prosody");
-                    if (File.Exists(Path.Combine(folder, "mod_jalneza.lua")))
-                    {
-                        return folder;
-                    }
-                }
-                throw new DirectoryNotFoundException("stubs/prosody not found");
-            }
         }
 
         private XmppClient NewClient()
