@@ -66,6 +66,8 @@ namespace ExamQueCollect.ViewModel.Tests
                     platform.QuestionService.QuestionStatusChanged -= handler;
                 }
 
+                // The item, the panel and the count follow the status through posted callbacks too.
+                SpinWait.SpinUntil(() => model.UploadingCount == 0 && item.QuestionStatus == QuestionUploadStatus.UploadFinish, TimeSpan.FromSeconds(10));
                 Assert.Equal(QuestionUploadStatus.UploadFinish, item.QuestionStatus);
                 var panelItem = Assert.Single(model.UploadItems, m => m.QuestionId == info.Id);
                 Assert.Equal(QuestionUploadStatus.UploadFinish, panelItem.QuestionStatus);
