@@ -267,6 +267,7 @@ namespace WelriLix.agsXMPPNet
 						break;
 					case WelriLix.PlainObject.Enum.IqReqReturnType.GetGroupInfo:
 					case WelriLix.PlainObject.Enum.IqReqReturnType.GetDiscussInfo:
+					case WelriLix.PlainObject.Enum.IqReqReturnType.GetProjectInfo:
 						{
 							LogHelper.SaveLogInfo(GetType(), "#106 IQ ok,获取Group成功#" + e.Type + ",iqid=" + e.IqId, LogHelper.LogLevel.Info);
 							var ret2 = e.UserState as agsXMPP.protocol.iq.group.Group;

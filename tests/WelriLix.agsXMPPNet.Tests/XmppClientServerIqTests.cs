@@ -171,6 +171,22 @@ namespace WelriLix.agsXMPPNet.Tests
         }
 
         [Fact]
+        public void AProjectGroupComesBackInTheProjectGroupList()
+        {
+            string alice = NewUser();
+            XmppClient a = Online(alice);
+            var model = new JsonCreateGroup { GroupName = string.Empty, NaturalName = "Bridge", Subject = "Build", Desc = "Year 8", GroupType = 3, MemberList = new List<string>() };
+            var created = (agsXMPP.protocol.iq.group.Group)Ask(a, () => a.CreateGroup(model, GroupDbType.Discuss)).UserState;
+            string group = (string)JObject.Parse(created.Resp)["groupName"];
+
+            XmppIqReturnEventArgs list = Ask(a, () => a.GetProjectGroupInfo());
+
+            Assert.Equal(IqReceiveStatus.Success, list.Status);
+            Assert.Equal("Bridge", Assert.Single(((JsonUserGroup)list.UserState).LstGroup, x => x.GroupName == group).NaturalName);
+            a.LoginOut();
+        }
+
+        [Fact]
         public void AGroupCreatedWithAMemberAddedComesBackInTheGroupList()
         {
             string alice = NewUser(), bob = NewUser();
