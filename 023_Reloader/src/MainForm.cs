@@ -1482,7 +1482,6 @@ namespace Reloader
                     }
                 }));
             };
-            ImportSourceClient.importImsmanifest(oldScorm, importCallback, finishErrorCallback);
             // Import progress arrives as increments that are summed here. For example, three
             // reports of 10 against a maximum of 30 fill the bar. The sum lives in this local, so
             // it starts at 0 for each import call.
@@ -1527,6 +1526,7 @@ namespace Reloader
                     }
                 }));
             };
+            ImportSourceClient.importImsmanifest(oldScorm, importCallback, finishErrorCallback);
         }
         #endregion
 
