@@ -163,13 +163,21 @@ namespace PlatformServer
             Upload upload = GetUpload(r["key"]);
             lock (upload)
             {
-                return Ok(new JObject
+                var process = new JObject
                 {
                     ["InByte"] = InByte,
                     ["TotalNum"] = upload.Files.Count,
                     ["PendingFiles"] = new JArray(upload.Pending.Values.Select(p => p.DeepClone())),
                     ["ErrorFiles"] = new JArray(upload.Errors.Values.Select(p => p.DeepClone()))
-                });
+                };
+                // Once all planned files have come in the upload is forgotten (its zip mappings stay
+                // for the client to read): the client drops its plan then, and starts a new one.
+                if (upload.Files.Count > 0 && upload.Pending.Count == upload.Files.Count && upload.Pending.Values.All(p => (bool)p["IsComplete"]))
+                {
+                    upload.Files = new JArray();
+                    upload.Pending.Clear();
+                }
+                return Ok(process);
             }
         }
 

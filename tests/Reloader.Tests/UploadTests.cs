@@ -101,6 +101,16 @@ namespace Reloader.Tests
             Assert.Equal("1", row["LOCAL_UPLOAD_STATE"].ToString());
             Assert.Equal((string)_platform.Server.Data.List("reloaderScorms")[0]["id"], row["LMS_ID"]);
             Assert.All(new dLMS_SCORM_KNOWLEAGE().SelectByScormId(course.ID).AsEnumerable(), lo => Assert.Equal("1", lo["LOCAL_UPLOAD_STATE"].ToString()));
+
+            // Uploading it again, as MainForm does: the client has dropped the finished upload's
+            // files and plan, and its file records and the platform's copy go first.
+            string temp = UploadFileEx.GetUploadTempDir(course.LOCAL_THUMB_PICTURE_PATH);
+            ReloaderDb.WaitFor(() => Directory.GetFileSystemEntries(temp).Length <= 1, "the upload's temporary files to go");
+            UploadFileEx.DeleteResource(course.LOCAL_THUMB_PICTURE_PATH);
+            new dSourceFile().Delete(new SourceFile { SourceId = course.ID }, (int)SourceType.Scorm);
+            ServiceV8Helper.DeleteLmsScorm(row["LMS_ID"].ToString(), "");
+            Assert.Null(RunUpload(new UploadScorm(), course.ID));
+            Assert.Equal((string)Assert.Single(_platform.Server.Data.List("reloaderScorms"))["id"], new dLMS_SCORM_COURSE().SelectByLocalId(course.ID).Rows[0]["LMS_ID"]);
         }
 
         private LMS_RESOURCE_DOC ImportDocument(byte[] content)
