@@ -158,6 +158,7 @@ namespace Manina.Windows.Forms
     {
         private readonly ImageList _thumbnails = new ImageList { ColorDepth = ColorDepth.Depth24Bit, ImageSize = new Size(120, 120) };
         private ImageListViewColor _colors;
+        private bool _selectionPending;
 
         public ImageListView()
         {
@@ -277,11 +278,25 @@ namespace Manina.Windows.Forms
             }
         }
 
+        /// <summary>
+        /// A selection changed by a mouse press is reported when the button is let go, after the click.
+        /// </summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            if (SelectionChanged != null)
+            _selectionPending = MouseButtons != MouseButtons.None;
+            if (!_selectionPending && SelectionChanged != null)
             {
+                SelectionChanged(this, e);
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (_selectionPending && SelectionChanged != null)
+            {
+                _selectionPending = false;
                 SelectionChanged(this, e);
             }
         }
