@@ -6,22 +6,24 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using WelriLix.Common.Http;
+using WelriLix.Common.Receive;
+using WelriLix.Common.Request;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.File;
 using Xunit;
 
 namespace WelriLix.Common.Tests
 {
     /// <summary>
     /// A loopback HttpListener serves /file (in two parts, a second apart, so progress is reported),
-    /// /text (a text reply, which the client takes as an error), takes uploads on /upload and
-    /// answers 404 for anything else.
+    /// /text (a text reply, which the client takes as an error) and answers 404 for anything else;
+    /// uploads go to the IM server's file routes of the PlatformServer stand-in.
     /// </summary>
     public class HttpTransferTests : IDisposable
     {
         private static readonly byte[] content = new byte[200 * 1024];
         private readonly HttpListener listener = new HttpListener();
         private readonly string baseUrl;
-        private string uploadBody;
-        private string uploadContentType;
         private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
         public HttpTransferTests()
@@ -57,14 +59,6 @@ namespace WelriLix.Common.Tests
                             response.OutputStream.Flush();
                             Thread.Sleep(1500);
                             response.OutputStream.Write(content, content.Length / 2, content.Length - content.Length / 2);
-                            break;
-                        case "/upload":
-                            using (var reader = new StreamReader(context.Request.InputStream, System.Text.Encoding.UTF8))
-                                uploadBody = reader.ReadToEnd();
-                            uploadContentType = context.Request.ContentType;
-                            byte[] reply = System.Text.Encoding.UTF8.GetBytes("{\"fileId\":\"srv1\"}");
-                            response.ContentType = "application/json";
-                            response.OutputStream.Write(reply, 0, reply.Length);
                             break;
                         case "/text":
                             byte[] text = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"404\"}");
@@ -124,34 +118,48 @@ namespace WelriLix.Common.Tests
             Assert.Equal("{\"code\":\"404\"}", text.Hint);
         }
 
-        private UploadCompletedEventArgs Upload(string fileName)
+        private static UploadCompletedEventArgs Upload(string fileName, string fileId, string url)
         {
             var helper = new HttpUploadHelper();
             var done = new ManualResetEventSlim();
             UploadCompletedEventArgs completed = null;
             helper.UploadCompleted += (s, e) => { completed = e; done.Set(); };
-            helper.StartUpload(fileName, "id2", "{\"token\":\"t\"}", baseUrl + "upload");
+            // As the chat window's offline send (FileSendControlModel.OffLineSend) builds them.
+            string json = RequestJsonFileSend.GetJsonValue(new JsonFileSendInfo
+            {
+                Cversion = "100", UserNo = "teacher1", Password = "p", Licensee = "teacher2",
+                FileUserType = FileUserType.P2P, FileId = fileId, FilePath = fileName, FileType = WelriLix.PlainObject.Enum.FileType.Default
+            });
+            helper.StartUpload(fileName, fileId, json, url);
             Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no UploadCompleted");
             return completed;
         }
 
         [Fact]
-        public void UploadsTheFileWithItsJsonAndHandsOnTheReply()
+        public void AnOfflineFileSentToTheImServerIsDownloadedWholeByItsId()
         {
-            string file = Path.Combine(dir, "note.txt");
-            File.WriteAllText(file, "file body");
-            var completed = Upload(file);
+            string file = Path.Combine(dir, "作业.bin");
+            File.WriteAllBytes(file, content);
+            using (var server = new PlatformServer.Server(0, null).Start())
+            {
+                string url = GetFileURL.getUploadFileURL("127.0.0.1", server.Port.ToString(), FileUserType.P2P);
+                var completed = Upload(file, "key1", url);
+                Assert.Equal(UploadStatus.Success, completed.Status);
+                Assert.Equal("key1", completed.FileId);
+                Assert.Equal(UploadStatus.FileNotExists, Upload(Path.Combine(dir, "none.txt"), "key2", url).Status);
 
-            Assert.Equal(UploadStatus.Success, completed.Status);
-            Assert.Equal("{\"fileId\":\"srv1\"}", completed.Hint);
-            Assert.Equal("id2", completed.FileId);
-            Assert.Equal(9, completed.FileSize);
-            Assert.StartsWith("multipart/form-data; boundary=", uploadContentType);
-            Assert.Contains("name=\"params\"\r\n\r\n{\"token\":\"t\"}\r\n", uploadBody);
-            Assert.Contains("name=\"note.txt\"; filename=\"note.txt\"", uploadBody);
-            Assert.Contains("\r\n\r\nfile body\r\n--", uploadBody);
-
-            Assert.Equal(UploadStatus.FileNotExists, Upload(Path.Combine(dir, "none.txt")).Status);
+                // The receiver's download, by the id the chat message carries (ChatProcess2.GetImageDownloadUrlArg).
+                var helper = new HttpDownloadHelper();
+                var done = new ManualResetEventSlim();
+                DownloadCompletedEventArgs downloaded = null;
+                helper.DownloadCompleted += (s, e) => { downloaded = e; done.Set(); };
+                string received = Path.Combine(dir, "received.bin");
+                var arg = new imgUrlArg { ip = "127.0.0.1", port = server.Port.ToString(), userNo = "teacher2", password = "p", cversion = "100", fileId = "key1" };
+                helper.StartDownload(0, received, GetFileURL.getDownFileURL(arg, "1001"), "key1");
+                Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no DownloadCompleted");
+                Assert.Equal(DownloadStatus.Success, downloaded.Status);
+                Assert.Equal(content, File.ReadAllBytes(received));
+            }
         }
 
         public void Dispose()

@@ -571,6 +571,7 @@ namespace WelriLix.ViewModels
                 Password = DataAccess.XMPP.MyXmppObject.RegisterUser.PassWord,
                 Licensee = _targetId,
                 FileUserType = _isGroup?FileUserType.Group:FileUserType.P2P,
+                FileId = _key,
                 FilePath = _filePath,
                 FileType = WelriLix.PlainObject.Enum.FileType.Default
             };

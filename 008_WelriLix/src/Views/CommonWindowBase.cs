@@ -39,7 +39,7 @@ namespace WelriLix.Views
                 var model = e.NewValue as WelriLix.ViewModels.Common.CommonModelBase;
                 if (model != null)
                 {
-                    model.CloseAction = window.Close;
+                    model.CloseAction = () => window.Dispatcher.Invoke(window.Close);
                 }
             };
             window.Closing += (sender, e) =>

@@ -31,5 +31,15 @@ namespace WelriLix.Views
             (DataContext as UserSelectViewModel)?.SetUserSelect(e.NewValue as PropertyNodeItem);
             (DataContext as UserSelectModel)?.SelectItem(e.NewValue as NodeItemBase);
         }
+
+        private void TbSearch_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (DataContext as UserSelectViewModel)?.SearchTextChangedCommand?.Execute(null);
+        }
+
+        private void LbSelectUsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as UserSelectViewModel)?.SelectSelectUsersChangedCommand?.Execute(lbSelectUsers.SelectedItems);
+        }
     }
 }

@@ -71,7 +71,8 @@ namespace WelriLix.ctrol
         {
             XMPPServerProxy.Instance.GetGroupInfo(groupName, arg =>
             {
-                var jsonGroup = arg.UserState as JsonUserGroup;
+                var reply = arg.UserState as IqGroup;
+                var jsonGroup = reply == null || string.IsNullOrEmpty(reply.Resp) ? null : JsonToObject.GetUserUserGroup(reply.Resp);
                 if (arg.Status != IqReceiveStatus.Success || jsonGroup == null)
                 {
                     LogHelper.WriteLog("获取群信息失败:" + groupName);

@@ -263,8 +263,8 @@ namespace WelriLix.mediators
                         return;
                     }
                     break;
-                case POPWindowType.DiscussionGroupTalk:
-                case POPWindowType.GroupTalk:
+                case POPWindowType.DiscussionGroupTalking:
+                case POPWindowType.UserGroupTalking:
                     if (GroupFactory.GetGroupModel(targetId) == null)
                     {
                         return;
@@ -350,7 +350,7 @@ namespace WelriLix.mediators
             else if (model is noticeMessageModel)
             {
                 //初始化“通知/公告”窗口。
-                SendNotification(NotificationsEnum.OpenReceiveNoticeWindow, model.TargetId);
+                SendNotification(NotificationsEnum.OpenReceiveNoticeWindow, model);
             }
             else
             {

@@ -13,16 +13,16 @@ namespace WelriLix.mediators
         {
             switch (type)
             {
-                case POPWindowType.ProJectGroupTalk:
-                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ProJectGroupTalk, targetId);
+                case POPWindowType.ProjectGroupTalking:
+                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.ProjectGroupTalking, targetId);
                     med = new UserGroupTalkingMediator(subwin as ProjectGroupTalking, targetId, targetId);
                     break;
-                case POPWindowType.GroupTalk:
-                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.GroupTalk, targetId);
+                case POPWindowType.UserGroupTalking:
+                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.UserGroupTalking, targetId);
                     med = new UserGroupTalkingMediator(subwin as UserGroupTalking, targetId, targetId);
                     break;
-                case POPWindowType.DiscussionGroupTalk:
-                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.DiscussionGroupTalk, targetId);
+                case POPWindowType.DiscussionGroupTalking:
+                    subwin = _popWindowMangerProxy.CreateInstance(POPWindowType.DiscussionGroupTalking, targetId);
                     med = new DicussGroupTalkMediator(subwin as DiscussionGroupTalking, targetId, targetId);
                     break;
             }

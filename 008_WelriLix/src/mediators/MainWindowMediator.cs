@@ -187,16 +187,16 @@ namespace WelriLix.mediators
                 case "_writeHistory":
                     break;
                 case "_openDiscussWindow":
-                    CreateWindow(action.GetBody().ToString(), POPWindowType.DiscussionGroupTalk);
+                    CreateWindow(action.GetBody().ToString(), POPWindowType.DiscussionGroupTalking);
                     break;
                 case "ProjectGroupTalking":
-                    CreateWindow(action.GetBody().ToString(), POPWindowType.ProJectGroupTalk);
+                    CreateWindow(action.GetBody().ToString(), POPWindowType.ProjectGroupTalking);
                     break;
                 case "OpenChatWindow":
                     CreateWindow(action.GetBody().ToString(), POPWindowType.ChatTalk);
                     break;
                 case "OpenGroupWindow":
-                    CreateWindow(action.GetBody().ToString(), POPWindowType.GroupTalk);
+                    CreateWindow(action.GetBody().ToString(), POPWindowType.UserGroupTalking);
                     break;
                 case "OpenReceiveNoticeWindow":
                     CreateRecevieNoticeWindow(action.GetBody());

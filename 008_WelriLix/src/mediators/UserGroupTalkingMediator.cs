@@ -557,7 +557,7 @@ namespace WelriLix.mediators
                 ShowDialog("您当前的状态为离线，不能查看共享文件。", "提示");
                 return; 
             }
-            var wingroupfileshare = PopWindowMangerProxy.Instance.CreateInstance(POPWindowType.WinGroupFileShareView, key) as GroupFileShareView;
+            var wingroupfileshare = PopWindowMangerProxy.Instance.CreateInstance(POPWindowType.GroupFileShareView, key) as GroupFileShareView;
             // The flag is true for an ordinary user group window and false for a project group.
             _facde.RegistMediator(new WinGroupFileShareViewMediator(_targetID, wingroupfileshare,_viewUI is UserGroupTalking));
 

@@ -114,8 +114,8 @@ namespace WelriLix.ViewModels.Notice
             var task = _bodyControlModel.UploadNoticeFile();
             task.ContinueWith((target) => 
             {
-                // The continuation runs on a pool thread, so the dialogs, property changes and
-                // Close below are raised off the UI thread.
+                // The continuation runs on a pool thread: the dialogs and Close go to the UI
+                // thread themselves.
                 var result = target.Result;
                 if (!result.Key) //如果上传文件异常
                 {
