@@ -104,10 +104,9 @@ namespace PlatformServer
 
         private static string HeaderValue(string headers, string key)
         {
-            int i = headers.IndexOf("; " + key + "=\"", StringComparison.OrdinalIgnoreCase);
-            if (i < 0) return null;
-            i += key.Length + 4;
-            return headers.Substring(i, headers.IndexOf('"', i) - i);
+            // A parameter follows ";" with or without a space (the question tool's upload writes none).
+            var match = System.Text.RegularExpressions.Regex.Match(headers, ";\\s*" + key + "=\"([^\"]*)\"", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return match.Success ? match.Groups[1].Value : null;
         }
 
         private static int IndexOf(byte[] data, byte[] what, int from)

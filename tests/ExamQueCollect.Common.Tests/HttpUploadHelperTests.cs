@@ -1,18 +1,19 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Linq;
-using System.Text;
 using System.Threading;
 using ExamQueCollect.Common.Upload;
 using ExamQueCollect.Model.Upload;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ExamQueCollect.Common.Tests
 {
+    /// <summary>The file upload against the platform stand-in's third/file/upload.htm, with the token in the URL as ServiceV8 puts it.</summary>
     public class HttpUploadHelperTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "eqc-up-" + Guid.NewGuid().ToString("N"));
+        private readonly PlatformServer.Server server = new PlatformServer.Server(0, null).Start();
 
         public HttpUploadHelperTests()
         {
@@ -21,6 +22,7 @@ namespace ExamQueCollect.Common.Tests
 
         public void Dispose()
         {
+            server.Dispose();
             Directory.Delete(dir, true);
         }
 
@@ -31,6 +33,11 @@ namespace ExamQueCollect.Common.Tests
             new Random(1).NextBytes(bytes);
             File.WriteAllBytes(file, bytes);
             return file;
+        }
+
+        private string IssuedUrl()
+        {
+            return server.BaseAddress + "third/file/upload.htm?version=V8&access_token=" + server.Data.IssueToken("t1001");
         }
 
         private static UploadCompletedEventArgs Run(HttpUploadHelper helper, string url, string file, object param)
@@ -46,30 +53,20 @@ namespace ExamQueCollect.Common.Tests
         [Fact]
         public void UploadsTheFileAsMultipartAndReportsProgress()
         {
-            const string reply = "{\"status\":1,\"message\":\"ok\",\"result\":{\"fileName\":\"image.png\",\"size\":4000000,\"fileId\":\"srv-9\"}}";
             var file = MakeFile(4000000);
             var param = new object();
             var progress = new ConcurrentQueue<UploadProgressEventArgs>();
-            using (var server = new UploadServer(200, reply))
-            {
-                var helper = new HttpUploadHelper();
-                helper.UploadProgress += (s, e) => progress.Enqueue(new UploadProgressEventArgs { FileId = e.FileId, FileSize = e.FileSize, UploadSize = e.UploadSize, Argment = e.Argment });
+            var helper = new HttpUploadHelper();
+            helper.UploadProgress += (s, e) => progress.Enqueue(new UploadProgressEventArgs { FileId = e.FileId, FileSize = e.FileSize, UploadSize = e.UploadSize, Argment = e.Argment });
 
-                var completed = Run(helper, server.Url, file, param);
+            var completed = Run(helper, IssuedUrl(), file, param);
 
-                Assert.Equal(UploadStatus.Success, completed.Status);
-                Assert.Equal(reply, completed.Hint);
-                Assert.Equal(4000000, completed.FileSize);
-                Assert.Same(param, completed.Argment);
-
-                var body = server.Body;
-                var text = Encoding.UTF8.GetString(body);
-                var boundary = server.ContentType.Split(new[] { "boundary=" }, StringSplitOptions.None)[1];
-                Assert.Contains("filename=\"image.png\";companyCode=\"company-7\"", text);
-                Assert.EndsWith("\r\n--" + boundary + "--\r\n", text);
-                int start = IndexOf(body, Encoding.UTF8.GetBytes("\r\n\r\n")) + 4;
-                Assert.Equal(File.ReadAllBytes(file), body.Skip(start).Take(4000000).ToArray());
-            }
+            Assert.Equal(UploadStatus.Success, completed.Status);
+            Assert.Equal(4000000, completed.FileSize);
+            Assert.Same(param, completed.Argment);
+            var result = JObject.Parse(completed.Hint)["result"];
+            Assert.Equal("image.png", (string)result["fileName"]);
+            Assert.Equal(File.ReadAllBytes(file), server.Data.GetFile((string)result["fileId"]));
 
             Assert.NotEmpty(progress);
             Assert.All(progress, p =>
@@ -82,30 +79,17 @@ namespace ExamQueCollect.Common.Tests
         }
 
         [Fact]
-        public void ServerErrorAndMissingFileEndTheUploadWithTheirStatus()
+        public void ExpiredTokenAndMissingFileEndTheUploadWithTheirStatus()
         {
             var file = MakeFile(1000);
-            using (var server = new UploadServer(500, "broken"))
-            {
-                var failed = Run(new HttpUploadHelper(), server.Url, file, null);
-                Assert.Equal(UploadStatus.Exception, failed.Status);
-                Assert.Contains("500", failed.Hint);
-            }
+            string url = IssuedUrl();
+            server.Data.ExpireTokens();
+            var failed = Run(new HttpUploadHelper(), url, file, null);
+            Assert.Equal(UploadStatus.Exception, failed.Status);
+            Assert.Contains("401", failed.Hint);
 
-            var missing = Run(new HttpUploadHelper(), "http://127.0.0.1:9/", Path.Combine(dir, "none.png"), null);
+            var missing = Run(new HttpUploadHelper(), url, Path.Combine(dir, "none.png"), null);
             Assert.Equal(UploadStatus.FileNotFound, missing.Status);
-        }
-
-        private static int IndexOf(byte[] data, byte[] pattern)
-        {
-            for (int i = 0; i + pattern.Length <= data.Length; i++)
-            {
-                if (!pattern.Where((b, j) => data[i + j] != b).Any())
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
     }
 }
