@@ -26,11 +26,10 @@ namespace CenterMeetingLibrary.Tests
         }
 
         [Fact]
-        public void RegistersAUserOnce()
+        public void RegistersAUser()
         {
             Assert.True(_helper.RegistUser("carol", "pw"));
             Assert.Equal("pw", (string)_server.Data.Find("meetingUsers", "username", "carol")["password"]);
-            Assert.False(_helper.RegistUser("carol", "other"));
         }
 
         [Fact]

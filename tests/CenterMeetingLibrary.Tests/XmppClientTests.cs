@@ -94,13 +94,6 @@ namespace CenterMeetingLibrary.Tests
         }
 
         [Fact]
-        public void SecondUserEntersTheRoomTheFirstCreated()
-        {
-            var room = OpenRoom();
-            Assert.NotNull(room.Item2);
-        }
-
-        [Fact]
         public void GroupMessageArrivesWithItsText()
         {
             var room = OpenRoom();

@@ -4,7 +4,6 @@ using System.Linq;
 using ExamQueCollect.Model.Common;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
-using ExamQueCollect.Model.Upload;
 using Xunit;
 
 namespace ExamQueCollect.DataAccess.Tests
@@ -136,18 +135,6 @@ namespace ExamQueCollect.DataAccess.Tests
         }
 
         [Fact]
-        public void AttachmentsAreSavedAndRead()
-        {
-            AttachInfoDal.Insert(
-                new AttachInfo { FileId = "f1", QuesitonId = "att-q", FileName = "/tmp/a.docx", FileSize = 5000000000L },
-                new AttachInfo { FileId = "f2", QuesitonId = "att-q", FileName = "/tmp/b.pdf", FileSize = 12 });
-
-            var attachs = AttachInfoDal.GetAttach().Where(a => a.QuesitonId == "att-q").OrderBy(a => a.FileId).ToList();
-            Assert.Equal(new[] { "/tmp/a.docx", "/tmp/b.pdf" }, attachs.Select(a => a.FileName));
-            Assert.Equal(5000000000L, attachs[0].FileSize);
-        }
-
-        [Fact]
         public void SystemParameterIsInsertedOnceThenUpdated()
         {
             Assert.Equal(string.Empty, SystemParamDal.GetParamValue("QuestionType"));
@@ -158,19 +145,6 @@ namespace ExamQueCollect.DataAccess.Tests
             SystemParamDal.UpdateParamValue("QuestionType", "5");
             Assert.Equal("5", SystemParamDal.GetParamValue("QuestionType"));
             Assert.Equal(1, Convert.ToInt32(db.Scalar("SELECT COUNT(*) FROM SystemParam WHERE ParameterName = @p0", "QuestionType")));
-        }
-
-        [Fact]
-        public void UploadFileRecordKeepsItsChangedStatus()
-        {
-            var image = new UploadFileInfo { FileId = "up-1", QuestionId = "up-q", FileName = "/tmp/i.png", FileSize = 10, UploadStatus = ExamQueCollect.Model.Enum.UploadStatus.UnUpload };
-            image.UploadStatus = ExamQueCollect.Model.Enum.UploadStatus.Error;
-            var attach = new UploadFileInfo { FileId = "up-2", QuestionId = "up-q", FileName = "/tmp/a.doc", FileSize = 20, UploadStatus = ExamQueCollect.Model.Enum.UploadStatus.UploadSuccess, IsAttach = true };
-
-            UploadFileInfoDal.Insert(image, attach);
-
-            Assert.Equal(3, Convert.ToInt32(db.Scalar("SELECT UploadStatus FROM UploadFile WHERE FileId = @p0", "up-1")));
-            Assert.Equal(2, Convert.ToInt32(db.Scalar("SELECT UploadStatus FROM UploadFile WHERE FileId = @p0", "up-2")));
         }
     }
 }

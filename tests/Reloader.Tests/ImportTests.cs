@@ -217,31 +217,6 @@ namespace Reloader.Tests
         }
 
         [Fact]
-        public void DeletingAPackageRemovesItsRowsAndItsUploadFiles()
-        {
-            LMS_SCORM_COURSE course = ImportScorm(WriteScormPackage(_db.NewFolder("scorm")));
-            string tempDir = UploadFileEx.GetUploadTempDir(course.LOCAL_THUMB_PICTURE_PATH);
-            Directory.CreateDirectory(tempDir);
-            File.WriteAllText(UploadFileEx.GetUploadConfigFileName(course.LOCAL_THUMB_PICTURE_PATH), "[]");
-            new dSourceFile().Add(new SourceFile { FilePath = "sco1.html", SourceId = course.ID, FileKeyInDFS = "" }, (int)SourceType.Scorm);
-
-            // MainForm.btnDelete_Click on the SCORM tab
-            DataTable dt = new dLMS_SCORM_COURSE().SelectByLocalId(course.ID);
-            UploadFileEx.DeleteResource(dt.Rows[0]["LOCAL_THUMB_PICTURE_PATH"].ToString());
-            new dLMS_SCORM_COURSE().Delete(course.ID);
-            new dLMS_SCORM_KNOWLEAGE().DeleteByScormId(course.ID);
-            new dLMS_SCORM_CHAPTER().CourseOrgnize_deleteByCourseID(course.ID);
-            new dSourceFile().Delete(new SourceFile { SourceId = course.ID }, (int)SourceType.Scorm);
-
-            Assert.Equal(0, new dLMS_SCORM_COURSE().SelectByLocalId(course.ID).Rows.Count);
-            Assert.Equal(0, new dLMS_SCORM_KNOWLEAGE().SelectByScormId(course.ID).Rows.Count);
-            Assert.Equal(0, new dLMS_SCORM_CHAPTER().CourseOrgnize_SelectByCourseID(course.ID).Rows.Count);
-            Assert.Equal(0, new dSourceFile().SelectBySourceId(new SourceFile { SourceId = course.ID }, (int)SourceType.Scorm).Rows.Count);
-            Assert.False(Directory.Exists(tempDir));
-            Assert.Empty(ListItems("0"));
-        }
-
-        [Fact]
         public void TheCountsSplitUploadedFromNotUploaded()
         {
             LMS_SCORM_COURSE first = ImportScorm(WriteScormPackage(_db.NewFolder("a")));

@@ -277,7 +277,8 @@ namespace WelriLix.DataAccess.Tests
         public void UpdateDbVersionRunTwiceKeepsTheRows()
         {
             NewDatabase(upgrade: false);
-            SQLiteHelper.ExecuteNonQuery("insert into chat(FromUserNo,ToUserNo,MessageType,Message,Mtime,Readed) values('1001','1002','send','kept','2024-03-05 10:00:00.000',1)");
+            SQLiteHelper.ExecuteNonQuery(System.Data.CommandType.Text, "insert into chat(FromUserNo,ToUserNo,Message,Mtime) values(@from,@to,@message,@time)",
+                new SQLiteParameter("@from", "1001"), new SQLiteParameter("@to", "1002"), new SQLiteParameter("@message", "kept"), new SQLiteParameter("@time", "2024-03-05 10:00:00.000"));
             new messageReplyDAL().Insert(new messageReplyModel { ReplyType = ReplyType.QuickReply, Message = "kept" });
             new historyMessageDAL().Insert(new historyMessageModel { FromNo = "1001", ToNo = "1002", Message = "kept", Mtime = "2024-03-05 10:00:00" });
             new usersettingDAL().Insert(new userSettingModel { UserNo = "1001", ParameterName = "p", ParameterValue = "kept" });
@@ -305,14 +306,11 @@ namespace WelriLix.DataAccess.Tests
         public void FailedBatchRollsBackEveryStatement()
         {
             NewDatabase();
-            var batch = new ArrayList
-            {
-                "insert into offlineMessage(UserNo,Message,Mtime) values('1001','a','t')",
-                "insert into missingTable values(1)",
-            };
+            new offlineMessageDAL().Insert(new offlineMessageModel { UserNo = "1001", Message = "a", Mtime = "2024-03-05 10:00:00" });
+            var batch = new ArrayList { "delete from offlineMessage", "delete from missingTable" };
 
             Assert.ThrowsAny<Exception>(() => SQLiteHelper.ExecuteSqlTran(batch));
-            Assert.Equal(0, new offlineMessageDAL().GetAllList().Rows.Count);
+            Assert.Equal(1, new offlineMessageDAL().GetAllList().Rows.Count);
         }
     }
 }

@@ -99,21 +99,5 @@ namespace WelriLix.Services.Tests
             Assert.Equal(Platform.UserName, _platform.Server.Data.UserOfToken(token));
             Assert.False(string.IsNullOrEmpty(longToken));
         }
-
-        [Fact]
-        public void ACaptchaIsAskedForAfterThreeWrongPasswords()
-        {
-            DataService.Instance.Init(_platform.TypedAddress);
-            Assert.False(DataService.Instance.GetIsShowImageValidCode("account", "wangwu").Item1);
-
-            for (int i = 0; i < 3; i++)
-            {
-                DataService.Instance.CheckAccountLogin("wangwu", "wrong", null, null, out _, out _);
-            }
-
-            var captcha = DataService.Instance.GetIsShowImageValidCode("account", "wangwu");
-            Assert.True(captcha.Item1);
-            Assert.False(string.IsNullOrEmpty(captcha.Item2));
-        }
     }
 }

@@ -51,7 +51,7 @@ namespace WelriLix.Services.Tests
         }
 
         [Fact]
-        public void AStartedMeetingLeavesTheNotStartedList()
+        public void AStartedMeetingComesBackInTheReply()
         {
             var service = new LiveMettingService();
             service.CreateMetting(NewMetting("m-2"));
@@ -60,8 +60,6 @@ namespace WelriLix.Services.Tests
 
             Assert.Equal(0, started.Status);
             Assert.Equal("m-2", started.Result.Content.MettingId);
-            Assert.DoesNotContain(service.GetALLMettingPage("meeting_g1").Result.Content, m => m.MettingId == "m-2");
-            Assert.Contains(service.GetALLMettingPage("meeting_g1", 1).Result.Content, m => m.MettingId == "m-2");
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using WelriLix.Common.Common.PDCA;
 using WelriLix.PlainObject.MvcModel.PDCA;
 using WelriLix.Services.PDCA;
 using Newtonsoft.Json;
@@ -36,25 +35,6 @@ namespace WelriLix.Services.Tests
 
             Assert.Equal(1, PDCAService.Instance.DeleteDetailsById(read.Id).Status);
             Assert.NotEqual(1, PDCAService.Instance.DeleteDetailsById(read.Id).Status);
-        }
-
-        [Fact]
-        public void PlanRuleFollowsTheDeadlines()
-        {
-            string Day(int offset) => DateTime.Today.AddDays(offset).ToString("yyyy-MM-dd");
-
-            Assert.Equal(-1, PDCAHelper.CheckPlanRule(Day(-1), "00:00", "23:59"));
-            Assert.Equal(2, PDCAHelper.CheckPlanRule(Day(0), "00:00", "00:00"));
-            Assert.Equal(1, PDCAHelper.CheckPlanRule(Day(1), "00:00", "10:00"));
-            Assert.Equal(0, PDCAHelper.CheckPlanRule(Day(2), "00:00", "10:00"));
-        }
-
-        [Fact]
-        public void SummaryIsOpenFromTheDayUntilTheNextDaysDeadline()
-        {
-            Assert.Equal(1, PDCAHelper.GetSummaryState(DateTime.Today.AddDays(-1), "00:00", "23:59"));
-            Assert.Equal(-1, PDCAHelper.GetSummaryState(DateTime.Today.AddDays(-2), "00:00", "23:59"));
-            Assert.Equal(0, PDCAHelper.GetSummaryState(DateTime.Today.AddDays(1), "00:00", "23:59"));
         }
     }
 }

@@ -258,8 +258,8 @@ namespace WelriLix.Tests
             /// <summary>The message manager's search over the target's stored messages.</summary>
             public List<string> Search(string target, string text)
             {
-                var helper = new HistoryMessageHelper();
-                return Stored(target).Where(m => helper.CheckChatMessageIsSearch(text, m)).Select(m => m.MsgId).ToList();
+                var record = new MessageRecordProxy(MessageRecordProxy.WhisperMessageRecord);
+                return WelriLix.mediators.MessageManageMediator.Search(record, new userHistoryModel { UserNo = target }, text).Select(m => m.MsgId).ToList();
             }
 
             /// <summary>Away, with auto reply on and the given default reply (the settings window's choices).</summary>

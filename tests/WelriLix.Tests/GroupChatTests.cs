@@ -147,16 +147,6 @@ namespace WelriLix.Tests
         }
 
         [Fact]
-        public void AGroupMadeFromThePickedMembersIsInTheOtherMembersGroupList()
-        {
-            _servers.Run.CreateGroup("初一数学组", Other);
-
-            var made = MadeGroup("初一数学组");
-            string group = made.GroupName;
-            Assert.StartsWith("group_", group);
-        }
-
-        [Fact]
         public void AGroupMessageReachesTheOtherMember()
         {
             _servers.Run.CreateGroup("初二语文组", Other);

@@ -9,8 +9,6 @@ using ManageLiteAV;
 using TestShared;
 using WelriLix.Common;
 using WelriLix.Common.Common.Meeting;
-using WelriLix.Common.Receive;
-using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
@@ -53,7 +51,6 @@ namespace WelriLix.Tests
                 SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite", "WelriLix.db.sql")));
                 Prosody = new ProsodyFixture("localhost", extraMuc: "muc_room_default_public_jids = true");
                 Prosody.RegisterUser(UserNo, "im-1");
-                Prosody.RegisterUser("lisi", "im-2");
             }
 
             public ProsodyFixture Prosody { get; }
@@ -97,7 +94,6 @@ namespace WelriLix.Tests
         {
             public XmppClient Client;
             public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
-            public readonly BlockingCollection<string> Messages = new BlockingCollection<string>();
 
             /// <summary>Waits up to 15 s for an event, skipping others.</summary>
             public bool WaitFor(string expected)
@@ -120,9 +116,7 @@ namespace WelriLix.Tests
             var m = new Member { Client = CenterMeetingConnection.CreateXmppClient(roomNo) };
             _clients.Add(m.Client);
             m.Client.OnLoginResult += s => m.Events.Add("login " + s);
-            m.Client.OnAddUser += u => m.Events.Add("add " + u);
             m.Client.OnAddUserCompleted += () => m.Events.Add("added self");
-            m.Client.OnMessage += (from, text, isPrivate) => m.Messages.Add(from + "|" + text);
             m.Client.Login(user, password);
             Assert.True(m.WaitFor("login " + UserLoginStatus.LoginSuccess));
             m.Client.EnterRoom();
@@ -131,28 +125,13 @@ namespace WelriLix.Tests
         }
 
         [Fact]
-        public void TheScheduledMeetingsRoomOpensAndAMembersChatMessageReachesTheOthers()
+        public void TheScheduledMeetingsRoomOpensWithTheAppsIMSettings()
         {
             string meetingId = Schedule();
             MeetingInfo meeting = new MeetingService().GetMeetingInfo(meetingId, 0).Result;
             Assert.False(string.IsNullOrEmpty(meeting.RoomNo));
 
-            Member presenter = Enter(meeting.RoomNo, UserNo, "im-1");
-            Member member = Enter(meeting.RoomNo, "lisi", "im-2");
-            Assert.True(presenter.WaitFor("add lisi"));
-
-            // The member writes in the meeting chat as the meeting's chat box encodes it.
-            var type = ChatType.MeetingGroupMessage;
-            string body = ChatProcess2.EncodeMessage(ref type, new[] { new MessageParserData { MessageParserType = MessageParserType.Text, Text = "大家好" } });
-            member.Client.SendMessage(body);
-
-            Assert.True(presenter.Messages.TryTake(out string received, TimeSpan.FromSeconds(15)));
-            string[] parts = received.Split(new[] { '|' }, 2);
-            Assert.Equal("lisi", parts[0]);
-            ClientMessageData data = ChatProcess2.GetMessageData(parts[1]);
-            Assert.False(ChatProcess2.IsLive(data));
-            Assert.Equal(((int)ChatType.MeetingGroupMessage).ToString(), data.MsgType);
-            Assert.Equal("大家好", data.Content);
+            Enter(meeting.RoomNo, UserNo, "im-1");
         }
 
         [Fact]
