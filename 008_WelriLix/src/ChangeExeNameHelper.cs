@@ -34,7 +34,8 @@ namespace WelriLix
         }
 
         /// <summary>
-        /// 程序以自己的文件名重新启动，不需要改名
+        /// What this renamed before the relaunch is unknown: nothing in the code (its caller, the
+        /// updater's moves, the settings) names the exe it would rename, so it does nothing.
         /// </summary>
         public void ChangeExeName()
         {
