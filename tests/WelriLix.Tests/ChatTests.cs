@@ -259,7 +259,7 @@ namespace WelriLix.Tests
             public List<string> Search(string target, string text)
             {
                 var record = new MessageRecordProxy(MessageRecordProxy.WhisperMessageRecord);
-                return WelriLix.mediators.MessageManageMediator.Search(record, new userHistoryModel { UserNo = target }, text).Select(m => m.MsgId).ToList();
+                return new HistoryMessageHelper().Search(record, new userHistoryModel { UserNo = target }, text).Select(m => m.MsgId).ToList();
             }
 
             /// <summary>Away, with auto reply on and the given default reply (the settings window's choices).</summary>

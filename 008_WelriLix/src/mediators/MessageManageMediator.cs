@@ -236,7 +236,7 @@ namespace WelriLix.mediators
             {
                 model.StartDate = DateTime.Now.Date.AddDays(-days).ToString(DateTimeUtil.DateFormatAll);
             }
-            _searchResult = Search(_chatRecord, model, text);
+            _searchResult = new HistoryMessageHelper().Search(_chatRecord, model, text);
 
             _ui.tabControl1.SelectedItem = _ui.tbiPersion;
             SetSearchVisible(true);
@@ -245,13 +245,6 @@ namespace WelriLix.mediators
             _ui.nvgSearch.TotalCount = _searchResult.Count;
             _ui.nvgSearch.PageIndex = _ui.nvgSearch.PageCount;
             ShowSearchPage(_ui.nvgSearch.PageIndex);
-        }
-
-        /// <summary>The stored messages of the model's contact (and time) that hold the text.</summary>
-        public static List<IChatMessageModel> Search(MessageRecordProxy record, userHistoryModel model, string text)
-        {
-            var helper = new HistoryMessageHelper();
-            return record.GetList(model).Where(m => helper.CheckChatMessageIsSearch(text, m)).ToList();
         }
 
         private void ShowSearchPage(int pageIndex)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using WelriLix.PlainObject.Sqlite;
+using WelriLix.proxys;
 
 namespace WelriLix.mvc.Common.ProcessProcotol
 {
@@ -17,6 +18,14 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         public List<RichTextboxDecoder> AppendMessage(IEnumerable<IChatMessageModel> models, RichTextBox box, string fileReceiveKey)
         {
             return ChatProcess2.Decode(models.ToList(), box, fileReceiveKey).OfType<RichTextboxDecoder>().ToList();
+        }
+
+        /// <summary>
+        /// 聊天记录中包含搜索内容的消息
+        /// </summary>
+        public List<IChatMessageModel> Search(MessageRecordProxy record, userHistoryModel model, string searchContent)
+        {
+            return record.GetList(model).Where(m => CheckChatMessageIsSearch(searchContent, m)).ToList();
         }
 
         /// <summary>
