@@ -236,8 +236,7 @@ namespace WelriLix.mediators
             {
                 model.StartDate = DateTime.Now.Date.AddDays(-days).ToString(DateTimeUtil.DateFormatAll);
             }
-            var helper = new HistoryMessageHelper();
-            _searchResult = _chatRecord.GetList(model).Where(m => helper.CheckChatMessageIsSearch(text, m)).ToList();
+            _searchResult = new HistoryMessageHelper().Search(_chatRecord, model, text);
 
             _ui.tabControl1.SelectedItem = _ui.tbiPersion;
             SetSearchVisible(true);
