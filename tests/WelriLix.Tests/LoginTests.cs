@@ -26,7 +26,8 @@ namespace WelriLix.Tests
     /// <summary>
     /// The account login of the login page (AccountLoginControlModel over LoginTypeBaseModel)
     /// against the platform stand-in and prosody with the IM server's module, up to the switch to
-    /// the main view and the user's database made from the shipped schema script. (What LoginSuccess
+    /// the main view, the user's database made from the shipped schema script and the account saved
+    /// for the next start. (What LoginSuccess
     /// does after that, filling the main view's lists and applying the skin, needs WPF, which Mono
     /// lacks: there the login ends in LoginSuccess's catch.)
     /// </summary>
@@ -129,6 +130,8 @@ namespace WelriLix.Tests
             Assert.Equal(Regex.Matches(script, @"CREATE TABLE (\w+)").Cast<Match>().Select(m => m.Groups[1].Value)
                 .Concat(new[] { "chatVoice", "thirdMessage" }).OrderBy(n => n, StringComparer.Ordinal), tables);
             Assert.Contains("ServerDNS=" + _servers.Prosody.Host, outcome.Settings);
+            // The login page's list of saved accounts.
+            Assert.Equal(new[] { UserName }, outcome.SavedAccounts);
         }
 
         [Serializable]
@@ -143,6 +146,7 @@ namespace WelriLix.Tests
             public string FinalHint;
             public string Database;
             public string Settings;
+            public string[] SavedAccounts;
         }
 
         /// <summary>The program's login steps, run in the login domain.</summary>
@@ -196,6 +200,8 @@ namespace WelriLix.Tests
                     }
                 });
                 Messenger.Default.Register<bool>(this, MessengerTokenEnum.CloseLoginView, b => mainView.Add(b));
+                // As LoginViewModel does: the login page saves what it logged in with.
+                Messenger.Default.Register<bool>(this, MessengerTokenEnum.SaveUserInfo, b => model.SaveLoginInfo());
                 try
                 {
                     // Update check, company code, the IM server's address and the platform's password check.
@@ -225,6 +231,7 @@ namespace WelriLix.Tests
                     outcome.FinalHint = model.ErrorHint;
                     outcome.Database = Path.Combine(LoginUserHelper.AppDirectory, "UserData", LoginTests.UserNo, "SQLite", "WelriLix.db");
                     outcome.Settings = File.ReadAllText(Path.Combine(LoginUserHelper.AppDirectory, "config.ini"));
+                    outcome.SavedAccounts = WelriLix.Services.ConfigService.Instance.GetHistoryLoginAccountUser().Select(u => u.UserName).ToArray();
                     return outcome;
                 }
                 finally

@@ -602,6 +602,8 @@ namespace WelriLix.ViewModels.Login
                                                       out HeaderManage.DownloadDir, out HeaderManage.NomalDir,
                                                       out HeaderManage.Size100Dir, out HeaderManage.Size50Dir);
                 UpdateHelper.UpdateDb();
+                // The login page saves the address, the account and the login way for the next start.
+                Messenger.Default.Send(true, MessengerTokenEnum.SaveUserInfo);
                 // Switches to the main view before the history data is loaded into it.
                 Messenger.Default.Send(true, MessengerTokenEnum.CloseLoginView);//到MainView
                 //进入页面Dataset加载数据

@@ -36,8 +36,6 @@ namespace WelriLix.ViewModels.Login
        
         private string _address;
 
-        private string _errorHint;
-
         private LoginWay? _loginWay;
 
         private string _configPath = Path.Combine(LoginUserHelper.AppDirectory, "addressConfig.xml");
@@ -47,19 +45,6 @@ namespace WelriLix.ViewModels.Login
         private string _todayCancelUpdtae;
 
         public event ServerAddressSetCompletedHandel ServerAddressSetCompleted;
-
-        public string ErrorHint
-        {
-            get
-            {
-                return this._errorHint;
-            }
-
-            set
-            {
-                this.Set<string>(()=>this.ErrorHint, ref this._errorHint, value);
-            }
-        }
 
         public string Address
         {

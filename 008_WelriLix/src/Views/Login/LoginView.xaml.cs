@@ -11,6 +11,11 @@ namespace WelriLix.Views.Login
     /// </summary>
     public partial class LoginView : Window
     {
+        /// <summary>
+        /// Set when a login closes the window; closed without one, the application ends (it shuts down only explicitly).
+        /// </summary>
+        private bool _isLogin;
+
         public LoginView()
         {
             InitializeComponent();
@@ -20,6 +25,10 @@ namespace WelriLix.Views.Login
             {
                 Messenger.Default.Unregister(this);
                 (DataContext as LoginViewModel)?.Cleanup();
+                if (!_isLogin)
+                {
+                    Application.Current.Shutdown();
+                }
             };
         }
 
@@ -29,6 +38,7 @@ namespace WelriLix.Views.Login
             {
                 return;
             }
+            _isLogin = true;
             Dispatcher.BeginInvoke(new Action(Close));
         }
     }
