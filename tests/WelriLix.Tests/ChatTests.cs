@@ -147,7 +147,8 @@ namespace WelriLix.Tests
             {
                 UserProxy.Instance.CurrentUserNo = Me;
                 UpdateHelper.UpdateDb();
-                AppFacde.GetInstance().RegistProxy(MessageReplyProxy.AUTOREPLY, new MessageReplyProxy(MessageReplyProxy.AUTOREPLY));
+                // The reply and record proxies, as the login registers them.
+                WelriLix.Common.Login.OnLineRefreshDataHelper.SetProgramProxy();
             }
 
             /// <summary>

@@ -90,6 +90,15 @@ namespace WelriLix.mediators
         }
 
         /// <summary>
+        /// 窗口关闭时从弹出窗口管理中释放，下次打开时重新创建
+        /// </summary>
+        public override void Dispose()
+        {
+            PopWindowMangerProxy.Instance.Dispose(Key);
+            base.Dispose();
+        }
+
+        /// <summary>
         /// 显示指定联系人或群的聊天记录
         /// </summary>
         public void ShowMessageRecord(ShowMessageRecordArgs args)

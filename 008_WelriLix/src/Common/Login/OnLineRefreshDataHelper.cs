@@ -64,6 +64,8 @@ namespace WelriLix.Common.Login
             // proxies share a type and differ only by key.
             var ps = new MessageReplyProxy("QuickReplyProxy");
             AppFacde.GetInstance().RegistProxy("QuickReplyProxy", ps);
+            var ar = new MessageReplyProxy("AutoReplyProxy");
+            AppFacde.GetInstance().RegistProxy("AutoReplyProxy", ar);
 
             var wm = new MessageRecordProxy("WhisperMessageRecord");
             AppFacde.GetInstance().RegistProxy("WhisperMessageRecord", wm);
@@ -93,7 +95,7 @@ namespace WelriLix.Common.Login
 
         /// <summary>
         /// Presence loads before the organisation tree so the tree can apply it. The finally block
-        /// always sends _orgDataUpdateOk and ShowMessageControl, even when a step throws, and the
+        /// always sends _orgDataUpdateOk and OrganUpdateOk, even when a step throws, and the
         /// exception still propagates.
         /// </summary>
         public static void StartOnlineGetData()
@@ -117,7 +119,7 @@ namespace WelriLix.Common.Login
             finally
             {
                 AppFacde.GetInstance().SendNotification("_orgDataUpdateOk", null);
-                Messenger.Default.Send(string.Empty, MessengerTokenEnum.ShowMessageControl);
+                Messenger.Default.Send(string.Empty, MessengerTokenEnum.OrganUpdateOk);
             }
         }
 

@@ -611,8 +611,8 @@ namespace WelriLix.ViewModels.Login
                 GroupFactory.SetHistoryData();
                 OnLineRefreshDataHelper.GetHistory();
                 // Resolving the control model creates the ChatHistoryListControlModel instance in
-                // the container.
-                InitChatHistoryList();
+                // the container, on the UI thread, whose context the list's changes then go through.
+                SyncContextSend(() => InitChatHistoryList());
                 ApplySkin();
                 Messenger.Default.Send(true, MessengerTokenEnum.MainWindowShow);
 
