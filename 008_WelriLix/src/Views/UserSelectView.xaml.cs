@@ -37,6 +37,11 @@ namespace WelriLix.Views
             (DataContext as UserSelectViewModel)?.SearchTextChangedCommand?.Execute(null);
         }
 
+        private void LbSearch_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as UserSelectViewModel)?.SearchSelectChangedCommand?.Execute(null);
+        }
+
         private void LbSelectUsers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             (DataContext as UserSelectViewModel)?.SelectSelectUsersChangedCommand?.Execute(lbSelectUsers.SelectedItems);
