@@ -39,7 +39,7 @@ namespace ExamQueCollect.Service.Tests
             lock (platform.Server.Data.Data)
             {
                 return platform.Server.Data.List("questions").OfType<JObject>()
-                    .FirstOrDefault(q => (string)q["question"]["Title"] == "<p>" + title + "</p>");
+                    .FirstOrDefault(q => ((string)q["question"]["Title"]).StartsWith("<p>" + title + "</p>"));
             }
         }
 
@@ -93,6 +93,31 @@ namespace ExamQueCollect.Service.Tests
             var uploaded = Assert.Single(Stored(info.Id).UploadFileInfos);
             Assert.Equal(attachId, uploaded.UploadFileId);
             Assert.Equal(ExamQueCollect.Model.Enum.UploadStatus.Success, uploaded.UploadStatus);
+        }
+
+        [Fact]
+        public void TwoQuestionsHoldingTheSamePictureBothUploadWithItsOneServerFile()
+        {
+            var picture = Path.Combine(platform.Dir, "共用图.png");
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            var img = "<img src=\"file:///" + picture.Replace('\\', '/') + "\" />";
+            var first = SingleChoice("看图一");
+            var second = SingleChoice("看图二");
+            first.Title += img;
+            second.Title += img;
+            Assert.True(platform.QuestionService.AddQuestion(first));
+            Assert.True(platform.QuestionService.AddQuestion(second));
+
+            foreach (var info in new[] { first, second })
+            {
+                Assert.Equal(QuestionUploadStatus.Success, platform.WaitForStatus(info.Id, () => platform.QuestionService.UploadQuestion(Stored(info.Id)),
+                    QuestionUploadStatus.Success, QuestionUploadStatus.Failure));
+            }
+
+            var serverId = Assert.Single(Stored(first.Id).UploadFileInfos).UploadFileId;
+            Assert.Equal(serverId, Assert.Single(Stored(second.Id).UploadFileInfos).UploadFileId);
+            Assert.Contains(serverId, (string)Held("看图一")["question"]["Title"]);
+            Assert.Contains(serverId, (string)Held("看图二")["question"]["Title"]);
         }
 
         [Fact]

@@ -409,7 +409,8 @@ namespace ExamQueCollect.Service
         /// </summary>
         private static void SetUploadFileInfos(QuestionInfo info)
         {
-            var stored = UploadFileInfoDal.GetUploadFile().Where(m => m.QuestionId == info.Id).ToList();
+            // 文件Id是表的主键：别的试题已存的同一图片沿用它的行
+            var stored = UploadFileInfoDal.GetUploadFile().ToList();
             var files = new List<UploadFileInfo>();
             if (info.AttachInfos != null)
             {
@@ -452,6 +453,7 @@ namespace ExamQueCollect.Service
                     FileSize = File.Exists(fileName) ? new FileInfo(fileName).Length : 0
                 };
             }
+            info.QuestionId = questionId;
             info.IsAttach = isAttach;
             return info;
         }
