@@ -26,7 +26,7 @@ namespace ExamQueCollect
         [STAThread]
         public static void Main(string[] args)
         {
-            // 已有实例在运行时把参数交给它，本实例退出
+            // 已有实例在运行时通知它（它还原并激活窗口），本实例退出
             if (NamePipeClient.Connect(PipeName, string.Join(" ", args)))
             {
                 return;
@@ -48,7 +48,14 @@ namespace ExamQueCollect
                 viewModel.LoadData();
                 var mainView = new MainView { DataContext = viewModel };
                 var pipeServer = new NamePipeServer();
-                pipeServer.DataReceived += (o, message) => mainView.Dispatcher.BeginInvoke(new Action(() => mainView.Activate()));
+                pipeServer.DataReceived += (o, message) => mainView.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (mainView.WindowState == WindowState.Minimized)
+                    {
+                        mainView.WindowState = WindowState.Normal;
+                    }
+                    mainView.Activate();
+                }));
                 pipeServer.StartServer(PipeName);
                 mainView.Show();
             };
