@@ -37,12 +37,16 @@ namespace ExamQueCollect.View.UserControls.QuestionInput
         public string TestFolder { get; set; }
 
         /// <summary>
-        /// 正文的HTML
+        /// 正文的HTML（在其他线程上读取时经编辑器的Dispatcher）
         /// </summary>
         public string BodyHtml
         {
             get
             {
+                if (!CheckAccess())
+                {
+                    return Dispatcher.Invoke(() => BodyHtml);
+                }
                 if (!isReady || browser.Document == null || browser.Document.Body == null)
                 {
                     return bodyHtml;
