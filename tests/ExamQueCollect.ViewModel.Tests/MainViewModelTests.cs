@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using ExamQueCollect.IService;
@@ -78,6 +79,53 @@ namespace ExamQueCollect.ViewModel.Tests
             }
             finally
             {
+                model.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void AQuestionIsSavedUnderACourseButNotUnderASpecialty()
+        {
+            var model = new MainViewModel();
+            var tips = new List<string>();
+            // The title editor and the bubble tip as the views answer them.
+            Action<GetQuestionTextParam> titleEditor = param =>
+            {
+                if (param.TextInputId == model.ContentModel.TitleModel.TextInputId)
+                {
+                    param.Message = "<p>挂在哪一级的题</p>";
+                }
+            };
+            Messenger.Default.Register(this, MessageTokenEnum.GetQuestionText, titleEditor);
+            Messenger.Default.Register<ShowBubbleTipParam>(this, MessageTokenEnum.ShowBubbleTip, param => tips.Add(param.Message));
+            try
+            {
+                model.LoadData();
+                var specialty = Assert.Single(model.TreeNodeItems);
+                Action selectAndSave = () =>
+                {
+                    var chapterModel = model.ContentModel.ChapterModel;
+                    chapterModel.SelectQuestionTypeModel = chapterModel.QuestionTypeItems.First(m => m.QuestionType == QuestionType.Single);
+                    model.ContentModel.AnswerModel.SingleAnswerModel.AnswerSelectItems[1].IsChecked = true;
+                    model.PropertyInfoModel.Keyword = "认知实习";
+                    model.SaveCommand.Execute(null);
+                };
+
+                model.TreeNodeSelectedCommand.Execute(specialty);
+                selectAndSave();
+                Assert.Equal("请选择试题所属的章节!", Assert.Single(tips));
+                Assert.DoesNotContain(platform.QuestionService.GetQuestions(), m => m.Title == "<p>挂在哪一级的题</p>");
+
+                model.TreeNodeSelectedCommand.Execute(Assert.Single(specialty.Children));
+                selectAndSave();
+                var saved = Assert.Single(platform.QuestionService.GetQuestions(), m => m.Title == "<p>挂在哪一级的题</p>");
+                Assert.Equal(NodeItemType.Course, saved.ItemType);
+                Assert.Equal("c-1", saved.ItemTypeId);
+                Assert.Equal("B", saved.Answer);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
                 model.Cleanup();
             }
         }

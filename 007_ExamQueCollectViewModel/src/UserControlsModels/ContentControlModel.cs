@@ -98,7 +98,7 @@ namespace ExamQueCollect.ViewModel.UserControlsModels
         public bool GetContentInfo(QuestionInfo info, ref string message)
         {
             var nodeInfo = chapterModel.TreeNodeInfo;
-            if (nodeInfo == null)
+            if (nodeInfo == null || (nodeInfo.NodeItemType != NodeItemType.Course && nodeInfo.NodeItemType != NodeItemType.Chapter))
             {
                 message = "请选择试题所属的章节!";
                 return false;
