@@ -198,13 +198,17 @@ namespace ExamQueCollect.ViewModel.UserControlsModels
             StartAtuoSave();
         }
 
+        /// <summary>
+        /// The service raises its events on worker and upload threads; the handlers change the bound
+        /// list, so they are posted to the UI thread.
+        /// </summary>
         private void LoadEvent()
         {
-            questionService.QuestionAdded += QuestionServiceOnQuestionAdded;
-            questionService.QuestionUpdated += QuestionServiceOnQuestionUpdated;
-            questionService.QuestionDeleted += QuestionServiceOnQuestionDeleted;
-            questionService.QuestionBatchDeleted += QuestionServiceOnQuestionBatchDeleted;
-            questionService.QuestionStatusChanged += QuestionServiceOnQuestionStatusChanged;
+            questionService.QuestionAdded += (sender, arg) => SyncContextPost(() => QuestionServiceOnQuestionAdded(sender, arg));
+            questionService.QuestionUpdated += (sender, arg) => SyncContextPost(() => QuestionServiceOnQuestionUpdated(sender, arg));
+            questionService.QuestionDeleted += (sender, arg) => SyncContextPost(() => QuestionServiceOnQuestionDeleted(sender, arg));
+            questionService.QuestionBatchDeleted += (sender, arg) => SyncContextPost(() => QuestionServiceOnQuestionBatchDeleted(sender, arg));
+            questionService.QuestionStatusChanged += (sender, arg) => SyncContextPost(() => QuestionServiceOnQuestionStatusChanged(sender, arg));
         }
 
         private void QuestionServiceOnQuestionStatusChanged(object sender, QuestionStatusEventArgs arg)
@@ -592,8 +596,8 @@ namespace ExamQueCollect.ViewModel.UserControlsModels
             {
                 return;
             }
-            // Questions are built and added on a worker thread. The service events that follow may
-            // therefore come from that thread, not the UI thread.
+            // Questions are built and added on a worker thread. The service events that follow come
+            // from that thread and are posted to the UI thread (LoadEvent).
             Task.Factory.StartNew(() =>
             {
                 var questionInfos = new List<QuestionInfo>();
