@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
+using WelriLix.core;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;
@@ -59,6 +60,25 @@ namespace WelriLix.mediators
             _notifyIcon.DoubleClick += (sender, e) => ShowMain();
             _notifyIcon.BalloonTipClicked += (sender, e) => OnReadMessage(_unreadMessage);
             Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ShowUnreadMessage);
+        }
+
+        public override List<string> LstNotification()
+        {
+            var lst = base.LstNotification();
+            lst.Add(NotificationName._readMessage);
+            return lst;
+        }
+
+        /// <summary>
+        /// 阅读消息热键：打开等待阅读的消息
+        /// </summary>
+        public override void RefreshUI(INotification action)
+        {
+            base.RefreshUI(action);
+            if (action.GetNotificationType() == NotificationName._readMessage)
+            {
+                OnReadMessage(_unreadMessage);
+            }
         }
 
         /// <summary>

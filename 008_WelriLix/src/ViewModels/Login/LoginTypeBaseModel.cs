@@ -29,6 +29,7 @@ using DataService = WelriLix.Service.DataService;
 using WelriLix.ViewModels.Common;
 using log4net.Appender;
 using log4net;
+using AlreRa;
 
 namespace WelriLix.ViewModels.Login
 {
@@ -819,6 +820,9 @@ namespace WelriLix.ViewModels.Login
                 LoginError("您已在本机登陆。");
                 return;
             }
+            GarmeNixLocator.Current.RegisterOrgCode(_companyCodeInfo.Code, _companyCodeInfo.CompanyName)
+                .RegisterIdentiType(_userType == 1 ? IdentiType.Teacher : IdentiType.Student)
+                .RegisterRunType(_companyCodeInfo.IsCloud).RegisterUserId(_loginUserNo);
             XMPPServerProxy.Instance.Login(_loginUserNo, _loginPassword);
         }
 

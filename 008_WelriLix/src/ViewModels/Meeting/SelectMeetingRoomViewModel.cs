@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Ioc;
+using WelriLix.Common;
 using WelriLix.PlainObject.Meeting;
+using WelriLix.Services;
 using WelriLix.ViewModels.Meeting.MeetingRoom;
 using WelriLix.ViewModels.Meeting.ShowItemControlModel;
 
@@ -43,6 +47,19 @@ namespace WelriLix.ViewModels.Meeting
                 }
                 SetValues(curRooms.Select(m => m.Info));
             }
+            // 这段时间内空闲的会议室作为备选项
+            Task.Factory.StartNew(() =>
+            {
+                var result = SimpleIoc.Default.GetInstance<MeetingService>().GetMeetingRooms(startTime, endTime);
+                var rooms = (result?.Result ?? new List<SelectMeetingRoomInfo>()).Where(m => !m.GetIsConflict()).ToList();
+                SyncContextSend(() => rooms.ForEach(m => SpareItems.Add(CreateItem(m))));
+            }).ContinueWith(task =>
+            {
+                if (task.IsFaulted)
+                {
+                    LogHelper.WriteLog("获取会议室异常", task.Exception);
+                }
+            });
         }
 
         protected override void RegisterEvent()

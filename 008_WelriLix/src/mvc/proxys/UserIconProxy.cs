@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
+using WelriLix.facd;
 using WelriLix.mvc.Common.Header;
 using WelriLix.PlainObject.Enum;
 using WelriLix.proxys;
@@ -42,6 +44,8 @@ namespace WelriLix.mvc.proxys
             foreach (var item in userIcons)
             {
                 _iconFiles[item.Key] = item.Value;
+                AppFacde.GetInstance().SendNotification(NotificationName.UserHeaderChanged, item.Key);
+                Messenger.Default.Send(item.Key, MessengerTokenEnum.UserHeaderChanged);
             }
         }
 

@@ -24,6 +24,7 @@ namespace WelriLix.ViewModels.Live.Chat
             // initialization that follows may ask for it.
             _groudId = groupid;
             BaseInitialize();
+            GetMettingList(_selShowType);
         }
 
         public WorkAssistMettingViewModel FirstVideoInfo

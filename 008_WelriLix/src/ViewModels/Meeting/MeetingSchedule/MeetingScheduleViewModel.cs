@@ -7,6 +7,7 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using WelriLix.Common;
+using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
 using WelriLix.proxys;
@@ -118,11 +119,6 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
 
         public ICommand LoadedCommand { get; set; }
 
-        /// <summary>
-        /// 安排完成后关闭窗口
-        /// </summary>
-        public Action CloseAction { get; set; }
-
         #endregion
 
         public MeetingScheduleViewModel()
@@ -160,7 +156,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
         protected virtual void LoadTask()
         {
             InitSignIn();
-            CanCreateVideo = AppInitProxy.Instance.HasCreateMettingRight;
+            Json_ResposeResultDefault right = new LiveMettingService().GetMettingRight();
+            CanCreateVideo = right.Result != null && right.Result.ToString() == "1";
             InitCreateVideoRightCompleted();
         }
 

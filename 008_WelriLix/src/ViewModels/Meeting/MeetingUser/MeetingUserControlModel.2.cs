@@ -814,7 +814,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
         {
             if (!IsMeetingRun)
             {
-                if (_meetingInfo.Status == MeetingStatus.End)
+                if (_meetingInfo.Status == MeetingStatus.NoStart)
                 {
                     ShowDialog("会议未开始，无法邀请上台");
                 }
@@ -1152,7 +1152,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
             {
                 return;
             }
-            if (_loadedMeetingStatus != MeetingStatus.End || !IsMeetingRun)
+            if (_loadedMeetingStatus != MeetingStatus.NoStart || !IsMeetingRun)
             {
                 return;
             }
