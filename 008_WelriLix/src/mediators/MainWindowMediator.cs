@@ -37,6 +37,7 @@ using WelriLix.Common.Receive;
 using WelriLix.core;
 using WelriLix.Views.MainDiscuss;
 using WelriLix.ViewModels.Common;
+using WelriLix.ViewModels.Meeting;
 using agsXMPP.protocol.client;
 using UpdateDetection.Model;
 using UpdateDetection;
@@ -433,6 +434,7 @@ namespace WelriLix.mediators
             _UI.xbtUserGroup.Click += xbtUserGroup_Click;
             _UI.xbtProjectGroup.Click += xbtProjectGroup_Clcik;
             _UI.xbtDisscusionGroup.Click += xbtDisscusionGroup_Click;
+            _UI.xbtMeetingGroup.Click += xbtMeetingGroup_Click;
             _UI.WMbtClose.Click += WMbtClose_Click;
             _UI.WMbtMin.Click += WMbtMin_Click;
             _UI.listProjectGroup.PreviewMouseLeftButtonDown += ListProjectGroup_PreviewMouseLeftButtonDown;
@@ -467,13 +469,15 @@ namespace WelriLix.mediators
 
         private void xbtProjectGroup_Clcik(object sender, RoutedEventArgs e)
         {
-            // The create button is hidden on the project tab only. It stays visible on the group
+            // The create button is hidden on the project and meeting tabs. It stays visible on the group
             // and discussion tabs.
             this._UI.xbtCreate.Visibility = Visibility.Collapsed;
             _UI.xbtUserGroup.IsDefault = true;
             _UI.xbtDisscusionGroup.IsDefault = true;
+            _UI.xbtMeetingGroup.IsDefault = true;
             _UI.listUserGroup.Visibility = Visibility.Collapsed;
             _UI.DiscussControl.Visibility = Visibility.Collapsed;
+            _UI.MeetingControl.Visibility = Visibility.Collapsed;
 
             _UI.listProjectGroup.Visibility = Visibility.Visible;
             _UI.xbtProjectGroup.IsDefault = false;
@@ -587,10 +591,34 @@ namespace WelriLix.mediators
             _UI.xbtProjectGroup.IsDefault = true;
             _UI.xbtUserGroup.IsDefault = true;
             _UI.xbtDisscusionGroup.IsDefault = false;
+            _UI.xbtMeetingGroup.IsDefault = true;
             _UI.listUserGroup.Visibility = System.Windows.Visibility.Collapsed;
 
             _UI.listProjectGroup.Visibility = Visibility.Collapsed;
+            _UI.MeetingControl.Visibility = Visibility.Collapsed;
             _UI.DiscussControl.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// 会议
+        /// </summary>
+        void xbtMeetingGroup_Click(object sender, RoutedEventArgs e)
+        {
+            this._UI.xbtCreate.Visibility = Visibility.Collapsed;
+            _UI.xbtUserGroup.IsDefault = true;
+            _UI.xbtDisscusionGroup.IsDefault = true;
+            _UI.xbtProjectGroup.IsDefault = true;
+            _UI.xbtMeetingGroup.IsDefault = false;
+            _UI.listUserGroup.Visibility = Visibility.Collapsed;
+            _UI.listProjectGroup.Visibility = Visibility.Collapsed;
+            _UI.DiscussControl.Visibility = Visibility.Collapsed;
+
+            _UI.MeetingControl.Visibility = Visibility.Visible;
+            if (_UI.MeetingControl.DataContext == null)
+            {
+                _UI.MeetingControl.DataContext = new MainMeetingModel(GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MeetingService>());
+            }
+            (_UI.MeetingControl.DataContext as MainMeetingModel).StartGetMeetingInfo();
         }
 
         /// <summary>
@@ -604,8 +632,10 @@ namespace WelriLix.mediators
             _UI.xbtProjectGroup.IsDefault = true;
             _UI.xbtUserGroup.IsDefault = false;
             _UI.xbtDisscusionGroup.IsDefault = true;
+            _UI.xbtMeetingGroup.IsDefault = true;
             _UI.listProjectGroup.Visibility = Visibility.Collapsed;
             _UI.DiscussControl.Visibility = Visibility.Collapsed;
+            _UI.MeetingControl.Visibility = Visibility.Collapsed;
 
             _UI.listUserGroup.Visibility = System.Windows.Visibility.Visible;
         }
@@ -702,11 +732,12 @@ namespace WelriLix.mediators
         void InitalGroupListXButtonEnable()
         {
             // The group tab starts active. Across the tab handlers, IsDefault false marks the
-            // active tab and true the inactive ones, and exactly one of the three lists is
+            // active tab and true the inactive ones, and exactly one of the four lists is
             // visible.
             _UI.xbtUserGroup.IsDefault = false;
             _UI.xbtDisscusionGroup.IsDefault = true;
             _UI.xbtProjectGroup.IsDefault = true;
+            _UI.xbtMeetingGroup.IsDefault = true;
         }
 
         private void ListUserGroupOnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs args)

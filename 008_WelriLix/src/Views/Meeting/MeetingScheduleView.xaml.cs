@@ -20,6 +20,7 @@ namespace WelriLix.Views.Meeting
             // Called after InitializeComponent, so the XAML content already exists when the window
             // is registered.
             CommonWindowBase.RegisterWindow(this, true);
+            Loaded += (sender, e) => (DataContext as MeetingScheduleViewModel)?.LoadedCommand.Execute(null);
         }
     }
 }

@@ -10,11 +10,12 @@ namespace WelriLix.Views.Meeting.MeetingUser
     public partial class MeetingUserControl : UserControl
     {
         /// <summary>
-        /// The code-behind only builds the content defined in XAML.
+        /// Expanding the attendee list runs the model's UserExpandCommand (it loads the attendees once).
         /// </summary>
         public MeetingUserControl()
         {
             InitializeComponent();
+            UserExpander.Expanded += (sender, e) => (DataContext as MeetingUserControlModel)?.UserExpandCommand.Execute(null);
         }
 
     }
