@@ -525,7 +525,7 @@ namespace WelriLix.ViewModels.Live
             _userListControlModel.AgreeSpeakEventICommand += _userListControlModel_AgreeSpeakEventICommand;
 
             //加载消息列表
-            _messageControlModel = new ChatLiveMessageControlModel();
+            _messageControlModel = new ChatLiveMessageControlModel { MessageKey = _mettingId };
 
             _curtainControlModel = new CurtainControlModel();
 

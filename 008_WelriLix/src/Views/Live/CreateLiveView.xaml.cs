@@ -1,4 +1,5 @@
 using System.Windows;
+using WelriLix.ViewModels.Live;
 
 namespace WelriLix.Views.Live
 {
@@ -11,6 +12,7 @@ namespace WelriLix.Views.Live
         {
             InitializeComponent();
             CommonWindowBase.RegisterWindow(this, true);
+            Loaded += (sender, e) => (DataContext as CreateLiveViewModel)?.LoadedCommand.Execute(null);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using WelriLix.Common;
+using WelriLix.ViewModels.Live;
 
 namespace WelriLix.Views.Live
 {
@@ -20,6 +21,7 @@ namespace WelriLix.Views.Live
             {
                 InitializeComponent();
                 CommonWindowBase.RegisterWindow(this, true);
+                Loaded += (sender, e) => (DataContext as LiveMainWindowViewModel)?.LoadedCommand.Execute(null);
             }
             catch (Exception ex)
             {
