@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using WelriLix.Common;
 using WelriLix.core;
 using WelriLix.DataAccess.XMPP;
+using WelriLix.mvc.Common.HotKey;
 using WelriLix.mvc.mediators;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;
 
 namespace WelriLix.mediators
@@ -75,6 +79,91 @@ namespace WelriLix.mediators
             _window.btnCleanFile.Click += BtnCleanFileOnClick;
             _window.btOpenUserFolder.Click += BtOpenUserFolderOnClick;
             _window.btnLineUpdate.Click += BtnLineUpdateOnClick;
+
+            _window.chkFullScreen.IsChecked = GetBool(LoginUserSetting.ISFULLSCREEN);
+            SaveOnChange(_window.chkFullScreen, LoginUserSetting.ISFULLSCREEN);
+            _window.rbSendEnter.IsChecked = app.IsSendEnter;
+            _window.rbSendCtrl.IsChecked = !app.IsSendEnter;
+            _window.rbSendEnter.Checked += (sender, e) => app.IsSendEnter = true;
+            _window.rbSendCtrl.Checked += (sender, e) => app.IsSendEnter = false;
+            InitNoAction();
+            ShowHotKeys();
+            _window.btnRecoverDefaultHotKey.Click += BtnRecoverDefaultHotKeyOnClick;
+            _window.btnSetAutoReply.Click += (sender, e) => OpenReplySet(ReplyType.AutoReply);
+            _window.btnSetQuickReply.Click += (sender, e) => OpenReplySet(ReplyType.QuickReply);
+            _window.btnChangeDirectories.Click += BtnChangeDirectoriesOnClick;
+        }
+
+        /// <summary>
+        /// 无操作多久（分钟）后切换到哪个状态
+        /// </summary>
+        private void InitNoAction()
+        {
+            var app = AppInitProxy.Instance;
+            foreach (var minutes in new[] { 5, 10, 15, 30, 60 })
+            {
+                _window.cboTimeOfNoAciton.Items.Add(new ComboBoxItem { Content = minutes + "分钟", Tag = minutes.ToString() });
+            }
+            foreach (var state in new[] { UserState.Leaveing, UserState.Busy, UserState.Disturb })
+            {
+                _window.cboNoActionCvrStatus.Items.Add(new ComboBoxItem { Content = UserStatus.GetUserStatus(state), Tag = state.ToString() });
+            }
+            SelectAndSave(_window.cboTimeOfNoAciton, SettingParameterName.NOACTIONTIME);
+            SelectAndSave(_window.cboNoActionCvrStatus, SettingParameterName.NOACTIONSTATE);
+            _window.cboTimeOfNoAciton.IsEnabled = _window.cboNoActionCvrStatus.IsEnabled = _window.chkNoActionOfMouse.IsChecked == true;
+        }
+
+        private static void SelectAndSave(ComboBox comboBox, string parameterName)
+        {
+            string value = AppInitProxy.Instance.GetParameterValue(parameterName);
+            comboBox.SelectedItem = comboBox.Items.Cast<ComboBoxItem>().FirstOrDefault(item => (string)item.Tag == value);
+            comboBox.SelectionChanged += (sender, e) =>
+                AppInitProxy.Instance.UpdateParameterValue(parameterName, (string)((ComboBoxItem)comboBox.SelectedItem).Tag);
+        }
+
+        private void ShowHotKeys()
+        {
+            var app = AppInitProxy.Instance;
+            _window.HotKeyView.ItemsSource = new[] { app.HotKeyValueReadMessage, app.HotkeyOpenMessageBox, app.HotKeyScreenShot };
+        }
+
+        /// <summary>
+        /// 恢复默认热键（未保存时用默认值），并重新注册
+        /// </summary>
+        private void BtnRecoverDefaultHotKeyOnClick(object sender, RoutedEventArgs e)
+        {
+            foreach (var parameterName in new[] { SettingParameterName.HOTKEYREADMESSAGE, SettingParameterName.HOTKEYOPENMESSAGEBOX, SettingParameterName.HOTKEYSCREENSHOT })
+            {
+                AppInitProxy.Instance.UpdateParameterValue(parameterName, string.Empty);
+            }
+            ShowHotKeys();
+            foreach (HotKeyValue hotKey in _window.HotKeyView.ItemsSource)
+            {
+                SendNotification(NotificationName._systemHotKey, hotKey);
+            }
+        }
+
+        /// <summary>
+        /// 编辑自动回复或快捷回复
+        /// </summary>
+        private void OpenReplySet(ReplyType replyType)
+        {
+            var window = new WinAutoReplySet();
+            _facde.RegistMediator(new WinReplySetMediator(window, replyType));
+            window.Owner = _window;
+            window.ShowDialog();
+        }
+
+        /// <summary>
+        /// 更改文件保存目录
+        /// </summary>
+        private void BtnChangeDirectoriesOnClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = AppInitProxy.Instance.FileSaveAsPath };
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                AppInitProxy.Instance.FileSaveAsPath = dialog.SelectedPath;
+            }
         }
 
         private static bool GetBool(string parameterName)
@@ -145,6 +234,8 @@ namespace WelriLix.mediators
             _window.btnCleanFile.Click -= BtnCleanFileOnClick;
             _window.btOpenUserFolder.Click -= BtOpenUserFolderOnClick;
             _window.btnLineUpdate.Click -= BtnLineUpdateOnClick;
+            _window.btnRecoverDefaultHotKey.Click -= BtnRecoverDefaultHotKeyOnClick;
+            _window.btnChangeDirectories.Click -= BtnChangeDirectoriesOnClick;
             PopWindowMangerProxy.Instance.Dispose(POPWindowType.WinSystemSettings.ToString());
             base.Dispose();
         }
