@@ -246,6 +246,37 @@ namespace WelriLix.Tests
             }
         }
 
+        /// <summary>The schedule window's model, for the loading it runs when the window is shown.</summary>
+        private class Schedule : WelriLix.ViewModels.Meeting.MeetingSchedule.MeetingScheduleViewModel
+        {
+            public void Load() => LoadTask();
+        }
+
+        [Fact]
+        public void TheScheduleWindowGetsTheVideoRightAndItsRoomPickerOffersTheFreeRooms()
+        {
+            var schedule = new Schedule();
+            schedule.Load();
+            Assert.True(schedule.CanCreateVideo);
+
+            var service = new MeetingService();
+            foreach (var room in new[] { "r-busy", "r-free" })
+            {
+                Assert.Equal(0, service.ScheduleMeeting(new ScheduleMeetingInfo
+                {
+                    Subject = room,
+                    MeetingStartTime = room == "r-busy" ? "2026-12-15 09:00:00" : "2026-12-15 14:00:00",
+                    MeetingEndTime = room == "r-busy" ? "2026-12-15 10:00:00" : "2026-12-15 15:00:00",
+                    Presenter = UserNo,
+                    PlaceList = new List<MeetingRoomInfoBase> { new MeetingRoomInfoBase { RoomId = room, RoomName = room } }
+                }).Status);
+            }
+            var picker = new WelriLix.ViewModels.Meeting.SelectMeetingRoomViewModel(new DateTime(2026, 12, 15, 9, 30, 0), new DateTime(2026, 12, 15, 10, 30, 0), null);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => picker.SpareItems.Count > 0, TimeSpan.FromSeconds(10)));
+            Assert.Contains(picker.SpareItems, m => m.GetId() == "r-free");
+            Assert.DoesNotContain(picker.SpareItems, m => m.GetId() == "r-busy");
+        }
+
         [Fact]
         public void AScheduledMeetingIsListedWithItsAttendeesAndRunsFromSignInToEnd()
         {

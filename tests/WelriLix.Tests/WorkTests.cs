@@ -112,6 +112,22 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void TheGroupWindowsMeetingBarShowsTheGroupsRunningLive()
+        {
+            var service = new WelriLix.Services.LiveMettingService();
+            Assert.Equal(0, service.CreateMetting(new System.Collections.Hashtable
+            {
+                ["subject"] = "周会", ["mettingStartTime"] = "2026-12-14 09:00:00", ["mettingExpectedTime"] = 30, ["presenter"] = UserNo,
+                ["mettingId"] = "live-1", ["mettingStartTimeType"] = 1, ["creator"] = UserNo, ["groupId"] = "meeting_g1", ["client"] = 1
+            }).Status);
+            service.MettingStart("live-1", "meeting_g1");
+
+            var bar = new WelriLix.ViewModels.Live.Chat.ChatWinMettingListViewModel("meeting_g1");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => bar.HasMetting, TimeSpan.FromSeconds(10)));
+            Assert.Equal("live-1", bar.FirstVideoInfo.Metting.MettingId);
+        }
+
+        [Fact]
         public void TheAppCentreIsReadWithTheLoggedInUsersToken()
         {
             string menuUrl = _platform.Server.BaseAddress.TrimEnd('/') + "/third/appCenter/getMenus.htm?access_token={0}&userNo={1}&type={2}";

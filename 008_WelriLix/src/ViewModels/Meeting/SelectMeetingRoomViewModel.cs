@@ -51,7 +51,7 @@ namespace WelriLix.ViewModels.Meeting
             Task.Factory.StartNew(() =>
             {
                 var result = SimpleIoc.Default.GetInstance<MeetingService>().GetMeetingRooms(startTime, endTime);
-                var rooms = (result?.Result ?? new List<SelectMeetingRoomInfo>()).Where(m => !m.GetIsConflict()).ToList();
+                var rooms = (result?.Result ?? new List<SelectMeetingRoomInfo>()).Where(m => m.HasConflict != 1).ToList();
                 SyncContextSend(() => rooms.ForEach(m => SpareItems.Add(CreateItem(m))));
             }).ContinueWith(task =>
             {
