@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using WelriLix.Common;
 using WelriLix.PlainObject;
 using WelriLix.Common.Receive;
+using WelriLix.Ui.Controls.WPF.Controls;
 
 namespace WelriLix
 {
@@ -41,15 +42,15 @@ namespace WelriLix
 
         /// <summary>
         /// Removes children from the front one at a time, detaching ImageMouseDown from each
-        /// ImageExpender before it leaves the panel.
+        /// ImageExtendControl before it leaves the panel.
         /// </summary>
         public void Dispose()
         {
             while (gdContent.Children.Count > 0)
             {
-                if (gdContent.Children[0] is ImageExpender)
+                if (gdContent.Children[0] is ImageExtendControl)
                 {
-                    ((ImageExpender)gdContent.Children[0]).MouseLeftButtonDown -= ImageMouseDown;
+                    ((ImageExtendControl)gdContent.Children[0]).MouseLeftButtonDown -= ImageMouseDown;
                 }
                 gdContent.Children.RemoveAt(0);
             }
@@ -136,7 +137,7 @@ namespace WelriLix
             // Only a double click opens the attachment; single clicks are ignored.
             if (e.ClickCount == 2)
             {
-                string filePath = (sender as ImageExpender).Location;
+                string filePath = (sender as ImageExtendControl).Location;
                 // A missing file is skipped silently; otherwise the path opens with whatever
                 // program the shell associates with it.
                 if (!IoHelper.Exists(filePath.Trim()))

@@ -820,6 +820,10 @@ namespace WelriLix
         private int _imageIndex=-1;
         private Dictionary<ImageExtendControl,Imagevo> _dictImage = new Dictionary<ImageExtendControl, Imagevo>();
         /// <summary>
+        /// 消息中的所有图片
+        /// </summary>
+        public IEnumerable<ImageExtendControl> GetAllImages() { return _dictImage.Keys; }
+        /// <summary>
         /// 发送时间，格式：yyyy-MM-dd HH:mm:ss
         /// </summary>
         private DateTime _dtSendTime;

@@ -46,9 +46,9 @@ namespace WelriLix
             VideoMeetingVModel vd = this.DataContext as VideoMeetingVModel;
             if (vd != null)
             {
-                // The view model gets the native handle of the WinForms picture box, not a WPF
+                // The view model's player renders into the native handle of the WinForms picture box, not a WPF
                 // element.
-                vd.TXLivePlayer = winfrom_palyer.Handle;
+                vd.TXLivePlayer.setRenderFrame(winfrom_palyer.Handle);
                 // A true message enters fullscreen and false leaves it.
                 Messenger.Default.Register<bool>(this, "PlayerFillScreen", M =>
                 {

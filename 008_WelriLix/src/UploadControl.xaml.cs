@@ -318,7 +318,7 @@ namespace WelriLix
                         break;
                     // uploadT is only set here when the hint is empty. Otherwise it keeps its
                     // current value, which in a fresh field is Success, the enum's zero value.
-                    case UploadStatus.ResponseComplete://上传完成可能返回成功或者是失败，获取其返回的Json值
+                    case UploadStatus.Success://上传完成可能返回成功或者是失败，获取其返回的Json值
                              //文件上传成功
                         uploadArgs.jsonReturn = arg.Hint;
                         if (string.IsNullOrEmpty(uploadArgs.jsonReturn))//传回空值得情况
@@ -335,7 +335,7 @@ namespace WelriLix
                             uploadHandler(this, uploadArgs);
                         }
                         break;
-                    case UploadStatus.CurrentFileOccupy://文件被占用
+                    case UploadStatus.Occupy://文件被占用
                         uploadArgs.uploadT = UploadType.Occupy;
                         uploadArgs.UploadHint = "上传失败，文件被占用";
                         uploadArgs.jsonReturn = "{}";
@@ -417,7 +417,6 @@ namespace WelriLix
         /// <returns></returns>
         private BitmapImage getImage(string filePath)
         {
-            GetSysicon go = new GetSysicon();
             string key = string.Empty;//存储类型
             Icon ico = null;//存储图标
 
@@ -435,11 +434,11 @@ namespace WelriLix
 
                 if (key == "file")
                 {
-                    ico = go.GetSysIcon(filePath, false);
+                    ico = Icon.ExtractAssociatedIcon(filePath);
                 }
                 else if (key == "directory")
                 {
-                    ico = go.GetSysIcon(filePath, true);
+                    ico = Icon.ExtractAssociatedIcon(filePath);
                 }
             }
             catch

@@ -3,6 +3,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
+using WelriLix.Ui.Controls.WPF.Controls;
 namespace WelriLix
 {
     public class winTalkingRichTextBox:IDisposable 
@@ -23,13 +24,13 @@ namespace WelriLix
             wrapMessage.Margin = new Thickness(20, 0, 3, 0);
             wrapMessage.Orientation = Orientation.Horizontal;
 
-            ImageExpender showiamge;
+            ImageExtendControl showiamge;
             TextBlock textBlock;
             Brush fg = (Brush)color.ConvertFromString(fontColorValue);
             FontWeight fw = (FontWeight)fontWeight.ConvertFromString(fontStyleValue);
             FontStyle fs = (FontStyle)fontStyle.ConvertFromString(fontStyleValue);         
 
-            showiamge = new ImageExpender();
+            showiamge = new ImageExtendControl();
             showiamge.Visibility = Visibility.Visible;
             showiamge.Stretch = Stretch.None;
             LoadFace face = new LoadFace();

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using WelriLix.mediators;
+using WelriLix.mvc.proxys.GroupDir;
 
 
 namespace WelriLix.ctrol
@@ -88,16 +89,17 @@ namespace WelriLix.ctrol
                 // not when the reply arrives.
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                                                          {
-                                                                             bool ret =
-                                                                                 GroupProxy.AddGroup(giq.Resp);
-                                                                             // Only when AddGroup returns false is the member
+                                                                             var userGroup = JsonToObject.GetUserUserGroup(giq.Resp);
+                                                                             GroupFactory.SetGroupData(userGroup);
+                                                                             bool ret = userGroup?.LstGroup?.Count > 0;
+                                                                             // Only when the reply holds no group is the member
                                                                              // removed and the request cleared. On true,
                                                                              // _groupArgs stays set.
                                                                              if (!ret)
                                                                              {
                                                                                  if (_groupArgs.groupProxy != null)
                                                                                  {
-                                                                                     _groupArgs.groupProxy.
+                                                                                     GroupFactory.
                                                                                          RemoveMember(
                                                                                              _groupArgs.groupName,
                                                                                              _groupArgs.fromid);
@@ -115,7 +117,7 @@ namespace WelriLix.ctrol
                     // If the group is not in the list, nothing is removed, no notice is shown and
                     // _groupArgs stays set.
                     if (info == null) return;
-                    _groupArgs.groupProxy.RemoveGroup(_groupArgs.groupName);
+                    GroupFactory.RemoveGroup(_groupArgs.groupName);
                     // The group name comes from the list entry fetched before removal.
                     CueOnline wins = new CueOnline("管理员请您离开群：" + info.RoomData.NaturalName);
                     wins.Show();

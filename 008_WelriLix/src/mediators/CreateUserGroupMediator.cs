@@ -6,6 +6,9 @@ using WelriLix.Common;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.XMPP;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using IqGroup = agsXMPP.protocol.iq.group.Group;
+using WelriLix.mvc.proxys.GroupDir;
 using WelriLix.PlainObject.XMPP.Json.Group;
 using WelriLix.PlainObject.Enum;
 using WelriLix.proxys;
@@ -50,39 +53,34 @@ namespace WelriLix.mediators
             JsonCreateGroup group = new JsonCreateGroup();
             group.Desc = getUI().txtdesc.Text.Trim();
             group.GroupName = string.Empty;
-            group.GroupType = (int)GroupTypeEnum.CROWD_GROUP_TYPE;
-            // The request carries no members; the creator is added only locally after success.
+            group.GroupType = (int)GroupDbType.Group;
+            // The request carries no members; the group info read after success holds the creator.
             group.MemberList = new List<string>() { };
             group.NaturalName = getUI().txtGroupName.Text.Trim();
             group.Subject = getUI().txtsubject.Text.Trim();
-            proxy.CreateGroup(group, GroupDbType.JID,CreateGroupCallBack);
+            proxy.CreateGroup(group, GroupDbType.Group,CreateGroupCallBack);
         }
 
         private void CreateGroupCallBack(XmppIqReturnEventArgs arg)
         {
             switch (arg.Status)
             {
-                case IqReceiveStatus.IQ_VALIDATE:
+                case IqReceiveStatus.Success:
 
                     XMPPServerProxy proxy = _facde.GetProxy("XMPPServerProxy") as XMPPServerProxy;
 
-                    // The server callback may arrive off the UI thread, and the body reads the
-                    // dialog's text boxes, so it runs through the dialog's dispatcher.
+                    // The server callback may arrive off the UI thread, and the body closes the
+                    // dialog, so it runs through the dialog's dispatcher.
                     getUI().btConfirm.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        GroupProxy gproxy = _facde.GetProxy("GroupDataProxy") as GroupProxy;
-
-                        // Creation time is stored in the current culture's format.
-                        string date = DateTime.Now.ToString();
-                        // The group ID comes from the reply's UserState. Name and description are
-                        // read again from the text boxes at this point, so edits made after
-                        // confirming are what gets stored. The login user is sole member and
-                        // owner.
-                        gproxy.AddGroup(arg.UserState.ToString(), new List<string>(1) { proxy.GetLoginUser().UserJID }, getUI().txtGroupName.Text.Trim(), getUI().txtdesc.Text.Trim(), date, proxy.GetLoginUser().UserJID);
+                        // The reply carries {"groupName":...} of the new group; its info is read
+                        // and stored as GroupMemberChangedCommand does.
+                        string groupName = (string)JObject.Parse(((IqGroup)arg.UserState).Resp)["groupName"];
+                        proxy.GetGroupInfo(groupName, info => GroupFactory.SetGroupData(JsonToObject.GetUserUserGroup(((IqGroup)info.UserState).Resp)));
                         WMbtClose_Click(null, null);
                     }));
                     break;
-                // Any status other than IQ_VALIDATE counts as failure.
+                // Any status other than Success counts as failure.
                 default:
                     this.SendNotification("_promptMsgByUI", "创建群失败");
                     break;

@@ -725,7 +725,7 @@ namespace WelriLix.mediators
                 var lstTmp = new List<string>();
                 foreach (string item in lstOrgan)
                 {
-                    var lstUserNode = organPx.GetAllUserNode(item);
+                    var lstUserNode = organPx.GetAllUserNode(item).ToList();
                     if (lstUserNode != null)
                     {
                         lstUserNode.ForEach(m => lstTmp.Add(m.id));
@@ -765,7 +765,7 @@ namespace WelriLix.mediators
         {
             // A node is shown only when the id resolves to one, and the first match is used. Ids
             // that don't resolve stay in the lists and are still counted.
-            var lst = organPx.GetNode(item);
+            var lst = organPx.GetNode(item).ToList();
             if (lst != null && lst.Count > 0)
             {
                 this._userDataCollection.Add(lst[0]);
@@ -811,7 +811,7 @@ namespace WelriLix.mediators
             {
                 if (dic.ContainsKey(item))
                 {
-                    var lstTmp = organPx.GetAllOrganNode(dic[item]);
+                    var lstTmp = organPx.GetAllOrganNode(dic[item]).ToList();
                     if (lstTmp.Exists(m => m.id == id))
                         return true;
                 }
@@ -1206,10 +1206,9 @@ namespace WelriLix.mediators
                     var lstDisUser = new List<string>();
                     lstDisUser.AddRange(lstUser);
                     lstDisUser.AddRange(lstAddUser);
-                    var discussProxy = this._facde.GetProxy("DiscussGroupDataProxy") as GroupProxy;
-                    // When the proxy returns an existing discussion for this member list, that
+                    // When GroupFactory finds an existing discussion for this member list, that
                     // discussion is opened and no new one is created.
-                    var item = discussProxy.HasSameMember(lstDisUser);
+                    var item = WelriLix.mvc.proxys.GroupDir.GroupFactory.GetGroupFromUsers("dis_", lstDisUser)?.GroupName;
                     if (item != null)
                     {
                         this._facde.SendNotification("_openDiscussWindow", item);
@@ -1243,7 +1242,7 @@ namespace WelriLix.mediators
                     {
                         foreach (var id in dArgs.member)
                         {
-                            var lst = organPx.GetNode(id);
+                            var lst = organPx.GetNode(id).ToList();
                             if (lst != null && lst.Count > 0)
                             {
                                 disName += lst[0].nodeName;

@@ -94,9 +94,9 @@ namespace WelriLix.mediators
                                 case "_orgDataInitOk":
                                     // The proxies stay null until this notification arrives, which
                                     // is why the status cases check chatHistoryPx first.
-                                    chatHistoryPx = _facde.GetProxy(proxys.ChatHistoryProxy.NAME) as proxys.ChatHistoryProxy;
-                                    catchepx = facde.GetProxy(proxys.MessageCatcheProxy.NAME) as proxys.MessageCatcheProxy;
-                                    userProxy = facde.GetProxy(proxys.UserProxy.NAME) as proxys.UserProxy;
+                                    chatHistoryPx = _facde.GetProxy(typeof(proxys.ChatHistoryProxy).Name) as proxys.ChatHistoryProxy;
+                                    catchepx = proxys.MessageCatcheProxy.Instance;
+                                    userProxy = proxys.UserProxy.Instance;
                                     break;
                                 case "_orgDataUpdateOk":
                                     UpdateGroupInfo();
@@ -286,7 +286,7 @@ namespace WelriLix.mediators
                 return;
             chatHistoryPx.RemoveHistory(model.TargetId);
             // Removing a chat also clears its cached messages.
-            proxys.MessageCatcheProxy.Instance.ClearMessage(model);
+            proxys.MessageCatcheProxy.Instance.ClearMessage(model.TargetId);
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace WelriLix.mediators
         /// </summary>
         public void Init()
         {
-            List<IChatMsg> ls = proxys.MessageCatcheProxy.Instance.GetUnMessages();
+            List<IChatMsg> ls = proxys.MessageCatcheProxy.Instance.GetAllHistoryMessage().SelectMany(id => proxys.MessageCatcheProxy.Instance.GetMessageCache(id).ReadMessage()).ToList();
             // Notice messages are not counted as unread chat messages.
             ls.RemoveAll(m => m is PlainObject.Sqlite.noticeMessageModel);
             var history = ls.AsParallel().GroupBy(m => m.TargetId);

@@ -100,8 +100,8 @@ namespace WelriLix.mediators
         private void loadTree()
         {
             // The proxies are set here, so the other cases need "_orgDataInitOk" first.
-            _orgdatasPx = facde.GetProxy(proxys.OrganizationDataProxy.NAME) as proxys.OrganizationDataProxy;
-            _userStatusPx = facde.GetProxy(proxys.UserStatusProxy.NAME) as proxys.UserStatusProxy;
+            _orgdatasPx = proxys.OrganizationDataProxy.Instance;
+            _userStatusPx = proxys.UserStatusProxy.Instance;
             // WPF throws if ItemsSource is set while Items still holds entries, so the tree is
             // cleared before UpdateTree binds it.
             treeView.Items.Clear();
@@ -127,7 +127,7 @@ namespace WelriLix.mediators
             }
             _orgdatasPx.UpdateOnlineUserCount();
             treeView.ItemsSource = _orgdatasPx.OrganizationTree;
-            _orgdatasPx.TreeSort();
+            _orgdatasPx.OrganizationTree.Sort();
         }
     }
 }

@@ -76,7 +76,7 @@ namespace WelriLix.mediators
             {
                 receiveNoticeUI.btClose.Click -= new RoutedEventHandler(btClose_Click);
                 receiveNoticeUI.btReplay.Click -= new RoutedEventHandler(btReplay_Click);
-                PopWindowMangerProxy pxy = facde.GetProxy(PopWindowMangerProxy.NAME) as PopWindowMangerProxy;
+                PopWindowMangerProxy pxy = facde.GetProxy(ProxyName.PopWindowMangerProxy) as PopWindowMangerProxy;
                 pxy.Dispose(Key);
                 base.Dispose();
 
@@ -163,7 +163,7 @@ namespace WelriLix.mediators
 
         private void btReplay_Click(object sender, RoutedEventArgs e)
         {
-            UserProxy uPx = facde.GetProxy(proxys.UserProxy.NAME) as UserProxy;
+            UserProxy uPx = UserProxy.Instance;
             // sendPersion is the sender of the notice shown by LoadNoticeInfo.
             Common.Receive.User theUser = uPx.GetUserBy(sendPersion);
             if (theUser == null)
@@ -182,7 +182,7 @@ namespace WelriLix.mediators
 
         private void LoadNoticeInfo(string sendPersion, List<string> lstReceiveOrgs, List<string> lstReceivePersion, DateTime sendDate, string noticeSubject, string data)
         {
-            UserProxy uPx = facde.GetProxy(proxys.UserProxy.NAME) as UserProxy;
+            UserProxy uPx = UserProxy.Instance;
 
             // Set before the early return below, so Reply still works when the notice has no
             // recipients.
@@ -204,7 +204,7 @@ namespace WelriLix.mediators
             }
             if (lstReceiveOrgs.Count > 0)
             {
-                var lst = facde.GetProxy(proxys.OrganizationDataProxy.NAME) as proxys.OrganizationDataProxy;
+                var lst = proxys.OrganizationDataProxy.Instance;
                 var treeDic = lst.GetDictinaryTree();
                 foreach (var node in lstReceiveOrgs)
                 {

@@ -220,7 +220,7 @@ namespace WelriLix.mediators
 
                     // This local list shadows the field. Department users are expanded here only
                     // to count recipients; the field keeps only directly picked users.
-                    List<PropertyNodeItem> lstUser = dataProxy.GetAllUserNode(node.id);
+                    List<PropertyNodeItem> lstUser = dataProxy.GetAllUserNode(node.id).ToList();
                     if (lstUser != null)
                         lstUser.ForEach(m => lst.Add(m.id));
                 }
@@ -288,7 +288,7 @@ namespace WelriLix.mediators
         private void btSendNotice_Click(object sender, RoutedEventArgs e)
         {
             // Sending is refused while offline, before any other input is checked.
-            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == WelriLix.PlainObject.Enum.UserState.OFFLINE)
+            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == WelriLix.PlainObject.Enum.UserState.Offline)
             {
                 ShowDialog("您当前状态为离线，不能发送广播。", "提示");
                 return;

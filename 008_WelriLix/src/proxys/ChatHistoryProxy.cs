@@ -296,8 +296,8 @@ namespace WelriLix.proxys
                 result = group != null ? group.nodeName : msg.TargetId;
             }
             if (result == string.Empty)
-                WelriLix.Common.LogHelper.SaveLogInfo("system", WelriLix.Common.LogType.exceptionLog,
-                    GetType(), "MessageReive::GetFromName 294#获取未读消息来源为空#" + msg.FromUserNo);
+                WelriLix.Common.LogHelper.SaveLogInfo(GetType(),
+                    "MessageReive::GetFromName 294#获取未读消息来源为空#" + msg.FromUserNo, WelriLix.Common.LogHelper.LogLevel.Error);
             return result;
         }
         //Model转换

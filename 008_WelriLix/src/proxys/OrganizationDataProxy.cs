@@ -159,6 +159,14 @@ namespace WelriLix.proxys
         }
 
         /// <summary>
+        /// id → node; a user in several departments keeps its first node, as GetUserNodeItem does.
+        /// </summary>
+        public Dictionary<string, PropertyNodeItem> GetDictinaryTree()
+        {
+            return NodeLst.GroupBy(item => item.id).ToDictionary(g => g.Key, g => g.First());
+        }
+
+        /// <summary>
         /// 获取 一个结点项下的所有 组织结点
         /// </summary>
         /// <param name="item"> 包含子结点的结点项</param>

@@ -185,7 +185,7 @@ namespace WelriLix.ViewModels.Common
         /// <summary>
         /// 提示框，确定返回true
         /// </summary>
-        protected bool ShowDialog(string text, string caption = "提示", string okButtonStr = null)
+        public bool ShowDialog(string text, string caption = "提示", string okButtonStr = null)
         {
             return DialogHelper.ShowDialog(null, text, caption, okButtonStr);
         }

@@ -10,5 +10,7 @@ namespace WelriLix.PlainObject.Meeting.VideoMeeting
         public IntPtr Handle { get; set; }
 
         public int VoiceVolume { get; set; }
+
+        public string UserName { get; set; }
     }
 }

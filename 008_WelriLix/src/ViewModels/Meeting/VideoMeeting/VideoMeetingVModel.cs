@@ -7,6 +7,7 @@ using System.Linq;
 using WelriLix.PlainObject.Common;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.PlainObject.Meeting.MeetingInfo;
+using WelriLix.PlainObject.Meeting.VideoMeeting;
 using WelriLix.Services;
 using System.Windows;
 using System.Windows.Input;
@@ -50,6 +51,18 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
         #endregion
 
         #region <======属性=========>
+        /// <summary>
+        /// 参会人1画面
+        /// </summary>
+        public ViewHandleItem Addressor1View { get; set; } = new ViewHandleItem();
+        /// <summary>
+        /// 参会人2画面
+        /// </summary>
+        public ViewHandleItem Addressor2View { get; set; } = new ViewHandleItem();
+        /// <summary>
+        /// 参会人3画面
+        /// </summary>
+        public ViewHandleItem Addressor3View { get; set; } = new ViewHandleItem();
         /// <summary>
         /// 会议调试命令
         /// </summary>

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using WelriLix.PlainObject.Enum;
+using MeetingEnum = WelriLix.PlainObject.Enum.MeetingEnum;
 
 namespace WelriLix.mvc.Common.Converter
 {
@@ -18,15 +19,9 @@ namespace WelriLix.mvc.Common.Converter
                 {
                     // These types fall through with an empty BitmapImage that has no source, so
                     // nothing is drawn for them.
-                    case MeetingEnum.FileTypeEnum.WORD:
-                    case MeetingEnum.FileTypeEnum.WORD2007:
-                    case MeetingEnum.FileTypeEnum.WPS:
-                    case MeetingEnum.FileTypeEnum.TXT:
-                    case MeetingEnum.FileTypeEnum.PowerPoint2007:
-                    case MeetingEnum.FileTypeEnum.PowerPoint:
-                    case MeetingEnum.FileTypeEnum.PPT:
-                    case MeetingEnum.FileTypeEnum.Excel2007:
-                    case MeetingEnum.FileTypeEnum.WPP:
+                    case MeetingEnum.FileTypeEnum.world:
+                    case MeetingEnum.FileTypeEnum.txt:
+                    case MeetingEnum.FileTypeEnum.ppt:
                         break;
                     case MeetingEnum.FileTypeEnum.Excel:
                         retImage = new BitmapImage(new Uri("Pack://application:,,,/WelriLix.Theme;component/Default/Images/Meeting/Excel.png", UriKind.RelativeOrAbsolute));

@@ -23,17 +23,14 @@ namespace WelriLix.mvc.Common.Converter
             Color bgColor;
             switch (status)
             {
-                case MeetingStatus.Monitor:  //会议正在进行中
+                case MeetingStatus.Running:  //会议正在进行中
                     bgColor = OnMeetingColor;
                     break;
-                case MeetingStatus.NotStart:   //未开始
+                case MeetingStatus.NoStart:   //未开始
                     bgColor = NotStartedMeetingColor;
                     break;
-                // Complete, End and every unlisted status all share EndMeetingColor; only Monitor
-                // and NotStart get their own colours.
-                case MeetingStatus.Complete:  //已完成
-                    bgColor = EndMeetingColor;
-                    break;
+                // End and every unlisted status share EndMeetingColor; only Running and NoStart
+                // get their own colours.
                 case MeetingStatus.End:       //已经结束
                     bgColor = EndMeetingColor;
                     break;

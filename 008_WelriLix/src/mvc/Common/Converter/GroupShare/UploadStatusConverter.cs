@@ -19,43 +19,40 @@ namespace WelriLix.mvc.Common.Converter.GroupShare
                 return null;
             var param = parameter.ToString();
 
-            FileUploadStatus s = FileUploadStatus.None;
-            // Text that fails to parse leaves the status as None, which falls to the waiting text.
+            FileUploadStatus s = FileUploadStatus.StartUpload;
+            // Text that fails to parse leaves the status as StartUpload, which falls to the waiting text.
             Enum.TryParse(value.ToString(), out s);
             switch (param)
             {
                 case "3": //取消上传按钮状态
-                    return s == FileUploadStatus.Upload ? Visibility.Visible : Visibility.Collapsed;
+                    return s == FileUploadStatus.Uploading ? Visibility.Visible : Visibility.Collapsed;
                 case "5": //重试上传按钮状态
-                    return s == FileUploadStatus.Error ? Visibility.Visible : Visibility.Collapsed;
+                    return s == FileUploadStatus.UploadFail ? Visibility.Visible : Visibility.Collapsed;
                 case "6": //进度条状态
-                    // The progress bar shows for every status except Error.
-                    return s == FileUploadStatus.Error ? Visibility.Collapsed : Visibility.Visible;
+                    // The progress bar shows for every status except UploadFail.
+                    return s == FileUploadStatus.UploadFail ? Visibility.Collapsed : Visibility.Visible;
                 case "7": //已上传大小和速度状态
-                    // Visible for Upload and Cancel only, matching the empty text returned under
-                    // 41 for those two.
-                    return s == FileUploadStatus.Upload || s == FileUploadStatus.Cancel ? Visibility.Visible : Visibility.Collapsed;
+                    // Visible for Uploading only, matching the empty text returned under 41 for it.
+                    return s == FileUploadStatus.Uploading ? Visibility.Visible : Visibility.Collapsed;
                 case "41":
                     switch (s)
                     {
-                        case FileUploadStatus.Upload:
-                        // Upload and Cancel show no text, leaving room for the size and speed
-                        // shown under 7.
-                        case FileUploadStatus.Cancel: return string.Empty;
-                        case FileUploadStatus.Over: return "上传成功！";
-                        case FileUploadStatus.Error: return "上传中...";
-                        case FileUploadStatus.Canceled: return "取消上传";
+                        // Uploading shows no text, leaving room for the size and speed shown
+                        // under 7.
+                        case FileUploadStatus.Uploading: return string.Empty;
+                        case FileUploadStatus.UploadSuccess: return "上传成功！";
+                        case FileUploadStatus.UploadFail: return "上传中...";
+                        case FileUploadStatus.CancelUpload: return "取消上传";
                         default: return "等待上传...";
                     }
                 case "51":
                     switch (s)
                     {
-                        // None and Over share one colour, as do Upload and Cancel; every other
-                        // status gets the default.
-                        case FileUploadStatus.None:
-                        case FileUploadStatus.Over: return new SolidColorBrush((Color)ColorConverter.ConvertFromString("#56c260"));
-                        case FileUploadStatus.Upload:
-                        case FileUploadStatus.Cancel: return new SolidColorBrush(Colors.Red);
+                        // StartUpload and UploadSuccess share one colour, Uploading is red; every
+                        // other status gets the default.
+                        case FileUploadStatus.StartUpload:
+                        case FileUploadStatus.UploadSuccess: return new SolidColorBrush((Color)ColorConverter.ConvertFromString("#56c260"));
+                        case FileUploadStatus.Uploading: return new SolidColorBrush(Colors.Red);
                         default: return new SolidColorBrush((Color)ColorConverter.ConvertFromString("#434343"));
                         
                     }

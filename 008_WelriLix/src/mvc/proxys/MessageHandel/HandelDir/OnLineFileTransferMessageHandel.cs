@@ -62,7 +62,7 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
 
         private void RegistMessenger()
         {
-            Messenger.Default.Register<OnLineReceiveParam>(this, MessengerTokenEnum.OnLineReceive, GetOnLineReceiveInfo);
+            Messenger.Default.Register<OnLineReceiveParam>(this, MessengerTokenEnum.GetOnLineReceiveInfo, GetOnLineReceiveInfo);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
                     {
                         var recvInfo = data.OnLineFile.ReceiveInfo;
                         recvInfo.Time = model.Mtime;
-                        Messenger.Default.Send(recvInfo, MessengerTokenEnum.ReceiveOnlineFleRecvInfo);
+                        Messenger.Default.Send(recvInfo, MessengerTokenEnum.OnLineFileHandShakeReturn);
                         LogHelper.WriteLog("在线文件发送获取到接收握手消息回执：" + HttpUtility.HtmlDecode(model.Message));
                     }
                     break;
@@ -209,7 +209,7 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
             try
             {
                 fileModel.mtime = DateTime.Now.ToString(DateTimeUtil.DateFormat2);
-                FileProxy.GetInstance().Insert(fileModel);
+                WelriLix.proxys.FileProxy.GetInstance().Insert(fileModel);
             }
             catch (Exception ex)
             {
@@ -229,24 +229,24 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
                     result = 101;//文件已发出
                     break;
 
-                case FileTransferCompletedStatus.FileReceived:
+                case FileTransferCompletedStatus.Error:
                     result = 6;//文件接收完成
                     break;
 
-                case FileTransferCompletedStatus.FileReceiveCancel:
+                case FileTransferCompletedStatus.CancelSend:
                     result = 12;//接收取消
                     break;
 
-                case FileTransferCompletedStatus.FileReceiveFail:
+                case FileTransferCompletedStatus.CancelReceive:
                     result = 2;//接收失败
                     break;
 
-                case FileTransferCompletedStatus.FileReceiving:
+                case FileTransferCompletedStatus.IoException:
                     // Receiving is stored as 7 so the record is not filtered out.
                     result = 7;//正在接收，为了防止被过滤
                     break;
 
-                case FileTransferCompletedStatus.FileSendCancel:
+                case FileTransferCompletedStatus.HandOffline:
                     result = 14;//发送取消文件
                     break;
             }
@@ -289,7 +289,7 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
                     break;
 
                 case FileReceiveBindStatus.TimeOut://端口绑定超时
-                case FileReceiveBindStatus.Error://端口绑定错误
+                case FileReceiveBindStatus.StartError://端口绑定错误
                     {
                         lock (_onlineFileLock)
                         {
