@@ -46,8 +46,8 @@ namespace WelriLix
             VideoMeetingVModel vd = this.DataContext as VideoMeetingVModel;
             if (vd != null)
             {
-                // The view model's player renders into the native handle of the WinForms picture box, not a WPF
-                // element.
+                // The view model's player renders into the native handle of the WinForms picture
+                // box, not a WPF element.
                 vd.TXLivePlayer.setRenderFrame(winfrom_palyer.Handle);
                 // A true message enters fullscreen and false leaves it.
                 Messenger.Default.Register<bool>(this, "PlayerFillScreen", M =>

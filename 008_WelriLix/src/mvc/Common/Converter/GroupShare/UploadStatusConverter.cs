@@ -20,7 +20,8 @@ namespace WelriLix.mvc.Common.Converter.GroupShare
             var param = parameter.ToString();
 
             FileUploadStatus s = FileUploadStatus.StartUpload;
-            // Text that fails to parse leaves the status as StartUpload, which falls to the waiting text.
+            // Text that fails to parse leaves the status as StartUpload, which falls to the
+            // waiting text.
             Enum.TryParse(value.ToString(), out s);
             switch (param)
             {
