@@ -1,7 +1,10 @@
 using System;
 using System.Windows;
 using ExamQueCollect.Controls;
+using ExamQueCollect.Model.Enum;
+using ExamQueCollect.Model.MessageParam;
 using ExamQueCollect.ViewModel.ViewModels;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace ExamQueCollect.View.Views
 {
@@ -14,6 +17,18 @@ namespace ExamQueCollect.View.Views
         {
             InitializeComponent();
             DataContextChanged += OnDataContextChanged;
+            Messenger.Default.Register<ShowBubbleTipParam>(this, MessageTokenEnum.ShowBubbleTip, ShowErrorMessage);
+            Closed += (sender, e) => Messenger.Default.Unregister(this);
+        }
+
+        /// <summary>
+        /// 子题编辑的提示（ChildList）显示在本窗口
+        /// </summary>
+        private void ShowErrorMessage(ShowBubbleTipParam obj)
+        {
+            if (obj.ViewControlType != ViewControlType.ChildList)
+                return;
+            BubbleTip.ShowMessage(obj.Message);
         }
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -19,7 +19,8 @@ namespace ExamQueCollect.ViewModel.ViewModels
             var info = param.IsEdit && param.QuestionInfo != null
                 ? param.QuestionInfo.Clone()
                 : questionService.CreateDefaultChildQuestionInfo(param.ParentId);
-            UpdateQuestionData(info, null, param.IsEdit, true, false);
+            // 窗口在本模型建成后才绑定它：题干等经消息填入编辑框，待绑定后再发
+            SyncContextPost(() => UpdateQuestionData(info, null, param.IsEdit, true, false));
         }
 
         public event System.EventHandler RequestClose;
