@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.ViewModels.Meeting;
 using WelriLix.ViewModels.Meeting.MeetingSchedule;
+using WelriLix.ViewModels.Meeting.SelfMeeting;
 namespace WelriLix.Views.Meeting
 {
     /// <summary>
@@ -19,6 +20,11 @@ namespace WelriLix.Views.Meeting
             // Called after InitializeComponent, so the XAML content already exists when the window
             // is registered.
             CommonWindowBase.RegisterWindow(this, true);
+            Loaded += (sender, e) => (DataContext as SelfMeetingViewModel)?.LoadedCommand.Execute(null);
+            tb.SelectionChanged += (sender, e) =>
+            {
+                if (e.Source == tb) (DataContext as SelfMeetingViewModel)?.TabChangedCommand.Execute(tb.SelectedIndex);
+            };
         }
     }
 }
