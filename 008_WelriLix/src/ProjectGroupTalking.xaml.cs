@@ -270,7 +270,7 @@ namespace WelriLix
 
         /// <summary>
         /// Click handler for the group-share list's context menu. Tag is the bound list item, and
-        /// CommandParameter is the action (Open, OpenFolder, Download, SaveAs). Senders that are
+        /// CommandParameter is the action (open, openDir, download, save). Senders that are
         /// not menu items, or whose Tag is not a FileShareDownloadItemModel, are ignored.
         /// </summary>
         private void MenuItem_OnClick(object sender, RoutedEventArgs e)

@@ -245,7 +245,7 @@ namespace WelriLix
         private void MenuItem_OnClick(object sender, RoutedEventArgs e)
         {
             // Handles all four context menu items of a shared group file; the action comes from
-            // CommandParameter ("open", "saveas", "forward" or "delete") and the file from Tag.
+            // CommandParameter ("open", "save", "forward" or "delete") and the file from Tag.
             var md = sender as MenuItem;
             if (md == null) { return; }
             var gInfo = md.Tag as UserGroupTalkingMediator.GroupFileShowInfo;

@@ -26,6 +26,12 @@ namespace WelriLix.Views.MainDiscuss
                 e.Handled = true;
                 return;
             }
+            // A double-clicked discussion opens its window, as the group lists do.
+            var group = item.DataContext as WelriLix.mvc.proxys.GroupInfoDir.GroupInfoModelBase;
+            if (group != null)
+            {
+                ChatProcess2.OpenWindow(true, group.GroupName);
+            }
         }
 
         #region VisualUpwardSearch
