@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.core;
 using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.mvc.proxys;
+using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MessageParam;
 using WelriLix.proxys;
 using WelriLix.ViewModels;
 using WelriLix.Views;
@@ -61,6 +64,8 @@ namespace WelriLix.mediators
             _fileSendViewModel = new FileSendViewModel(this, _targetID, _isGroupChat);
             _ui.FileSendListView.ItemsSource = _fileSendViewModel.FileSendItems;
             _ui.BtnSendFile.Click += BtnSendFileOnClick;
+            // 聊天记录里发送失败的文件点了重新发送（ChatProcess2.FileReSend）
+            Messenger.Default.Register<FileReSendMessageParam>(this, MessengerTokenEnum.FileReSendMsg, ReSendFile);
         }
 
         /// <summary>
@@ -69,12 +74,32 @@ namespace WelriLix.mediators
         private void BtnSendFileOnClick(object sender, RoutedEventArgs e)
         {
             var dialog = new Microsoft.Win32.OpenFileDialog { Title = "请选择要发送的文件", Multiselect = true };
-            if (dialog.ShowDialog() != true || !CheckIsSendFile(dialog.FileNames))
+            if (dialog.ShowDialog() == true)
+            {
+                SendFiles(dialog.FileNames);
+            }
+        }
+
+        /// <summary>
+        /// 按路径重新发送本会话的文件（消息来自后台线程）
+        /// </summary>
+        private void ReSendFile(FileReSendMessageParam param)
+        {
+            if (param.TargetId != _targetID || string.IsNullOrEmpty(param.FilePath))
+            {
+                return;
+            }
+            _ui.Dispatcher.Invoke(new Action(() => SendFiles(new[] { param.FilePath })));
+        }
+
+        private void SendFiles(string[] files)
+        {
+            if (!CheckIsSendFile(files))
             {
                 return;
             }
             bool isOnline = UserStatusProxy.Instance.GetUserStatus(_userNo).UserState != WelriLix.PlainObject.Enum.UserState.Offline;
-            if (_fileSendViewModel.SendFile(new List<string>(dialog.FileNames), isOnline))
+            if (_fileSendViewModel.SendFile(new List<string>(files), isOnline))
             {
                 _ui.SendFileDockPanel.Visibility = Visibility.Visible;
             }
