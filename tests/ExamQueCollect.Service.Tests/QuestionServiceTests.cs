@@ -96,7 +96,7 @@ namespace ExamQueCollect.Service.Tests
         }
 
         [Fact]
-        public void TwoQuestionsHoldingTheSamePictureBothUploadWithItsOneServerFile()
+        public void TwoQuestionsHoldingTheSamePictureOneInASubQuestionBothUploadWithItsOneServerFile()
         {
             var picture = Path.Combine(platform.Dir, "共用图.png");
             File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
@@ -104,7 +104,10 @@ namespace ExamQueCollect.Service.Tests
             var first = SingleChoice("看图一");
             var second = SingleChoice("看图二");
             first.Title += img;
-            second.Title += img;
+            second.QuestionType = QuestionType.Hybrid;
+            var child = platform.QuestionService.CreateDefaultChildQuestionInfo(second.Id);
+            child.Title = "<p>小题</p>" + img;
+            second.ChildQuestionInfos = new[] { child };
             Assert.True(platform.QuestionService.AddQuestion(first));
             Assert.True(platform.QuestionService.AddQuestion(second));
 
@@ -117,7 +120,7 @@ namespace ExamQueCollect.Service.Tests
             var serverId = Assert.Single(Stored(first.Id).UploadFileInfos).UploadFileId;
             Assert.Equal(serverId, Assert.Single(Stored(second.Id).UploadFileInfos).UploadFileId);
             Assert.Contains(serverId, (string)Held("看图一")["question"]["Title"]);
-            Assert.Contains(serverId, (string)Held("看图二")["question"]["Title"]);
+            Assert.Contains(serverId, (string)Held("看图二")["question"]["ChildQuestionInfos"][0]["Title"]);
         }
 
         [Fact]

@@ -237,9 +237,9 @@ namespace ExamQueCollect.Service.Upload
             {
                 var tempList = new List<ChildQuestion>();
 
-                // Child questions are rebuilt from val with only the listed fields. Any other
-                // field keeps the ChildQuestion default.
-                foreach (var childQuestion in val.ChildQuestionInfos)
+                // Child questions are rebuilt from the clone's, which carry the server ids, with
+                // only the listed fields. Any other field keeps the ChildQuestion default.
+                foreach (var childQuestion in questionInfo.ChildQuestionInfos)
                 {
                     var addChildQuestion = new ChildQuestion();
 

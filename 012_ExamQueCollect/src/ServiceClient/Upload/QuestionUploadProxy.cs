@@ -330,10 +330,10 @@ namespace ExamQueCollect.ServiceClient.Upload
             }
             if (val.ChildQuestionInfos != null)
             {
-                // The submitted child list carries only these seven fields copied into new
-                // ChildQuestion objects.
+                // The submitted child list carries only these seven fields of the clone's children,
+                // which hold the server ids, copied into new ChildQuestion objects.
                 var displayChildQuestions = new List<ChildQuestion>();
-                foreach (var childQuestion in val.ChildQuestionInfos)
+                foreach (var childQuestion in currentVal.ChildQuestionInfos)
                 {
                     var tempQuestion = childQuestion;
                     var info = new ChildQuestion();
