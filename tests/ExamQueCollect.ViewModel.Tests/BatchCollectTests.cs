@@ -93,6 +93,9 @@ namespace ExamQueCollect.ViewModel.Tests
                 var ids = items.Select(m => m.QuestionId).ToList();
                 Messenger.Default.Send(new QuestionCollectParam { Items = items, QuestionType = QuestionType.Single }, MessageTokenEnum.批量采集题目);
                 ui.RunUntil(() => ids.All(id => model.PageInfoModel.ItemsList.Any(m => m.QuestionId == id)));
+                // On top of the list in the order collected, numbered from 1.
+                Assert.Equal(ids, model.PageInfoModel.ItemsSource.Take(ids.Count).Select(m => m.QuestionId));
+                Assert.Equal(new[] { 1, 2, 3 }, model.PageInfoModel.ItemsSource.Take(ids.Count).Select(m => m.Index));
 
                 var stored = platform.QuestionService.GetQuestions().Where(m => ids.Contains(m.Id)).ToList();
                 var titles = stored.Select(m => m.Title).ToList();

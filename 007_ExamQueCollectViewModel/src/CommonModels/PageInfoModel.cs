@@ -151,9 +151,9 @@ namespace ExamQueCollect.ViewModel.CommonModels
         /// <param name="t"></param>
         public void InsertFirst(T t)
         {
-            // Appends to the end of both lists, ignoring the page size.
-            _itemsList.Add(t);
-            _itemsSource.Add(t);
+            // Inserts at the top of both lists, ignoring the page size.
+            _itemsList.Insert(0, t);
+            _itemsSource.Insert(0, t);
         }
 
         /// <summary>
