@@ -6,6 +6,7 @@ using ExamQueCollect.IService;
 using ExamQueCollect.Service.Tests;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
+using ExamQueCollect.ViewModel.CommonModels;
 using ExamQueCollect.ViewModel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
@@ -127,6 +128,31 @@ namespace ExamQueCollect.ViewModel.Tests
             {
                 Messenger.Default.Unregister(this);
                 model.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void AnItemsPreviewShowsItsAnswerAndAnalysisAsTextAndItsTypeByName()
+        {
+            var info = platform.QuestionService.CreateDefaultQuestionInfo();
+            info.QuestionType = QuestionType.ShortAnswer;
+            info.Title = "<p>实习的要点？</p>";
+            info.Answer = "<p>要点一</p>";
+            info.Analysis = "<p>见&nbsp;第一章</p>";
+            PreviewViewModel preview = null;
+            // The main view opens the preview window with the item it is sent.
+            Messenger.Default.Register<QuestionInfoModel>(this, MessageTokenEnum.ShowPreview, item => preview = new PreviewViewModel(item));
+            try
+            {
+                new QuestionInfoModel(info).QuestionItemPreviewCommand.Execute(null);
+
+                Assert.Equal("简答题", preview.QuestionModel.QuestionTypeName);
+                Assert.Equal("要点一", preview.QuestionModel.Answer);
+                Assert.Equal("见 第一章", preview.QuestionModel.Analysis);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
             }
         }
 

@@ -267,6 +267,14 @@ namespace ExamQueCollect.ViewModel.CommonModels
             get { return questionInfo.QuestionStatus.GetTypeName(); }
         }
 
+        /// <summary>
+        /// 试题类型显示
+        /// </summary>
+        public string QuestionTypeName
+        {
+            get { return questionInfo.QuestionType.GetTypeName(); }
+        }
+
         /// 是否为第一个
         /// 用于试题属性栏
         /// 数据填充完整性判断
@@ -327,7 +335,7 @@ namespace ExamQueCollect.ViewModel.CommonModels
         /// </summary>
         public string Analysis
         {
-            get { return questionInfo.Analysis; }
+            get { return HtmlHelper.NoHTML(questionInfo.Analysis); }
         }
 
         /// <summary>
@@ -335,7 +343,7 @@ namespace ExamQueCollect.ViewModel.CommonModels
         /// </summary>
         public string Answer
         {
-            get { return questionInfo.Answer; }
+            get { return HtmlHelper.NoHTML(questionInfo.Answer); }
         }
 
         /// <summary>
