@@ -12,8 +12,8 @@ namespace WelriLix
             if (WelriLix.Common.Common.Meeting.TXTRTCHelper.mTRTCCloud != null)
             {
                 WelriLix.Common.Common.Meeting.TXTRTCHelper.Disposed();
-                Application.Current.Shutdown();
             }
+            Application.Current.Shutdown();
         }
     }
 }

@@ -73,8 +73,7 @@ namespace WelriLix
 
         private void MainWindow1_Closed(object sender, EventArgs e)
         {
-            // Shuts down the application only when a TRTC cloud instance exists, after releasing
-            // it.
+            // Releases the TRTC cloud instance, if one exists, and shuts down the application.
             ReleaseVideoMeeting();
         }
 

@@ -58,7 +58,7 @@ namespace WelriLix.mediators
                 Visible = true
             };
             _notifyIcon.DoubleClick += (sender, e) => ShowMain();
-            _notifyIcon.BalloonTipClicked += (sender, e) => OnReadMessage(_unreadMessage);
+            _notifyIcon.BalloonTipClicked += (sender, e) => ReadUnreadMessage();
             Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ShowUnreadMessage);
         }
 
@@ -77,8 +77,18 @@ namespace WelriLix.mediators
             base.RefreshUI(action);
             if (action.GetNotificationType() == NotificationName._readMessage)
             {
-                OnReadMessage(_unreadMessage);
+                ReadUnreadMessage();
             }
+        }
+
+        /// <summary>
+        /// 打开等待阅读的消息，读过即清除
+        /// </summary>
+        private void ReadUnreadMessage()
+        {
+            var model = _unreadMessage;
+            _unreadMessage = null;
+            OnReadMessage(model);
         }
 
         /// <summary>
