@@ -81,12 +81,17 @@ namespace WelriLix.mediators
         }
 
         /// <summary>
-        /// 按路径重新发送本会话的文件（消息来自后台线程）
+        /// 重新发送本会话的文件（消息来自后台线程）：按路径重新上传，或再发记录里的文件消息
         /// </summary>
         private void ReSendFile(FileReSendMessageParam param)
         {
-            if (param.TargetId != _targetID || string.IsNullOrEmpty(param.FilePath))
+            if (param.TargetId != _targetID)
             {
+                return;
+            }
+            if (!param.IsNeedSendFile)
+            {
+                _ui.Dispatcher.Invoke(new Action(() => SendMessage(false, CopyDataHelper.GetFileDecode(param.Filevo))));
                 return;
             }
             _ui.Dispatcher.Invoke(new Action(() => SendFiles(new[] { param.FilePath })));
