@@ -91,5 +91,17 @@ namespace WelriLix.core
         /// 搜索结果的上下文
         /// </summary>
         MessageContextControl MsgContextControl { get; }
+
+        /// <summary>
+        /// 发送文件按钮
+        /// </summary>
+        Button BtnSendFile { get; }
+
+        /// <summary>
+        /// 文件发送列表和它所在的栏
+        /// </summary>
+        ListView FileSendListView { get; }
+
+        DockPanel SendFileDockPanel { get; }
     }
 }

@@ -11,9 +11,11 @@ using WelriLix.core;
 using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
+using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;
+using WelriLix.ViewModels;
 using AgsMessageType = agsXMPP.protocol.client.MessageType;
 
 namespace WelriLix.mediators
@@ -84,10 +86,20 @@ namespace WelriLix.mediators
         }
 
         /// <summary>
-        /// 在线传文件的初始化
+        /// 文件发送列表
+        /// </summary>
+        private FileSendViewModel _fileSendViewModel;
+
+        /// <summary>
+        /// 文件发送列表和发送文件按钮
         /// </summary>
         protected virtual void RegistFileTransfer()
         {
+            _fileSendViewModel = new FileSendViewModel(this, _targetID, _isGroupChat);
+            chatWindow.FileSendListView.ItemsSource = _fileSendViewModel.FileSendItems;
+            chatWindow.BtnSendFile.Click += BtnSendFileOnClick;
+            // 聊天记录里发送失败的文件点了重新发送（ChatProcess2.FileReSend）
+            Messenger.Default.Register<FileReSendMessageParam>(this, MessengerTokenEnum.FileReSendMsg, ReSendFile);
         }
 
         protected override void RegistSubMediator()
@@ -103,16 +115,18 @@ namespace WelriLix.mediators
             _chatMessage.Init(_viewUI as Window, chatWindow, _isGroupChat);
             Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, ReceiveMessage);
             Messenger.Default.Register<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS, UpdateMessageStatus);
-            if (CheckIsFileTransfer())
-            {
-                RegistFileTransfer();
-            }
+            RegistFileTransfer();
             ShowCacheMessage();
         }
 
         public override void Dispose()
         {
             Messenger.Default.Unregister(this);
+            if (_fileSendViewModel != null)
+            {
+                chatWindow.BtnSendFile.Click -= BtnSendFileOnClick;
+                _fileSendViewModel.Cleanup();
+            }
             if (HistoryMediator != null && _facde != null)
             {
                 _facde.RemoveMediator(HistoryMediator.Key);
@@ -325,6 +339,65 @@ namespace WelriLix.mediators
         protected virtual bool CheckIsSendFile(string[] files)
         {
             return files != null && files.Length > 0;
+        }
+
+        /// <summary>
+        /// 选择文件发送：可以在线传文件时大文件在线发送，其余离线发送
+        /// </summary>
+        private void BtnSendFileOnClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Title = "请选择要发送的文件", Multiselect = true };
+            if (dialog.ShowDialog() == true)
+            {
+                SendFiles(dialog.FileNames);
+            }
+        }
+
+        /// <summary>
+        /// 重新发送本会话的文件（消息来自后台线程）：按路径重新上传，或再发记录里的文件消息
+        /// </summary>
+        private void ReSendFile(FileReSendMessageParam param)
+        {
+            if (param.TargetId != _targetID)
+            {
+                return;
+            }
+            if (!param.IsNeedSendFile)
+            {
+                _viewUI.Dispatcher.Invoke(new Action(() => SendMessage(false, CopyDataHelper.GetFileDecode(param.Filevo))));
+                return;
+            }
+            _viewUI.Dispatcher.Invoke(new Action(() => SendFiles(new[] { param.FilePath })));
+        }
+
+        private void SendFiles(string[] files)
+        {
+            if (!CheckIsSendFile(files))
+            {
+                return;
+            }
+            if (_fileSendViewModel.SendFile(new List<string>(files), CheckIsFileTransfer()))
+            {
+                chatWindow.SendFileDockPanel.Visibility = Visibility.Visible;
+            }
+        }
+
+        public override List<string> LstNotification()
+        {
+            List<string> lst = base.LstNotification();
+            lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
+            return lst;
+        }
+
+        public override void RefreshUI(INotification action)
+        {
+            base.RefreshUI(action);
+            // 文件都发送完了：收起发送列表
+            var args = action.GetBody() as ChangeChatWindowSizeArgs;
+            if (action.GetNotificationType() == LocalCmdType.CHANGE_CHAT_WINDOW_SISE && args != null && args.targetId == _targetID && args.pageState == PageState.隐藏文件发送列表)
+            {
+                chatWindow.SendFileDockPanel.Visibility = Visibility.Collapsed;
+            }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using GalaSoft.MvvmLight.Messaging;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.core;
@@ -10,7 +9,6 @@ using WelriLix.mvc.Common.ClassInfo;
 using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.mvc.proxys;
 using WelriLix.PlainObject.Enum;
-using WelriLix.PlainObject.MessageParam;
 using WelriLix.proxys;
 using WelriLix.ViewModels;
 using WelriLix.Views;
@@ -43,71 +41,11 @@ namespace WelriLix.mediators
         }
 
         /// <summary>
-        /// 单聊可以在线传文件
+        /// 单聊：对方在线时可以在线传文件
         /// </summary>
         protected override bool CheckIsFileTransfer()
         {
-            return true;
-        }
-
-        /// <summary>
-        /// 文件发送列表
-        /// </summary>
-        private FileSendViewModel _fileSendViewModel;
-
-        /// <summary>
-        /// 在线传文件：发送列表和发送文件按钮
-        /// </summary>
-        protected override void RegistFileTransfer()
-        {
-            base.RegistFileTransfer();
-            _fileSendViewModel = new FileSendViewModel(this, _targetID, _isGroupChat);
-            _ui.FileSendListView.ItemsSource = _fileSendViewModel.FileSendItems;
-            _ui.BtnSendFile.Click += BtnSendFileOnClick;
-            // 聊天记录里发送失败的文件点了重新发送（ChatProcess2.FileReSend）
-            Messenger.Default.Register<FileReSendMessageParam>(this, MessengerTokenEnum.FileReSendMsg, ReSendFile);
-        }
-
-        /// <summary>
-        /// 选择文件发送：对方在线时大文件在线发送，其余离线发送
-        /// </summary>
-        private void BtnSendFileOnClick(object sender, RoutedEventArgs e)
-        {
-            var dialog = new Microsoft.Win32.OpenFileDialog { Title = "请选择要发送的文件", Multiselect = true };
-            if (dialog.ShowDialog() == true)
-            {
-                SendFiles(dialog.FileNames);
-            }
-        }
-
-        /// <summary>
-        /// 重新发送本会话的文件（消息来自后台线程）：按路径重新上传，或再发记录里的文件消息
-        /// </summary>
-        private void ReSendFile(FileReSendMessageParam param)
-        {
-            if (param.TargetId != _targetID)
-            {
-                return;
-            }
-            if (!param.IsNeedSendFile)
-            {
-                _ui.Dispatcher.Invoke(new Action(() => SendMessage(false, CopyDataHelper.GetFileDecode(param.Filevo))));
-                return;
-            }
-            _ui.Dispatcher.Invoke(new Action(() => SendFiles(new[] { param.FilePath })));
-        }
-
-        private void SendFiles(string[] files)
-        {
-            if (!CheckIsSendFile(files))
-            {
-                return;
-            }
-            bool isOnline = UserStatusProxy.Instance.GetUserStatus(_userNo).UserState != WelriLix.PlainObject.Enum.UserState.Offline;
-            if (_fileSendViewModel.SendFile(new List<string>(files), isOnline))
-            {
-                _ui.SendFileDockPanel.Visibility = Visibility.Visible;
-            }
+            return UserStatusProxy.Instance.GetUserStatus(_userNo).UserState != WelriLix.PlainObject.Enum.UserState.Offline;
         }
 
         public override List<string> LstNotification()
@@ -115,7 +53,6 @@ namespace WelriLix.mediators
             List<string> lst = base.LstNotification();
             lst.Add(NotificationName._userStatusChange);
             lst.Add(NotificationName.UserHeaderChanged);
-            lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
             return lst;
         }
 
@@ -127,14 +64,6 @@ namespace WelriLix.mediators
                 case NotificationName._userStatusChange:
                 case NotificationName.UserHeaderChanged:
                     ShowUserInfo();
-                    break;
-                case LocalCmdType.CHANGE_CHAT_WINDOW_SISE:
-                    // 文件都发送完了：收起发送列表
-                    var args = action.GetBody() as ChangeChatWindowSizeArgs;
-                    if (args != null && args.targetId == _targetID && args.pageState == PageState.隐藏文件发送列表)
-                    {
-                        _ui.SendFileDockPanel.Visibility = Visibility.Collapsed;
-                    }
                     break;
             }
         }
@@ -153,11 +82,6 @@ namespace WelriLix.mediators
             _ui.ImgShakeWindow.Click -= ImgShakeWindowOnClick;
             _ui.BtnAddDiscussUser.Click -= BtnAddDiscussUserOnClick;
             _ui.HistoryTableControl.SelectionChanged -= HistoryTableOnSelectionChanged;
-            if (_fileSendViewModel != null)
-            {
-                _ui.BtnSendFile.Click -= BtnSendFileOnClick;
-                _fileSendViewModel.Cleanup();
-            }
             base.Dispose();
         }
 
