@@ -79,6 +79,8 @@ namespace WelriLix.ctrol
                     return;
                 }
                 GroupFactory.SetGroupData(jsonGroup);
+                // 打开的群窗口按新的成员重读
+                facade.SendNotification(NotificationName._memberChanged, new MemberChangedArgs { GroupName = groupName });
                 if (args.isOpenWindowAffterCreateOK)
                 {
                     facade.SendNotification(args.isGroup ? LocalCmdType.OPEN_GROUP_WIN : LocalCmdType.OPEN_DISCUSS_WIN, groupName);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using WelriLix.agsXMPPNet.EventArg;
+using WelriLix.Common;
 using WelriLix.core;
 using WelriLix.mediators;
 using WelriLix.mvc.proxys.GroupDir;
@@ -40,10 +41,14 @@ namespace WelriLix.mvc.mediators
             getUI().btConfirm.Click += BtConfirm_Click;
         }
 
+        /// <summary>
+        /// 窗口关闭时从弹出窗口管理中释放，下次打开时重新创建
+        /// </summary>
         public override void Dispose()
         {
             getUI().btConsole.Click -= WMbtClose_Click;
             getUI().btConfirm.Click -= BtConfirm_Click;
+            PopWindowMangerProxy.Instance.Dispose(POPWindowType.UpdateDiscussGroupSubject.ToString());
             base.Dispose();
         }
 
