@@ -257,6 +257,26 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void EditingAScheduledMeetingKeepsItsTimes()
+        {
+            var service = new MeetingService();
+            string id = service.ScheduleMeeting(new ScheduleMeetingInfo
+            {
+                Subject = "改期会",
+                MeetingStartTime = "2026-12-16 09:00:00",
+                MeetingEndTime = "2026-12-16 10:30:00",
+                Presenter = UserNo
+            }).Result.ToString();
+
+            // 编辑 on the meeting's details opens the editor over the meeting the details loaded.
+            var edit = new WelriLix.ViewModels.Meeting.MeetingSchedule.MeetingEditViewModel(service.GetMeetingInfo(id, 0).Result);
+            ScheduleMeetingInfo info = edit.GetScheduleMeetingInfo();
+            Assert.Equal(id, info.MeetingId);
+            Assert.Equal("2026-12-16 09:00:00", info.MeetingStartTime);
+            Assert.Equal("2026-12-16 10:30:00", info.MeetingEndTime);
+        }
+
+        [Fact]
         public void AScheduledMeetingIsListedWithItsAttendeesAndRunsFromSignInToEnd()
         {
             var service = new MeetingService();

@@ -15,6 +15,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
     {
         public MeetingEditViewModel(MeetingInfo meetingInfo) : base(meetingInfo)
         {
+            // The meeting's times are set once _meetingInfo is known (the base constructor sets the next hour).
+            InitMeetingTime();
         }
 
         protected override void UpdateTimeOutStatus(IEnumerable<ItemModel> users, IEnumerable<ItemModel> rooms)
@@ -58,7 +60,7 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
             return scheduleMeetingInfo;
         }
 
-        protected override void InitTime()
+        private void InitMeetingTime()
         {
             // An unparsable time leaves the value at DateTime.MinValue instead of throwing.
             DateTime.TryParse(_meetingInfo.MeetingStartTime, out var startTime);
