@@ -119,6 +119,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
 
         public ICommand LoadedCommand { get; set; }
 
+        public ICommand TimeChangedCommand { get; set; }
+
         #endregion
 
         public MeetingScheduleViewModel()
@@ -134,6 +136,8 @@ namespace WelriLix.ViewModels.Meeting.MeetingSchedule
             base.RegisterEvent();
             ScheduleCommand = new RelayCommand(Schedule);
             LoadedCommand = new RelayCommand(Loaded);
+            // A picked start or end time checks the people and rooms against it again
+            TimeChangedCommand = new RelayCommand(() => OnItemValueChanged(null));
         }
 
         public virtual void Loaded()
