@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CenterMeetingLibrary;
@@ -132,6 +133,19 @@ namespace WelriLix.Tests
             Assert.False(string.IsNullOrEmpty(meeting.RoomNo));
 
             Enter(meeting.RoomNo, UserNo, "im-1");
+        }
+
+        [Fact]
+        public void EnteringARunningVideoMeetingSignsTheUserIn()
+        {
+            string meetingId = Schedule();
+            var service = new MeetingService();
+            Assert.True(service.StartMeeting(meetingId, new List<string> { UserNo }));
+
+            VideoMeetingVModel model = Task.Run(() => new VideoMeetingVModel(meetingId, false)).Result;
+            model.LoadedData();
+            // Entering signs the user in: the meeting's sign-in list, empty until then, gets its entry.
+            Assert.True(SpinWait.SpinUntil(() => service.GetSignUsers(meetingId, 0, 100).Result.Content.Any(), TimeSpan.FromSeconds(15)));
         }
 
         [Fact]

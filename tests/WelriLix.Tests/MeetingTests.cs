@@ -299,13 +299,13 @@ namespace WelriLix.Tests
             Assert.Equal(new[] { "lisi", "teacher1", "wangwu" },
                 service.GetMeetingMembers(id, 0, 2000).Result.Content.Select(m => m.GetId()).OrderBy(m => m));
 
-            Assert.True(service.EnterMeeting(id));
+            Assert.Equal(0, service.EnterMeeting(id).Status);
             Assert.True(service.StartMeeting(id, new List<string> { "teacher1" }));
             Assert.Equal(MeetingStatus.Running, service.GetMeetingInfo(id, 0).Result.Status);
             Assert.True(service.EndMeeting(id));
             Assert.Equal(MeetingStatus.End, service.GetMeetingInfo(id, 0).Result.Status);
 
-            Assert.False(service.EnterMeeting("no-such-meeting"));
+            Assert.NotEqual(0, service.EnterMeeting("no-such-meeting").Status);
         }
     }
 }

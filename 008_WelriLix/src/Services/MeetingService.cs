@@ -136,11 +136,11 @@ namespace WelriLix.Services
         /// <summary>
         /// 进入会议室（签到）
         /// </summary>
-        public bool EnterMeeting(string meetingId)
+        public Json_ResposeResultDefault EnterMeeting(string meetingId)
         {
             Hashtable ht = GetSubmitBaseParams();
             ht["meetingId"] = meetingId;
-            return IsSuccess(QueryStrPostWebService<Json_ResposeResultDefault>("third/meeting/enterMeeting.htm?", ht));
+            return QueryStrPostWebService<Json_ResposeResultDefault>("third/meeting/enterMeeting.htm?", ht);
         }
 
         private static bool IsSuccess(Json_ResposeBase result)

@@ -292,8 +292,16 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             {
                 // The fetch runs on a worker thread. The continuation has no scheduler, so UI
                 // property changes go through SyncContextSend.
+                string errMsg = "获取会议信息失败";
                 Task.Factory.StartNew<MeetingInfo>(() =>
                 {
+                    //先判断下人员正常顺利加入会议，避免查看人员时候获取不到人员信息
+                    Json_ResposeResultDefault isEnter = Service.EnterMeeting(MeetingId);
+                    if (isEnter.Status != 0)
+                    {
+                        errMsg = isEnter.Status == 2 ? isEnter.Message : "进入会议失败!";
+                        return null;
+                    }
                     // A status other than 0 is logged and returns null, which shows the failure
                     // dialog and closes the window.
                     var result = Service.GetMeetingInfo(MeetingId, 0);
@@ -309,7 +317,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                     //进入会议无法加载数据，则弹出提示信息，点击提示之后关闭窗口
                     if (task.IsFaulted || task.Result == null)
                     {
-                        ShowDialog("获取会议信息失败");
+                        ShowDialog(errMsg);
                         Close();
                         return;
                     }
