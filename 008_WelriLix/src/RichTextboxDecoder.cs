@@ -1420,6 +1420,13 @@ namespace WelriLix
                 case LiveActionType.发起群视频:
                 case LiveActionType.大版本_发送视频邀请:
                 case LiveActionType.大版本_发送视频取消邀请:
+                // 直播会议的通知：卡片的进入打开直播窗口
+                case LiveActionType.Create:
+                case LiveActionType.Edit:
+                case LiveActionType.Cancel:
+                case LiveActionType.Start:
+                case LiveActionType.Stop:
+                case LiveActionType.NoticeStart:
                     {
 
                         ChatLiveControl control = new ChatLiveControl();
