@@ -106,6 +106,21 @@ namespace WelriLix.mediators
             return view;
         }
 
+        private void OpenParticipantSelectView(ParticipantSelectViewModel model)
+        {
+            ParticipantSelectView view = new ParticipantSelectView();
+            view.DataContext = model;
+            view.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            // Closing the window tells the live editor through the model's Close (the window is
+            // already closed then, so the model no longer closes it).
+            view.Closed += (sender, args) =>
+            {
+                model.CloseAction = null;
+                model.Close();
+            };
+            view.Show();
+        }
+
         private void OpenLiveMainView(LiveMessageParam param)
         {
             // This is assigned before every check below, so it holds the latest request even when
@@ -171,6 +186,7 @@ namespace WelriLix.mediators
             Messenger.Default.Register<string>(this, MessengerTokenEnum.OpenCreateLiveView, OpenCreateLiveView);
             Messenger.Default.Register<Json_OneMettingInfo>(this, MessengerTokenEnum.OpenEditLiveView, OpenEditLiveView);
             Messenger.Default.Register<LiveMessageParam>(this, MessengerTokenEnum.OpenLiveMainView, OpenLiveMainView);
+            Messenger.Default.Register<ParticipantSelectViewModel>(this, MessengerTokenEnum.OpenParticipantSelectView, OpenParticipantSelectView);
         }
     }
 }
