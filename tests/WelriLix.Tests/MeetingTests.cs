@@ -257,6 +257,26 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void EditingAScheduledMeetingKeepsItsTimes()
+        {
+            var service = new MeetingService();
+            string id = service.ScheduleMeeting(new ScheduleMeetingInfo
+            {
+                Subject = "改期会",
+                MeetingStartTime = "2026-12-16 09:00:00",
+                MeetingEndTime = "2026-12-16 10:30:00",
+                Presenter = UserNo
+            }).Result.ToString();
+
+            // 编辑 on the meeting's details opens the editor over the meeting the details loaded.
+            var edit = new WelriLix.ViewModels.Meeting.MeetingSchedule.MeetingEditViewModel(service.GetMeetingInfo(id, 0).Result);
+            ScheduleMeetingInfo info = edit.GetScheduleMeetingInfo();
+            Assert.Equal(id, info.MeetingId);
+            Assert.Equal("2026-12-16 09:00:00", info.MeetingStartTime);
+            Assert.Equal("2026-12-16 10:30:00", info.MeetingEndTime);
+        }
+
+        [Fact]
         public void AScheduledMeetingIsListedWithItsAttendeesAndRunsFromSignInToEnd()
         {
             var service = new MeetingService();
@@ -279,13 +299,13 @@ namespace WelriLix.Tests
             Assert.Equal(new[] { "lisi", "teacher1", "wangwu" },
                 service.GetMeetingMembers(id, 0, 2000).Result.Content.Select(m => m.GetId()).OrderBy(m => m));
 
-            Assert.True(service.EnterMeeting(id));
+            Assert.Equal(0, service.EnterMeeting(id).Status);
             Assert.True(service.StartMeeting(id, new List<string> { "teacher1" }));
             Assert.Equal(MeetingStatus.Running, service.GetMeetingInfo(id, 0).Result.Status);
             Assert.True(service.EndMeeting(id));
             Assert.Equal(MeetingStatus.End, service.GetMeetingInfo(id, 0).Result.Status);
 
-            Assert.False(service.EnterMeeting("no-such-meeting"));
+            Assert.NotEqual(0, service.EnterMeeting("no-such-meeting").Status);
         }
     }
 }
