@@ -18,7 +18,7 @@ namespace PlatformServer
         {
             server.Map("oauth/token.htm", r => Response.Json(new
             {
-                access_token = server.Data.IssueToken(r["client_id"]),
+                access_token = server.Data.IssueToken(r["username"] ?? r["client_id"]),
                 token_type = "bearer",
                 expires_in = 1800,
             }));

@@ -144,8 +144,8 @@ namespace WelriLix.Tests
 
             VideoMeetingVModel model = Task.Run(() => new VideoMeetingVModel(meetingId, false)).Result;
             model.LoadedData();
-            // Entering signs the user in: the meeting's sign-in list, empty until then, gets its entry.
-            Assert.True(SpinWait.SpinUntil(() => service.GetSignUsers(meetingId, 0, 100).Result.Content.Any(), TimeSpan.FromSeconds(15)));
+            // Entering signs the user in: the meeting's sign-in list, empty until then, gets the user.
+            Assert.True(SpinWait.SpinUntil(() => service.GetSignUsers(meetingId, 0, 100).Result.Content.Any(u => u.GetId() == UserNo), TimeSpan.FromSeconds(15)));
         }
 
         [Fact]

@@ -111,12 +111,17 @@ namespace WelriLix.mediators
             ParticipantSelectView view = new ParticipantSelectView();
             view.DataContext = model;
             view.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            // Closing the window tells the live editor through the model's Close (the window is
-            // already closed then, so the model no longer closes it).
+            // A close through the model (confirm, Close) already tells the live editor; a close of
+            // the window itself tells it through the model's Close, once, without closing again.
+            bool closedByModel = false;
+            model.CloseAction = () => { closedByModel = true; view.Dispatcher.Invoke(view.Close); };
             view.Closed += (sender, args) =>
             {
-                model.CloseAction = null;
-                model.Close();
+                if (!closedByModel)
+                {
+                    model.CloseAction = null;
+                    model.Close();
+                }
             };
             view.Show();
         }
