@@ -75,12 +75,7 @@ namespace DevComponents.DotNetBar.Metro.ColorTables
     {
         public MetroColorGeneratorParameters(Color canvasColor, Color baseColor)
         {
-            CanvasColor = canvasColor;
-            BaseColor = baseColor;
         }
-
-        public Color CanvasColor { get; }
-        public Color BaseColor { get; }
     }
 }
 

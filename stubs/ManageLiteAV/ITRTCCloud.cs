@@ -48,10 +48,6 @@ namespace ManageLiteAV
 
         public bool IsScreenCapture { get; private set; }
 
-        public IntPtr LocalView { get; private set; }
-
-        public TRTCTranscodingConfig MixTranscodingConfig { get; private set; }
-
         public string getSDKVersion()
         {
             return "0.0.0-stand-in";
@@ -129,13 +125,11 @@ namespace ManageLiteAV
 
         public void startLocalPreview(IntPtr rendHwnd)
         {
-            LocalView = rendHwnd;
             IsLocalPreview = true;
         }
 
         public void stopLocalPreview()
         {
-            LocalView = IntPtr.Zero;
             IsLocalPreview = false;
         }
 
@@ -255,7 +249,6 @@ namespace ManageLiteAV
 
         public void setMixTranscodingConfig(TRTCTranscodingConfig config)
         {
-            MixTranscodingConfig = config;
             if (CurrentRoom != null)
             {
                 Raise(c => c.onSetMixTranscodingConfig(0, string.Empty));

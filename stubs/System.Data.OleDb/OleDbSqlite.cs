@@ -80,11 +80,6 @@ namespace System.Data.OleDb
             throw new ArgumentException("Data Source missing", "connectionString");
         }
 
-        public ConnectionState State
-        {
-            get { return Connection.State; }
-        }
-
         public void Open()
         {
             Connection.Open();

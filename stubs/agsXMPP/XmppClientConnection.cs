@@ -80,8 +80,6 @@ namespace agsXMPP
 
         public ShowType Show { get; set; } = ShowType.NONE;
 
-        public int Priority { get; set; }
-
         public bool Authenticated { get; private set; }
 
         /// <summary>The full Jid the server bound.</summary>
@@ -163,7 +161,7 @@ namespace agsXMPP
             _connection?.Write(xml);
         }
 
-        /// <summary>Sends the own presence with Show, Status and Priority.</summary>
+        /// <summary>Sends the own presence with Show and Status.</summary>
         public void SendMyPresence()
         {
             var pres = new Presence();
@@ -171,10 +169,6 @@ namespace agsXMPP
             if (Status != null)
             {
                 pres.Status = Status;
-            }
-            if (Priority != 0)
-            {
-                pres.Priority = Priority;
             }
             Send(pres);
         }

@@ -1,77 +1,48 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Web;
 using System.Web.Script.Serialization;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace AlreRa.Tests
 {
     /// <summary>
-    /// GarmeNix with its batched gzip+Base64 sender, posting to a loopback sink.
+    /// GarmeNix with its batched gzip+Base64 sender, posting to the analytics route of the PlatformServer stand-in.
     /// </summary>
     public class ServerConsumerTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly int _port;
-        private HttpListener _sink;
-        private readonly BlockingCollection<string> _received = new BlockingCollection<string>();
+        private readonly PlatformServer.Server _server = new PlatformServer.Server(0, null);
 
         public ServerConsumerTests()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            _port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            GarmeNixManager.ServiceUrl = "http://127.0.0.1:" + _port + "/sa/";
+            GarmeNixManager.ServiceUrl = _server.BaseAddress + "sa/";
             GarmeNixManager.DataDirectory = _dir;
             GarmeNixManager.JsonSerializer = new JavaScriptSerializer().Serialize;
         }
 
         public void Dispose()
         {
-            StopSink();
+            _server.Dispose();
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
-        private void StartSink()
+        /// <summary>The batch of the index-th post, unzipped, once it has arrived.</summary>
+        private string Posted(int index, int seconds)
         {
-            _sink = new HttpListener();
-            _sink.Prefixes.Add(GarmeNixManager.ServiceUrl);
-            _sink.Start();
-            var listener = _sink;
-            new Thread(() =>
+            JArray posts = _server.Data.List("analytics");
+            JObject post = null;
+            Assert.True(SpinWait.SpinUntil(() => { lock (_server.Data.Data) { post = posts.Count > index ? (JObject)posts[index] : null; } return post != null; },
+                TimeSpan.FromSeconds(seconds)), "nothing posted");
+            Assert.Equal("1", (string)post["gzip"]);
+            using (var gzip = new GZipStream(new MemoryStream(Convert.FromBase64String((string)post["data_list"])), CompressionMode.Decompress))
             {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); } catch (Exception) { return; }
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    var form = HttpUtility.ParseQueryString(body);
-                    Assert.Equal("1", form["gzip"]);
-                    using (var gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(form["data_list"])), CompressionMode.Decompress))
-                    {
-                        _received.Add(new StreamReader(gzip, Encoding.UTF8).ReadToEnd());
-                    }
-                    context.Response.StatusCode = 200;
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        private void StopSink()
-        {
-            if (_sink != null)
-            {
-                _sink.Close();
-                _sink = null;
+                return new StreamReader(gzip, Encoding.UTF8).ReadToEnd();
             }
         }
 
@@ -89,12 +60,12 @@ namespace AlreRa.Tests
         [Fact]
         public void TrackedEventsArePostedAsOneBatch()
         {
-            StartSink();
+            _server.Start();
             GarmeNix garmeNix = NewGarmeNix().RegisterOrgCode("org1");
             garmeNix.TrackButtonClick("MainWindow", "Main", "btnSend", "Send");
             garmeNix.RegisterUserId("u1");
 
-            Assert.True(_received.TryTake(out string json, TimeSpan.FromSeconds(20)), "nothing posted");
+            string json = Posted(0, 20);
             var events = new JavaScriptSerializer().Deserialize<List<Dictionary<string, object>>>(json);
             var click = events.Single(e => (string)e["event"] == "$ClientClick");
             var properties = (Dictionary<string, object>)click["properties"];
@@ -105,8 +76,7 @@ namespace AlreRa.Tests
             Assert.Equal(click["distinct_id"], signUp["original_id"]);
 
             garmeNix.ShutDown();
-            Assert.True(_received.TryTake(out json, TimeSpan.FromSeconds(20)), "end not posted");
-            Assert.Contains("$ClientEnd", json);
+            Assert.Contains("$ClientEnd", Posted(1, 20));
             Assert.Empty(CacheFiles());
         }
 
@@ -119,9 +89,9 @@ namespace AlreRa.Tests
 
             string cache = Assert.Single(CacheFiles());
 
-            StartSink();
+            _server.Start();
             GarmeNix next = NewGarmeNix();
-            Assert.True(_received.TryTake(out string json, TimeSpan.FromSeconds(90)), "kept batch not sent");
+            string json = Posted(0, 90);
             Assert.Contains("$ClientViewScreen", json);
             Assert.Contains("LoginWindow", json);
             for (int i = 0; i < 50 && File.Exists(cache); i++)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -35,31 +34,9 @@ namespace CenterMeetingLibrary.Tests
             _clients.ForEach(c => c.Dispose());
         }
 
-        /// <summary>A client of the room with its events written down as text.</summary>
-        private class Member
+        private RoomMember Connect(string room, string user, string password)
         {
-            public XmppClient Client;
-            public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
-
-            /// <summary>Waits up to 15 s for an event, skipping others.</summary>
-            public bool WaitFor(string expected)
-            {
-                var until = DateTime.UtcNow.AddSeconds(15);
-                string e;
-                while (Events.TryTake(out e, Math.Max(0, (int)(until - DateTime.UtcNow).TotalMilliseconds)))
-                {
-                    if (e == expected)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
-        private Member Connect(string room, string user, string password)
-        {
-            var m = new Member { Client = new XmppClient(room) };
+            var m = new RoomMember { Client = new XmppClient(room) };
             m.Client.ServerAddress = "127.0.0.1";
             m.Client.Server = _prosody.Host;
             m.Client.Port = _prosody.Port;
@@ -75,7 +52,7 @@ namespace CenterMeetingLibrary.Tests
         }
 
         /// <summary>Alice logs in and creates the room, then Bob enters it.</summary>
-        private Tuple<Member, Member> OpenRoom()
+        private Tuple<RoomMember, RoomMember> OpenRoom()
         {
             var room = "room" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var alice = Connect(room, "alice", "alice-pw");

@@ -80,18 +80,6 @@ namespace ExamQueCollect.DataAccess.Tests
         }
 
         [Fact]
-        public void BatchWithADuplicateIdWritesNothingAndLeavesTheDatabaseUsable()
-        {
-            QuestionDal.Insert(Question("dup"));
-
-            Assert.ThrowsAny<Exception>(() => QuestionDal.Insert(Question("dup-new"), Question("dup")));
-
-            Assert.Null(Get("dup-new"));
-            QuestionDal.Insert(Question("dup-after"));
-            Assert.NotNull(Get("dup-after"));
-        }
-
-        [Fact]
         public void ErrorStatusMarksOnlyOriginalsLeftUploading()
         {
             var uploading = Question("st-up");

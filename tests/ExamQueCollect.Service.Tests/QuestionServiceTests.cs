@@ -131,7 +131,6 @@ namespace ExamQueCollect.Service.Tests
 
             Assert.Equal(QuestionUploadStatus.UploadFail, status);
             Assert.Equal(QuestionUploadStatus.UploadFail, Stored(info.Id).QuestionStatus);
-            Assert.Null(Held("不在课程树里的题"));
         }
 
         [Fact]

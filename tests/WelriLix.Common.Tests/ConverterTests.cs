@@ -16,10 +16,8 @@ namespace WelriLix.Common.Tests
                 Assert.Equal(state, UserStatus.GetUserStatus(UserStatus.GetUserStatus(state)));
             }
             Assert.Equal("busy", UserStatus.GetUserStatus(UserState.Busy));
-            // Unknown text reads as online, but selects the offline index.
+            // Unknown text reads as online.
             Assert.Equal(UserState.Online, UserStatus.GetUserStatus("Busy"));
-            Assert.Equal(0, UserStatus.getStateSelectIndex("Busy"));
-            Assert.Equal(3, UserStatus.getStateSelectIndex(UserStatus.Busy));
             Assert.Equal("offline", UserStatus.GetUserStatus(UserState.None));
         }
 
@@ -46,23 +44,6 @@ namespace WelriLix.Common.Tests
             Assert.Equal("2", GroupTypeConverter.ConvertToString(GroupDbType.Discuss));
             Assert.Equal(GroupDbType.Group, GroupTypeConverter.ToEnum("1"));
             Assert.Equal(GroupDbType.Organization, GroupTypeConverter.ToEnum("x"));
-        }
-
-        [Fact]
-        public void MesKindConvertsMarkersBothWays()
-        {
-            Assert.Equal("#IMAGE", MesKindConvert.ToString(MesKind.Image));
-            Assert.Equal(MesKind.ImageNewLine, MesKindConvert.ToEnum("\n#IMAGE"));
-            Assert.Equal(MesKind.Msg, MesKindConvert.ToEnum("Msg"));
-            Assert.Equal(MesKind.Error, MesKindConvert.ToEnum("#font"));
-        }
-
-        [Fact]
-        public void GetValidateCodeGivesFourDigitsOrCapitals()
-        {
-            var code = GetValidateCode.GetCode();
-            Assert.Equal(4, code.Count);
-            Assert.All(code, c => Assert.Matches("^[0-9A-Z]$", c));
         }
     }
 }

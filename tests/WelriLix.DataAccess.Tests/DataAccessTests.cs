@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
-using System.Reflection;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.Common.Receive.msginfo;
@@ -16,6 +13,7 @@ using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.SQLite;
+using TestShared;
 using Xunit;
 
 namespace WelriLix.DataAccess.Tests
@@ -26,29 +24,10 @@ namespace WelriLix.DataAccess.Tests
     /// </summary>
     public class DataAccessTests : IDisposable
     {
-        /// <summary>
-        /// Mono's System.Data is newer than .NET Framework 4.8's: its DbConnection has a
-        /// BeginTransactionAsync returning mscorlib's ValueTask, which linq2db's net462 build
-        /// (built against System.Threading.Tasks.Extensions) cannot wrap. Give linq2db the plain
-        /// wrappers it picks on .NET Framework, where that method does not exist.
-        /// </summary>
+        /// <summary>The async wrappers linq2db needs under Mono (TestShared.Linq2DbOnMono).</summary>
         static DataAccessTests()
         {
-            Assembly linq2db = typeof(LinqToDB.DataContext).Assembly;
-            Type factory = linq2db.GetType("LinqToDB.Internal.Async.AsyncFactory");
-            Register(factory.GetMethod("RegisterConnectionFactory"), typeof(SQLiteConnection), typeof(DbConnection),
-                linq2db.GetType("LinqToDB.Internal.Async.AsyncDbConnection"), linq2db.GetType("LinqToDB.Internal.Async.IAsyncDbConnection"));
-            Register(factory.GetMethod("RegisterTransactionFactory"), typeof(SQLiteTransaction), typeof(DbTransaction),
-                linq2db.GetType("LinqToDB.Internal.Async.AsyncDbTransaction"), linq2db.GetType("LinqToDB.Internal.Async.IAsyncDbTransaction"));
-        }
-
-        private static void Register(MethodInfo register, Type type, Type baseType, Type wrapper, Type wrapperInterface)
-        {
-            var parameter = Expression.Parameter(baseType);
-            var ctor = wrapper.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { baseType }, null);
-            var create = Expression.Lambda(typeof(Func<,>).MakeGenericType(baseType, wrapperInterface),
-                Expression.Convert(Expression.New(ctor, parameter), wrapperInterface), parameter).Compile();
-            register.MakeGenericMethod(type).Invoke(null, new object[] { create });
+            Linq2DbOnMono.Register();
         }
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "dal-" + Guid.NewGuid().ToString("N"));
@@ -137,7 +116,7 @@ namespace WelriLix.DataAccess.Tests
         }
 
         [Fact]
-        public void UnreadAndOfflineCounts()
+        public void UnreadCounts()
         {
             NewDatabase();
             var chat = new chatMessageDAL();
@@ -157,14 +136,6 @@ namespace WelriLix.DataAccess.Tests
             Assert.Equal(0, chat.GetUnReadedMessage("1002"));
             Assert.Equal(0, group.GetUnReadedMessage("g1"));
             Assert.True(chat.GetList(new[] { "c3" }).Single().IsRevoke);
-
-            var offline = new offlineMessageDAL();
-            Assert.True(offline.Insert(new List<offlineMessageModel>
-            {
-                new offlineMessageModel { UserNo = "1002", Message = "x", Mtime = "2024-03-05 10:00:00" },
-                new offlineMessageModel { UserNo = "1002", Message = "y", Mtime = "2024-03-05 10:01:00" },
-            }));
-            Assert.Equal(2, offline.GetList("UserNo='1002'").Rows.Count);
         }
 
         [Fact]

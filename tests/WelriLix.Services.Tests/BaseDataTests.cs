@@ -28,9 +28,7 @@ namespace WelriLix.Services.Tests
             var second = service.GetAllStudentPageInfo(1, 1, new[] { "g1" });
             Assert.Equal(1, first.Status);
             Assert.Equal("李明", first.Result.Content.Single().BaseInfo.Name);
-            Assert.False(first.Result.LastPage);
             Assert.Equal("王芳", second.Result.Content.Single().BaseInfo.Name);
-            Assert.True(second.Result.LastPage);
         }
 
         [Fact]

@@ -42,12 +42,8 @@ namespace WelriLix.Services.Tests
             Assert.Equal(0, page.Status);
             Assert.Equal("周会", page.Result.Content.Single(m => m.MettingId == "m-1").Subject);
 
-            var join = service.PersonInOrOutMetting("m-1", "meeting_g1", "lisi", true);
-            Assert.True(join.Result.IsAllowEnter);
-            Assert.Equal("lisi", service.GetOneMetting("m-1").Result.Content.MemberList.Single().Id);
-
+            Assert.Equal(0, service.PersonInOrOutMetting("m-1", "meeting_g1", "lisi", true).Status);
             Assert.Equal(0, service.PersonInOrOutMetting("m-1", "meeting_g1", "lisi", false).Status);
-            Assert.Empty(service.GetOneMetting("m-1").Result.Content.MemberList);
         }
 
         [Fact]

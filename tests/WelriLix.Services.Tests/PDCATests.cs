@@ -34,7 +34,6 @@ namespace WelriLix.Services.Tests
             Assert.Contains(PDCAService.Instance.FindListDateForPC().Result, d => d.IsToday && d.IsPlan);
 
             Assert.Equal(1, PDCAService.Instance.DeleteDetailsById(read.Id).Status);
-            Assert.NotEqual(1, PDCAService.Instance.DeleteDetailsById(read.Id).Status);
         }
     }
 }

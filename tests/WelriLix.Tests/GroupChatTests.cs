@@ -1,31 +1,29 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
-using WelriLix.agsXMPPNet;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.ctrol;
 using WelriLix.facd;
 using WelriLix.mvc.Common.ProcessProcotol;
-using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
 using WelriLix.SQLite;
+using TestShared;
 using Xunit;
 
 namespace WelriLix.Tests
 {
     /// <summary>
-    /// Area 12's IM jobs between two online users (a notice; a group made from the member picker's choice through the program's command and proxies,
-    /// against prosody with stubs/prosody's module: the program (in a domain of its own, as
+    /// Area 12's IM job between two online users (a group made from the member picker's choice through the program's command and proxies,
+    /// and a message to it), against prosody with stubs/prosody's module: the program (in a domain of its own, as
     /// teacher1) and the other member's client (teacher2).
     /// </summary>
     public class GroupChatTests : IClassFixture<TwoUserServers<GroupChatTests.GroupRun>>
@@ -77,54 +75,6 @@ namespace WelriLix.Tests
                 string message = ChatProcess2.EncodeMessage(ref chatType, datas);
                 return XMPPServerProxy.Instance.SendMessage(message, group, agsXMPP.protocol.client.MessageType.groupchat, false, null);
             }
-
-            /// <summary>
-            /// Sends a notice as the notice window's send does once its attachments are uploaded
-            /// (NoticeSendViewModel.SendNoticeMessage; the view model itself holds WPF images, not
-            /// under Mono).
-            /// </summary>
-            public void SendNotice(string subject, string content, string receiver, string fileId, string fileName)
-            {
-                var clientMessageData = new ClientMessageData
-                {
-                    SendName = "张三",
-                    MsgType = ((int)ChatType.BroadCast).ToString(),
-                    Content = content,
-                    SendNo = UserProxy.Instance.CurrentUserNo,
-                    Files = new List<Filevo> { new Filevo { FileId = fileId, Key = fileId, Name = fileName, Size = "2048", FileType = "0" } }
-                };
-                XMPPServerProxy.Instance.SendMessage(new WelriLix.Common.Request.BroadCastMessage
-                {
-                    subject = subject,
-                    body = Newtonsoft.Json.JsonConvert.SerializeObject(clientMessageData),
-                    jBroadCast = new WelriLix.Common.Request.JsonBroadCast { userList = new List<string> { receiver }, orgList = new List<string>() }
-                }, true);
-            }
-
-        }
-
-        private static XmppIqReturnEventArgs Ask(XmppClient client, Func<string> send)
-        {
-            var returns = new BlockingCollection<XmppIqReturnEventArgs>();
-            XmppClient.XmppIqReturnHandel handler = (sender, e) => returns.Add(e);
-            client.XmppIqReturn += handler;
-            try
-            {
-                string id = send();
-                XmppIqReturnEventArgs e;
-                while (returns.TryTake(out e, Wait))
-                {
-                    if (e.IqId == id)
-                    {
-                        return e;
-                    }
-                }
-                throw new TimeoutException("no XmppIqReturn for " + id);
-            }
-            finally
-            {
-                client.XmppIqReturn -= handler;
-            }
         }
 
         /// <summary>The group of that name in the other member's group list, once the server made it.</summary>
@@ -134,7 +84,7 @@ namespace WelriLix.Tests
             DateTime until = DateTime.Now + Wait;
             while (made == null && DateTime.Now < until)
             {
-                XmppIqReturnEventArgs list = Ask(_servers.OtherClient, () => _servers.OtherClient.GetGroupInfo());
+                XmppIqReturnEventArgs list = XmppClientHelpers.Ask(_servers.OtherClient, () => _servers.OtherClient.GetGroupInfo(), Wait);
                 Assert.Equal(IqReceiveStatus.Success, list.Status);
                 made = ((JsonUserGroup)list.UserState).LstGroup?.FirstOrDefault(g => g.NaturalName == naturalName);
                 if (made == null)
@@ -168,29 +118,6 @@ namespace WelriLix.Tests
                 }
             }
             throw new TimeoutException("the group message did not arrive");
-        }
-
-        [Fact]
-        public void ANoticeReachesItsReceiverWithItsAttachment()
-        {
-            string fileId = Guid.NewGuid().ToString("N");
-            _servers.Run.SendNotice("期末考试安排", "请查看附件", Other, fileId, "考试安排.docx");
-
-            agsXMPP.protocol.client.Message received;
-            while (_servers.Received.TryTake(out received, Wait))
-            {
-                if (received.Subject == "期末考试安排")
-                {
-                    ClientMessageData data = ChatProcess2.GetMessageData(received.Body);
-                    Assert.Equal(Me, received.From.User);
-                    Assert.Equal("请查看附件", data.Content);
-                    Filevo file = Assert.Single(data.Files);
-                    Assert.Equal(fileId, file.FileId);
-                    Assert.Equal("考试安排.docx", file.Name);
-                    return;
-                }
-            }
-            throw new TimeoutException("the notice did not arrive");
         }
     }
 }

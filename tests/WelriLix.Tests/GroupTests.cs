@@ -9,7 +9,6 @@ using WelriLix.mvc.proxys.FileProxy;
 using WelriLix.PlainObject.Enum;
 using WelriLix.Service;
 using WelriLix.SQLite;
-using WelriLix.ViewModels.Login;
 using Xunit;
 
 namespace WelriLix.Tests
@@ -45,17 +44,13 @@ namespace WelriLix.Tests
                 }.ToString());
                 Server = new PlatformServer.Server(0, dataFile).Start();
 
-                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-                Domain = AppDomain.CreateDomain("groupshare", null, new AppDomainSetup { ApplicationBase = baseDirectory });
-                Run = (ShareRun)Domain.CreateInstanceAndUnwrap(typeof(ShareRun).Assembly.FullName, typeof(ShareRun).FullName);
+                Run = Im.InProgramDomain<ShareRun>("groupshare");
                 Run.Init(Server.Port, Path.Combine(Dir, "WelriLix.db"));
             }
 
             public string Dir { get; }
 
             public PlatformServer.Server Server { get; }
-
-            public AppDomain Domain { get; }
 
             public ShareRun Run { get; }
 
@@ -140,15 +135,6 @@ namespace WelriLix.Tests
                     }
                 }
                 throw new TimeoutException();
-            }
-        }
-
-        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
-        private class Login : AccountLoginControlModel
-        {
-            public void InitServices(string server, string userNo, string password)
-            {
-                InitServiceClient(server, userNo, password);
             }
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
-using System.Text.RegularExpressions;
 using GalaSoft.MvvmLight.Messaging;
 using TestShared;
 using WelriLix.agsXMPPNet;
@@ -33,27 +31,10 @@ namespace WelriLix.Tests
             return client;
         }
 
-        /// <summary>Registers the IM account with the credential the client sends for the password, read from a first, failing login.</summary>
+        /// <summary>Registers the IM account with the credential the client sends for the password.</summary>
         public static void RegisterImUser(ProsodyFixture prosody, string userNo, string password)
         {
-            var client = NewClient(prosody);
-            string auth = null;
-            var closed = new BlockingCollection<UserLoginStatus>();
-            client.Xmpp.OnWriteXml += (sender, xml) =>
-            {
-                if (auth == null && xml.StartsWith("<auth"))
-                {
-                    auth = xml;
-                }
-            };
-            client.UserLoginResult += (sender, e) => closed.Add(e.Status);
-            client.Login(userNo, password, false);
-            UserLoginStatus status;
-            while (closed.TryTake(out status, Wait) && status != UserLoginStatus.Close)
-            {
-            }
-            string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
-            prosody.RegisterUser(userNo, plain.Split('\0')[2]);
+            XmppClientHelpers.Register(prosody, NewClient(prosody), userNo, password, Wait);
         }
 
         /// <summary>A user's own client, logged in, online and reading its messages into <paramref name="received"/>.</summary>

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Data.SQLite;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
@@ -152,28 +149,10 @@ namespace WelriLix.Tests
         /// <summary>The program's login steps, run in the login domain.</summary>
         public class LoginRun : MarshalByRefObject
         {
-            /// <summary>
-            /// As in WelriLix.DataAccess.Tests: Mono's DbConnection has a BeginTransactionAsync
-            /// returning mscorlib's ValueTask, which linq2db's net462 build cannot wrap; give linq2db
-            /// the plain wrappers it picks on .NET Framework.
-            /// </summary>
+            /// <summary>The async wrappers linq2db needs under Mono (TestShared.Linq2DbOnMono).</summary>
             static LoginRun()
             {
-                Assembly linq2db = typeof(LinqToDB.DataContext).Assembly;
-                Type factory = linq2db.GetType("LinqToDB.Internal.Async.AsyncFactory");
-                Register(factory.GetMethod("RegisterConnectionFactory"), typeof(SQLiteConnection), typeof(DbConnection),
-                    linq2db.GetType("LinqToDB.Internal.Async.AsyncDbConnection"), linq2db.GetType("LinqToDB.Internal.Async.IAsyncDbConnection"));
-                Register(factory.GetMethod("RegisterTransactionFactory"), typeof(SQLiteTransaction), typeof(DbTransaction),
-                    linq2db.GetType("LinqToDB.Internal.Async.AsyncDbTransaction"), linq2db.GetType("LinqToDB.Internal.Async.IAsyncDbTransaction"));
-            }
-
-            private static void Register(MethodInfo register, Type type, Type baseType, Type wrapper, Type wrapperInterface)
-            {
-                var parameter = Expression.Parameter(baseType);
-                var ctor = wrapper.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { baseType }, null);
-                var create = Expression.Lambda(typeof(Func<,>).MakeGenericType(baseType, wrapperInterface),
-                    Expression.Convert(Expression.New(ctor, parameter), wrapperInterface), parameter).Compile();
-                register.MakeGenericMethod(type).Invoke(null, new object[] { create });
+                Linq2DbOnMono.Register();
             }
 
             public Outcome Login(string imDomain, int platformPort)

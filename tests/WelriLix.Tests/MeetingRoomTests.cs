@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -89,31 +88,10 @@ namespace WelriLix.Tests
             return scheduled.Result.ToString();
         }
 
-        /// <summary>A member of the meeting's room with what its client raised, as text.</summary>
-        private class Member
-        {
-            public XmppClient Client;
-            public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
-
-            /// <summary>Waits up to 15 s for an event, skipping others.</summary>
-            public bool WaitFor(string expected)
-            {
-                var until = DateTime.UtcNow.AddSeconds(15);
-                while (Events.TryTake(out string e, Math.Max(0, (int)(until - DateTime.UtcNow).TotalMilliseconds)))
-                {
-                    if (e == expected)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
         /// <summary>Logs a member in through the meetings' client (the app's IM settings) and enters the room.</summary>
-        private Member Enter(string roomNo, string user, string password)
+        private RoomMember Enter(string roomNo, string user, string password)
         {
-            var m = new Member { Client = CenterMeetingConnection.CreateXmppClient(roomNo) };
+            var m = new RoomMember { Client = CenterMeetingConnection.CreateXmppClient(roomNo) };
             _clients.Add(m.Client);
             m.Client.OnLoginResult += s => m.Events.Add("login " + s);
             m.Client.OnAddUserCompleted += () => m.Events.Add("added self");

@@ -98,14 +98,16 @@ namespace WelriLix.Tests
         }
 
         [Fact]
-        public void LivePushStartsTheFFmpegOfTheSettingAndReportsItsExit()
+        public void LivePushStartsTheFFmpegOfTheSettingOnTheWindowMicrophoneAndPushAddress()
         {
             string oldPath = VideoDoretsshowWord.FFmpegPath;
+            string report = Path.Combine(Path.GetTempPath(), "ffreport-" + Guid.NewGuid().ToString("N") + ".log");
             try
             {
-                // Debian's ffmpeg (.ci/run installs it): it takes the push's argument list (a bad one is told as an error line)
-                // and exits with 1 at the Windows capture device it lacks.
+                // Debian's ffmpeg (.ci/run installs it) exits with 1 at the Windows capture device it lacks; its report
+                // file (FFREPORT, read from the environment it inherits) shows the command line the push built.
                 VideoDoretsshowWord.FFmpegPath = "ffmpeg";
+                Environment.SetEnvironmentVariable("FFREPORT", "file=" + report + ":level=16");
                 var messages = new BlockingCollection<object>();
                 new VideoDoretsshowWord().Push(new VideoConfig
                 {
@@ -118,10 +120,15 @@ namespace WelriLix.Tests
                 Assert.IsType<int>(pid);
                 Assert.True(messages.TryTake(out object exit, TimeSpan.FromSeconds(30)));
                 Assert.Equal("FFmpeg exit: 1", exit);
+                string commandLine = File.ReadAllText(report);
+                Assert.Contains("-i \"title=live-m-1\" -f dshow -i \"audio=mic\"", commandLine);
+                Assert.Contains("-f flv rtmp://127.0.0.1/live/m-1", commandLine);
             }
             finally
             {
+                Environment.SetEnvironmentVariable("FFREPORT", null);
                 VideoDoretsshowWord.FFmpegPath = oldPath;
+                File.Delete(report);
             }
         }
 
@@ -168,6 +175,15 @@ namespace WelriLix.Tests
     using WelriLix.Services;
     using WelriLix.ViewModels.Login;
 
+    /// <summary>The login page's model, for the service registration it makes after a login.</summary>
+    internal class Login : AccountLoginControlModel
+    {
+        public void InitServices(string server, string userNo, string password)
+        {
+            InitServiceClient(server, userNo, password);
+        }
+    }
+
     /// <summary>
     /// The meetings' platform calls (MeetingService) over the platform stand-in, logged in as the login page does.
     /// </summary>
@@ -213,15 +229,6 @@ namespace WelriLix.Tests
             {
                 Server.Dispose();
                 try { Directory.Delete(Dir, true); } catch { }
-            }
-        }
-
-        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
-        internal class Login : AccountLoginControlModel
-        {
-            public void InitServices(string server, string userNo, string password)
-            {
-                InitServiceClient(server, userNo, password);
             }
         }
 

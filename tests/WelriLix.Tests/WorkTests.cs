@@ -12,7 +12,6 @@ using WelriLix.PlainObject.MvcModel.PDCA;
 using WelriLix.Service;
 using V8Service = WelriLix.Services.V8Service;
 using WelriLix.Services.PDCA;
-using WelriLix.ViewModels.Login;
 using WelriLix.ViewModels.PDCA;
 using Xunit;
 
@@ -74,15 +73,6 @@ namespace WelriLix.Tests
             {
                 Server.Dispose();
                 try { Directory.Delete(Dir, true); } catch { }
-            }
-        }
-
-        /// <summary>The login page's model, for the service registration it makes after a login.</summary>
-        private class Login : AccountLoginControlModel
-        {
-            public void InitServices(string server, string userNo, string password)
-            {
-                InitServiceClient(server, userNo, password);
             }
         }
 

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
 using agsXMPP.protocol.client;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.PlainObject.Enum;
@@ -63,30 +60,9 @@ namespace WelriLix.agsXMPPNet.Tests
             throw new TimeoutException("no login result " + string.Join("/", statuses));
         }
 
-        /// <summary>
-        /// Registers the user on prosody with the credential the client sends: a first login of the
-        /// unknown user shows the PLAIN payload its MessengerPlain mechanism builds, then fails.
-        /// </summary>
         private void Register(XmppClient client, string user, string password)
         {
-            string auth = null;
-            var sent = new ManualResetEventSlim();
-            client.Xmpp.OnWriteXml += (sender, xml) =>
-            {
-                if (auth == null && xml.StartsWith("<auth"))
-                {
-                    auth = xml;
-                    sent.Set();
-                }
-            };
-            var results = LoginResults(client);
-            client.Login(user, password, false);
-            Assert.True(sent.Wait(Wait), "no SASL auth sent");
-            Next(results, UserLoginStatus.Close);
-            string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
-            string[] parts = plain.Split('\0');
-            Assert.Equal(user, parts[1]);
-            _prosody.RegisterUser(user, parts[2]);
+            XmppClientHelpers.Register(_prosody, client, user, password, Wait);
         }
 
         /// <summary>A registered user logged in and available, reading messages, as after the program's login.</summary>

@@ -171,13 +171,6 @@ namespace agsXMPP.Xml.Dom
             return SelectSingleElement(tagName)?.Value;
         }
 
-        public int GetTagInt(string tagName)
-        {
-            int v;
-            int.TryParse(GetTag(tagName), out v);
-            return v;
-        }
-
         /// <summary>Sets the text of the child with this tag name, adding the child when it is missing.</summary>
         public Element SetTag(string tagName, string tagText)
         {

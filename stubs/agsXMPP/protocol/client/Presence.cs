@@ -59,12 +59,6 @@ namespace agsXMPP.protocol.client
             set { SetOrRemoveTag("status", value); }
         }
 
-        public int Priority
-        {
-            get { return GetTagInt("priority"); }
-            set { SetTag("priority", value); }
-        }
-
         public Error Error
         {
             get { return SelectSingleElement<Error>(); }
