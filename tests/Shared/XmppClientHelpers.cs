@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using WelriLix.agsXMPPNet;
 using WelriLix.agsXMPPNet.EventArg;
 using WelriLix.PlainObject.Enum;
+using Xunit;
 
 namespace TestShared
 {
@@ -34,6 +35,22 @@ namespace TestShared
             }
             string plain = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(auth, ">([^<]+)<").Groups[1].Value));
             prosody.RegisterUser(user, plain.Split('\0')[2]);
+        }
+
+        /// <summary>Logs the client in, then makes it available and reading messages, as after the program's login.</summary>
+        public static XmppClient LogIn(XmppClient client, string user, string password, TimeSpan wait)
+        {
+            var statuses = new BlockingCollection<UserLoginStatus>();
+            client.UserLoginResult += (sender, e) => statuses.Add(e.Status);
+            client.Login(user, password, false);
+            UserLoginStatus status;
+            while (statuses.TryTake(out status, wait) && status != UserLoginStatus.LoginSuccess && status != UserLoginStatus.AuthError)
+            {
+            }
+            Assert.Equal(UserLoginStatus.LoginSuccess, status);
+            client.IsPauseReadMessage = false;
+            client.ChangeStatus(UserState.Online);
+            return client;
         }
 
         /// <summary>Sends one request and waits for its XmppIqReturn.</summary>

@@ -41,18 +41,8 @@ namespace WelriLix.Tests
         public static XmppClient LogIn(ProsodyFixture prosody, string userNo, string password, BlockingCollection<Message> received)
         {
             XmppClient client = NewClient(prosody);
-            var statuses = new BlockingCollection<UserLoginStatus>();
-            client.UserLoginResult += (sender, e) => statuses.Add(e.Status);
             client.MessageReceived += msg => received.Add(msg);
-            client.Login(userNo, password, false);
-            UserLoginStatus status;
-            while (statuses.TryTake(out status, Wait) && status != UserLoginStatus.LoginSuccess)
-            {
-            }
-            Assert.Equal(UserLoginStatus.LoginSuccess, status);
-            client.IsPauseReadMessage = false;
-            client.ChangeStatus(UserState.Online);
-            return client;
+            return XmppClientHelpers.LogIn(client, userNo, password, Wait);
         }
 
         /// <summary>

@@ -43,22 +43,6 @@ namespace WelriLix.agsXMPPNet.Tests
             return "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        private static UserLoginStatus LoginResult(XmppClient client, Action login, params UserLoginStatus[] statuses)
-        {
-            var results = new BlockingCollection<UserLoginStatus>();
-            client.UserLoginResult += (sender, e) => results.Add(e.Status);
-            login();
-            UserLoginStatus status;
-            while (results.TryTake(out status, Wait))
-            {
-                if (statuses.Contains(status))
-                {
-                    return status;
-                }
-            }
-            throw new TimeoutException("no login result");
-        }
-
         private void Register(string user)
         {
             XmppClientHelpers.Register(_prosody, NewClient(), user, "pw-" + user, Wait);
@@ -67,12 +51,7 @@ namespace WelriLix.agsXMPPNet.Tests
         /// <summary>A registered user logged in and available, reading messages, as after the program's login.</summary>
         private XmppClient Login(string user)
         {
-            var client = NewClient();
-            Assert.Equal(UserLoginStatus.LoginSuccess, LoginResult(client, () => client.Login(user, "pw-" + user, false),
-                UserLoginStatus.LoginSuccess, UserLoginStatus.AuthError));
-            client.IsPauseReadMessage = false;
-            client.ChangeStatus(UserState.Online);
-            return client;
+            return XmppClientHelpers.LogIn(NewClient(), user, "pw-" + user, Wait);
         }
 
         private XmppClient Online(string user)

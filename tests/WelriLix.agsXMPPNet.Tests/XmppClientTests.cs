@@ -70,12 +70,7 @@ namespace WelriLix.agsXMPPNet.Tests
         {
             var client = NewClient();
             Register(client, user, "pw-" + user);
-            var results = LoginResults(client);
-            client.Login(user, "pw-" + user, false);
-            Assert.Equal(UserLoginStatus.LoginSuccess, Next(results, UserLoginStatus.LoginSuccess, UserLoginStatus.AuthError).Status);
-            client.IsPauseReadMessage = false;
-            client.ChangeStatus(UserState.Online);
-            return client;
+            return XmppClientHelpers.LogIn(client, user, "pw-" + user, Wait);
         }
 
         [Fact]
