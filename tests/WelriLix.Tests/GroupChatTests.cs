@@ -12,6 +12,7 @@ using WelriLix.facd;
 using WelriLix.mvc.Common.ProcessProcotol;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
+using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
@@ -75,6 +76,13 @@ namespace WelriLix.Tests
                 string message = ChatProcess2.EncodeMessage(ref chatType, datas);
                 return XMPPServerProxy.Instance.SendMessage(message, group, agsXMPP.protocol.client.MessageType.groupchat, false, null);
             }
+
+            /// <summary>As the live editor's confirm sends the notice of a saved edit (CreateLiveViewModel.Confirm).</summary>
+            public string SendLiveEdit(string group, string mettingId)
+            {
+                var video = new VideoVo { ActionType = LiveActionType.Edit, MettingId = mettingId, GroupId = group, Subject = "周会" };
+                return XmppServerLive.SendLiveMsg(group, video, "会议信息变更").Id;
+            }
         }
 
         /// <summary>The group of that name in the other member's group list, once the server made it.</summary>
@@ -96,6 +104,20 @@ namespace WelriLix.Tests
             return made;
         }
 
+        /// <summary>The message of that id, once the other member's client received it.</summary>
+        private agsXMPP.protocol.client.Message TakeReceived(string msgId)
+        {
+            agsXMPP.protocol.client.Message received;
+            while (_servers.Received.TryTake(out received, Wait))
+            {
+                if (received.Id == msgId)
+                {
+                    return received;
+                }
+            }
+            throw new TimeoutException("the message did not arrive");
+        }
+
         [Fact]
         public void AGroupMessageReachesTheOtherMember()
         {
@@ -104,20 +126,28 @@ namespace WelriLix.Tests
 
             string msgId = _servers.Run.SendGroupMessage(group, "明天交作业");
 
-            agsXMPP.protocol.client.Message received;
-            while (_servers.Received.TryTake(out received, Wait))
-            {
-                if (received.Id == msgId)
-                {
-                    // From the group's room, as its sender, with the text.
-                    Assert.Equal(agsXMPP.protocol.client.MessageType.groupchat, received.Type);
-                    Assert.Equal(group, received.From.User);
-                    Assert.Equal(Me, received.From.Resource);
-                    Assert.Equal("明天交作业", ChatProcess2.GetMessageData(received.Body).Content);
-                    return;
-                }
-            }
-            throw new TimeoutException("the group message did not arrive");
+            // From the group's room, as its sender, with the text.
+            agsXMPP.protocol.client.Message received = TakeReceived(msgId);
+            Assert.Equal(agsXMPP.protocol.client.MessageType.groupchat, received.Type);
+            Assert.Equal(group, received.From.User);
+            Assert.Equal(Me, received.From.Resource);
+            Assert.Equal("明天交作业", ChatProcess2.GetMessageData(received.Body).Content);
+        }
+
+        [Fact]
+        public void AnEditedLivesNoticeReachesTheGroupAndStaysInItsChat()
+        {
+            _servers.Run.CreateGroup("初二数学组", Other);
+            string group = MadeGroup("初二数学组").GroupName;
+
+            // The notice goes to the group's room as the editor saves it.
+            agsXMPP.protocol.client.Message received = TakeReceived(_servers.Run.SendLiveEdit(group, "live-edit-1"));
+            ClientMessageData data = ChatProcess2.GetMessageData(received.Body);
+            Assert.Equal(LiveActionType.Edit, data.Video.ActionType);
+            Assert.Equal("live-edit-1", data.Video.MettingId);
+            // A member's program shows it in the chat as a card, as it does a new live's.
+            var model = MessageCatcheProxy.GetChatModel(received, agsXMPP.protocol.client.MessageType.groupchat);
+            Assert.False(XmppServerLive.IsLiveTemplateMessage(model, data));
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using WelriLix.Common;
 using WelriLix.mvc.mediators;
+using WelriLix.mvc.proxys.GroupInfoDir;
 using WelriLix.proxys;
 
 namespace WelriLix.mediators
@@ -42,6 +43,11 @@ namespace WelriLix.mediators
             ui.imgExitDiscussGroup.Click -= ImgExitDiscussGroupOnClick;
             ui.lbUserHeader.MouseDoubleClick -= LbUserHeaderOnMouseDoubleClick;
             base.Dispose();
+        }
+
+        protected override void InitGroup(GroupInfoModelBase gvo)
+        {
+            RefreshGroupName();
         }
 
         protected override void RefreshGroupName()

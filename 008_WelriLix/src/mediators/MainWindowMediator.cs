@@ -614,7 +614,7 @@ namespace WelriLix.mediators
             _UI.DiscussControl.Visibility = Visibility.Collapsed;
 
             _UI.MeetingControl.Visibility = Visibility.Visible;
-            if (_UI.MeetingControl.DataContext == null)
+            if (!(_UI.MeetingControl.DataContext is MainMeetingModel))
             {
                 _UI.MeetingControl.DataContext = new MainMeetingModel(GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MeetingService>());
             }

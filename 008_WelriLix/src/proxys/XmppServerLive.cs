@@ -38,6 +38,7 @@ namespace WelriLix.proxys
                 // Meeting lifecycle actions are flagged isNoSend and saved to the database.
                 // IsLiveTemplateMessage treats this same set, plus FindResult, as non-template.
                 case LiveActionType.Create:
+                case LiveActionType.Edit:                       //会议信息变更
                 case LiveActionType.Cancel:                     //会议取消
                 case LiveActionType.Start:                  //会议开始
                 case LiveActionType.Stop:                       //会议结束
@@ -541,6 +542,7 @@ namespace WelriLix.proxys
             switch (actionType)
             {
                 case LiveActionType.Create:
+                case LiveActionType.Edit:
                 case LiveActionType.Cancel:
                 case LiveActionType.Start:
                 case LiveActionType.Stop:
