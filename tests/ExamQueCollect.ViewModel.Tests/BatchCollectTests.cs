@@ -49,6 +49,16 @@ namespace ExamQueCollect.ViewModel.Tests
                     }
                 }
             }
+
+            /// <summary>Runs what is posted, and what that posts, until nothing is left.</summary>
+            public void Drain()
+            {
+                Action action;
+                while (posted.TryTake(out action))
+                {
+                    action();
+                }
+            }
         }
 
         [Fact]
@@ -78,10 +88,11 @@ namespace ExamQueCollect.ViewModel.Tests
                     param.Message = text;
                 }
             });
+            var chapterId = Platform.ChapterId;
             Messenger.Default.Register<ChapterChangedParam>(this, MessageTokenEnum.ChangeChapter, param =>
             {
                 var move = new MoveChapterViewModel(param);
-                move.SelectTreeNodeModel = TreeNodeHelper.GetTreeNodeList(move.TreeNodeItems).First(m => m.TreeNodeInfo.NodeItemTypeId == Platform.ChapterId);
+                move.SelectTreeNodeModel = TreeNodeHelper.GetTreeNodeList(move.TreeNodeItems).First(m => m.TreeNodeInfo.NodeItemTypeId == chapterId);
                 move.OkCommand.Execute(null);
             });
             try
@@ -127,6 +138,27 @@ namespace ExamQueCollect.ViewModel.Tests
                     Assert.Equal("认知实习", m.Keyword);
                     Assert.Equal("A", m.Answer);
                 });
+
+                // One corrected in the property row and moved alone by the row's 修改 to 第一章: the row keeps what was
+                // typed and shows the chapter; the single-question list of 第一节 lets it go.
+                var first = stored.Single(m => m.Id == listed[0].QuestionId);
+                main.TreeNodeSelectedCommand.Execute(TreeNodeHelper.GetTreeNodeList(main.TreeNodeItems).First(m => m.TreeNodeInfo.NodeItemTypeId == Platform.ChapterId));
+                ui.Drain();
+                Assert.Contains(main.QuestionItems, m => m.QuestionId == first.Id);
+                model.QuestionListSelectionChangedCommand.Execute(listed[0]);
+                editors[model.ContentModel.TitleModel.TextInputId] = "<p>地球是什么形状的？</p>";
+                // The option buttons are one radio group: picking B clears A.
+                model.ContentModel.AnswerModel.SingleAnswerModel.AnswerSelectItems[0].IsChecked = false;
+                model.ContentModel.AnswerModel.SingleAnswerModel.AnswerSelectItems[1].IsChecked = true;
+                chapterId = "ch-1";
+                model.ContentModel.ChapterModel.ChapterChangeCommand.Execute(null);
+                ui.Drain();
+                Assert.Equal("第一章", model.ContentModel.ChapterModel.TreeNodeInfo.Name);
+                Assert.DoesNotContain(main.QuestionItems, m => m.QuestionId == first.Id);
+                model.SaveUpdateCommand.Execute(null);
+                Assert.Equal("<p>地球是什么形状的？</p>", first.Title);
+                Assert.Equal("B", first.Answer);
+                Assert.Equal("ch-1", first.ItemTypeId);
 
                 // Uploaded questions leave the batch list.
                 model.UploadCompletedQuestionCommand.Execute(null);

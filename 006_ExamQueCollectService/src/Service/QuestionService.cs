@@ -244,12 +244,13 @@ namespace ExamQueCollect.Service
                 LogHelper.Error("修改试题章节失败", ex);
                 return false;
             }
-            RaiseUpdated(param.QuestionIds);
+            // 单题移动只改编辑中试题的章节（ChapterChanged消息），不重新载入它；列表听QuestionChapterChanged
+            RaiseUpdated(param.QuestionIds, param.IsBatch);
             QuestionChapterChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
-        private void RaiseUpdated(IEnumerable<string> questionIds)
+        private void RaiseUpdated(IEnumerable<string> questionIds, bool raise = true)
         {
             var ids = questionIds.ToList();
             var stored = QuestionDal.GetQuestion().Where(m => ids.Contains(m.Id)).ToList();
@@ -262,7 +263,7 @@ namespace ExamQueCollect.Service
                 row.UploadFileInfos = info.UploadFileInfos;
                 CopyQuestion(row, info);
             }
-            for (int i = 0; i < infos.Count && QuestionUpdated != null; i++)
+            for (int i = 0; raise && i < infos.Count && QuestionUpdated != null; i++)
             {
                 QuestionUpdated(this, new QuestionEventArgs { QuestionInfo = infos[i], IsLast = i == infos.Count - 1 });
             }

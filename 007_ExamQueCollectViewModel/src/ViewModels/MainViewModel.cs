@@ -140,6 +140,7 @@ namespace ExamQueCollect.ViewModel.ViewModels
             questionService.QuestionBatchDeleted += QuestionServiceOnQuestionDeleted;
             questionService.QuestionStatusChanged += QuestionServiceOnQuestionStatusChanged;
             questionService.QuestionUploadProcess += QuestionServiceOnQuestionUploadProcess;
+            questionService.QuestionChapterChanged += (sender, arg) => RunOnUi(RefreshQuestionItems);
         }
 
         protected override void RegisterEvent()
