@@ -144,7 +144,7 @@ namespace ExamQueCollect.ViewModel.Tests
                 var first = stored.Single(m => m.Id == listed[0].QuestionId);
                 main.TreeNodeSelectedCommand.Execute(TreeNodeHelper.GetTreeNodeList(main.TreeNodeItems).First(m => m.TreeNodeInfo.NodeItemTypeId == Platform.ChapterId));
                 ui.Drain();
-                Assert.Contains(main.QuestionItems, m => m.QuestionId == first.Id);
+                Assert.Single(main.QuestionItems, m => m.QuestionId == first.Id);
                 model.QuestionListSelectionChangedCommand.Execute(listed[0]);
                 editors[model.ContentModel.TitleModel.TextInputId] = "<p>地球是什么形状的？</p>";
                 // The option buttons are one radio group: picking B clears A.

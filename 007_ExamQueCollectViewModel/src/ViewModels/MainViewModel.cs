@@ -401,7 +401,8 @@ namespace ExamQueCollect.ViewModel.ViewModels
         {
             RunOnUi(() =>
             {
-                if (!IsMainListQuestion(arg.QuestionInfo))
+                // 更新时未列出的试题也经此加入，两次更新先后到达时只加一次
+                if (!IsMainListQuestion(arg.QuestionInfo) || questionInfoList.Any(m => m.QuestionId == arg.QuestionInfo.Id))
                 {
                     return;
                 }
