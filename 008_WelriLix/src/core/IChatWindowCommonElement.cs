@@ -39,6 +39,11 @@ namespace WelriLix.core
         SplitButton SpSendMessage { get; }
 
         /// <summary>
+        /// 快捷回复按钮
+        /// </summary>
+        SplitButton SbQuickReply { get; }
+
+        /// <summary>
         /// 表情按钮
         /// </summary>
         ImageExt Img_Biaoqing { get; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using WelriLix.agsXMPPNet.EventArg;
@@ -15,6 +16,7 @@ using WelriLix.PlainObject.MessageParam;
 using WelriLix.PlainObject.MvcModel.Message;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;
+using WelriLix.Ui.Controls.WPF.Controls;
 using WelriLix.ViewModels;
 using AgsMessageType = agsXMPP.protocol.client.MessageType;
 
@@ -117,6 +119,31 @@ namespace WelriLix.mediators
             Messenger.Default.Register<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS, UpdateMessageStatus);
             RegistFileTransfer();
             ShowCacheMessage();
+            chatWindow.SbQuickReply.Mode = SplitButtonMode.Dropdown;
+            FillQuickReply();
+        }
+
+        /// <summary>
+        /// 快捷回复的增、改、删（MessageReplyProxy）
+        /// </summary>
+        private static readonly string[] QuickReplyChanges = { MessageReplyProxy.QUICKREPLY_ADD, MessageReplyProxy.QUICKREPLY_UPDATE, MessageReplyProxy.QUICKREPLY_DELETE };
+
+        /// <summary>
+        /// 快捷回复菜单：点击一条即发送，最后一项打开设置的快捷回复页
+        /// </summary>
+        private void FillQuickReply()
+        {
+            var items = chatWindow.SbQuickReply.Items;
+            items.Clear();
+            foreach (messageReplyModel reply in ((MessageReplyProxy)_facde.GetProxy(MessageReplyProxy.QUICKREPLY)).GetAllModel())
+            {
+                var item = new MenuItem { Header = reply.Message };
+                item.Click += (sender, e) => _chatMessage.SendMethod(reply.Message);
+                items.Add(item);
+            }
+            var set = new MenuItem { Header = "设置快捷回复..." };
+            set.Click += (sender, e) => SendNotification(MessageReplyProxy.QUICKREPLY_MAIN_NAVIGATION);
+            items.Add(set);
         }
 
         public override void Dispose()
@@ -386,12 +413,17 @@ namespace WelriLix.mediators
         {
             List<string> lst = base.LstNotification();
             lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
+            lst.AddRange(QuickReplyChanges);
             return lst;
         }
 
         public override void RefreshUI(INotification action)
         {
             base.RefreshUI(action);
+            if (QuickReplyChanges.Contains(action.GetNotificationType()))
+            {
+                FillQuickReply();
+            }
             // 文件都发送完了：收起发送列表
             var args = action.GetBody() as ChangeChatWindowSizeArgs;
             if (action.GetNotificationType() == LocalCmdType.CHANGE_CHAT_WINDOW_SISE && args != null && args.targetId == _targetID && args.pageState == PageState.隐藏文件发送列表)
@@ -469,7 +501,7 @@ namespace WelriLix.mediators
                 RegistSendShortKey();
                 RefreshSendMenuIcon();
                 RegistCloseShortKey();
-                InitSendMessageButton(element.SpSendMessage, null);
+                InitSendMessageButton(element.SpSendMessage, element.SbQuickReply);
                 element.CloseButton.Click += (sender, e) => window.Close();
                 BindingCutRtbCommand(element.MyMessageBox);
                 BindingPastRtbCommand(element.MyMessageBox);

@@ -205,7 +205,7 @@ namespace WelriLix.mediators
                         }
                         else
                         {
-                            Window swin = _popWindowMangerProxy.GetWindow(POPWindowType.UserInfoForm.ToString());
+                            Window swin = _popWindowMangerProxy.GetWindow(POPWindowType.UserInfoForm.ToString() + currentUserNo);
                             if (swin != null)
                             {
                                 swin.Show();

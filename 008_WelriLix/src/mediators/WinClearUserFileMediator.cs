@@ -123,7 +123,7 @@ namespace WelriLix.mediators
             {
                 return;
             }
-            if (ShowDialogResult("确定要删除选择的个人用户文件", "删除提示") == MessageBoxResult.Yes)
+            if (ShowDialogResult("确定要删除选择的个人用户文件", "删除提示") == MessageBoxResult.OK)
             {
                 InitWorker();
             }

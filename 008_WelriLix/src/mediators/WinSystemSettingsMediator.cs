@@ -67,6 +67,7 @@ namespace WelriLix.mediators
             SaveOnChange(_window.cbStartComputerStartSys, SettingParameterName.STARTCOMPUTERSTARTSYSTEM);
             SaveOnChange(_window.cbStartComputerAutoRegister, SettingParameterName.STARTCOMPUTERAUTOREGISTER);
             SaveOnChange(_window.chkWindowIsTop, SettingParameterName.ISWINDOWTOP);
+            _window.chkWindowIsTop.Click += (sender, e) => SendNotification(LocalCmdType.CHANGE_ISWINDOWTOP);
             SaveOnChange(_window.cbAutoHideForms, SettingParameterName.AUTOHIDEFORMS);
             SaveOnChange(_window.chkIsAutoReply, SettingParameterName.ISAUTOREPLY);
             SaveOnChange(_window.chkNoActionOfMouse, SettingParameterName.ISNOACTIONOFMOUSE);
