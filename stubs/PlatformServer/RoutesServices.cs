@@ -112,6 +112,13 @@ namespace PlatformServer
                 metting[field] = r[field];
             }
             metting["creator"] = metting["creator"] ?? user;
+            // The meeting's two RTMP streams (the presenter's and another speaker's), as the JSON text the client reads.
+            metting["streams"] = new JArray(new[] { 1, 2 }.Select(n => new JObject
+            {
+                ["streamId"] = id + "_" + n,
+                ["rtmpPushAddr"] = "rtmp://127.0.0.1/live/" + id + "_" + n,
+                ["rtmpPullAddr"] = "rtmp://127.0.0.1/live/" + id + "_" + n
+            })).ToString(Newtonsoft.Json.Formatting.None);
             _server.Data.Add("meetings", metting);
             return Reply(0, "", id);
         }

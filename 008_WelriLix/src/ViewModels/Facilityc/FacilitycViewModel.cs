@@ -701,6 +701,7 @@ namespace WelriLix.ViewModels.Facilityc
             // The new dictionary is assigned only after selection, so the binding receives the
             // full list in one change.
             Videos = videos;
+            VideoSource = videos;
         }
 
         /// <summary>

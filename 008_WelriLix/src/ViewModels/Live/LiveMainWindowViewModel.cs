@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using CommonServiceLocator;
+using ManageLiteAV;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,6 +24,7 @@ using WelriLix.PlainObject.Sqlite;
 using WelriLix.proxys;
 using WelriLix.Services;
 using WelriLix.ViewModels.Common;
+using WelriLix.ViewModels.Facilityc;
 using WelriLix.ViewModels.Live.Chat;
 
 namespace WelriLix.ViewModels.Live
@@ -532,7 +534,7 @@ namespace WelriLix.ViewModels.Live
             _countdownViewModel = new MettingPrestartCountDownViewModel();
             _countdownViewModel.TimeOverCommand += _countdownViewModel_TimeOverCommand;
 
-            onVideoConferenceVModel = new OnVideoConferenceVModel(_mettingId);
+            onVideoConferenceVModel = new OnVideoConferenceVModel(_mettingId) { FacilitycVModel = new FacilitycViewModel(ITRTCCloud.getTRTCShareInstance()) };
             _speakTimeOutCheck = new SpeakTimeOutCheck();
             _speakTimeOutCheck.SpeakTimeOut += _speakTimeOutCheck_SpeakTimeOut;
         }

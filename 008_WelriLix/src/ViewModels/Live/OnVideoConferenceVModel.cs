@@ -270,7 +270,7 @@ namespace WelriLix.ViewModels.Live
             _mettingId = mettingId;
             _presenterId = presenterId;
             _groupId = groupId;
-            // FacilitycVModel must be set before this call. currVolume and isExistenceSpeaker are
+            // FacilitycVModel is set where the live window builds this model. currVolume and isExistenceSpeaker are
             // written through their fields, so no change notification is raised for them.
             if (!string.IsNullOrEmpty(FacilitycVModel.VoiceHelpr.LoudspeakerDeviceID))
             {
@@ -413,6 +413,7 @@ namespace WelriLix.ViewModels.Live
             var res = FacilitycVModel.VideoSource.FirstOrDefault(M => M.Value.Contains("电脑主屏幕"));
             if (res.Value == null || string.IsNullOrEmpty(res.Value))
             {
+                OnPlugRTMPFlowResult(false, false);
                 ShowDialog("请安装屏幕录制插件", "提示", null);
                 return;
             }
@@ -1350,7 +1351,7 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         public void DisposeFacilityc()
         {
-            // Uses the field directly, so FacilitycVModel must be set.
+            // Uses the field directly; the live window sets FacilitycVModel when it builds this model.
             facilitycVModel.VoiceHelpr.Stop();
             facilitycVModel.CameraHelper.Stop();
             facilitycVModel.VolumeMeter.Stop();
