@@ -142,6 +142,11 @@ namespace WelriLix
                 return this.btMessageInfo;
             }
         }
+
+        System.Windows.Controls.TabItem WelriLix.core.IChatWindowCommonElement.TbItemHistory
+        {
+            get { return this.tbItem_History; }
+        }
         WelriLix.Ui.Controls.WPF.Controls.Navigator WelriLix.core.IChatWindowCommonElement.NavigatorHistoryMeg
         {
             get { return navigatorHistoryMeg; }

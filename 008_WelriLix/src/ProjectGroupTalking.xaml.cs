@@ -147,6 +147,11 @@ namespace WelriLix
             get { return this.btMessageInfo; }
         }
 
+        TabItem core.IChatWindowCommonElement.TbItemHistory
+        {
+            get { return this.tbItem_History; }
+        }
+
         Navigator core.IChatWindowCommonElement.NavigatorHistoryMeg
         {
             get { return this.navigatorHistoryMeg; }

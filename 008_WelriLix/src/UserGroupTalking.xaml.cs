@@ -156,6 +156,11 @@ namespace WelriLix
             get { return btMessageInfo; }
         }
 
+        System.Windows.Controls.TabItem WelriLix.core.IChatWindowCommonElement.TbItemHistory
+        {
+            get { return tbItem_History; }
+        }
+
         WelriLix.Ui.Controls.WPF.Controls.Navigator WelriLix.core.IChatWindowCommonElement.NavigatorHistoryMeg
         {
             get { return this.navigatorHistoryMeg; }

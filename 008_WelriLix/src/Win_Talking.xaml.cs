@@ -274,6 +274,17 @@ namespace WelriLix
         }
 
         /// <summary>
+        /// 历史消息栏的消息记录页
+        /// </summary>
+        TabItem IChatWindowCommonElement.TbItemHistory
+        {
+            get
+            {
+                return tbItem_History;
+            }
+        }
+
+        /// <summary>
         /// 翻页控件
         /// </summary>
         Navigator IChatWindowCommonElement.NavigatorHistoryMeg

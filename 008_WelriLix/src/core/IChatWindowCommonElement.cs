@@ -59,6 +59,13 @@ namespace WelriLix.core
         Button BtnMessageInfo { get; }
 
         /// <summary>
+        /// 历史消息栏（收起时不显示）和它的消息记录页
+        /// </summary>
+        TabControl HistoryTableControl { get; }
+
+        TabItem TbItemHistory { get; }
+
+        /// <summary>
         /// 历史消息翻页控件
         /// </summary>
         Navigator NavigatorHistoryMeg { get; }

@@ -51,7 +51,10 @@ namespace WelriLix.mediators
             //搜索聊天记录
             chatWindow.NavigatorHistoryMeg.SearchMessage += new Ui.Controls.WPF.Controls.Navigator.SearchMessageEventHandler(NavigatorHistoryMeg_SearchMessage);
 
-            chatWindow.BtnMessageInfo.Click += new RoutedEventHandler(BtnMessageInfo_Click);
+            chatWindow.NavigatorHistoryMeg.btnMessageManage.Visibility = Visibility.Visible;
+            chatWindow.NavigatorHistoryMeg.btnMessageManage.Click += new RoutedEventHandler(BtnMessageInfo_Click);
+            chatWindow.BtnMessageInfo.Click += new RoutedEventHandler(BtnShowHistory_Click);
+            chatWindow.HistoryTableControl.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(HistoryTable_SelectionChanged);
             chatWindow.BtReturn.Click += new RoutedEventHandler(BtReturn_Click);
 
             // The message type picks the one-to-one or group history in the local store and stays
@@ -66,6 +69,9 @@ namespace WelriLix.mediators
             chatWindow.NavigatorHistoryMeg.SelectedData -= new Ui.Controls.WPF.Controls.Navigator.SelectedDateEventHandler(navigator_SelectedData);
             chatWindow.NavigatorHistoryMeg.SearchMessage -= new Ui.Controls.WPF.Controls.Navigator.SearchMessageEventHandler(NavigatorHistoryMeg_SearchMessage);
 
+            chatWindow.NavigatorHistoryMeg.btnMessageManage.Click -= new RoutedEventHandler(BtnMessageInfo_Click);
+            chatWindow.BtnMessageInfo.Click -= new RoutedEventHandler(BtnShowHistory_Click);
+            chatWindow.HistoryTableControl.SelectionChanged -= new System.Windows.Controls.SelectionChangedEventHandler(HistoryTable_SelectionChanged);
             chatWindow.BtReturn.Click -= new RoutedEventHandler(BtReturn_Click);
 
             lstSearchData.Clear();
@@ -501,16 +507,50 @@ namespace WelriLix.mediators
             GetLastPageData();
         }
 
+        /// <summary>
+        /// 消息记录：显示历史消息栏的消息记录页（最新一页），在这页上再点一下收起
+        /// </summary>
+        void BtnShowHistory_Click(object sender, RoutedEventArgs e)
+        {
+            var table = chatWindow.HistoryTableControl;
+            if (table.Visibility == Visibility.Visible && table.SelectedItem == chatWindow.TbItemHistory)
+            {
+                table.Visibility = Visibility.Collapsed;
+                return;
+            }
+            table.Visibility = Visibility.Visible;
+            if (table.SelectedItem == chatWindow.TbItemHistory)
+                GetLastPageData();
+            else
+                table.SelectedItem = chatWindow.TbItemHistory;
+        }
+
+        /// <summary>
+        /// 切到消息记录页时显示最新一页历史消息
+        /// </summary>
+        void HistoryTable_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (e.OriginalSource == chatWindow.HistoryTableControl && chatWindow.HistoryTableControl.SelectedItem == chatWindow.TbItemHistory)
+            {
+                GetLastPageData();
+            }
+        }
+
         void BtnMessageInfo_Click(object sender, RoutedEventArgs e)
         {
             WelriLix.messagemanager.ShowMessageRecordArgs arg = new messagemanager.ShowMessageRecordArgs();
             if (isGroup)
             {
-                // A group target id starting with "group_" opens the manager as a space, and any
-                // other group id as a discussion.
+                // A group target id starting with "group_" opens the manager as a space, "third_"
+                // as a project group (both on its group tab), and any other group id as a
+                // discussion.
                 if (targetId.StartsWith("group_"))
                 {
                     arg.ChatType = ChatType.Space;
+                }
+                else if (targetId.StartsWith("third_"))
+                {
+                    arg.ChatType = ChatType.MainProjectChat;
                 }
                 else
                 {
@@ -619,6 +659,8 @@ namespace WelriLix.mediators
 
         void SetSearchVisible(bool isVisible)
         {
+            // A search hit's context lies over the box: the newest page or new results show again.
+            chatWindow.MsgContextControl.Visibility = Visibility.Collapsed;
             if (isVisible)
             {
                 chatWindow.PupReturn.Visibility = Visibility.Visible;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.messagemanager;
@@ -16,7 +17,7 @@ using WelriLix.Ui.Controls.WPF.Controls;
 namespace WelriLix.mediators
 {
     /// <summary>
-    /// 消息管理器：联系人、群、讨论组的聊天记录（按页查看、刷新、清空），按内容搜索联系人的聊天记录
+    /// 消息管理器：联系人、群（含项目群）、讨论组的聊天记录（按页查看、刷新、清空），按内容搜索联系人的聊天记录
     /// </summary>
     public class MessageManageMediator : PopUpMangerMediator
     {
@@ -52,7 +53,12 @@ namespace WelriLix.mediators
             _ui.lvwGroup.DisplayMemberPath = "NodeName";
             _ui.lvwDiscussGroup.DisplayMemberPath = "NodeName";
             _ui.lvwUser.ItemsSource = GetChatUsers();
-            _ui.lvwGroup.ItemsSource = GroupFactory.GetGroupItems("group_");
+            // 群和项目群同在群页
+            _ui.lvwGroup.ItemsSource = new CompositeCollection
+            {
+                new CollectionContainer { Collection = GroupFactory.GetGroupItems("group_") },
+                new CollectionContainer { Collection = GroupFactory.GetGroupItems("third_") }
+            };
             _ui.lvwDiscussGroup.ItemsSource = GroupFactory.GetGroupItems("dis_");
 
             _ui.lvwUser.SelectionChanged += (sender, e) => ShowLastPage(_chatRecord, SelectedUserNo, _ui.rtxtPersion, _ui.nvgPersion, _ui.lblPersion, SelectedUserName);
@@ -276,10 +282,8 @@ namespace WelriLix.mediators
         {
             _ui.grdSearch.Visibility = isSearch ? Visibility.Visible : Visibility.Collapsed;
             _ui.grdShowPersion.Visibility = isSearch ? Visibility.Collapsed : Visibility.Visible;
-            if (!isSearch)
-            {
-                _ui.MsgContextControl.Visibility = Visibility.Collapsed;
-            }
+            // 上下文盖在结果上：新的搜索显示它的结果
+            _ui.MsgContextControl.Visibility = Visibility.Collapsed;
         }
 
         #endregion

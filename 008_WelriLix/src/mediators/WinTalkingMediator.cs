@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using WelriLix.Common;
 using WelriLix.Common.Receive;
 using WelriLix.core;
@@ -74,14 +73,12 @@ namespace WelriLix.mediators
             ShowUserInfo();
             _ui.ImgShakeWindow.Click += ImgShakeWindowOnClick;
             _ui.BtnAddDiscussUser.Click += BtnAddDiscussUserOnClick;
-            _ui.HistoryTableControl.SelectionChanged += HistoryTableOnSelectionChanged;
         }
 
         public override void Dispose()
         {
             _ui.ImgShakeWindow.Click -= ImgShakeWindowOnClick;
             _ui.BtnAddDiscussUser.Click -= BtnAddDiscussUserOnClick;
-            _ui.HistoryTableControl.SelectionChanged -= HistoryTableOnSelectionChanged;
             base.Dispose();
         }
 
@@ -113,17 +110,6 @@ namespace WelriLix.mediators
                 _ui.imgFriendHeader.Source = frame;
                 _ui.imgLargeHeader.Source = UserIconProxy.Instance.GetUserFrame(_userNo, status.UserState, WelriLix.PlainObject.Enum.ImageSize.Size126, status.IsPhone);
             }));
-        }
-
-        /// <summary>
-        /// 切到消息记录页时显示最新一页历史消息
-        /// </summary>
-        private void HistoryTableOnSelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (e.OriginalSource == _ui.HistoryTableControl && _ui.HistoryTableControl.SelectedItem == _ui.tbItem_History && HistoryMediator != null)
-            {
-                HistoryMediator.GetLastPageData();
-            }
         }
 
         /// <summary>

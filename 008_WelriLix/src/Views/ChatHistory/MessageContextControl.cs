@@ -23,9 +23,17 @@ namespace WelriLix.Views.ChatHistory
             RichTextBox box = new RichTextBox()
             {
                 IsReadOnly = true,
+                IsDocumentEnabled = true,
                 VerticalScrollBarVisibility = ScrollBarVisibility.Auto
             };
-            Content = box;
+            // 返回：收起上下文，回到它盖住的搜索结果
+            Button btnReturn = new Button() { Content = "返回", HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(2) };
+            btnReturn.Click += (sender, e) => Visibility = Visibility.Collapsed;
+            DockPanel.SetDock(btnReturn, Dock.Top);
+            DockPanel panel = new DockPanel();
+            panel.Children.Add(btnReturn);
+            panel.Children.Add(box);
+            Content = panel;
             _controlModel = new MessageContextControlModel(this, box);
         }
 
