@@ -1,4 +1,4 @@
--- Stand-in for the IM server's own IQs (com:jalneza:*), as a prosody module: groups, organisation, user data, offline messages, chat history, receipts and revokes.
+-- Stand-in for the IM server's own IQs (com:jalneza:*), as a prosody module: groups (told to their members as room presences), organisation, user data, offline messages, chat history, receipts and revokes.
 --
 -- Users are prosody's own accounts on this host; their profiles, the organisation tree, the
 -- initial data and the starting groups come from a JSON data file read at load time
@@ -177,6 +177,17 @@ local function new_group_name(group_type)
 	return prefix .. last_group;
 end
 
+-- Tells the members (or only those in `to`) of a member's change as the room's presence from
+-- group@<muc host>/<memberNo>, which the client reads: role none removes the member (the group, for
+-- the member itself), participant makes a plain member, moderator with owner an admin.
+local function tell(g, member, role, affiliation, to)
+	local presence = st.presence({ from = g.groupName .. "@" .. muc_host .. "/" .. member,
+			type = role == "none" and "unavailable" or nil })
+		:tag("x", { xmlns = "http://jabber.org/protocol/muc#user" })
+			:tag("item", { jid = member .. "@" .. host, role = role, affiliation = affiliation or "none" }):up():up();
+	for user_no in pairs(to or g.members) do deliver(user_no, presence); end
+end
+
 local group_actions = {};
 
 group_actions["0"] = function (user) return 200, group_json(groups_of(user, 1)); end -- Get
@@ -209,7 +220,10 @@ group_actions["2"] = function (user, p) -- AddUser
 	if not g then return 404; end
 	if not g.members[user] then return 604; end
 	for _, member in ipairs(list(p.memberList)) do
-		g.members[member] = g.members[member] or 50;
+		if not g.members[member] then
+			g.members[member] = 50;
+			tell(g, member, "participant", "member");
+		end
 	end
 	return 200, group_json({ g });
 end
@@ -219,7 +233,10 @@ group_actions["3"] = function (user, p) -- DeleteUser (kick out)
 	if not g then return 404; end
 	if (g.members[user] or 50) > 20 then return 604; end
 	for _, member in ipairs(list(p.memberList)) do
-		if g.members[member] ~= 10 then g.members[member] = nil; end
+		if g.members[member] and g.members[member] ~= 10 then
+			tell(g, member, "none");
+			g.members[member] = nil;
+		end
 	end
 	return 200, json.encode({ groupName = g.groupName });
 end
@@ -227,6 +244,7 @@ end
 group_actions["4"] = function (user, p) -- Exit
 	local g = groups[p.groupName];
 	if not g or not g.members[user] then return 404; end
+	tell(g, user, "none");
 	g.members[user] = nil;
 	if next(g.members) == nil then groups[g.groupName] = nil; end
 	return 200, json.encode({ groupName = g.groupName });
@@ -237,17 +255,22 @@ group_actions["5"] = function (user, p) -- Dismiss
 	if not g then return 404; end
 	if g.members[user] ~= 10 then return 604; end
 	groups[g.groupName] = nil;
+	for member in pairs(g.members) do tell(g, member, "none", nil, { [member] = true }); end
 	for i = #files, 1, -1 do
 		if files[i].GroupNo == g.groupName then table.remove(files, i); end
 	end
 	return 200, json.encode({ groupName = g.groupName });
 end
 
-group_actions["6"] = function (user, p) -- Update (subject)
+group_actions["6"] = function (user, p) -- Update (subject): the client shows it as the name too
 	local g = groups[p.groupName];
 	if not g then return 404; end
 	if not g.members[user] then return 604; end
 	g.subject = str(p.subject) or g.subject;
+	g.naturalName = g.subject;
+	local subject = st.message({ type = "groupchat", id = uuid(), from = g.groupName .. "@" .. muc_host .. "/" .. user })
+		:text_tag("subject", g.subject);
+	for member in pairs(g.members) do deliver(member, subject); end
 	return 200, json.encode({ groupName = g.groupName, subject = g.subject });
 end
 
@@ -257,6 +280,7 @@ group_actions["7"] = function (user, p) -- SetAdmin: IsAdmin "1" sets, "0" takes
 	if g.members[user] ~= 10 then return 604; end
 	if not g.members[p.UserNo] or g.members[p.UserNo] == 10 then return 404; end
 	g.members[p.UserNo] = p.IsAdmin == "1" and 20 or 50;
+	if p.IsAdmin == "1" then tell(g, p.UserNo, "moderator", "owner"); else tell(g, p.UserNo, "participant", "member"); end
 	return 200, json.encode({ groupName = g.groupName });
 end
 
@@ -268,6 +292,8 @@ local function hand_over(role)
 		if user ~= p.UserNo or g.members[user] ~= role or not g.members[p.OverUserNo] then return 604; end
 		g.members[p.OverUserNo] = role;
 		g.members[user] = 50;
+		tell(g, p.OverUserNo, "moderator", "owner");
+		tell(g, user, "participant", "member");
 		return 200, json.encode({ groupName = g.groupName });
 	end
 end

@@ -140,6 +140,20 @@ namespace WelriLix.Tests
             }
         }
 
+        [Fact]
+        public void AReceivedNoticeCarriesItsRecipientsToTheNoticeWindow()
+        {
+            string msgId = _servers.OtherClient.SendBrocastMessage(new BroadMessageMvcModel
+            {
+                Subject = "放假通知",
+                Body = JsonConvert.SerializeObject(new ClientMessageData { Content = "周五放假", SendNo = Other, SendName = "李四" }),
+                LstUser = new List<string> { Me },
+                LstOrgan = new List<string>()
+            }, true);
+
+            Assert.Equal(new[] { Me }, _servers.Run.NoticeRecipients(msgId));
+        }
+
         /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
         public class ChatRun : TwoUserRun
         {
@@ -179,6 +193,32 @@ namespace WelriLix.Tests
                 finally
                 {
                     Messenger.Default.Unregister<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS);
+                }
+            }
+
+            /// <summary>
+            /// The users a received notice names, read as the notice window (NoticeReceiveViewModel, WPF) reads
+            /// them from the model the program hands on (to the tray balloon and the history).
+            /// </summary>
+            public List<string> NoticeRecipients(string msgId)
+            {
+                var received = new BlockingCollection<IChatMessageModel>();
+                Messenger.Default.Register<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage, received.Add);
+                try
+                {
+                    IChatMessageModel model;
+                    while (received.TryTake(out model, Wait))
+                    {
+                        if (model.MsgId == msgId)
+                        {
+                            return JsonToObject.GetNOticeMessage(model.ToUserNo).userList;
+                        }
+                    }
+                    throw new TimeoutException();
+                }
+                finally
+                {
+                    Messenger.Default.Unregister<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage);
                 }
             }
 

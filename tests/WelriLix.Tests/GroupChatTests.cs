@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -77,6 +78,22 @@ namespace WelriLix.Tests
                 return XMPPServerProxy.Instance.SendMessage(message, group, agsXMPP.protocol.client.MessageType.groupchat, false, null);
             }
 
+            /// <summary>
+            /// As the group window's 移出 asks the server (UserGroupTalkingMediator.Kicking_menu_Click). The window's
+            /// callback on the reply is not taken: under Mono the program's replies stop once the group's creation
+            /// reaches GroupFactory, which holds WPF images.
+            /// </summary>
+            public void KickOut(string group, string member)
+            {
+                XMPPServerProxy.Instance.GroupKickOutUser(group, new List<string> { member }, null);
+            }
+
+            /// <summary>As the rename window asks the server (UpdateDiscussGroupSubjectMediator), its reply not taken either.</summary>
+            public void Rename(string group, string subject)
+            {
+                XMPPServerProxy.Instance.UpdateGroupSubject(group, subject, null);
+            }
+
             /// <summary>As the live editor's confirm sends the notice of a saved edit (CreateLiveViewModel.Confirm).</summary>
             public string SendLiveEdit(string group, string mettingId)
             {
@@ -107,15 +124,21 @@ namespace WelriLix.Tests
         /// <summary>The message of that id, once the other member's client received it.</summary>
         private agsXMPP.protocol.client.Message TakeReceived(string msgId)
         {
-            agsXMPP.protocol.client.Message received;
-            while (_servers.Received.TryTake(out received, Wait))
+            return Take(_servers.Received, m => m.Id == msgId);
+        }
+
+        /// <summary>The first stanza the other member's client received that matches, once it arrived.</summary>
+        private static T Take<T>(BlockingCollection<T> received, Func<T, bool> match)
+        {
+            T item;
+            while (received.TryTake(out item, Wait))
             {
-                if (received.Id == msgId)
+                if (match(item))
                 {
-                    return received;
+                    return item;
                 }
             }
-            throw new TimeoutException("the message did not arrive");
+            throw new TimeoutException("it did not arrive");
         }
 
         [Fact]
@@ -132,6 +155,35 @@ namespace WelriLix.Tests
             Assert.Equal(group, received.From.User);
             Assert.Equal(Me, received.From.Resource);
             Assert.Equal("明天交作业", ChatProcess2.GetMessageData(received.Body).Content);
+        }
+
+        [Fact]
+        public void AMemberKickedOutByAnotherUserIsToldToDropTheGroup()
+        {
+            _servers.Run.CreateGroup("初二英语组", Other);
+            string group = MadeGroup("初二英语组").GroupName;
+
+            _servers.Run.KickOut(group, Other);
+
+            // From the group's room as the member's own number with role none: what XMPPServerProxy reads to
+            // drop the group (GroupFactory, which holds WPF images, does not load under Mono).
+            agsXMPP.protocol.client.Presence told = Take(_servers.Presences, p => p.From.User == group);
+            Assert.Equal(Other, told.From.Resource);
+            Assert.Equal(agsXMPP.protocol.x.muc.Role.none, told.MucUser.Item.Role);
+        }
+
+        [Fact]
+        public void ARenamedGroupKeepsItsNewNameAndItsMembersHearOfIt()
+        {
+            _servers.Run.CreateGroup("初二物理组", Other);
+            string group = MadeGroup("初二物理组").GroupName;
+
+            _servers.Run.Rename(group, "初二物理备课组");
+
+            // The subject message XMPPServerProxy reads to rename it; the name stays at the next reload.
+            agsXMPP.protocol.client.Message told = Take(_servers.Received, m => m.From.User == group && m.Body == null);
+            Assert.Equal("初二物理备课组", told.Subject);
+            Assert.Equal(group, MadeGroup("初二物理备课组").GroupName);
         }
 
         [Fact]

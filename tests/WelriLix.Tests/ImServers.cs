@@ -150,6 +150,7 @@ namespace WelriLix.Tests
             Run = Im.InProgramDomain<TRun>(name);
             Assert.Equal(UserLoginStatus.LoginSuccess, Run.LogInAsMe(Prosody.Host, Prosody.Port, Path.Combine(Dir, "WelriLix.db")));
             OtherClient = Im.LogIn(Prosody, TwoUserRun.Other, TwoUserRun.Password, Received);
+            OtherClient.PresenceReceived += Presences.Add;
         }
 
         public ModuleProsodyFixture Prosody { get; }
@@ -162,6 +163,9 @@ namespace WelriLix.Tests
 
         /// <summary>What teacher2's client receives.</summary>
         public BlockingCollection<Message> Received { get; } = new BlockingCollection<Message>();
+
+        /// <summary>The presences teacher2's client receives.</summary>
+        public BlockingCollection<agsXMPP.protocol.client.Presence> Presences { get; } = new BlockingCollection<agsXMPP.protocol.client.Presence>();
 
         public void Dispose()
         {

@@ -106,10 +106,11 @@ namespace WelriLix.proxys
                     };
                     break;
                 case MessageType.headline:
+                    // A notice's ToUserNo holds its recipients' JSON, as the sender stores it.
                     model = new noticeMessageModel()
                     {
                         FromUserNo = msg.From == null ? null : msg.From.User,
-                        ToUserNo = msg.To == null ? currentUserNo : msg.To.User
+                        ToUserNo = msg.Recipient
                     };
                     break;
                 default:

@@ -28,6 +28,8 @@ namespace WelriLix.ViewModels.MainTree
             set
             {
                 _status = value;
+                // The kept online list follows the presence, so GetOnlineCount counts the new one.
+                SetOnlineCount();
                 UpdateHeader();
             }
         }
@@ -76,7 +78,8 @@ namespace WelriLix.ViewModels.MainTree
 
         public override IEnumerable<string> SetOnlineCount()
         {
-            return Status == UserState.Offline || Status == UserState.Hidden ? new string[0] : new[] { id };
+            _onlineList = Status == UserState.Offline || Status == UserState.Hidden ? new List<string>() : new List<string> { id };
+            return _onlineList;
         }
 
         public override IEnumerable<string> SetTotalCount()
