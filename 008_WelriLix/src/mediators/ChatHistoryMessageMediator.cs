@@ -125,6 +125,12 @@ namespace WelriLix.mediators
             isSearch = false;
             SetSearchVisible(false);
 
+            // 翻页控件停在末页，之前的页才能翻到
+            InitRecordProxy();
+            var navigator = chatWindow.NavigatorHistoryMeg;
+            navigator.TotalCount = recordProxy.GetCount(targetId);
+            navigator.PageIndex = _curPageIndex = navigator.PageCount;
+
             GetPageData(PageType.Last);
         }
 

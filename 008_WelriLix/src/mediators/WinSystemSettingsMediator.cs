@@ -45,6 +45,7 @@ namespace WelriLix.mediators
                 case NotificationsEnum.QuickReplyNavigation:
                     _window.btnSetQuickReply.BringIntoView();
                     _window.btnSetQuickReply.Focus();
+                    OpenReplySet(ReplyType.QuickReply);
                     break;
             }
         }
