@@ -208,8 +208,8 @@ group_actions["1"] = function (user, p) -- CreateGroup
 	local g = { groupName = name, naturalName = str(p.NaturalName) or name, subject = str(p.Subject) or "",
 		desc = str(p.Desc) or "", groupType = group_type, createTime = stamp(), members = { [user] = 10 },
 		maxUsers = tonumber(group_type == 2 and initial.DisgroupMaxUserCount or initial.GroupMaxUserCount) or 0 };
-	for _, member in ipairs(list(p.MemberList)) do
-		if member ~= user then g.members[member] = 50; end
+	for _, member in ipairs(list(p.MemberList)) do -- each told, as of an add: its program fetches the group
+		if member ~= user then g.members[member] = 50; tell(g, member, "participant", "member", { [member] = true }); end
 	end
 	groups[name] = g;
 	return 200, json.encode({ groupName = name });

@@ -152,6 +152,8 @@ namespace WelriLix.Tests
             }, true);
 
             Assert.Equal(new[] { Me }, _servers.Run.NoticeRecipients(msgId));
+            // Read back from the server as the unread notice at the next login: the window opens it, naming no one.
+            Assert.Null(_servers.Run.FetchedNoticeRecipients(msgId));
         }
 
         /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
@@ -220,6 +222,17 @@ namespace WelriLix.Tests
                 {
                     Messenger.Default.Unregister<IChatMessageModel>(this, MessengerTokenEnum.ReceiveMessage);
                 }
+            }
+
+            /// <summary>
+            /// The users a notice names once fetched back by its id, as the login loads the unread notice
+            /// (LoginSuccessCommand.LoadChatHistoryToCache) for the tray, read as the notice window reads them.
+            /// </summary>
+            public List<string> FetchedNoticeRecipients(string msgId)
+            {
+                MessageCatcheProxy.Instance.LoadUnReadNoticeMessage(WelriLix.ctrol.LoginSuccessCommand.GetUnReadNoticeMessage(msgId));
+                IChatMessageModel model = MessageCatcheProxy.Instance.ReadMessage("headline_bb").Last(m => m.MsgId == msgId); // the notices' conversation
+                return JsonToObject.GetNOticeMessage(model.ToUserNo).userList;
             }
 
             /// <summary>The last message of the target's recent chat, null when it is not listed.</summary>

@@ -162,6 +162,8 @@ namespace WelriLix.Tests
         {
             _servers.Run.CreateGroup("初二英语组", Other);
             string group = MadeGroup("初二英语组").GroupName;
+            // Told first of the new group as its member: what makes XMPPServerProxy fetch a group it does not know.
+            Assert.Equal(agsXMPP.protocol.x.muc.Role.participant, Take(_servers.Presences, p => p.From.User == group).MucUser.Item.Role);
 
             _servers.Run.KickOut(group, Other);
 

@@ -106,11 +106,12 @@ namespace WelriLix.proxys
                     };
                     break;
                 case MessageType.headline:
-                    // A notice's ToUserNo holds its recipients' JSON, as the sender stores it.
+                    // A notice's ToUserNo holds its recipients' JSON, as the sender stores it; one read back
+                    // from the server (unread at login, history) has none, and names no one.
                     model = new noticeMessageModel()
                     {
                         FromUserNo = msg.From == null ? null : msg.From.User,
-                        ToUserNo = msg.Recipient
+                        ToUserNo = msg.Recipient ?? "{}"
                     };
                     break;
                 default:

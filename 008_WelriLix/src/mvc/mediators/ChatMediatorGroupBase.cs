@@ -413,6 +413,15 @@ namespace WelriLix.mvc.mediators
         {
             if (add)
             {
+                // A listed member's new role (admin set or taken back, a hand-over) changes the row
+                // and, through the menus, what each row offers.
+                var listed = listUsers.FirstOrDefault(m => m.userNode.id == uid);
+                if (listed != null && listed.UserRole != userRole)
+                {
+                    listed.UserRole = userRole;
+                    listUsers.ToList().ForEach(m => m.RefreshContextMenu = true);
+                    return true;
+                }
                 return AddMember(uid, userRole, listUsers, membersList);
             }
             membersList.Remove(uid);
