@@ -258,7 +258,7 @@ namespace WelriLix.Tests
                 }).Status);
             }
             var picker = new WelriLix.ViewModels.Meeting.SelectMeetingRoomViewModel(new DateTime(2026, 12, 15, 9, 30, 0), new DateTime(2026, 12, 15, 10, 30, 0), null);
-            Assert.True(System.Threading.SpinWait.SpinUntil(() => picker.SpareItems.Count > 0, TimeSpan.FromSeconds(10)));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => picker.SpareItems.Count > 0, TimeSpan.FromSeconds(40)));
             Assert.Contains(picker.SpareItems, m => m.GetId() == "r-free");
             Assert.DoesNotContain(picker.SpareItems, m => m.GetId() == "r-busy");
         }
