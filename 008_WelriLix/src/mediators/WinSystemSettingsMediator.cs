@@ -70,6 +70,7 @@ namespace WelriLix.mediators
             SaveOnChange(_window.chkWindowIsTop, SettingParameterName.ISWINDOWTOP);
             _window.chkWindowIsTop.Click += (sender, e) => SendNotification(LocalCmdType.CHANGE_ISWINDOWTOP);
             SaveOnChange(_window.cbAutoHideForms, SettingParameterName.AUTOHIDEFORMS);
+            _window.cbAutoHideForms.Click += (sender, e) => SendNotification(LocalCmdType.CHANGE_ISAUTOHIDEWINDOW);
             SaveOnChange(_window.chkIsAutoReply, SettingParameterName.ISAUTOREPLY);
             SaveOnChange(_window.chkNoActionOfMouse, SettingParameterName.ISNOACTIONOFMOUSE);
             _window.rbExitProgramWhenClose.Checked += (sender, e) =>
