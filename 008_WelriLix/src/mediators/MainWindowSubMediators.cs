@@ -92,12 +92,12 @@ namespace WelriLix.mediators
         }
 
         /// <summary>
-        /// 没有打开会话窗口时收到的消息：托盘提示，点击打开会话
+        /// 没有打开会话窗口时收到的消息和收到的通知：托盘提示，点击打开会话或通知
         /// </summary>
         private void ShowUnreadMessage(IChatMessageModel model)
         {
-            // 会话窗口的调停者以目标ID注册
-            if (!MessageCatcheProxy.GetMessageIsReceive(model) || _facde.GetMediator(model.TargetId) != null)
+            // 会话窗口的调停者以目标ID注册；通知的目标ID是发送人，会话窗口不显示通知
+            if (!MessageCatcheProxy.GetMessageIsReceive(model) || (!(model is noticeMessageModel) && _facde.GetMediator(model.TargetId) != null))
             {
                 return;
             }
