@@ -54,7 +54,8 @@ namespace WelriLix.Ui.Controls.WPF.Controls {
 
             // Runs after the parts are found, because it fills the two combo boxes.
             this.initFontData();
-            this.Visibility = Visibility.Hidden;
+            // Collapsed, the state from which the 字体 button shows the bar.
+            this.Visibility = Visibility.Collapsed;
 
 
 

@@ -489,6 +489,7 @@ namespace WelriLix.mediators
                 InitWindow(window);
                 InitMyMessageBox(element.MyMessageBox);
                 InitViewMessageBox(element.ViewMessgeBox);
+                element.FontColumn.MyMessageBox = element.MyMessageBox;
                 InitFont(element.Img_Font, element.FontColumn);
                 InitFace(element.Img_Biaoqing);
                 InitSendImage(element.Img_SendPic);

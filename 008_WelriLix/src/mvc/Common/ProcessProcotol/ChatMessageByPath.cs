@@ -72,7 +72,9 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         public void InitFont(System.Windows.Controls.Button btnFont, FontStyleEx fontColumn)
         {
             // The stored settings are loaded before FontStyleChanged is subscribed, so loading the
-            // initial style does not write back to the proxy or send a notification.
+            // initial style does not write back to the proxy or send a notification. The bar is
+            // collapsed until 字体 is clicked, so its template is applied here for its parts.
+            fontColumn.ApplyTemplate();
             fontColumn.LoadFontStyleSettings(GetDefaultFont());
             btnFont.Click += (sender, args) =>
             {
