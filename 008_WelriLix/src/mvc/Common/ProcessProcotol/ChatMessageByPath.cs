@@ -768,6 +768,8 @@ namespace WelriLix.mvc.Common.ProcessProcotol
         {
             this._viewMessgeBox = viewMessageBox;
             this._viewMessgeBox.ContextMenuOpening += ViewMessgeBoxOnContextMenuOpening;
+            // WPF opens a menu only for an element that has one when the opening begins.
+            this._viewMessgeBox.ContextMenu = ViewMessgeBoxRightButtonMenu();
             this._viewMessgeBox.Document.Blocks.Clear();
         }
         private void ViewMessgeBoxOnContextMenuOpening(object sender1, System.Windows.Controls.ContextMenuEventArgs arg)
