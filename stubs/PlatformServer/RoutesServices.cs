@@ -180,7 +180,12 @@ namespace PlatformServer
             }
             lock (_server.Data.Data)
             {
-                metting["status"] = status;
+                // The update's codes (1 start, 2 end, 3 cancel, 4 pause, 5 continue) set the live's
+                // meeting status (1 running, 3 cancelled, 4 ended); a paused live stays running.
+                if (status <= 3)
+                {
+                    metting["status"] = new[] { 0, 1, 4, 3 }[status];
+                }
                 if (status == 1)
                 {
                     metting["realStartTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using WelriLix.PlainObject.Meeting;
 using WelriLix.Services;
 using Xunit;
 
@@ -56,6 +57,22 @@ namespace WelriLix.Services.Tests
 
             Assert.Equal(0, started.Status);
             Assert.Equal("m-2", started.Result.Content.MettingId);
+        }
+
+        [Fact]
+        public void APausedAndContinuedLiveIsStillRunningOnTheNewStreamForOneWhoOpensIt()
+        {
+            var service = new LiveMettingService();
+            service.CreateMetting(NewMetting("m-3"));
+            service.MettingStart("m-3", "meeting_g1");
+
+            Assert.Equal(0, service.MettingPause("m-3", "meeting_g1").Status);
+            Assert.Equal(0, service.MettingContinue("m-3", "meeting_g1").Status);
+            service.SpeakStart("m-3", "meeting_g1", "zhangsan", "m-3_2");
+
+            var metting = service.GetOneMetting("m-3").Result.Content;
+            Assert.Equal(MeetingStatus.Running, metting.Status);
+            Assert.Equal("m-3_2", metting.NowStreamId);
         }
 
         [Fact]

@@ -833,6 +833,28 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         private void ContinueConferenceCommand()
         {
+            var retPreEntity = _service.MettingContinue(_mettingId, _groupId);
+            if (retPreEntity.Status != 0)
+            {
+                ShowDialog(retPreEntity.Message);
+                return;
+            }
+            if (!IsSpeaker)
+            {
+                PullStream(_nowStreamId);
+                SendContinueLive(_nowStreamId);
+                return;
+            }
+            StartPushStream((isSuccess, streamId) =>
+            {
+                _nowStreamId = streamId;
+                _service.SpeakStart(_mettingId, _groupId, UserProxy.Instance.ThirdUserNo, streamId);
+                SendContinueLive(streamId);
+                if (!isSuccess)
+                {
+                    isAllowPlugFlow = true;
+                }
+            });
         }
         private void ContinueUIDisplay()
         {
@@ -1194,7 +1216,11 @@ namespace WelriLix.ViewModels.Live
         /// <param name="data"></param>
         private void ReceivePauseLive(ClientMessageData data)
         {
-
+            if (!IsPresenter && !IsSpeaker)
+            {
+                StopPullStream();
+                VideoConferenceVModel.PlayLoadText = data.Content;
+            }
         }
 
         /// <summary>
@@ -1676,7 +1702,21 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         private void SendPauseLive()
         {
-
+            var retPreEntity = _service.MettingPause(_mettingId, _groupId);
+            if (retPreEntity.Status != 0)
+            {
+                ShowDialog(retPreEntity.Message);
+                return;
+            }
+            XmppServerLive.SendPauseLiveMessage(_mettingId, _presenterId, _groupId);
+            if (IsSpeaker)
+            {
+                StopPushStream();
+            }
+            else
+            {
+                StopPullStream();
+            }
         }
 
         /// <summary>
