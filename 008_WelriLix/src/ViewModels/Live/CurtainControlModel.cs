@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using WelriLix.Common.Extend;
 using WelriLix.PlainObject.Live;
 using WelriLix.PlainObject.Meeting;
 using WelriLix.proxys;
@@ -95,7 +96,12 @@ namespace WelriLix.ViewModels.Live
         public MeetingStatus Status
         {
             get { return _status; }
-            set { Set(() => Status, ref _status, value); }
+            set { Set(() => Status, ref _status, value); RaisePropertyChanged(() => StatusText); }
         }
+
+        /// <summary>
+        /// 会议状态文字（幕布上显示）
+        /// </summary>
+        public string StatusText => Status.GetDescription();
     }
 }

@@ -1243,6 +1243,12 @@ namespace WelriLix.ViewModels.Live
         /// <param name="statusType"></param>
         private void ShowLiveStatus(MeetingStatus statusType)
         {
+            _curtainControlModel.MettingLiveStatusChanged(statusType);
+            if (statusType != MeetingStatus.Running)
+            {
+                IsDisplayOnVideoConference = false;
+                IsDisplayForeshowCurtain = true;
+            }
         }
 
         /// <summary>
