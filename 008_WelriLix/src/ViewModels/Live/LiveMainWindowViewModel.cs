@@ -752,6 +752,15 @@ namespace WelriLix.ViewModels.Live
             _nowStreamId = _mettingInfo.NowStreamId;
 
             InitUserListModel();
+            if (_mettingInfo.Status == MeetingStatus.Running)
+            {
+                //进行中：非发言人先拉当前流，再显示会议界面
+                if (!IsSpeaker)
+                {
+                    PullStream(_nowStreamId);
+                }
+                ContinueUIDisplay();
+            }
             //关闭转转
             IsShowLoading = false;
             watch.Stop();
