@@ -752,6 +752,15 @@ namespace WelriLix.ViewModels.Live
             _nowStreamId = _mettingInfo.NowStreamId;
 
             InitUserListModel();
+            if (_mettingInfo.Status == MeetingStatus.Running)
+            {
+                //进行中：非发言人先拉当前流，再显示会议界面
+                if (!IsSpeaker)
+                {
+                    PullStream(_nowStreamId);
+                }
+                ContinueUIDisplay();
+            }
             //关闭转转
             IsShowLoading = false;
             watch.Stop();
@@ -833,6 +842,28 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         private void ContinueConferenceCommand()
         {
+            var retPreEntity = _service.MettingContinue(_mettingId, _groupId);
+            if (retPreEntity.Status != 0)
+            {
+                ShowDialog(retPreEntity.Message);
+                return;
+            }
+            if (!IsSpeaker)
+            {
+                PullStream(_nowStreamId);
+                SendContinueLive(_nowStreamId);
+                return;
+            }
+            StartPushStream((isSuccess, streamId) =>
+            {
+                _nowStreamId = streamId;
+                _service.SpeakStart(_mettingId, _groupId, UserProxy.Instance.ThirdUserNo, streamId);
+                SendContinueLive(streamId);
+                if (!isSuccess)
+                {
+                    isAllowPlugFlow = true;
+                }
+            });
         }
         private void ContinueUIDisplay()
         {
@@ -1194,7 +1225,11 @@ namespace WelriLix.ViewModels.Live
         /// <param name="data"></param>
         private void ReceivePauseLive(ClientMessageData data)
         {
-
+            if (!IsPresenter && !IsSpeaker)
+            {
+                StopPullStream();
+                VideoConferenceVModel.PlayLoadText = data.Content;
+            }
         }
 
         /// <summary>
@@ -1217,6 +1252,12 @@ namespace WelriLix.ViewModels.Live
         /// <param name="statusType"></param>
         private void ShowLiveStatus(MeetingStatus statusType)
         {
+            _curtainControlModel.MettingLiveStatusChanged(statusType);
+            if (statusType != MeetingStatus.Running)
+            {
+                IsDisplayOnVideoConference = false;
+                IsDisplayForeshowCurtain = true;
+            }
         }
 
         /// <summary>
@@ -1676,7 +1717,21 @@ namespace WelriLix.ViewModels.Live
         /// </summary>
         private void SendPauseLive()
         {
-
+            var retPreEntity = _service.MettingPause(_mettingId, _groupId);
+            if (retPreEntity.Status != 0)
+            {
+                ShowDialog(retPreEntity.Message);
+                return;
+            }
+            XmppServerLive.SendPauseLiveMessage(_mettingId, _presenterId, _groupId);
+            if (IsSpeaker)
+            {
+                StopPushStream();
+            }
+            else
+            {
+                StopPullStream();
+            }
         }
 
         /// <summary>
