@@ -54,6 +54,18 @@ namespace WelriLix.Tests
             return _servers.OtherClient.SendMessage(body, Me, MessageType.chat, false, null).MsgId;
         }
 
+        /// <summary>teacher2's client sends a notice (a broadcast) to teacher1.</summary>
+        private string SendNoticeFromOther(string subject, string text)
+        {
+            return _servers.OtherClient.SendBrocastMessage(new BroadMessageMvcModel
+            {
+                Subject = subject,
+                Body = JsonConvert.SerializeObject(new ClientMessageData { Content = text, SendNo = Other, SendName = "李四" }),
+                LstUser = new List<string> { Me },
+                LstOrgan = new List<string>()
+            }, true);
+        }
+
         private Message TakeReceived(Func<Message, bool> match)
         {
             Message msg;
@@ -143,17 +155,25 @@ namespace WelriLix.Tests
         [Fact]
         public void AReceivedNoticeCarriesItsRecipientsToTheNoticeWindow()
         {
-            string msgId = _servers.OtherClient.SendBrocastMessage(new BroadMessageMvcModel
-            {
-                Subject = "放假通知",
-                Body = JsonConvert.SerializeObject(new ClientMessageData { Content = "周五放假", SendNo = Other, SendName = "李四" }),
-                LstUser = new List<string> { Me },
-                LstOrgan = new List<string>()
-            }, true);
+            string msgId = SendNoticeFromOther("放假通知", "周五放假");
 
             Assert.Equal(new[] { Me }, _servers.Run.NoticeRecipients(msgId));
             // Read back from the server as the unread notice at the next login: the window opens it, naming no one.
             Assert.Null(_servers.Run.FetchedNoticeRecipients(msgId));
+        }
+
+        [Fact]
+        public void AReceivedNoticeIsOnTheMessageManagersSystemTabUntilItIsCleared()
+        {
+            string msgId = SendNoticeFromOther("开会通知", "周一开会");
+
+            List<string> page = _servers.Run.WaitNoticePage(msgId);
+            Assert.Contains(msgId, page);
+            Assert.Equal(page.Count, _servers.Run.NoticeCount());
+
+            _servers.Run.ClearNotices();
+            Assert.Equal(0, _servers.Run.NoticeCount());
+            Assert.Empty(_servers.Run.NoticePage());
         }
 
         /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
@@ -307,6 +327,47 @@ namespace WelriLix.Tests
                     Thread.Sleep(50);
                 }
                 return false;
+            }
+
+            /// <summary>The stored notices as the message manager's 系统消息 tab reads them (the proxy the login registers).</summary>
+            private static NoticeMessageProxy Notices
+            {
+                get { return (NoticeMessageProxy)AppFacde.GetInstance().GetProxy(typeof(NoticeMessageProxy).Name); }
+            }
+
+            /// <summary>The ids on the tab's first page.</summary>
+            public List<string> NoticePage()
+            {
+                return Notices.GetModel(new userHistoryModel { PageIndex = 1, PageSize = 20 }).Select(m => m.MsgId).ToList();
+            }
+
+            /// <summary>The tab's first page, once the given notice is among them (or the wait ran out).</summary>
+            public List<string> WaitNoticePage(string msgId)
+            {
+                DateTime until = DateTime.Now + Wait;
+                List<string> ids;
+                do
+                {
+                    ids = NoticePage();
+                    if (ids.Contains(msgId))
+                    {
+                        break;
+                    }
+                    Thread.Sleep(50);
+                } while (DateTime.Now < until);
+                return ids;
+            }
+
+            /// <summary>The count the tab's navigator pages by.</summary>
+            public int NoticeCount()
+            {
+                return Notices.GetMaxCount();
+            }
+
+            /// <summary>The tab's 清空.</summary>
+            public void ClearNotices()
+            {
+                Notices.Delete();
             }
 
             /// <summary>The message manager's search over the target's stored messages.</summary>

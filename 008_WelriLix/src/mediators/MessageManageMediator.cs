@@ -17,7 +17,7 @@ using WelriLix.Ui.Controls.WPF.Controls;
 namespace WelriLix.mediators
 {
     /// <summary>
-    /// 消息管理器：联系人、群（含项目群）、讨论组的聊天记录（按页查看、刷新、清空），按内容搜索联系人的聊天记录
+    /// 消息管理器：联系人、群（含项目群）、讨论组的聊天记录和收到的通知（按页查看、刷新、清空），按内容搜索联系人的聊天记录
     /// </summary>
     public class MessageManageMediator : PopUpMangerMediator
     {
@@ -35,6 +35,7 @@ namespace WelriLix.mediators
         private readonly string _fileReceiveKey = Guid.NewGuid().ToString("N");
         private readonly MessageRecordProxy _chatRecord = new MessageRecordProxy(MessageRecordProxy.WhisperMessageRecord);
         private readonly MessageRecordProxy _groupRecord = new MessageRecordProxy(MessageRecordProxy.GroupMessageRecord);
+        private NoticeMessageProxy _noticeRecord;
 
         private bool _isInit;
         private ShowMessageRecordArgs _pendingArgs;
@@ -75,6 +76,13 @@ namespace WelriLix.mediators
             _ui.btnClearPersionMessage.Click += (sender, e) => ClearMessage(_chatRecord, SelectedUserNo, _ui.rtxtPersion, _ui.nvgPersion);
             _ui.btnClearGroupMessage.Click += (sender, e) => ClearMessage(_groupRecord, SelectedGroupName(_ui.lvwGroup), _ui.rtxtGroup, _ui.nvgGroup);
             _ui.btnClearDiscussMessage.Click += (sender, e) => ClearMessage(_groupRecord, SelectedGroupName(_ui.lvwDiscussGroup), _ui.rtxtDiscuss, _ui.nvgDiscuss);
+
+            // 系统消息页：收到的通知，打开时显示最后一页
+            _noticeRecord = _facde.GetProxy(typeof(NoticeMessageProxy).Name) as NoticeMessageProxy;
+            _ui.nvgSystem.PageChanged += (sender, e) => ShowNoticePage(e.CurrentPageIndex);
+            _ui.btnRefreshSystemMessage.Click += (sender, e) => ShowNoticeLastPage();
+            _ui.btnClearSystemMessage.Click += (sender, e) => ClearNotice();
+            ShowNoticeLastPage();
 
             _ui.cboSearchTime.ItemsSource = new[] { "全部", "最近一周", "最近一个月", "最近三个月" };
             _ui.cboSearchTime.SelectedIndex = 0;
@@ -231,6 +239,48 @@ namespace WelriLix.mediators
             box.Document.Blocks.Clear();
             navigator.TotalCount = 0;
         }
+
+        #region 系统消息
+
+        /// <summary>
+        /// 显示收到的通知的最后一页（双击一条通知打开通知窗口）
+        /// </summary>
+        private void ShowNoticeLastPage()
+        {
+            _ui.lblSystem.Content = "通知公告";
+            _ui.nvgSystem.PageSize = PageSize;
+            _ui.nvgSystem.TotalCount = _noticeRecord.GetMaxCount();
+            _ui.nvgSystem.PageIndex = _ui.nvgSystem.PageCount;
+            ShowNoticePage(_ui.nvgSystem.PageIndex);
+        }
+
+        private void ShowNoticePage(int pageIndex)
+        {
+            _ui.rtxtSystem.Document.Blocks.Clear();
+            if (pageIndex < 1)
+            {
+                return;
+            }
+            var models = _noticeRecord.GetModel(new userHistoryModel { PageIndex = pageIndex, PageSize = PageSize });
+            new HistoryMessageHelper().AppendMessage(models, _ui.rtxtSystem, _fileReceiveKey);
+            _ui.rtxtSystem.ScrollToEnd();
+        }
+
+        /// <summary>
+        /// 清空收到的通知
+        /// </summary>
+        private void ClearNotice()
+        {
+            if (ShowDialogResult("确定要清空系统消息吗？") != MessageBoxResult.OK)
+            {
+                return;
+            }
+            _noticeRecord.Delete();
+            _ui.rtxtSystem.Document.Blocks.Clear();
+            _ui.nvgSystem.TotalCount = 0;
+        }
+
+        #endregion
 
         #region 搜索
 

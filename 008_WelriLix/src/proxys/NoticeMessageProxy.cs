@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using WelriLix.PlainObject.Sqlite;
 using WelriLix.DataAccess.Sqlite;
 
@@ -42,6 +43,14 @@ namespace WelriLix.proxys
         }
 
         /// <summary>
+        /// 收到的所有通知的条数（各发送者的通知数之和）
+        /// </summary>
+        public int GetMaxCount()
+        {
+            return GetNoticeUsers().Sum(userNo => GetMaxCount(null, null, userNo));
+        }
+
+        /// <summary>
         /// 获取具体的个消息
         /// </summary>
         public List<IChatMessageModel> GetModel(userHistoryModel model)
@@ -59,11 +68,29 @@ namespace WelriLix.proxys
             return this.Delete(null, null, userNo);
         }
         /// <summary>
+        /// 删除所有通知记录
+        /// </summary>
+        public void Delete()
+        {
+            foreach (string userNo in GetNoticeUsers())
+            {
+                Delete(userNo);
+            }
+        }
+        /// <summary>
         /// 删除通知记录
         /// </summary>
         public bool Delete(DateTime? startDate, DateTime? endDate, string userNo)
         {
             return this.dal.Delete(startDate, endDate, userNo);
+        }
+
+        /// <summary>
+        /// 发过通知的人（没有通知时为空列表）
+        /// </summary>
+        private List<string> GetNoticeUsers()
+        {
+            return this.dal.GetNoticeUserLst() ?? new List<string>();
         }
     }
 }

@@ -71,6 +71,8 @@ namespace WelriLix.Common.Login
             AppFacde.GetInstance().RegistProxy("WhisperMessageRecord", wm);
             var hm = new MessageRecordProxy("GroupMessageRecord");
             AppFacde.GetInstance().RegistProxy("GroupMessageRecord", hm);
+            var nm = new NoticeMessageProxy();
+            AppFacde.GetInstance().RegistProxy(nm.Key, nm);
         }
         /// <summary>
         /// 启动加载在线用户信息
