@@ -48,6 +48,7 @@ using agsXMPP;
 using WelriLix.Services;
 using WelriLix.ViewModels.ChatHistory;
 using WelriLix.PlainObject.Live;
+using OpenWebService;
 
 namespace WelriLix.mediators
 {
@@ -176,6 +177,30 @@ namespace WelriLix.mediators
             _UI.miSystemSet.Click += btnSystemSet_Click;
             this._UI.btnAppCentor.Click += BtnAppCentorOnClick;
             this._UI.miAbout.Click += MiAboutOnClick;
+            this._UI.miOnlineCustom.Click += MiOnlineCustomOnClick;
+            // The online customer service item is visible only when UserType is 1.
+            _UI.miOnlineCustom.Visibility = (CommonDataHelper.UserType == 1) ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void MiOnlineCustomOnClick(object sender, RoutedEventArgs e)
+        {
+            // All fields are filled from the company and current-user data. Empty strings are
+            // passed on purpose for the org name and the title. The company data is the login's
+            // (LoginTypeBaseModel hands its _companyCodeInfo to XMPPServerProxy.Init).
+            WebServiceClass webServiceClass = new OpenWebService.WebServiceClass();
+            Json_WebServicePara webServicePara = new OpenWebService.Json_WebServicePara();
+            webServicePara.c_cf_pdName = "DrareRen-PC-MSG";
+            webServicePara.c_cf_zdName = "DrareRen";
+            webServicePara.c_cf_cusCode = XMPPServerProxy.Instance.CompanyCodeInfo.Code;
+            webServicePara.c_cf_cusFullName = XMPPServerProxy.Instance.CompanyCodeInfo.CompanyName;
+            webServicePara.c_org = XMPPServerProxy.Instance.CompanyCodeInfo.ShortName;
+            webServicePara.c_tags = XMPPServerProxy.Instance.CompanyCodeInfo.Province;
+            webServicePara.c_cf_userCode = UserProxy.Instance.CurrentUser.UserNo;
+            webServicePara.c_cf_city = XMPPServerProxy.Instance.CompanyCodeInfo.City;
+            webServicePara.c_cf_orgName = "";
+            webServicePara.c_cn_title = "";
+            webServicePara.c_name = UserProxy.Instance.CurrentUser.UserName;
+            webServiceClass.OpenWebService(webServicePara, 0, "APP_KEY_PLACEHOLDER");
         }
 
         partial void RegistAppMediators()
