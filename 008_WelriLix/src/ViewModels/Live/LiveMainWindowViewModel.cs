@@ -1732,6 +1732,7 @@ namespace WelriLix.ViewModels.Live
             {
                 StopPullStream();
             }
+            VideoConferenceVModel.IsNormalDisplacyVideo = false;
         }
 
         /// <summary>
@@ -1745,6 +1746,7 @@ namespace WelriLix.ViewModels.Live
                 ShowDialog(retPreEntity.Message);
                 return;
             }
+            XmppServerLive.SendCancelLiveMessage(_mettingId, _groupId, _mettingInfo.Subject);
         }
 
         /// <summary>
