@@ -413,6 +413,7 @@ namespace WelriLix.mediators
         {
             List<string> lst = base.LstNotification();
             lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
+            lst.Add(LocalCmdType.CHANGE_FONTSTYLE);
             lst.AddRange(QuickReplyChanges);
             return lst;
         }
@@ -423,6 +424,12 @@ namespace WelriLix.mediators
             if (QuickReplyChanges.Contains(action.GetNotificationType()))
             {
                 FillQuickReply();
+            }
+            // 别的会话窗口改了字体：本窗口的字体栏跟着改（发出改动的窗口按Key忽略）
+            var font = action.GetBody() as FontStyleChangedEventArgs;
+            if (action.GetNotificationType() == LocalCmdType.CHANGE_FONTSTYLE && font != null)
+            {
+                chatWindow.FontColumn.LoadFontStyleSettings(font.FontStyleInfo, font.FontChangedType, font.Key);
             }
             // 文件都发送完了：收起发送列表
             var args = action.GetBody() as ChangeChatWindowSizeArgs;
