@@ -1,4 +1,4 @@
--- Stand-in for the IM server's own IQs (com:jalneza:*), as a prosody module: groups (told to their members as room presences), organisation, user data, offline messages, chat history, receipts and revokes.
+-- Stand-in for the IM server's own IQs (com:jalneza:*), as a prosody module: groups (told to their members as room presences), organisation, user data, each user's presence to the others online, offline messages, chat history, receipts and revokes.
 --
 -- Users are prosody's own accounts on this host; their profiles, the organisation tree, the
 -- initial data and the starting groups come from a JSON data file read at load time
@@ -627,6 +627,20 @@ local function offline_messages(user, p)
 	end
 	return 200, json.encode({ messageList = taken, total = tostring(total) });
 end
+
+-- A user's own available or unavailable presence (sent with no `to`; prosody makes one when a
+-- connection closes) goes, from the user's full JID, to the other users online on the host, as the
+-- IM server shows each user's presence to the others in the organisation.
+module:hook("pre-presence/bare", function (event)
+	local origin, stanza = event.origin, event.stanza;
+	if origin.type ~= "c2s" or not event.to_self or (stanza.attr.type and stanza.attr.type ~= "unavailable") then return; end
+	local copy = st.clone(stanza);
+	copy.attr.from = origin.full_jid;
+	for bare in pairs(bare_sessions) do
+		local node, node_host = jid_split(bare);
+		if node and node_host == host and node ~= origin.username then deliver(node, copy); end
+	end
+end, 10);
 
 ---------------------------------------------------------------------------------------------
 -- IQ dispatch

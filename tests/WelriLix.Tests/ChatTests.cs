@@ -156,6 +156,19 @@ namespace WelriLix.Tests
             Assert.Null(_servers.Run.FetchedNoticeRecipients(msgId));
         }
 
+        [Fact]
+        public void AnotherUsersLoginAndLogoutAreShownToTheProgram()
+        {
+            const string third = "teacher3";
+            Im.RegisterImUser(_servers.Prosody, third, TwoUserRun.Password);
+
+            XmppClient client = Im.LogIn(_servers.Prosody, third, TwoUserRun.Password, new BlockingCollection<Message>());
+            Assert.True(_servers.Run.WaitStatus(third, UserState.Online), "the login did not reach the program");
+
+            client.LoginOut();
+            Assert.True(_servers.Run.WaitStatus(third, UserState.Offline), "the logout did not reach the program");
+        }
+
         /// <summary>The program's IM side in a domain of its own: settings, database, XMPPServerProxy and the caches.</summary>
         public class ChatRun : TwoUserRun
         {
@@ -330,6 +343,21 @@ namespace WelriLix.Tests
             {
                 AppInitProxy.Instance.IsAutoReply = false;
                 XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+            }
+
+            /// <summary>Waits until the user's status, as the tree and the group windows read it, is the given one.</summary>
+            public bool WaitStatus(string userNo, UserState state)
+            {
+                DateTime until = DateTime.Now + Wait;
+                while (UserStatusProxy.Instance.GetUserStatus(userNo).UserState != state)
+                {
+                    if (DateTime.Now > until)
+                    {
+                        return false;
+                    }
+                    Thread.Sleep(50);
+                }
+                return true;
             }
 
         }
