@@ -11,6 +11,7 @@ using WelriLix.Common.Receive;
 using WelriLix.ctrol;
 using WelriLix.facd;
 using WelriLix.mvc.Common.ProcessProcotol;
+using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.MvcModel.Message;
@@ -100,6 +101,20 @@ namespace WelriLix.Tests
                 var video = new VideoVo { ActionType = LiveActionType.Edit, MettingId = mettingId, GroupId = group, Subject = "周会" };
                 return XmppServerLive.SendLiveMsg(group, video, "会议信息变更").Id;
             }
+
+            /// <summary>
+            /// The presenter's own 会议已结束 notice (as XmppServerLive.SendStopLiveMessage makes it), once its receipt
+            /// queued it again as received (XMPPServerProxy.XmppClientOnMessageReceipted), modelled as the message
+            /// handler models it: its target, its sender and whether it counts as sent.
+            /// </summary>
+            public string[] OwnRequeuedLiveNotice(string group, string mettingId)
+            {
+                var video = new VideoVo { ActionType = LiveActionType.Stop, MettingId = mettingId, Presenter = Me, Subject = "周会" };
+                agsXMPP.protocol.client.Message msg = XmppServerLive.SendLiveMsg(group, video, "会议已结束");
+                Assert.True(SpinWait.SpinUntil(() => msg.SendTime != null, Wait), "no receipt queued it again");
+                var model = MessageCatcheProxy.GetChatModel(msg, agsXMPP.protocol.client.MessageType.groupchat);
+                return new[] { model.TargetId, model.FromUserNo, model.MessageType.ToString() };
+            }
         }
 
         /// <summary>The group of that name in the other member's group list, once the server made it.</summary>
@@ -186,6 +201,15 @@ namespace WelriLix.Tests
             agsXMPP.protocol.client.Message told = Take(_servers.Received, m => m.From.User == group && m.Body == null);
             Assert.Equal("初二物理备课组", told.Subject);
             Assert.Equal(group, MadeGroup("初二物理备课组").GroupName);
+        }
+
+        [Fact]
+        public void ThePresentersOwnLiveNoticeQueuedAgainGoesToItsGroupFromThePresenter()
+        {
+            _servers.Run.CreateGroup("初二历史组", Other);
+            string group = MadeGroup("初二历史组").GroupName;
+
+            Assert.Equal(new[] { group, Me, ChatMesType.SendMeg.ToString() }, _servers.Run.OwnRequeuedLiveNotice(group, "live-stop-1"));
         }
 
         [Fact]

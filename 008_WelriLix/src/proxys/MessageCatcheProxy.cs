@@ -98,11 +98,12 @@ namespace WelriLix.proxys
             switch (msgType)
             {
                 case MessageType.groupchat:
-                    // 群消息来自 群名@conference/发送人
+                    // 群消息来自 群名@conference/发送人；自己发出的一份（回执后再入队的直播通知）来自自己，发往 群名@conference
+                    bool isOwnSent = msg.From != null && msg.From.User == currentUserNo;
                     model = new groupMessageModel()
                     {
-                        FromUserNo = msg.From == null ? null : (msg.From.Resource ?? msg.From.User),
-                        ToUserNo = msg.From == null ? null : msg.From.User
+                        FromUserNo = msg.From == null ? null : (isOwnSent ? msg.From.User : (msg.From.Resource ?? msg.From.User)),
+                        ToUserNo = msg.From == null ? null : (isOwnSent ? msg.To.User : msg.From.User)
                     };
                     break;
                 case MessageType.headline:
