@@ -77,14 +77,11 @@ namespace WelriLix.mvc.mediators
 
             switch (action.GetNotificationType())
             {
-                // This notification carries a State for one user; the node is updated first so the
+                // Both notifications carry a State for one user; the node is updated first so the
                 // count that follows includes it.
                 case NotificationName.UnKownUserStatusChange:
-                    UpdateUserStatus(action.GetBody() as State);
-                    UpdateUserCount();
-                    break;
-                // Only the online count and the list order are refreshed here.
                 case NotificationName._userStatusChange:
+                    UpdateUserStatus(action.GetBody() as State);
                     UpdateUserCount();
                     break;
                 case NotificationName.UserHeaderChanged:
