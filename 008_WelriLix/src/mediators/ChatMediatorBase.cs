@@ -213,7 +213,6 @@ namespace WelriLix.mediators
             {
                 return;
             }
-            RichTextboxDecoder last = null;
             foreach (IChatMessageModel model in models)
             {
                 RichTextboxDecoder decoder = ChatProcess2.Decode(model, chatWindow.ViewMessgeBox, FileReceiveKey);
@@ -221,7 +220,6 @@ namespace WelriLix.mediators
                 {
                     continue;
                 }
-                last = decoder;
                 if (model.MessageType == ChatMesType.SendMeg && !string.IsNullOrEmpty(model.MsgId))
                 {
                     _sendingDecoders[model.MsgId] = decoder;
@@ -230,11 +228,6 @@ namespace WelriLix.mediators
                 {
                     ShakeWindow();
                 }
-            }
-            if (last != null)
-            {
-                // 右键菜单的撤回针对最后一条消息
-                chatWindow.ViewMessgeBox.Document.Tag = last;
             }
             chatWindow.ViewMessgeBox.ScrollToEnd();
         }
@@ -414,6 +407,8 @@ namespace WelriLix.mediators
             List<string> lst = base.LstNotification();
             lst.Add(LocalCmdType.CHANGE_CHAT_WINDOW_SISE);
             lst.Add(LocalCmdType.CHANGE_FONTSTYLE);
+            lst.Add(LocalCmdType.CHANGE_SENDSHORTCUTKEY);
+            lst.Add(LocalCmdType.CHANGE_SENDSHORTCUTKEY_SET);
             lst.AddRange(QuickReplyChanges);
             return lst;
         }
@@ -430,6 +425,11 @@ namespace WelriLix.mediators
             if (action.GetNotificationType() == LocalCmdType.CHANGE_FONTSTYLE && font != null)
             {
                 chatWindow.FontColumn.LoadFontStyleSettings(font.FontStyleInfo, font.FontChangedType, font.Key);
+            }
+            // 别的会话窗口或设置改了发送热键：本窗口跟着改
+            if (action.GetNotificationType() == LocalCmdType.CHANGE_SENDSHORTCUTKEY || action.GetNotificationType() == LocalCmdType.CHANGE_SENDSHORTCUTKEY_SET)
+            {
+                _chatMessage.RefreshSendMenuIcon();
             }
             // 文件都发送完了：收起发送列表
             var args = action.GetBody() as ChangeChatWindowSizeArgs;
