@@ -1502,6 +1502,7 @@ namespace WelriLix
         }
         public void AppendRevokeMessage()
         {
+            _isRevokeMessage = true;
             string msg = string.Format("{0}撤回了一条消息", SendName);
             Dispatcher.BeginInvoke(new Action(() =>
             {
