@@ -89,6 +89,8 @@ namespace WelriLix.mediators
             _window.rbSendCtrl.IsChecked = !app.IsSendEnter;
             _window.rbSendEnter.Checked += (sender, e) => app.IsSendEnter = true;
             _window.rbSendCtrl.Checked += (sender, e) => app.IsSendEnter = false;
+            _window.rbSendEnter.Checked += (sender, e) => SendNotification(LocalCmdType.CHANGE_SENDSHORTCUTKEY_SET, true);
+            _window.rbSendCtrl.Checked += (sender, e) => SendNotification(LocalCmdType.CHANGE_SENDSHORTCUTKEY_SET, false);
             InitNoAction();
             ShowHotKeys();
             _window.btnRecoverDefaultHotKey.Click += BtnRecoverDefaultHotKeyOnClick;
