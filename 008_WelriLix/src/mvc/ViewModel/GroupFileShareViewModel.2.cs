@@ -503,7 +503,7 @@ namespace WelriLix.mvc.ViewModel
                 }
                 // Each file goes into the current save folder. The proxy's GetFileName is asked
                 // for a unique name (the true flag), so one file does not overwrite another.
-                DownloadFile(item, AppInitProxy.Instance.FileSaveAsPath);
+                DownloadFile(item, fileDownloadProxy.DefaultDownloadDir);
                 isSelect = true;
             }
             if (isSelect)
@@ -602,7 +602,7 @@ namespace WelriLix.mvc.ViewModel
         }
         private void Download(FileShareDownloadItemModel info)
         {
-            DownloadFile(info, AppInitProxy.Instance.FileSaveAsPath);
+            DownloadFile(info, fileDownloadProxy.DefaultDownloadDir);
             
             BubbleShowMessage(fileDownloadMessageStr);
         }
