@@ -106,7 +106,7 @@ namespace PlatformServer
             {
                 return Reply(1, "会议已存在");
             }
-            var metting = new JObject { ["mettingId"] = id, ["status"] = 0, ["memberList"] = new JArray() };
+            var metting = new JObject { ["mettingId"] = id, ["status"] = 2, ["memberList"] = new JArray() };
             foreach (string field in MettingFields)
             {
                 metting[field] = r[field];
@@ -220,7 +220,7 @@ namespace PlatformServer
             lock (_server.Data.Data)
             {
                 var all = _server.Data.List("meetings").OfType<JObject>()
-                    .Where(m => groups.Contains((string)m["groupId"]) && (int)m["status"] == status)
+                    .Where(m => groups.Contains((string)m["groupId"]) && (status == 0 || (int)m["status"] == status))
                     .ToList();
                 return Reply(0, "", new JObject
                 {

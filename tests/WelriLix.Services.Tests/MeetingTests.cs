@@ -33,7 +33,7 @@ namespace WelriLix.Services.Tests
         }
 
         [Fact]
-        public void AMeetingCreatedIsListedJoinedAndLeft()
+        public void AMeetingCreatedIsListedNotStartedJoinedAndLeft()
         {
             var service = new LiveMettingService();
 
@@ -41,7 +41,9 @@ namespace WelriLix.Services.Tests
 
             var page = service.GetALLMettingPage("meeting_g1,meeting_g2");
             Assert.Equal(0, page.Status);
-            Assert.Equal("周会", page.Result.Content.Single(m => m.MettingId == "m-1").Subject);
+            var listed = page.Result.Content.Single(m => m.MettingId == "m-1");
+            Assert.Equal("周会", listed.Subject);
+            Assert.Equal(MeetingStatus.NoStart, listed.Status);
 
             Assert.Equal(0, service.PersonInOrOutMetting("m-1", "meeting_g1", "lisi", true).Status);
             Assert.Equal(0, service.PersonInOrOutMetting("m-1", "meeting_g1", "lisi", false).Status);
