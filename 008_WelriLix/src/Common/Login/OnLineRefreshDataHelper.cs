@@ -168,6 +168,8 @@ namespace WelriLix.Common.Login
         public static void LoadOrgandata()
         {
             OrganDataHelper.RefreshOrganData(XMPPServerProxy.Instance.ReadOrganInfo());
+            // The sender's name that a sent notice carries.
+            XMPPServerProxy.Instance.GetLoginUser().UserNickName = UserProxy.Instance.CurrentUser.UserName;
 
             // Reapplies the loaded presence and online count to the rebuilt tree.
             OrganizationDataProxy.Instance.UpdateUserStatus();
