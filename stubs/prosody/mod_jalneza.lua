@@ -491,7 +491,7 @@ local function messages_by_id(user, p)
 end
 
 -- {chatId, msgId, chatType (the message type's number), sendTime}: marks the sender's message
--- revoked and passes an unmark on to the other side.
+-- revoked and passes an unmark on to the other side (to every member of a group, the sender too).
 local function revoke(user, p, origin)
 	local kept;
 	for _, m in ipairs(history) do
@@ -510,7 +510,7 @@ local function revoke(user, p, origin)
 			:text_tag("sendTime", kept.sendTime):up();
 	if group then
 		for member in pairs(groups[kept.to] and groups[kept.to].members or {}) do
-			if member ~= user then deliver(member, unmark); end
+			deliver(member, unmark);
 		end
 	else
 		unmark.attr.to = kept.to .. "@" .. host;

@@ -68,15 +68,7 @@ namespace WelriLix.Tests
 
         private Message TakeReceived(Func<Message, bool> match)
         {
-            Message msg;
-            while (_servers.Received.TryTake(out msg, Wait))
-            {
-                if (match(msg))
-                {
-                    return msg;
-                }
-            }
-            throw new TimeoutException();
+            return Im.Take(_servers.Received, match);
         }
 
         [Fact]

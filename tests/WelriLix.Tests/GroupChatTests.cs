@@ -15,6 +15,7 @@ using WelriLix.PlainObject;
 using WelriLix.PlainObject.Enum;
 using WelriLix.PlainObject.MvcModel;
 using WelriLix.PlainObject.MvcModel.Message;
+using WelriLix.PlainObject.Sqlite;
 using WelriLix.PlainObject.XMPP;
 using WelriLix.proxys;
 using WelriLix.proxys.vos;
@@ -95,6 +96,18 @@ namespace WelriLix.Tests
                 XMPPServerProxy.Instance.UpdateGroupSubject(group, subject, null);
             }
 
+            /// <summary>
+            /// As the group window's 撤回 does (RichTextboxDecoder.Revoke) for the sent message the window shows from
+            /// the cache; whether it is marked revoked there once the server took the revoke.
+            /// </summary>
+            public bool RevokeOwn(string group, string msgId)
+            {
+                IChatMessageModel model = MessageCatcheProxy.Instance.GetMessageCache(group).LastModel;
+                Assert.Equal(msgId, model.MsgId);
+                XMPPServerProxy.Instance.RevokeMessage(model);
+                return SpinWait.SpinUntil(() => model.IsRevoke, Wait);
+            }
+
             /// <summary>As the live editor's confirm sends the notice of a saved edit (CreateLiveViewModel.Confirm).</summary>
             public string SendLiveEdit(string group, string mettingId)
             {
@@ -139,21 +152,7 @@ namespace WelriLix.Tests
         /// <summary>The message of that id, once the other member's client received it.</summary>
         private agsXMPP.protocol.client.Message TakeReceived(string msgId)
         {
-            return Take(_servers.Received, m => m.Id == msgId);
-        }
-
-        /// <summary>The first stanza the other member's client received that matches, once it arrived.</summary>
-        private static T Take<T>(BlockingCollection<T> received, Func<T, bool> match)
-        {
-            T item;
-            while (received.TryTake(out item, Wait))
-            {
-                if (match(item))
-                {
-                    return item;
-                }
-            }
-            throw new TimeoutException("it did not arrive");
+            return Im.Take(_servers.Received, m => m.Id == msgId);
         }
 
         [Fact]
@@ -173,18 +172,29 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void AGroupMessageRevokedByItsSenderIsRevokedOnItsSide()
+        {
+            _servers.Run.CreateGroup("初二化学组", Other);
+            string group = MadeGroup("初二化学组").GroupName;
+            string msgId = _servers.Run.SendGroupMessage(group, "这条消息会撤回");
+            TakeReceived(msgId);
+
+            Assert.True(_servers.Run.RevokeOwn(group, msgId), "the revoke did not reach the sender's side");
+        }
+
+        [Fact]
         public void AMemberKickedOutByAnotherUserIsToldToDropTheGroup()
         {
             _servers.Run.CreateGroup("初二英语组", Other);
             string group = MadeGroup("初二英语组").GroupName;
             // Told first of the new group as its member: what makes XMPPServerProxy fetch a group it does not know.
-            Assert.Equal(agsXMPP.protocol.x.muc.Role.participant, Take(_servers.Presences, p => p.From.User == group).MucUser.Item.Role);
+            Assert.Equal(agsXMPP.protocol.x.muc.Role.participant, Im.Take(_servers.Presences, p => p.From.User == group).MucUser.Item.Role);
 
             _servers.Run.KickOut(group, Other);
 
             // From the group's room as the member's own number with role none: what XMPPServerProxy reads to
             // drop the group (GroupFactory, which holds WPF images, does not load under Mono).
-            agsXMPP.protocol.client.Presence told = Take(_servers.Presences, p => p.From.User == group);
+            agsXMPP.protocol.client.Presence told = Im.Take(_servers.Presences, p => p.From.User == group);
             Assert.Equal(Other, told.From.Resource);
             Assert.Equal(agsXMPP.protocol.x.muc.Role.none, told.MucUser.Item.Role);
         }
@@ -198,7 +208,7 @@ namespace WelriLix.Tests
             _servers.Run.Rename(group, "初二物理备课组");
 
             // The subject message XMPPServerProxy reads to rename it; the name stays at the next reload.
-            agsXMPP.protocol.client.Message told = Take(_servers.Received, m => m.From.User == group && m.Body == null);
+            agsXMPP.protocol.client.Message told = Im.Take(_servers.Received, m => m.From.User == group && m.Body == null);
             Assert.Equal("初二物理备课组", told.Subject);
             Assert.Equal(group, MadeGroup("初二物理备课组").GroupName);
         }

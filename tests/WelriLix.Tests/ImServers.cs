@@ -45,6 +45,20 @@ namespace WelriLix.Tests
             return XmppClientHelpers.LogIn(client, userNo, password, Wait);
         }
 
+        /// <summary>The first stanza a client received that matches, once it arrived.</summary>
+        public static T Take<T>(BlockingCollection<T> received, Func<T, bool> match)
+        {
+            T item;
+            while (received.TryTake(out item, Wait))
+            {
+                if (match(item))
+                {
+                    return item;
+                }
+            }
+            throw new TimeoutException("it did not arrive");
+        }
+
         /// <summary>
         /// Makes <typeparamref name="T"/> in a domain of its own: the local settings and the program's paths
         /// (the config.ini template, the schema script) are built on the base folder, which ends with a separator
