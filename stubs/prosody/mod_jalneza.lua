@@ -383,7 +383,8 @@ local function status_json(p)
 		for _, session in pairs(user and user.sessions or {}) do
 			if session.presence then
 				resources:push({ Resource = session.resource,
-					UserState = show_state[session.presence:get_child_text("show") or "chat"] or 0 });
+					UserState = show_state[session.presence:get_child_text("show") or "chat"] or 0,
+					UserStatus = session.presence:get_child_text("status") });
 			end
 		end
 		statuses:push({ UserNo = user_no, LstResources = resources });

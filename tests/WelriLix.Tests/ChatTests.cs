@@ -169,6 +169,25 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void AUserBusyBeforeTheLoginIsBusyInTheStatusesTheLoginLoads()
+        {
+            const string busy = "teacher4";
+            Im.RegisterImUser(_servers.Prosody, busy, TwoUserRun.Password);
+            XmppClient client = Im.LogIn(_servers.Prosody, busy, TwoUserRun.Password, new BlockingCollection<Message>());
+            try
+            {
+                client.ChangeStatus(UserState.Busy);
+                // The pushed presence came first; the statuses loaded after it replace what it set.
+                Assert.True(_servers.Run.WaitStatus(busy, UserState.Busy), "the busy presence did not reach the program");
+                Assert.Equal(UserState.Busy, _servers.Run.LoadStatusesAsLogin(busy));
+            }
+            finally
+            {
+                client.LoginOut();
+            }
+        }
+
+        [Fact]
         public void AnotherUsersLoginAndLogoutAreShownToTheProgram()
         {
             const string third = "teacher3";
@@ -396,6 +415,16 @@ namespace WelriLix.Tests
             {
                 AppInitProxy.Instance.IsAutoReply = false;
                 XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+            }
+
+            /// <summary>
+            /// Loads every user's status through the status IQ, as the login does (OnLineRefreshDataHelper.LoadUserStatus),
+            /// and reads the user's as the tree and the group windows read it.
+            /// </summary>
+            public UserState LoadStatusesAsLogin(string userNo)
+            {
+                UserStatusProxy.Instance.LoadUserStatus(UserStatusProxy.GetUserStatus(new string[0]));
+                return UserStatusProxy.Instance.GetUserStatus(userNo).UserState;
             }
 
             /// <summary>Waits until the user's status, as the tree and the group windows read it, is the given one.</summary>
