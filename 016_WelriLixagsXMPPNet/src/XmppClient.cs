@@ -951,9 +951,8 @@ namespace WelriLix.agsXMPPNet
 			}
 		}
 		/// <summary>
-		/// Offline closes the connection and sends no presence. Busy, Leave, Free and NoType set
-		/// the status text and a show value. Any other state sends ShowType.NONE and keeps the
-		/// previous status text.
+		/// Offline closes the connection and sends no presence. Busy, Leaveing and Online send their
+		/// show value; any other state sends ShowType.NONE. Each sends its own status text.
 		/// </summary>
 		public void ChangeStatus(WelriLix.PlainObject.Enum.UserState status)
 		{
@@ -977,6 +976,7 @@ namespace WelriLix.agsXMPPNet
 					Close();
 					return;
 				case WelriLix.PlainObject.Enum.UserState.None:
+				default:
 					type = ShowType.NONE;
 					this.xmpp.Status = statusMsg;
 					break;

@@ -188,6 +188,21 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void AnotherUserSeesTheProgramsDoNotDisturb()
+        {
+            _servers.Run.ChooseStatus(UserState.Disturb);
+            try
+            {
+                // Read as the other user's program reads a presence (XMPPServerProxy.recivePresence_delegate).
+                Im.Take(_servers.Presences, p => p.From.User == Me && UserStatus.GetUserStatus(p.Status) == UserState.Disturb);
+            }
+            finally
+            {
+                _servers.Run.ChooseStatus(UserState.Online);
+            }
+        }
+
+        [Fact]
         public void AnotherUsersLoginAndLogoutAreShownToTheProgram()
         {
             const string third = "teacher3";
@@ -415,6 +430,12 @@ namespace WelriLix.Tests
             {
                 AppInitProxy.Instance.IsAutoReply = false;
                 XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+            }
+
+            /// <summary>As the main window's status menu sets it (MainUserStateMediator).</summary>
+            public void ChooseStatus(UserState state)
+            {
+                XMPPServerProxy.Instance.StatusChanged(state);
             }
 
             /// <summary>
