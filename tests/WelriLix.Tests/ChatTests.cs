@@ -68,15 +68,7 @@ namespace WelriLix.Tests
 
         private Message TakeReceived(Func<Message, bool> match)
         {
-            Message msg;
-            while (_servers.Received.TryTake(out msg, Wait))
-            {
-                if (match(msg))
-                {
-                    return msg;
-                }
-            }
-            throw new TimeoutException();
+            return Im.Take(_servers.Received, match);
         }
 
         [Fact]
@@ -174,6 +166,40 @@ namespace WelriLix.Tests
             _servers.Run.ClearNotices();
             Assert.Equal(0, _servers.Run.NoticeCount());
             Assert.Empty(_servers.Run.NoticePage());
+        }
+
+        [Fact]
+        public void AUserBusyBeforeTheLoginIsBusyInTheStatusesTheLoginLoads()
+        {
+            const string busy = "teacher4";
+            Im.RegisterImUser(_servers.Prosody, busy, TwoUserRun.Password);
+            XmppClient client = Im.LogIn(_servers.Prosody, busy, TwoUserRun.Password, new BlockingCollection<Message>());
+            try
+            {
+                client.ChangeStatus(UserState.Busy);
+                // The pushed presence came first; the statuses loaded after it replace what it set.
+                Assert.True(_servers.Run.WaitStatus(busy, UserState.Busy), "the busy presence did not reach the program");
+                Assert.Equal(UserState.Busy, _servers.Run.LoadStatusesAsLogin(busy));
+            }
+            finally
+            {
+                client.LoginOut();
+            }
+        }
+
+        [Fact]
+        public void AnotherUserSeesTheProgramsDoNotDisturb()
+        {
+            _servers.Run.ChooseStatus(UserState.Disturb);
+            try
+            {
+                // Read as the other user's program reads a presence (XMPPServerProxy.recivePresence_delegate).
+                Im.Take(_servers.Presences, p => p.From.User == Me && UserStatus.GetUserStatus(p.Status) == UserState.Disturb);
+            }
+            finally
+            {
+                _servers.Run.ChooseStatus(UserState.Online);
+            }
         }
 
         [Fact]
@@ -404,6 +430,22 @@ namespace WelriLix.Tests
             {
                 AppInitProxy.Instance.IsAutoReply = false;
                 XMPPServerProxy.Instance.ChangeStatusOnly(UserState.Online);
+            }
+
+            /// <summary>As the main window's status menu sets it (MainUserStateMediator).</summary>
+            public void ChooseStatus(UserState state)
+            {
+                XMPPServerProxy.Instance.StatusChanged(state);
+            }
+
+            /// <summary>
+            /// Loads every user's status through the status IQ, as the login does (OnLineRefreshDataHelper.LoadUserStatus),
+            /// and reads the user's as the tree and the group windows read it.
+            /// </summary>
+            public UserState LoadStatusesAsLogin(string userNo)
+            {
+                UserStatusProxy.Instance.LoadUserStatus(UserStatusProxy.GetUserStatus(new string[0]));
+                return UserStatusProxy.Instance.GetUserStatus(userNo).UserState;
             }
 
             /// <summary>Waits until the user's status, as the tree and the group windows read it, is the given one.</summary>
