@@ -378,6 +378,9 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                 _sendCtrlEnterMenuItem.Icon = "  √";
                 _sendEnterMenuItem.Icon = "";
             }
+            // The items are IsCheckable, so a click ticks the clicked one; the other is unticked here.
+            _sendEnterMenuItem.IsChecked = isSendEnter;
+            _sendCtrlEnterMenuItem.IsChecked = !isSendEnter;
         }
 
         /// <summary>
