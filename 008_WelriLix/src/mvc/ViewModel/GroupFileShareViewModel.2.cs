@@ -592,12 +592,12 @@ namespace WelriLix.mvc.ViewModel
 
         private void Download(FileShareDownloadItemModel info, string fileName)
         {
-            // The target path and a progress of zero are set before the download starts, so that
-            // Open and Open folder use the new path.
-            info.FilePath = fileName;
+            // Open and Open folder use the queue's path for the file: the new one when the download
+            // starts, the one it has when it is already downloaded or under way.
             info.Progress = 0;
             var downloadStatus = fileDownloadProxy.DownloadFile(info.Id, info.FileId, info.FileName, fileName,
                                                                 info.FileSize, targetId);
+            info.FilePath = fileDownloadProxy.GetFileDownloadStatus(info.Id, info.FileId).FileName;
             info.Status = downloadStatus;
         }
         private void Download(FileShareDownloadItemModel info)
@@ -1292,6 +1292,7 @@ namespace WelriLix.mvc.ViewModel
                 AddGroupFileToOpenfire(item);
                 
                 var info = new FileShareDownloadItemModel();
+                info.Id = item.Id;
                 info.FileId = item.FileId;
                 info.FileName = item.FileName;
                 info.FilePath = item.FilePath;
