@@ -1,13 +1,11 @@
 // Replacement for agsXMPP's stanza base (vendor build not served): to, from and id of message, presence and iq.
-using System.Threading;
+using System;
 using agsXMPP.Xml.Dom;
 
 namespace agsXMPP.protocol.Base
 {
     public abstract class Stanza : Element
     {
-        private static int _lastId;
-
         public Jid To
         {
             get { return AsJid(GetAttribute("to")); }
@@ -31,10 +29,10 @@ namespace agsXMPP.protocol.Base
             GenerateId("agsXMPP");
         }
 
-        /// <summary>Gives the stanza an id unique in this process, starting with prefix.</summary>
+        /// <summary>Gives the stanza an id unique among all clients (message ids name a message to the server and to every client), starting with prefix.</summary>
         internal void GenerateId(string prefix)
         {
-            Id = prefix + "_" + Interlocked.Increment(ref _lastId);
+            Id = prefix + "_" + Guid.NewGuid().ToString("N");
         }
 
         /// <summary>Sets the child's text, or removes the child for null.</summary>
