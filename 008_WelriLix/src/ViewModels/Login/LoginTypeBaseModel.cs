@@ -637,8 +637,8 @@ namespace WelriLix.ViewModels.Login
 
         /// <summary>
         /// Applies the saved skin. In a method of its own because the skin command holds WPF types:
-        /// where WPF is missing (Mono) only this step fails, inside LoginSuccess's try, instead of
-        /// the whole of LoginSuccess.
+        /// where WPF is missing (Mono) the step fails inside LoginSuccess's try, instead of
+        /// LoginSuccess as a whole failing to load.
         /// </summary>
         private void ApplySkin()
         {
