@@ -21,7 +21,9 @@ namespace CenterMeetingLibrary.PresenceRoute
                 return;
             }
 
-            _xmppClient.RemoveUser(pres.MucUser.Item.Jid.User);
+            // A room that shows real Jids to moderators only sends none to the others; the nick is
+            // the user's name then.
+            _xmppClient.RemoveUser(pres.MucUser.Item.Jid?.User ?? pres.From.Resource);
 
             IsCancel = true;
         }
