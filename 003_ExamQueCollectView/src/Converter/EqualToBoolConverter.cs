@@ -59,8 +59,10 @@ namespace ExamQueCollect.View.Converter
             Type targetType,
             object parameter, CultureInfo culture)
         {
-            // The incoming value is ignored; the source always receives the parameter.
-            return parameter;
+            // The source receives the parameter only when the control state means equal.
+            if (value is bool && (bool)value != IsReserve)
+                return parameter;
+            return Binding.DoNothing;
         }
     }
 }
