@@ -579,11 +579,11 @@ namespace ExamQueCollect.View.UserControls.QuestionInput
                 {
                     reVal = Encoding.UTF8;
                 }
-                else if (ss[0] == 0xFE && ss[1] == 0xFF && ss[2] == 0x00)
+                else if (ss[0] == 0xFE && ss[1] == 0xFF)
                 {
                     reVal = Encoding.BigEndianUnicode;
                 }
-                else if (ss[0] == 0xFF && ss[1] == 0xFE && ss[2] == 0x41)
+                else if (ss[0] == 0xFF && ss[1] == 0xFE)
                 {
                     reVal = Encoding.Unicode;
                 }
