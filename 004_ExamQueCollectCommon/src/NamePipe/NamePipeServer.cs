@@ -40,12 +40,27 @@ namespace ExamQueCollect.Common.NamePipe
         private void Callback(IAsyncResult ar)
         {
             NamedPipeServerStream server = (NamedPipeServerStream)ar.AsyncState;
-            server.EndWaitForConnection(ar);
-            StreamReader sr = new StreamReader(server);
-            // Blocks until the client closes its end, so a message is one whole connection.
-            string data = sr.ReadToEnd();
-            OnDataReceived(data);
-            server.Disconnect();
+            try
+            {
+                server.EndWaitForConnection(ar);
+                StreamReader sr = new StreamReader(server);
+                // Blocks until the client closes its end, so a message is one whole connection.
+                string data = sr.ReadToEnd();
+                OnDataReceived(data);
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
+                server.Disconnect();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            catch (IOException)
+            {
+            }
             server.BeginWaitForConnection(Callback, server);
         }
 
