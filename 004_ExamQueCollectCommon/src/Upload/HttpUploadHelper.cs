@@ -237,6 +237,10 @@ namespace ExamQueCollect.Common.Upload
             {
              
                 LogHelper.ErrorFormat("上传文件中出现问题。\r\n文件名：{0}\r\n错误：{1}", fileName, ex);
+                if (fileStream != null)
+                {
+                    fileStream.Dispose();
+                }
                 OnUploadCompleted(UploadStatus.Exception, ex.ToString());
             }
         }
