@@ -48,10 +48,6 @@ namespace ExamQueCollect.Common.Upload
             // to start.
             while (GetIsUploadData(ref item))
             {
-                lock (lockData)
-                {
-                    uploadingData.Add(item);
-                }
                 UploadData(item);
             }
         }
@@ -75,6 +71,7 @@ namespace ExamQueCollect.Common.Upload
                     uploadList.Remove(item);
                     if (CheckDataCanUpload(item))
                     {
+                        uploadingData.Add(item);
                         t = item;
                         return true;
                     }
