@@ -13,10 +13,10 @@ namespace ExamQueCollect.Service.Common
         /// </summary>
         public static IEnumerable<TreeNodeInfo> CreateTreeNode(IEnumerable<SpecialtyInfo> specialtyInfos)
         {
-            // Input that is null or does not implement IList<SpecialtyInfo> becomes an empty list,
+            // Input that is null becomes an empty list,
             // so such input yields no nodes rather than throwing.
             var item
-                = specialtyInfos as IList<SpecialtyInfo> ??
+                = specialtyInfos ??
                   new List<SpecialtyInfo>();
             foreach (var specialtyInfo in item)
             {
@@ -109,7 +109,7 @@ namespace ExamQueCollect.Service.Common
             IEnumerable<CourseInfo> courseInfos)
         {
             var item
-                = courseInfos as IList<CourseInfo> ??
+                = courseInfos ??
                   new List<CourseInfo>();
             foreach (var courseInfo in item)
             {
