@@ -582,7 +582,7 @@ namespace ExamQueCollect.ViewModel.CommonModels
             {
                 List<AttachInfo> lst = questionInfo.AttachInfos.ToList();
                 // Matching is by FileId. Models whose file is gone are removed first, so the
-                // positional pass below only has to insert or append.
+                // positional pass below only has to move, insert or append, then trim the rest.
                 List<AttachInfoModel> deleteItems = oldItems.Where(m => !lst.Exists(n => n.FileId == m.FileId)).ToList();
                 deleteItems.ForEach(m => attachInfoItems.Remove(m));
                 int i = 0;
@@ -596,14 +596,22 @@ namespace ExamQueCollect.ViewModel.CommonModels
                         continue;
                     }
                     
-                    // On a mismatch the new model is inserted at i, pushing the existing one down
-                    // to be compared at i+1. Existing models are kept in place, so their state is
-                    // not lost. For example, old [A,C] and new [A,B,C] keep A, insert B at 1 and
-                    // leave C at 2.
+                    // On a mismatch a later model for the same file is moved up to i; otherwise a
+                    // new model is inserted at i, pushing the existing one down to be compared at
+                    // i+1. Existing models are reused, so their state is not lost. For example,
+                    // old [A,C] and new [A,B,C] keep A, insert B at 1 and leave C at 2.
                     if (attachInfoItems[i].FileId != lst[i].FileId)
                     {
-                        attachInfoItems.Insert(i,new AttachInfoModel(lst[i]));
+                        AttachInfoModel existing = attachInfoItems.Skip(i).FirstOrDefault(m => m.FileId == lst[i].FileId);
+                        if (existing != null)
+                            attachInfoItems.Move(attachInfoItems.IndexOf(existing), i);
+                        else
+                            attachInfoItems.Insert(i,new AttachInfoModel(lst[i]));
                     }
+                }
+                while (attachInfoItems.Count > lst.Count)
+                {
+                    attachInfoItems.RemoveAt(attachInfoItems.Count - 1);
                 }
             }
             else
