@@ -45,6 +45,7 @@ namespace WelriLix
         private int intTryCount = 50;
         private int intUnhandexception = 0;
         private bool _isReturn;
+        private bool _startAborted;
 
 
         private MainWindow1 mainwindow;
@@ -76,6 +77,7 @@ namespace WelriLix
             // anything.
             if (login.IsLogin(startMutexStr, ref systemStartMutex))
             {
+                _startAborted = true;
                 this.Shutdown();
                 return;
             }
@@ -110,6 +112,10 @@ namespace WelriLix
             //init framework
 
             InitFrameWork();
+            if (_startAborted)
+            {
+                return;
+            }
             DateTimeUtil.SetCurrentThreadTimeFormat();
             /** 设置Json日期格式 */
             this.InitJsonDateFormat();
@@ -395,7 +401,7 @@ namespace WelriLix
                 Process.Start(new ProcessStartInfo()
                 {
                     FileName = "explorer.exe",
-                    Arguments = fileName,
+                    Arguments = "\"" + fileName + "\"",
                     WorkingDirectory = Path.GetDirectoryName(fileName),
                     UseShellExecute = false,
                     WindowStyle = ProcessWindowStyle.Hidden
