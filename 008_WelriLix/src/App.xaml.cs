@@ -51,6 +51,7 @@ namespace WelriLix
         private int intTryCount = 50; //错误尝试次数
         private int intUnhandexception;
         private bool _isReturn;
+        private bool _shutdownRequested;
 
         MainWindow1 mainwindow;
 
@@ -85,6 +86,7 @@ namespace WelriLix
             // settings or updates.
             if (IsLogin.IsLogin(startMutexStr, ref WelriLix.App.systemStartMutex))
             {
+                _shutdownRequested = true;
                 this.Shutdown();
                 return;
             }
@@ -113,7 +115,15 @@ namespace WelriLix
             // window opens.
             Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             CheckCustomUac();
+            if (_shutdownRequested)
+            {
+                return;
+            }
             InitFrameWork();
+            if (_shutdownRequested)
+            {
+                return;
+            }
             log4net.Config.XmlConfigurator.Configure();//从配置文件读取日志配置信息
             //设置当前线程的格式化字符串,用于字符串与日期格式的相互转换
             DateTimeUtil.SetCurrentThreadTimeFormat();
@@ -378,6 +388,7 @@ namespace WelriLix
             }
 
             // 5. 退出当前进程
+            _shutdownRequested = true;
             this.Shutdown();
             return;
         }
