@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
@@ -107,7 +108,7 @@ namespace WelriLix
             ProtocolFactory.Clear();
             IEnumerable children = LogicalTreeHelper.GetChildren(rtb.Document);
             string enterCode = ProtocolFactory.EnterCode;
-            foreach (Paragraph item in children)
+            foreach (Paragraph item in children.OfType<Paragraph>())
             {
                 TextPointer textPointer;
                 IEnumerator enumerator = item.Inlines.GetEnumerator();
@@ -118,13 +119,30 @@ namespace WelriLix
                     if (inline is Run)
                     {
                         textPointer = inline.ContentStart;
-                        // An inline is copied only when its start lies inside the selection, so a
-                        // run only partly selected from its middle is left out, and a selected run
-                        // is copied whole, not just the selected part.
-                        if(textRange.Contains(textPointer))
+                        // Only the part of the run that lies inside the selection is copied; a
+                        // partly selected run is copied as a new run with the same formatting.
+                        TextPointer selStart = textRange.Start.CompareTo(inline.ContentStart) > 0 ? textRange.Start : inline.ContentStart;
+                        TextPointer selEnd = textRange.End.CompareTo(inline.ContentEnd) < 0 ? textRange.End : inline.ContentEnd;
+                        if (selStart.CompareTo(selEnd) < 0)
                         {
                             Console.WriteLine("已经复制了选择的文字");
-                            ProtocolFactory.GetTextProtocol(inline as Run,rtb);
+                            Run run = inline as Run;
+                            string selectedText = new TextRange(selStart, selEnd).Text;
+                            if (selectedText == run.Text)
+                            {
+                                ProtocolFactory.GetTextProtocol(run, rtb);
+                            }
+                            else
+                            {
+                                Run part = new Run(selectedText);
+                                part.FontFamily = run.FontFamily;
+                                part.FontSize = run.FontSize;
+                                part.FontWeight = run.FontWeight;
+                                part.Foreground = run.Foreground;
+                                part.TextDecorations = run.TextDecorations;
+                                part.FontStyle = run.FontStyle;
+                                ProtocolFactory.GetTextProtocol(part, rtb);
+                            }
                         }
                     }
                     else if (inline is InlineUIContainer)
