@@ -20,7 +20,19 @@ namespace WelriLix.Common.Utils
         static extern bool DeleteObject(IntPtr hObject);
         public static ImageSource IconToBitmapSource(System.Drawing.Icon img)
         {
-            var source = Imaging.CreateBitmapSourceFromHBitmap(img.ToBitmap().GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            BitmapSource source;
+            using (Bitmap bmp = img.ToBitmap())
+            {
+                IntPtr hBitmap = bmp.GetHbitmap();
+                try
+                {
+                    source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
             return source;
         }
 
