@@ -19,7 +19,7 @@ namespace WelriLix.Converter.PDCA
             // receives a string.
             if (value != null && !string.IsNullOrEmpty(value.ToString()))
             {
-                if (value.ToString().Length > 16)
+                if (MaxLength > 0 && value.ToString().Length > MaxLength)
                 {
                     temp = value.ToString().Substring(0, MaxLength) + "...";
                 }
