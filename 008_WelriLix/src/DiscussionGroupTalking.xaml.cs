@@ -232,7 +232,7 @@ namespace WelriLix
             var grid = sender as Grid;
             var minHeight = grid.RowDefinitions[0].MinHeight;
             var actualHeight = grid.ActualHeight;
-            grid.RowDefinitions[1].MaxHeight = actualHeight - minHeight - 10;
+            grid.RowDefinitions[1].MaxHeight = System.Math.Max(0, actualHeight - minHeight - 10);
         }
 
         public event WelriLix.core.GroupFileMenuMessageHandel GroupFileMenuMessage;//消息菜单项点击的事件加载
