@@ -12,7 +12,7 @@ namespace WelriLix
         {
             // Sorts in place, so Data no longer keeps the draw order.
             Array.Sort(Data);
-            Result = Data.ToLookup(c => c.ToString() + ",").ToString();
+            Result = string.Join(",", Data);
         }
 
         public int[] Data = new int[6];
