@@ -73,9 +73,21 @@ namespace WelriLix
         public static void ToLink(Object sender, MouseButtonEventArgs e)
         {
             string str = (sender as Run).Tag as string;
+            if (str == null)
+                return;
+            if (str.StartsWith("www.", StringComparison.OrdinalIgnoreCase))
+                str = "http://" + str;
+            Uri uri;
+            if (!Uri.TryCreate(str, UriKind.Absolute, out uri))
+                return;
+            // A shared folder opens in Explorer; a file on a share is not started.
+            bool isShareFolder = uri.IsUnc && System.IO.Directory.Exists(uri.LocalPath);
+            if (!isShareFolder && uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps
+                    && uri.Scheme != Uri.UriSchemeFtp && uri.Scheme != "ftps")
+                return;
             try
             {
-                Process.Start(str);
+                Process.Start(isShareFolder ? uri.LocalPath : uri.AbsoluteUri);
             }
             catch
             {
