@@ -75,7 +75,10 @@ namespace WelriLix
                 BitmapEncoder enc = new PngBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(source));
                 enc.Save(outStream);
-                bmp = new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap tmp = new System.Drawing.Bitmap(outStream))
+                {
+                    bmp = new System.Drawing.Bitmap(tmp);
+                }
             }
             return bmp;
         }
