@@ -77,13 +77,20 @@ namespace WelriLix
         }
         void SetSource(List<string> list,List<string> oldList)
         {
-           // Nothing happens when both the incoming list and the current property value are null
-           // or empty.
+           // When both the incoming list and the current property value are null or empty, the
+           // running animation is stopped and the items are cleared.
            if((list == null || list.Count <= 0) && (ItemsSource == null || ItemsSource.Count <= 0))
+           {
+               if(std != null)
+                   std.Stop();
+               lst.Clear();
+               txtItem.Visibility = Visibility.Collapsed;
+               grd_msg.Visibility = Visibility.Collapsed;
                return;
+           }
 
             // std is assigned only in Loaded. Before that, a source change is stored in the
-            // property but not applied here.
+            // property and applied when Loaded runs.
             if(std != null)
             {
                 std.Stop();//停止动画运行
@@ -114,6 +121,8 @@ namespace WelriLix
             // Each finished pass calls ChangeItem with IsStop set to true, which keeps lst and
             // moves to the next index.
             std.Completed += (t, r) => ChangeItem(null, null, true);
+            if (ItemsSource != null && ItemsSource.Count > 0)
+                SetSource(ItemsSource, null);
         }
         void ChangeItem(List<string> list = null,List<string> oldList = null,bool IsStop = false)
         {
