@@ -289,6 +289,11 @@ namespace WelriLix.Ui.Controls.WPF.Controls
 
         private void InitData()
         {
+            // Assigning through the wrapper calls InitData again, so PageCount is recomputed with
+            // the size of 20.
+            if (this.PageSize < 1)
+                this.PageSize = 20;
+
             // No messages still counts as one page.
             if (this.TotalCount == 0)
                 this.PageCount = 1;
@@ -300,11 +305,6 @@ namespace WelriLix.Ui.Controls.WPF.Controls
 
             if (this.PageIndex > this.PageCount)
                 this.PageIndex = this.PageCount;
-
-            // Assigning through the wrapper calls InitData again, so PageCount is recomputed with
-            // the size of 20.
-            if (this.PageSize < 1)
-                this.PageSize = 20;
         }
         #endregion
         
@@ -412,7 +412,8 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                     {
                         // Accepts up to PageCount: with 5 pages, "5" navigates and "6" shows the
                         // warning.
-                        if ((int.Parse(this.txtPageIndex.Text) < this.PageCount + 1) ? true : false)
+                        int target;
+                        if ((int.TryParse(this.txtPageIndex.Text, out target) && target < this.PageCount + 1) ? true : false)
                         {
                             this.GotoPageIndex();
                         }
