@@ -88,11 +88,11 @@ namespace WelriLix
 
         private void ValueText_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The range checks read Value as it stood before this edit; the new text is parsed
-            // only in the last branch.
+            // The new text is parsed first and the range checks read the parsed number.
             try
             {
-                if (Value <= MinValue)
+                double parsedValue = Double.Parse(ValueText.Text);
+                if (parsedValue < MinValue)
                 {
                     ValueText.BorderThickness = new System.Windows.Thickness(1);
                     ValueText.BorderBrush = new SolidColorBrush(System.Windows.Media.Colors.Red);
@@ -100,7 +100,7 @@ namespace WelriLix
                     ValueText.Text = "0";
                     Value = 0;
                 }
-                else if (Value > MaxValue)
+                else if (parsedValue > MaxValue)
                 {
                     ValueText.BorderThickness = new System.Windows.Thickness(1);
                     ValueText.BorderBrush = new SolidColorBrush(System.Windows.Media.Colors.Red);
@@ -114,7 +114,7 @@ namespace WelriLix
                     
                     // Parsed with the current culture; text that fails to parse goes to the catch,
                     // which resets to 0 with a red border.
-                    Value = Double.Parse(ValueText.Text);
+                    Value = parsedValue;
                 }
                 // Raised only when no exception occurred.
                 if (ValueChanged != null)
