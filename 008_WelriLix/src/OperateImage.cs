@@ -23,7 +23,9 @@ namespace WelriLix
             {
                 FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 System.Drawing.Bitmap result;
-                Stream s = fs;
+                Stream s = new MemoryStream();
+                fs.CopyTo(s);
+                s.Position = 0;
                 result = new System.Drawing.Bitmap(s);
                 fs.Close();
                 return result;
