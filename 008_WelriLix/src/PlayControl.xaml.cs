@@ -661,7 +661,10 @@ namespace WelriLix
                         Task.Factory.StartNew(() =>
                         {
                             Thread.Sleep(1000);
-                            StartPlayer();
+                            if (!IsStop)
+                            {
+                                StartPlayer();
+                            }
                         });
                     }
                     else
