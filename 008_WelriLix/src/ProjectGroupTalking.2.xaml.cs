@@ -354,9 +354,9 @@ namespace WelriLix
 
             var firstHeight = grid.RowDefinitions[0].MinHeight;
             var height = grid.ActualHeight;
-            // If the grid is shorter than MinHeight + 10 this value is negative, and WPF rejects a
-            // negative MaxHeight with an exception.
-            grid.RowDefinitions[1].MaxHeight = height - firstHeight - 10;
+            // If the grid is shorter than MinHeight + 10 the cap is held at zero, since WPF rejects
+            // a negative MaxHeight with an exception.
+            grid.RowDefinitions[1].MaxHeight = System.Math.Max(0, height - firstHeight - 10);
         }
 
         public ListView LvGroupUser
