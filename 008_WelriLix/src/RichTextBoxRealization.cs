@@ -8,6 +8,7 @@ using WelriLix.Ui.Controls.WPF.Controls;
 using System.Windows.Media;
 using WelriLix.Ui.Controls;
 using System.IO;
+using System.Linq;
 namespace WelriLix
 {
     /// <summary>
@@ -45,7 +46,7 @@ namespace WelriLix
             var _doc = _rtb.Document;
             var paras = LogicalTreeHelper.GetChildren(_rtb.Document);
             string NewLine = ProtocolFactory.EnterCode;
-            foreach (Paragraph para in paras)
+            foreach (Paragraph para in paras.OfType<Paragraph>())
             {
                 foreach (Inline Inline in para.Inlines)
                 {
@@ -170,7 +171,7 @@ namespace WelriLix
             while (true)
             {
                 int emoticonLeftFirstIndex = tempmessage.IndexOf(ProtocolFactory.bmpLeft);
-                int emoticonRightFirstIndex = tempmessage.IndexOf(ProtocolFactory.bmpRight);
+                int emoticonRightFirstIndex = emoticonLeftFirstIndex < 0 ? -1 : tempmessage.IndexOf(ProtocolFactory.bmpRight, emoticonLeftFirstIndex + ProtocolFactory.bmpLeft.Length);
                 if (emoticonLeftFirstIndex < 0 || emoticonRightFirstIndex < 0) break;
                 string normalmsg = tempmessage.Substring(0, emoticonLeftFirstIndex);
 
@@ -211,7 +212,8 @@ namespace WelriLix
             {
                 int emoticonLeftFirstIndex = tempmessage.IndexOf(ProtocolFactory.EmoticonLeft);
                 if (emoticonLeftFirstIndex < 0) break;
-                int emoticonRightFirstIndex = tempmessage.IndexOf(ProtocolFactory.EmoticonRight) + 1;
+                int emoticonRightFirstIndex = tempmessage.IndexOf(ProtocolFactory.EmoticonRight, emoticonLeftFirstIndex) + 1;
+                if (emoticonRightFirstIndex <= 0) break;
                 string normalmsg = tempmessage.Substring(0, emoticonLeftFirstIndex);
                 string emoname = tempmessage.Substring(emoticonLeftFirstIndex, emoticonRightFirstIndex - emoticonLeftFirstIndex);
                 TextRun(normalmsg, font, para);
@@ -275,7 +277,7 @@ namespace WelriLix
                 imgext.ToolTip = ProtocolFactory.PictrueType.System.ToString();
                 para.Inlines.Add(imgext);
             }
-            catch (System.IO.IOException)
+            catch (Exception)
             {
                 para.Inlines.Add(Emoticon);
             }
@@ -400,6 +402,7 @@ namespace WelriLix
             {
                 item.Image = OperateImage.OpenFileToBitmap("temp.jpg");
             }
+            LoadingImgList.Clear();
         }
         #endregion
 
