@@ -679,6 +679,8 @@ namespace WelriLix
                     }
                     else
                     {
+                        if (string.IsNullOrEmpty(strfileurl))
+                            strfileurl = string.Format("{0}{1}{2}", smallimgdir, filevo.FileId, fileExt);
                         if (!CreateSmallImage(rawfileurl, ref strfileurl))
                         {
                             strfileurl = errorFilePath;
