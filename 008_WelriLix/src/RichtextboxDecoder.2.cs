@@ -625,7 +625,7 @@ namespace WelriLix
                 if (lbl == null)
                     return;
                 lbl.Tag = isPlay;
-                if (isPlay&&(!this.voiceReaded))
+                if (isPlay&&(!this.voiceReaded)&&ptVoice != null)
                 {
                     this.voiceReaded = true;
                     ChatVoiceDal.UpdateVoiceStatus(voiceId, true);
@@ -738,6 +738,8 @@ namespace WelriLix
                     }
                     else
                     {
+                        if (string.IsNullOrEmpty(strfileurl))
+                            strfileurl = string.Format("{0}{1}{2}", smallimgdir, filevo.FileId, extent);
                         if (!CreateSmallImage(rawfileurl, ref strfileurl))
                         {
                             strfileurl = errorFilePath;
