@@ -517,6 +517,7 @@ namespace WelriLix
             ms = new MemoryStream();
             System.Drawing.Size size = ic.Size;
             ic.ToBitmap().Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            ms.Position = 0;
             image.BeginInit();
             image.StreamSource = ms;
             image.EndInit();
