@@ -455,6 +455,7 @@ namespace WelriLix
             this.ms = new System.IO.MemoryStream();
             System.Drawing.Size s = ico.Size;
             ico.ToBitmap().Save(this.ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            this.ms.Position = 0;
             sourceForPicture.BeginInit();
             sourceForPicture.StreamSource = this.ms;
             sourceForPicture.EndInit();
