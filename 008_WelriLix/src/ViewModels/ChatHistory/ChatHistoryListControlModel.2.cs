@@ -223,7 +223,12 @@ namespace WelriLix.ViewModels.ChatHistory
         }
         private ChatHistoryListInfo GetHistoryModel(string targetId)
         {
-            return _historyItems.FirstOrDefault(info => info.targetId == targetId);
+            ChatHistoryListInfo result = null;
+            SyncContextSend(() =>
+            {
+                result = _historyItems.FirstOrDefault(info => info.targetId == targetId);
+            });
+            return result;
         }
         /// <summary>
         /// A single long-running consumer drains queued ids, so single-id updates are handled one
@@ -302,7 +307,15 @@ namespace WelriLix.ViewModels.ChatHistory
                     // their final place.
                     SyncContextSend(() =>
                         {
-                            _historyItems.Insert(0, historyInfo);
+                            ChatHistoryListInfo existing = _historyItems.FirstOrDefault(info => info.targetId == targetId);
+                            if (existing != null)
+                            {
+                                historyInfo = existing;
+                            }
+                            else
+                            {
+                                _historyItems.Insert(0, historyInfo);
+                            }
                         });
                 }
                 string time = lastModel.Mtime;
