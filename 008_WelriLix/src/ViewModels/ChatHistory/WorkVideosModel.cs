@@ -272,6 +272,7 @@ namespace WelriLix.ViewModels.ChatHistory
         /// </summary>
         protected void GetMettingList(int mettingType)
         {
+            int requestedPage = _pageIndex;
             Task.Factory.StartNew(() =>
             {
                 LiveMettingService liveservice = new LiveMettingService();
@@ -279,6 +280,18 @@ namespace WelriLix.ViewModels.ChatHistory
                 return liveservice.GetALLMettingPage(groupid, mettingType, _pageIndex, this.pageSize);
             }).ContinueWith(t =>
             {
+                if (t.IsFaulted)
+                {
+                    Console.WriteLine("#GetMettingList#" + t.Exception);
+                    SyncContextPost(() =>
+                    {
+                        if (requestedPage > 0 && _pageIndex == requestedPage)
+                        {
+                            _pageIndex = requestedPage - 1;
+                        }
+                    });
+                    return;
+                }
                 if (t.Result == null || t.Result.Result == null)
                 {
                     return;
