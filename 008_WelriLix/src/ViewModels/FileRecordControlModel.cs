@@ -362,11 +362,12 @@ namespace WelriLix.ViewModels
             // and the same extension stands in for it. For example, "report.pdf" becomes a
             // 32-hex-digit name plus ".pdf" in the temp folder.
             fileName = Path.Combine(Path.GetTempPath(), string.Format("{0}{1}", Guid.NewGuid().ToString("N"), Path.GetExtension(fileName)));
-            File.Create(fileName);
+            File.Create(fileName).Dispose();
 
             SyncContextPost(() =>
             {
                 var bitmap = Icon.ExtractAssociatedIcon(fileName).ToBitmap();
+                WelriLix.Common.IoHelper.DeleteFile(fileName);
                 Image = ImageConvert.BitmapToBitmapSource(bitmap);
             });
         }
