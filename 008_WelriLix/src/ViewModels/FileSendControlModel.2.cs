@@ -737,6 +737,11 @@ namespace WelriLix.ViewModels
         {
             if (_isOnlineSend)
             {
+                if (_sendHelper == null)
+                {
+                    // No connection yet, so the wait for the handshake reply is abandoned.
+                    IsOnlineSend = false;
+                }
                 CancelOnLine();
                 return;
             }
