@@ -233,7 +233,7 @@ namespace WelriLix.ViewModels
                 var info = new System.IO.FileInfo(filePath);
                 // Files of 10 MB (10,485,760 bytes) or less are always uploaded, even when the
                 // contact is online. Only larger files try a direct transfer.
-                if (info.Length <= MinOnlineFileSize)
+                if (!info.Exists || info.Length <= MinOnlineFileSize)
                 {
                     //发送文件
                     status = OffLineSendFile(filePath);
