@@ -29,7 +29,7 @@ namespace WelriLix.ViewModels.Live
         }
 
         /// <summary>
-        /// The timer is created only once and ticks every 1000 ms.
+        /// A timer is created for each countdown and ticks every 1000 ms.
         /// </summary>
         public void Start()
         {
@@ -69,6 +69,9 @@ namespace WelriLix.ViewModels.Live
             {
                 aTimer.Stop();
                 aTimer.Dispose();
+                aTimer = null;
+                _count = 3;
+                TimeTxt = this._count.ToString();
                 IsCountDownVisible = false;
                 if (TimeOverCommand != null)
                 {
