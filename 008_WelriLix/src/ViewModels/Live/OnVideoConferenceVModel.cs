@@ -302,7 +302,7 @@ namespace WelriLix.ViewModels.Live
             {
                 // The desktop tip is shown only while a push process runs from the desktop-capture
                 // source and the message value is true. A false message never hides it here.
-                if ((PlugFlowProcessId != 0 && FacilitycVModel.CameraHelper.SeletecdVideoFacilityName.Contains("电脑主屏幕")) && M)
+                if ((PlugFlowProcessId != 0 && FacilitycVModel.CameraHelper.SeletecdVideoFacilityName?.Contains("电脑主屏幕") == true) && M)
                 {
                     IsDisplayDesktopTip = true;
                 }
@@ -482,9 +482,9 @@ namespace WelriLix.ViewModels.Live
                 return;
             }
             // The new selection is stored even for a non-speaker, but only the speaker's push is
-            // restarted, and only while the local video is showing. Choosing an off or none entry,
-            // or switching while no camera is selected (-1), throws.
-            if (FacilitycVModel.CameraHelper.SeletecdVideoFacilityIndex > -1 && !_pairs.Value.Contains("关闭") && !_pairs.Value.Contains("没有"))
+            // restarted, and only while the local video is showing. Choosing an off or none entry
+            // only clears the selected camera (-1).
+            if (!_pairs.Value.Contains("关闭") && !_pairs.Value.Contains("没有"))
             {
                 FacilitycVModel.CameraHelper.SeletecdVideoFacilityIndex = _pairs.Key;
                 FacilitycVModel.CameraHelper.SeletecdVideoFacilityName = _pairs.Value;
@@ -509,7 +509,8 @@ namespace WelriLix.ViewModels.Live
             }
             else
             {
-                throw new Exception("摄像头选择，异常情况未处理！");
+                FacilitycVModel.CameraHelper.SeletecdVideoFacilityIndex = -1;
+                FacilitycVModel.CameraHelper.SeletecdVideoFacilityName = _pairs.Value;
             }
         }
         /// <summary>
