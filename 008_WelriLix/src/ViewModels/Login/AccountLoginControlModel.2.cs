@@ -439,13 +439,13 @@ namespace WelriLix.ViewModels.Login
             base.SaveLoginInfo();
 
             // AutoLoginTime is stamped with the current time on every save. The password is stored
-            // along with the IsSave flag, and InitSelectUser shows it only when that flag is set.
+            // only when the IsSave flag is set, and InitSelectUser shows it only when that flag is set.
             var user = new LoginAccountUserData
             {
                 AutoLoginTime = DateTime.Now,
                 IsSave = _isSavePassword,
                 LastLoginTime = _lastLoginTime,
-                Password = _password,
+                Password = _isSavePassword ? _password : string.Empty,
                 UserName = _loginUserName,
                 UserNo = _loginUserNo,
                 SmeUserId = _smeUserId,
