@@ -589,6 +589,7 @@ namespace WelriLix.ViewModels.Login
                 {
                     LogHelper.WriteLog("拷贝sql文件失败");
                     XMPPServerProxy.Instance.LoginOut();
+                    LoginError("加载用户数据失败，请确认当前系统用户权限。");
                     return;
                 }
                 UserInitialHelper.UserInitialDataSuccess(initModel);
