@@ -382,12 +382,16 @@ namespace WelriLix.ViewModels.Login
             {
                 JumpPage(LoginPageType.LoginingPage);
                 // The selected account is exchanged for tokens under the same operation id; if
-                // that fails, nothing more happens here.
+                // that fails, a login error is reported.
                 if (DataService.Instance.SelectLoginUserName(_LastOpsId
                     , param.SelectAccount.UserId
                     , out var token, out var longToken))
                 {
                     JsonAccountLogin(param.SelectAccount, token, longToken);
+                }
+                else
+                {
+                    LoginError("无法连接服务器，请确认服务器是否正常");
                 }
             }
             else
