@@ -276,7 +276,7 @@ namespace WelriLix.ViewModels.Meeting
             {
                 // The window may have closed or switched meetings between the check and this
                 // dispatch. The pattern match also covers a null DataContext.
-                if (liveMainWin.DataContext is VideoMeetingVModel model && model.MeetingId == meetingId)
+                if (liveMainWin?.DataContext is VideoMeetingVModel model && model.MeetingId == meetingId)
                 {
                     model.ReceiveStartMeeting();
                 }
