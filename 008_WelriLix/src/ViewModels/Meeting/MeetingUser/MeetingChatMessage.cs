@@ -101,8 +101,16 @@ namespace WelriLix.ViewModels.Meeting.MeetingUser
                     {
                         // The data is corrected inside the task, after decoding, so the encoded
                         // message can differ from what was drawn.
-                        datas = CopyDataHelper.CorrectSendData(datas).ToList();
-                        SendMessage(decoder, datas, now.ToString(DateTimeUtil.DateFormat2));
+                        try
+                        {
+                            datas = CopyDataHelper.CorrectSendData(datas).ToList();
+                            SendMessage(decoder, datas, now.ToString(DateTimeUtil.DateFormat2));
+                        }
+                        catch (Exception taskEx)
+                        {
+                            decoder.SetSendError();
+                            LogHelper.WriteLog(GetType(), string.Format("发送消息出错：targetid：{0} ex:{1}", _targetId, taskEx));
+                        }
                     });
                 }
                 catch (Exception ex)
