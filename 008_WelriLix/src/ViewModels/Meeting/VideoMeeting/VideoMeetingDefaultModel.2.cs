@@ -1156,8 +1156,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
 
         public void onUserVoiceVolume(TRTCVolumeInfo[] userVolumes, uint userVolumesCount, uint totalVolume)
         {
-            // CurrentDispatcher belongs to the calling SDK thread, not to the UI thread.
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+            // The SDK calls this off the UI thread; the update runs on the UI dispatcher.
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 // The count is unsigned, so <= 0 only matches zero.
                 if (userVolumesCount <= 0) return;
