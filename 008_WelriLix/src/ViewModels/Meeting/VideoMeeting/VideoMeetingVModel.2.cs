@@ -175,6 +175,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                 StopPullFlow();
                 //关闭网络信号
                 Disposed();
+                MeetingStatusEnum = MeetingStatus.End;
+                _meetingInfo.Status = MeetingStatus.End;
                 //记录会议结束时间
                 SetMeetingEndDateTime();
             }
