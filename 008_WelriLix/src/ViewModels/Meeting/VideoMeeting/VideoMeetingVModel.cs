@@ -168,6 +168,8 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             
                 StopPullFlow();
                 Disposed();
+                MeetingStatusEnum = MeetingStatus.End;
+                _meetingInfo.Status = MeetingStatus.End;
                 SetMeetingEndDateTime();
             }
         }
@@ -203,7 +205,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
                 {
                     obj = IsSpeak;
                 }
-                SetView(IsSpeak);
+                SetView(obj.Value);
             });
         }
 
@@ -243,6 +245,7 @@ namespace WelriLix.ViewModels.Meeting.VideoMeeting
             }
             else
             {
+                IsSpeak = obj;
                 //如果当前还在拉取流，且是发言状态
                 if ((MIsEnterSuccess && obj) || (!MIsEnterSuccess && !obj))
                 {
