@@ -321,9 +321,9 @@ namespace WelriLix.ViewModels.PDCA
             //获取日期
 
             Json_FindListDateForPC rs_day = PDCAService.Instance.FindListDateForPC();
-            // Unlike FindWorkLogSet, only a null result counts as failure here; a result with
-            // Status 0 is still walked, and a null Result list would throw in the foreach.
-            if (rs_day != null)
+            // As in FindWorkLogSet, a null result or a result with Status 0 counts as failure
+            // here.
+            if (rs_day != null && rs_day.Status != 0 && rs_day.Result != null)
             {
                 LoadError = false;
                 foreach (TaskDateVo t in rs_day.Result)
@@ -552,8 +552,8 @@ namespace WelriLix.ViewModels.PDCA
             int thisIndex = 1;
             // Deleted items are split into RemovePlanData and the rest are renumbered from 1, so
             // gaps left by deletions do not show. For example, items 1, 2(deleted), 3 become 1 and
-            // 2. lstdata must not be null here.
-            foreach (PDCAPlanItemEntity tt in lstdata)
+            // 2. A null lstdata is treated as empty.
+            foreach (PDCAPlanItemEntity tt in lstdata ?? new List<PDCAPlanItemEntity>())
             {
                 if (tt.IsDeleted)
                 {
@@ -589,11 +589,12 @@ namespace WelriLix.ViewModels.PDCA
             obj.ItemVModel.OnPlanDataVModel.PlanData.ClearAllData();
             obj.ItemVModel.OnPlanDataVModel.SummaryState = obj.WebPDCAItemData.SummaryState;
             obj.ItemVModel.OnPlanDataVModel.ThisDate = obj.WebPDCAItemData.Date;
-            arrd.AddRange(lstdata);
+            if (lstdata != null)
+                arrd.AddRange(lstdata);
             // Pads the editable plan to at least five rows. For example, 2 loaded items get 3
-            // blank rows indexed 3, 4 and 5; with five or more items nothing is added. lstdata
-            // must not be null.
-            int count = lstdata.Count;
+            // blank rows indexed 3, 4 and 5; with five or more items nothing is added. A null
+            // lstdata gives five blank rows.
+            int count = arrd.Count;
             for (int i = 5, j = count; j < i; j++)
             {
                 arrd.Add(new PDCAPlanItemEntity()
