@@ -485,9 +485,8 @@ namespace WelriLix.ViewModels.PDCA
                     return false;
                 }
 
-                // Hours must be positive; the message implies this applies to tasks that are not
-                // cancelled, but the check itself applies to every state.
-                if ((obj.ActualConsumptionTime == null) || (obj.ActualConsumptionTime <= 0))
+                // Hours must be positive for tasks that are not cancelled.
+                if ((obj.CompleteState != 3) && ((obj.ActualConsumptionTime == null) || (obj.ActualConsumptionTime <= 0)))
                 {
                     ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", 3, 2000);
                     return false;
