@@ -192,9 +192,8 @@ namespace WelriLix.ViewModels.PDCA
                     }
                     bool IsOverTime = Planning == "-1";
                     List<PDCAPlanItemEntity> listEntity = new List<PDCAPlanItemEntity>();
-                    // If the read-back fails and returns null, this loop throws, because there is
-                    // no null check here.
-                    foreach(var item in list)
+                    // If the read-back fails and returns null, it is treated as an empty list.
+                    foreach(var item in list ?? new List<JSTXJObRecordDetailDTO>())
                     {
                         PDCAPlanItemEntity entity = new PDCAPlanItemEntity().Convert(item,ThisDate);
                         entity.IsOverTime = IsOverTime;
