@@ -403,9 +403,8 @@ namespace WelriLix.ViewModels.PDCA
         public bool SetIsAllowAddPdca()
         {
             Json_PDCARule rule = PDCAService.Instance.FindWorkLogSet();
-            // Parses the displayed title back into a date. TxtTitle holds month and day only, so
-            // the year comes from parsing and may differ from _showDate around a year boundary.
-            var state = PDCAHelper.GetSummaryState(Convert.ToDateTime(TxtTitle), rule.SumaryTime, rule.SumaryTimeEnd);
+            // Uses the summary date itself, so the year matches the date being summarised.
+            var state = PDCAHelper.GetSummaryState(_showDate, rule.SumaryTime, rule.SumaryTimeEnd);
 
             // Adding is allowed only while the summary state is positive, which is checked on each
             // save rather than cached.
