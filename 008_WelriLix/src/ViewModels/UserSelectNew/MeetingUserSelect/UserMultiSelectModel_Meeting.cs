@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using WelriLix.Common;
 using WelriLix.proxys.vos;
 using WelriLix.ViewModels.Meeting.MeetingUser;
 using WelriLix.ViewModels.UserSelectNew.NodeItem;
@@ -42,18 +43,29 @@ namespace WelriLix.ViewModels.UserSelectNew.MeetingUserSelect
             _treeNodeList = null;
             Task.Factory.StartNew(() =>
             {
-                var allList = GetAllUserTree();
-                // Tree collections are filled on the UI context because they are bound to the
-                // view.
-                SyncContextSend(() =>
+                try
                 {
-                    foreach (var a in allList)
+                    var allList = GetAllUserTree();
+                    // Tree collections are filled on the UI context because they are bound to the
+                    // view.
+                    SyncContextSend(() =>
                     {
-                        TreeNodeItems.Add(a);
-                        _treeNodeCache.Add(a);
-                    }
-                });
-                IsShowLoading = false;
+                        foreach (var a in allList)
+                        {
+                            TreeNodeItems.Add(a);
+                            _treeNodeCache.Add(a);
+                        }
+                    });
+                }
+                catch (Exception ex)
+                {
+                    // The tree stays empty; a later select-all fetches it again.
+                    LogHelper.WriteLog("加载人员树失败", ex);
+                }
+                finally
+                {
+                    IsShowLoading = false;
+                }
             });
         }
 
