@@ -24,9 +24,9 @@ namespace WelriLix.Views.ChatHistory
 
             // Reaches the inner ScrollViewer through the automation scroll pattern.
             var viewer = (new ListViewAutomationPeer(meetingListView).GetPattern(PatternInterface.Scroll) as ScrollViewerAutomationPeer).Owner as ScrollViewer;
-            // Loads more only at the bottom and once past one screen height, so a short or freshly
+            // Loads more only at the bottom and once the list has been scrolled, so a short or freshly
             // loaded list never triggers it.
-            if (viewer.VerticalOffset == viewer.ScrollableHeight && viewer.VerticalOffset > e.ViewportHeight)
+            if (viewer.VerticalOffset == viewer.ScrollableHeight && viewer.VerticalOffset > 0)
             {
                 (DataContext as WorkVideosModel).ScrollChanged(true);
             }
