@@ -65,9 +65,9 @@ namespace WelriLix.Views.Login
                         {
                             currentPath.Fill = new SolidColorBrush((Color)ColorConverter.ConvertFromString(item.Fill));
                         }
-                        // Unlike Fill, an empty Stroke string still reaches the converter, which
-                        // throws and ends the drawing at this path.
-                        if (item.Stroke!=null)
+                        // As with Fill, an empty Stroke string is skipped, so the path is drawn
+                        // without an outline.
+                        if (!string.IsNullOrEmpty(item.Stroke))
                         {
                             currentPath.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(item.Stroke));
                         }
