@@ -116,8 +116,8 @@ namespace WelriLix.Views.Meeting.VideoMeeting
             // 降低图形硬件加速级别
             (HwndSource.FromVisual(this) as HwndSource).CompositionTarget.RenderMode = RenderMode.SoftwareOnly;
 
-            // The messenger registration below reads vm.MeetingId, so a DataContext that is not a
-            // VideoMeetingVModel throws there.
+            // The close-hint registration below reads vm.MeetingId, so it is skipped when the
+            // DataContext is not a VideoMeetingVModel.
             vm = this.DataContext as VideoMeetingVModel;
 
             if (vm != null)
@@ -132,7 +132,10 @@ namespace WelriLix.Views.Meeting.VideoMeeting
 
             // The close-hint key is scoped by meeting id. All registrations are removed in
             // OnClosed.
-            Messenger.Default.Register<bool>(this, "CloseVideoMeetingHint" + vm.MeetingId, CloseVideoMeetingHint);
+            if (vm != null)
+            {
+                Messenger.Default.Register<bool>(this, "CloseVideoMeetingHint" + vm.MeetingId, CloseVideoMeetingHint);
+            }
             Messenger.Default.Register<KeyValuePair<bool,int>>(this, "ScreenCapture", ScreenCapture);
             Messenger.Default.Register<bool>(this, "ShowMeetingVideoPartial", ShowMeetingVideoPartial);
             Messenger.Default.Register<bool>(this, "ChangeMeetingViewNormal", ChangeMeetingViewNormal);
