@@ -70,7 +70,10 @@ namespace WelriLix.Views.Meeting.VideoMeeting
             // CloseVideoMeeting message. With no view model, the close goes ahead.
             Window.GetWindow(this).Closing += (_, x) =>
             {
-                Messenger.Default.Unregister(this);
+                if (isOnExitRoom || !(DataContext is VideoMeetingVModel))
+                {
+                    Messenger.Default.Unregister(this);
+                }
                 if (isOnExitRoom)
                 {
                     return;
