@@ -33,6 +33,7 @@ namespace WelriLix
         {
             // Each set draws from the full pool of 17 numbers again.
             input2 = inputlist;
+            randlist.Clear();
             int i = 0;
             int sizet = 6;
             Haoma hao = new Haoma();
