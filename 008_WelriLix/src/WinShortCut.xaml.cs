@@ -192,6 +192,8 @@ namespace WelriLix
         private void main_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
            
+                if ((int)(this.Width - gv_left.Width - gv_right.Width) <= 0 || (int)(this.Height - gv_top.Height - gv_bottom.Height) <= 0)
+                    return;
                 Bitmap bmp = GetImage();    //截取图片
                 if (ProcedureImageHandler != null)
                 {
