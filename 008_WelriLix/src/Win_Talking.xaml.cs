@@ -30,7 +30,7 @@ namespace WelriLix
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         [Serializable]
-        public class pChangeFilterStruct
+        public struct pChangeFilterStruct
         {
             public uint cbSize;
             public uint ExtStatus;
@@ -64,6 +64,7 @@ namespace WelriLix
         void ShowWindowElse()
         {
             pChangeFilterStruct changeFilterStruct = new pChangeFilterStruct();
+            changeFilterStruct.cbSize = (uint)Marshal.SizeOf(typeof(pChangeFilterStruct));
 
             WindowInteropHelper wih = new WindowInteropHelper(this);
 
@@ -423,7 +424,7 @@ namespace WelriLix
             double gridActHeight = grid.ActualHeight;
             // Caps the input row so the message view keeps its MinHeight plus 10 px, e.g. height
             // 400 and MinHeight 120 give MaxHeight 270.
-            grid.RowDefinitions[1].MaxHeight = gridActHeight - topHeight - 10;
+            grid.RowDefinitions[1].MaxHeight = Math.Max(0, gridActHeight - topHeight - 10);
 
 
         }
