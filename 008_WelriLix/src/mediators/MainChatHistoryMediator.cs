@@ -99,7 +99,8 @@ namespace WelriLix.mediators
                                     userProxy = proxys.UserProxy.Instance;
                                     break;
                                 case "_orgDataUpdateOk":
-                                    UpdateGroupInfo();
+                                    if (chatHistoryPx != null)
+                                        UpdateGroupInfo();
                                     if (chatHistoryPx != null)
                                         chatHistoryPx.UpdateUserStatus();
                                     break;
