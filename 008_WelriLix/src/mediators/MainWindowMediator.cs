@@ -519,7 +519,6 @@ namespace WelriLix.mediators
             helper.IsFromCenterUpdate = true;
             helper.UpdateDetectionCompleted += new UpdateDetectionCompletedHandel(HelperOnUpdateDetectionCompleted);
             helper.UpdateDetectionHint += new UpdateDetectionHintHandel(HelperOnUpdateDetectionHint);
-            helper.GetDependProVersionCode(DataService.Instance.ServerUrl, XMPPServerProxy.Instance.CompanyCodeInfo.CompanyVersion, XMPPServerProxy.Instance.CompanyCodeInfo.CenterAddress, false);
             helper.UploadingFunc = UpdateHelper.Uploading;
 
             // When CompanyCodeInfo is null, this overload receives null for both the company
