@@ -137,8 +137,8 @@ namespace WelriLix.mediators
             win.Closed += (sender, args) =>
             {
                 EnableWindow(true);
-                // Focus is called on currWindow, which is null when the UI is not a Window.
-                currWindow.Focus();
+                // Focus is skipped when currWindow is null, which happens when the UI is not a Window.
+                currWindow?.Focus();
             };
             win.Show();
         }
