@@ -253,6 +253,7 @@ namespace WelriLix.mediators
         {
             // The filter is built from the text after the last '.', e.g. "a.jpg" gives
             // "jpg|*.jpg"; with no '.' the whole name is used.
+            if (currentPath == null) return;
             string[] strImgPath = currentPath.Split('*');
             string currentname1 = strImgPath[0].Trim().Substring(strImgPath[0].Trim().LastIndexOf('.') + 1).Trim();
             string imgtype = currentname1 + "|*." + currentname1;
@@ -263,7 +264,7 @@ namespace WelriLix.mediators
             sf.FileName = imgname.Trim();
             bool? b = sf.ShowDialog();
             // The file is copied only when the dialog is confirmed.
-            if (b == true && IoHelper.Exists(currentPath))
+            if (b == true && IoHelper.Exists(imgname))
             {
                 IoHelper.CopyFile(imgname, sf.FileName);
             }
@@ -402,6 +403,7 @@ namespace WelriLix.mediators
             {
                 stream = new MemoryStream();
                 image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                stream.Position = 0;
                 System.Windows.Media.ImageSourceConverter converter = new System.Windows.Media.ImageSourceConverter();
                 this.getUI().img.Source = (System.Windows.Media.ImageSource)converter.ConvertFrom(stream);
                 this.getUI().img.Stretch = System.Windows.Media.Stretch.None;
@@ -434,6 +436,7 @@ namespace WelriLix.mediators
             {
                 stream = new MemoryStream();
                 image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                stream.Position = 0;
                 System.Windows.Media.ImageSourceConverter converter = new System.Windows.Media.ImageSourceConverter();
                 this.getUI().img.Source = (System.Windows.Media.ImageSource)converter.ConvertFrom(stream);
                 this.getUI().img.Stretch = System.Windows.Media.Stretch.None;
