@@ -187,7 +187,8 @@ namespace WelriLix.mediators
             // Set before the early return below, so Reply still works when the notice has no
             // recipients.
             this.sendPersion = sendPersion;
-            receiveNoticeUI.tbSendPerson.Text = string.Format("{0}", uPx.GetUserBy(sendPersion).UserName);
+            var sendUser = uPx.GetUserBy(sendPersion);
+            receiveNoticeUI.tbSendPerson.Text = string.Format("{0}", sendUser == null ? sendPersion : sendUser.UserName);
 
 
             var sendName = string.Empty;
