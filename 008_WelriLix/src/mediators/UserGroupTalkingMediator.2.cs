@@ -326,10 +326,10 @@ namespace WelriLix.mediators
                     break;
                 case "save":
                     SaveFileDialog dialog = new SaveFileDialog();
-                    // Substring(1) drops the leading dot, and the result is used in both the
+                    // TrimStart drops the leading dot, and the result is used in both the
                     // filter and the default extension. A file name with no extension gives an
-                    // empty string here, and Substring(1) then throws.
-                    string extension = Path.GetExtension(info.FileName).Substring(1);
+                    // empty string here.
+                    string extension = Path.GetExtension(info.FileName).TrimStart('.');
                     dialog.DefaultExt = extension;
                     dialog.Filter = string.Format("{0}文件|*.{0}", extension);
                     dialog.FileName = info.FileName;
