@@ -151,6 +151,15 @@ namespace WelriLix.mediators
                         user.UserName = u.UserNo;
                     }
                     break;
+                default:
+                    // The reply arrives on the XMPP thread; the error is shown on the UI thread.
+                    DispatcherHelper.Invoke(new Action(() =>
+                    {
+                        ShowError("登录失败，请稍候重试！");
+                        isClose = true;
+                        XMPPServerProxy.Instance.LoginOut();
+                    }));
+                    break;
             }
         }
         
@@ -186,7 +195,7 @@ namespace WelriLix.mediators
                             {
                                 canLogin = false;
                                 var u = XMPPServerProxy.Instance.GetLoginUser();
-                                LoginConfirm(u.LoginName, u.UserName, u.PassWord);
+                                LoginConfirm(u.LoginName, u.UserName, u.PassWord, u.IsSave ?? false, u.IsAuto ?? false);
                             }
                             else
                             {
@@ -937,6 +946,7 @@ namespace WelriLix.mediators
                 // swallowed.
                 if (_viewUI == null)
                     return;
+                userLoginUI = _viewUI as UserLogin;
                 UI.notifyIcon.Visible = false;
                 UI.notifyIcon.Dispose();
                 UI.notifyIcon = null;
