@@ -714,7 +714,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                     }
                     else
                     {
-                        SetModelsFirst(lstSearchModels, needCount);
+                        SetModelsFirst(lstSearchModels, needCount - (searchModels.Count() - lstSearchModels.Count));
                         string localKey = firstModel.Key;
                         lstSearchModels.ForEach(m => m.Key = localKey);
                         InsertModels(lstSearchModels, msgType);
