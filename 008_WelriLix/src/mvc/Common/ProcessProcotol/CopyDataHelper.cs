@@ -399,6 +399,10 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                     {
                         yield return para;
                     }
+                    if (this.isEnd)
+                    {
+                        break;
+                    }
                 }
             }
 
