@@ -214,6 +214,7 @@ namespace WelriLix.mvc.Common.Update
         {
             try
             {
+                Directory.CreateDirectory(saveDirPath);
                 foreach (string filePath in Directory.GetFiles(sourceDirPath))
                 {
                     string newFilePath = Path.Combine(saveDirPath, Path.GetFileName(filePath));
