@@ -242,6 +242,7 @@ namespace WelriLix.mvc.mediators.AppCenter
                             if (jsonAppInfo != null)
                                 DispatcherHelper.BeginInvoke(() =>
                                     {
+                                        if (lstAppQuick == null || lstAppSystem == null) return;
                                         if (jsonAppInfo.LstAppQuick != null)
                                             foreach (var appInfo in jsonAppInfo.LstAppQuick)
                                                 lstAppQuick.Add(appInfo);
