@@ -95,7 +95,7 @@ namespace WelriLix.mvc.mediators
                     {
                         hotOpenMessageBox.removeHotHey();
                     }
-
+                    SetHotKey(keyValue, out hotOpenMessageBox);
                     break;
                 case HotKeyType.ReadMessage:
                     if (hotReadMessage != null)
