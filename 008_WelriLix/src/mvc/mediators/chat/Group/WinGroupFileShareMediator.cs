@@ -1169,7 +1169,7 @@ namespace WelriLix.mvc.mediators.chat.Group
                     // A failed, timed-out or cancelled list fetch closes the window after the
                     // message, going through the same close path as the close button.
                     ShowDialogInvoke("获取群共享文件失败，请重新获取。", "提示");
-                    WMbtClose_Click(null,null);
+                    DispatcherHelper.Invoke(() => WMbtClose_Click(null, null));
                 }
             });
         }
@@ -1199,8 +1199,8 @@ namespace WelriLix.mvc.mediators.chat.Group
                     lstFile.Sort((m, n) =>
                     {
                         // User names are filled in asynchronously and may still be null; a null
-                        // name on the left side of this comparison throws.
-                        return m.UserName.CompareTo(n.UserName);
+                        // name sorts before any other name.
+                        return string.Compare(m.UserName, n.UserName);
                     }); break;
 
                 case CompareType.UploadTime:
