@@ -103,11 +103,19 @@ namespace WelriLix.mvc.proxys.FileProxy
                     // The slot is counted before the operation starts, so the limit check above
                     // includes it.
                     AddCount(1);
-                    QueueOpreate(obj);
+                    try
+                    {
+                        QueueOpreate(obj);
+                    }
+                    catch
+                    {
+                        AddCount(-1);
+                        throw;
+                    }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    System.Diagnostics.Trace.WriteLine(ex);
                 }
             }
         }
