@@ -54,6 +54,7 @@ namespace WelriLix.mvc.proxys.FileProxy
             {
                 // Polls every 50 ms and waits a further 500 ms when the queue is empty.
                 Thread.Sleep(50);
+                bool counted = false;
                 try
                 {
                     // At capacity nothing is dequeued, so waiting items keep their order.
@@ -71,13 +72,15 @@ namespace WelriLix.mvc.proxys.FileProxy
                     // The slot is counted before the transfer starts, so the completion handler's
                     // AddCount(-1) balances it.
                     AddCount(1);
+                    counted = true;
 
                     QueueOpreate(downloadArg);
 
                 }
                 catch (Exception)
                 {
-
+                    if (counted)
+                        AddCount(-1);
                 }
             }
         }
