@@ -251,8 +251,8 @@ namespace WelriLix.proxys
 		
 		public void UpdateModeratorStatus()
 		{
-			// Throws if MemberData is null, unlike Count and OnlineCount.
-			WelriLix.PlainObject.Sqlite.UsermemberModel currentUser = (this.MemberData.FirstOrDefault((m) => {return m.UserNo == UserProxy.Instance.CurrentUserNo;}));
+			// A null MemberData counts as not being in the list, like Count and OnlineCount.
+			WelriLix.PlainObject.Sqlite.UsermemberModel currentUser = (this.MemberData == null) ? null : (this.MemberData.FirstOrDefault((m) => {return m.UserNo == UserProxy.Instance.CurrentUserNo;}));
 			// Any role other than member, for example owner or admin, counts as moderator; not
 			// being in the list counts as not.
 			if ((currentUser == null) || (currentUser.UserRole == WelriLix.PlainObject.Enum.GroupUserRole.User))
