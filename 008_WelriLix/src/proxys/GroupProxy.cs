@@ -377,10 +377,10 @@ namespace WelriLix.proxys
                 var isOurUser = userProxy.GetUserBy(userMember.UserNo);
                 if (isOurUser == null)
                 {
-                    // FirstOrDefault returns null when a member names a group absent from the
-                    // server group list, and reading NaturalName then throws.
+                    // The natural name prints as empty when a member names a group absent from the
+                    // server group list.
                     Console.WriteLine(userMember.UserNo + "  " + userMember.GroupName + "  " +
-                        lstCurData.FirstOrDefault(m => m.GroupName == userMember.GroupName).NaturalName);
+                        lstCurData.Where(m => m.GroupName == userMember.GroupName).Select(m => m.NaturalName).FirstOrDefault());
                     // A user number missing from the local user list is reported to the caller and
                     // marked with unknown status. A duplicate member produces a duplicate entry.
                     lstUnKownUser.Add(userMember.UserNo);
