@@ -243,8 +243,8 @@ namespace WelriLix.proxys {
         }
         
         public void SaveThirdServer (string thirdServer) {
-            // A single trailing backslash is dropped. An empty string throws here.
-            if ((System.Linq.Enumerable.Last (thirdServer) == '\\')) {
+            // A single trailing backslash is dropped.
+            if ((thirdServer.Length > 0) && (System.Linq.Enumerable.Last (thirdServer) == '\\')) {
                 thirdServer = thirdServer.Substring (0, (thirdServer.Length - 1));
             }
             if ((this.sysSettingData.ThirdServer != thirdServer)) {
