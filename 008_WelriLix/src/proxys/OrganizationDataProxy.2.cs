@@ -478,6 +478,7 @@ namespace WelriLix.proxys
                         if (isChangeParent)
                         {
                             item.RemoveSelf();
+                            DispatcherHelper.Invoke(() => _treeDatas.Remove(item));
                             UpdateOrg(item, nodeLst);
                         }
                     });
@@ -535,6 +536,7 @@ namespace WelriLix.proxys
                 var existingItem = userNodes.FirstOrDefault(node =>node.User.UserNo == rel.UserNo && node.parentId == rel.OrgNo);
                 if (existingItem != null)
                 {
+                    _nodeLst.Remove(existingItem);
                     existingItem.RemoveSelf();
                 }
             }
