@@ -463,6 +463,7 @@ namespace WelriLix.proxys
                 var node = userNodes.FirstOrDefault(node2 => node2.User.UserNo == rel.UserNo && node2.parentId == rel.OrgNo);
                 if (node != null)
                 {
+                    _nodeLst.Remove(node);
                     node.RemoveSelf();
                 }
             }
