@@ -753,7 +753,7 @@ namespace WelriLix.proxys
                     {
                         string msgId = model.MsgId;
 
-                        if (conSendMessageIds.TryTake(out msgId))
+                        if (TryTakeSendMessageId(msgId))
                         {
                             ChatHistoryHelper.Instance.Insert(model);
                             MessageCatcheProxy.Instance.InSendCompletedMessage(model, true, model.Mtime);
@@ -1237,9 +1237,10 @@ namespace WelriLix.proxys
                     LogHelper.WriteLog(GetType(), "自动重连检测程序开始启动。");
                     while (true)
                     {
-                        if (UserStatusProxy.Instance != null)
+                        State currentStatus = UserStatusProxy.Instance != null ? UserStatusProxy.Instance.CurrentUserStatus() : null;
+                        if (currentStatus != null)
                         {
-                            if (UserStatusProxy.Instance.CurrentUserStatus().UserState == UserState.Offline)
+                            if (currentStatus.UserState == UserState.Offline)
                             {
                                 switch (OffLineStatus)
                                 {
@@ -1283,6 +1284,30 @@ namespace WelriLix.proxys
         /// Ids of messages sent by this client, filled by InMessage and consumed by receipts.
         /// </summary>
         private ConcurrentBag<string> conSendMessageIds = new ConcurrentBag<string>();
+
+        private bool TryTakeSendMessageId(string msgId)
+        {
+            lock (conSendMessageIds)
+            {
+                List<string> others = new List<string>();
+                string id;
+                bool found = false;
+                while (conSendMessageIds.TryTake(out id))
+                {
+                    if (id == msgId)
+                    {
+                        found = true;
+                        break;
+                    }
+                    others.Add(id);
+                }
+                foreach (string other in others)
+                {
+                    conSendMessageIds.Add(other);
+                }
+                return found;
+            }
+        }
 
         public void ThirdNoticeHandel(IChatMessageModel model)
         {
