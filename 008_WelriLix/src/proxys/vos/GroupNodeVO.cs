@@ -79,7 +79,7 @@ namespace WelriLix.proxys.vos
                     return;
                 }
                 _displayName = value;
-                FirePropertyChanged("displayName");
+                FirePropertyChanged("DisplayName");
             }
         }
 
