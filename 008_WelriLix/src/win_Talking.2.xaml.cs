@@ -26,7 +26,7 @@ namespace WelriLix
         /// Layout for the optional out-parameter of ChangeWindowMessageFilterEx; only passed by
         /// reference to that call.
         /// </summary>
-        public class pChangeFilterStruct
+        public struct pChangeFilterStruct
         {
             public uint cbSize;
             public uint ExtStatus;
@@ -67,6 +67,7 @@ namespace WelriLix
         {
 
             pChangeFilterStruct pCFS = new pChangeFilterStruct();
+            pCFS.cbSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(pChangeFilterStruct));
             System.Windows.Interop.WindowInteropHelper winHelper = new System.Windows.Interop.WindowInteropHelper(this);
             IntPtr hwnd = winHelper.Handle;
             IntPtr a1 = ChangeWindowMessageFilterEx(hwnd, WM_DROPFILES, MSGFLT_ADD, ref pCFS);
