@@ -252,8 +252,8 @@ namespace WelriLix.Ui.Controls.WPF.Controls.DatePickerEx
 
         private void SecondCboOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
         {
-            // With no selection the first item is used, e.g. 0 seconds.
-            var second = (int)(_secondCbo.SelectedItem ?? _secondCbo.Items.GetItemAt(0));
+            // With no selection the current second of Value is kept.
+            var second = (int)(_secondCbo.SelectedItem ?? Value.Second);
             var value = Value;
             // This equality check ends the round trip in which InitDate sets this box from Value
             // and raises this handler again.
@@ -266,7 +266,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls.DatePickerEx
 
         private void MinteCboOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
         {
-            var minte = (int)(_minteCbo.SelectedItem ?? _minteCbo.Items.GetItemAt(0));
+            var minte = (int)(_minteCbo.SelectedItem ?? Value.Minute);
             var value = Value;
             if (minte == value.Minute)
                 return;
