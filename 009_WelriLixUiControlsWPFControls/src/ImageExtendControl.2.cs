@@ -29,8 +29,9 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                                                      var i = s as ImageExtendControl;
                                                      if (i != null)
                                                      {
-                                                         // Runs on every GifSource change, so a null value
-                                                         // throws here before any loading starts.
+                                                         // Runs on every GifSource change; a null value
+                                                         // leaves the current image as it is.
+                                                         if (i.GifSource == null) return;
                                                          var source = i.GifSource.ToString();
                                                          i.CreateFromSourceString(source);
                                                      }
@@ -190,7 +191,9 @@ namespace WelriLix.Ui.Controls.WPF.Controls
         private bool CreateGifAnimation(Bitmap bitmap)
         {
             // Determine if the Image has any time-based dimensions
-            if (ImageAnimator.CanAnimate(bitmap)) { _isAnimate = true; }
+            // Release any earlier animated bitmap before taking the new one
+            Dispose();
+            _isAnimate = ImageAnimator.CanAnimate(bitmap);
 
             // Conversion and sizing happen before Source is set so the first frame already has its
             // final size.
