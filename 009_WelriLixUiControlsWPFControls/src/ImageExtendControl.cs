@@ -32,6 +32,12 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                 // A GifSource holding an absolute URI is loaded as a file path. A relative one is
                 // looked up as a pack content file or resource.
                 var c = s as ImageExtendControl;
+                c.Dispose();
+                if (c.GifSource == null)
+                {
+                    c.Source = null;
+                    return;
+                }
                 var path = c.GifSource.ToString();
                 c.CreateFromSourceString(path);
             }));
@@ -89,6 +95,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls
         {
             // Only images loaded from a file path subscribe here. When the control leaves the
             // tree, the animation stops and the bitmap is released.
+            Unloaded -= UnloadHandler;
             Unloaded += UnloadHandler;
             m_Bitmap = (Bitmap)Bitmap.FromFile(path);
             CreateGifAnimation(m_Bitmap);
@@ -175,7 +182,10 @@ namespace WelriLix.Ui.Controls.WPF.Controls
             // The source must exist before CalcSize reads its size, and it is assigned only after
             // the size is set.
             bitmapSource = GetBitmapSource();
-            CalcSize();
+            if (bitmapSource != null)
+            {
+                CalcSize();
+            }
             Source = bitmapSource;
         }
 
@@ -299,6 +309,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls
         /// <param name="e">The <see cref="System.Windows.DependencyPropertyChangedEventArgs"/> instance containing the event data.</param>
         private static void ImagePropertyChanged(DependencyObject d,DependencyPropertyChangedEventArgs e )
         {
+            (d as ImageExtendControl).Dispose();
             (d as ImageExtendControl).m_Bitmap = (Bitmap)(d as ImageExtendControl).Image;
             (d as ImageExtendControl).CreateGifAnimation((d as ImageExtendControl).m_Bitmap);
         }
