@@ -265,7 +265,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                     {
                         OnPDCAPlanItem controlItem = new OnPDCAPlanItem();
                         controlItem.Margin = new Thickness(0, 0, 0, 5);
-                        controlItem.IsEnabled = ItemsSource.IsOvertime;
+                        controlItem.IsEnabled = !ItemsSource.IsOvertime;
                         controlItem.ItemsSource = item;
                         controlItem.WordTextEditCommand += PlanItem_WordTextEditCommand;
                         controlItem.DeleteCommand += PlanItem_DeleteCommand;
@@ -294,7 +294,11 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                 StackPanelParent.Children.Clear();
                 foreach (var item in ItemsSource.PlanDatas)
                 {
+                    if (item.IsDeleted)
+                        continue;
                     OnPDCAPlanItem control = new OnPDCAPlanItem();
+                    control.Margin = StackPanelParent.Children.Count == 0 ? new Thickness(0, 5, 0, 5) : new Thickness(0, 0, 0, 5);
+                    control.IsEnabled = !ItemsSource.IsOvertime;
                     control.ItemsSource = item;
                     control.WordTextEditCommand += PlanItem_WordTextEditCommand;
                     control.SaveCommand += PlanItem_SaveCommand;
