@@ -187,10 +187,12 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                 if (checkBox.IsChecked != null && (bool)checkBox.IsChecked)
                 {
                     TimeImportText.IsEnabled = true;
+                    ItemsSource.IsTooltip = true;
                 }
                 else
                 {
                     TimeImportText.IsEnabled = false;
+                    ItemsSource.IsTooltip = false;
                 }
             }
         }
