@@ -188,6 +188,10 @@ namespace WelriLix.Ui.Controls.WPF.Controls
         /// </summary>
         void SetSource(PDCAPlanControlEntiy deviceItemEntity1)
         {
+            if (StackPanelParent == null || ScrollViewerParent == null)
+            {
+                return;
+            }
             if (StackPanelParent != null)
             {
                 StackPanelParent.Children.Clear();
