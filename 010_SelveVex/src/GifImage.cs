@@ -59,6 +59,15 @@ namespace SelveVex
             DataContextChanged += GifImage_DataContextChanged;
 
             Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (Source == null)
+            {
+                GifImage_DataContextChanged(this, default(DependencyPropertyChangedEventArgs));
+            }
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
@@ -125,6 +134,7 @@ namespace SelveVex
                 return;
             }
 
+            StopAnimate();
             gifBitmap.Dispose();
             gifBitmap = null;
         }
