@@ -396,15 +396,21 @@ namespace SelveVex.Modules.Views.ContentAndNavigation.ViewModel
         /// <param name="fileName"></param>
         private void SetTitle(string fileName)
         {
-            //文件大小
-            long fl = (new FileInfo(fileName)).Length;
-
-            //像素
-            using (Image image = new Bitmap(fileName))
+            try
             {
-                // The title shows pixel size and file size. Opening the file as a Bitmap throws if
-                // it is not a readable image.
-                Title = string.Format("图片查看 ({0}×{1}像素,{2})", image.Width, image.Height, HttpHelper.GetByteSizeStr(fl));
+                //文件大小
+                long fl = (new FileInfo(fileName)).Length;
+
+                //像素
+                using (Image image = new Bitmap(fileName))
+                {
+                    // The title shows pixel size and file size. Opening the file as a Bitmap throws if
+                    // it is not a readable image.
+                    Title = string.Format("图片查看 ({0}×{1}像素,{2})", image.Width, image.Height, HttpHelper.GetByteSizeStr(fl));
+                }
+            }
+            catch (Exception)
+            {
             }
         }
 
