@@ -16,9 +16,9 @@ namespace WelriLix.DataAccess.Db
         {
             using (var context = new DbContext())
             {
-                // The query is returned unexecuted after its context is disposed, so it only runs
-                // when the caller enumerates it. Groups flagged with RemoveTag are left out.
-                return context.Groups.Where(model => model.RemoveTag == false);
+                // ToList runs the query before its context is disposed. Groups flagged with
+                // RemoveTag are left out.
+                return context.Groups.Where(model => model.RemoveTag == false).ToList();
             }
         }
 
@@ -26,8 +26,8 @@ namespace WelriLix.DataAccess.Db
         {
             using (var context = new DbContext())
             {
-                // Also deferred. Yields only the names of groups that are not flagged as removed.
-                return context.Groups.Where(model => model.RemoveTag == false).Select(model => model.GroupName);
+                // Also run at once. Yields only the names of groups that are not flagged as removed.
+                return context.Groups.Where(model => model.RemoveTag == false).Select(model => model.GroupName).ToList();
             }
         }
 
@@ -37,7 +37,7 @@ namespace WelriLix.DataAccess.Db
             {
                 // Matches by name prefix and does not filter on RemoveTag, so groups flagged as
                 // removed are included.
-                return context.Groups.Where(model => model.GroupName.StartsWith(type));
+                return context.Groups.Where(model => model.GroupName.StartsWith(type)).ToList();
             }
         }
 
@@ -55,8 +55,8 @@ namespace WelriLix.DataAccess.Db
         {
             using (var context = new DbContext())
             {
-                // Deferred like GetGroups. The query runs only when the caller enumerates it.
-                return context.GroupMembers.Where(member => member.GroupName == groupName);
+                // Run at once like GetGroups, before the context is disposed.
+                return context.GroupMembers.Where(member => member.GroupName == groupName).ToList();
             }
         }
 
