@@ -168,6 +168,8 @@ namespace WelriLix.DataAccess.Sqlite
                                     "                                    ParentOrgNo CHAR( 50 ),\r\n" +
                                     "                                    Profile     CHAR( 50 ) \r\n" +
                                     "                                )");
+                arraySaveToLocalDBSqlArray.Add("insert into organiztion(id,OrgType,CreateTime,RemoveTag,OrdId,OrgNo,OrgName,ModifyTime,ParentOrgNo,Profile) " +
+                                    "select id,OrgType,CreateTime,RemoveTag,OrdId,OrgNo,OrgName,ModifyTime,ParentOrgNo,Profile from organiztionTemp");
                 arraySaveToLocalDBSqlArray.Add("drop table organiztionTemp");
                 SQLiteHelper.ExecuteSqlTran(arraySaveToLocalDBSqlArray);
             }
