@@ -191,6 +191,9 @@ namespace WelriLix.DataAccess.Sqlite
                                     GroupType INTEGER DEFAULT 0
                                 )");
 
+                al.Add(@"insert into usergroup(id,groupName,naturalName,subject,[desc],maxUsers,createTime,RemoveTag,GroupType)
+                                select id,groupName,naturalName,subject,[desc],maxUsers,createTime,RemoveTag,GroupType from usergroupTemp");
+
                 al.Add("drop table usergroupTemp");
                 SQLiteHelper.ExecuteSqlTran(al);
             }
@@ -283,6 +286,12 @@ namespace WelriLix.DataAccess.Sqlite
                 {
                     model.MaxUsers = Int32.Parse(dt.Rows[0]["maxUsers"].ToString());
                 }
+
+                model.GroupType = GroupTypeConverter.ToEnum(dt.Rows[0]["GroupType"].ToString());
+
+                int removeTag = 0;
+                int.TryParse(dt.Rows[0]["RemoveTag"].ToString(), out removeTag);
+                model.RemoveTag = (removeTag != 0);
                 return model;
             }
             else
