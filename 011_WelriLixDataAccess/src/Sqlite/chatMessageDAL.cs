@@ -482,8 +482,8 @@ select * from chat where MsgId in ({0})", string.Join(",", chatMsgIds.Select(id 
             if (!string.IsNullOrEmpty(model.Mtime))
             {
                 var time = DateTime.Parse(model.Mtime.ToString());
-                strSql.Append(" and strftime('%Y-%m-%d %H:%M:%S',Mtime)>'" + time.ToString("yyyy-MM-dd HH:mm:ss") + "'");
-                strSql.Append(" or strftime('%Y-%m-%d %H:%M:%S',Mtime)='" + time.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                strSql.Append(" and (strftime('%Y-%m-%d %H:%M:%S',Mtime)>='" + time.ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                strSql.Append(" and strftime('%Y-%m-%d %H:%M:%S',Mtime)<'" + time.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") + "')");
             }
             if (!String.IsNullOrEmpty(model.StartDate))
             {
