@@ -84,8 +84,8 @@ namespace WelriLix.DataAccess.Sqlite
 
        /// <summary>
        /// Because the statement is "replace into", saving a fileId that already exists replaces
-       /// that row once the unique index is in place. The status value goes in unquoted, so it has
-       /// to be numeric text. A null name throws here, while a null sourceUrl is stored as empty
+       /// that row once the unique index is in place. The status value is quoted like the other
+       /// columns. A null name throws here, while a null sourceUrl is stored as empty
        /// text.
        /// </summary>
        private string GetInsertStr(PlainObject.Sqlite.fileInfoModel fileInfoData)
@@ -117,7 +117,7 @@ values
 '{6}',
 '{7}',
 '{8}',
-{9},
+'{9}',
 '{10}'
 )
 ",
@@ -130,7 +130,7 @@ values
                 fileInfoData.sourceUrl == null ? string.Empty : fileInfoData.sourceUrl.Replace(@"'", @"''"),
                 SqlEscape(fileInfoData.width),
                 SqlEscape(fileInfoData.height),
-                fileInfoData.status,
+                SqlEscape(fileInfoData.status),
                 SqlEscape(fileInfoData.mtime)
                 ));
        }
@@ -292,7 +292,7 @@ values
                model.size = dataTable.Rows[i]["size"].ToString(); 
                model.thumbUrl = dataTable.Rows[i]["thumbUrl"].ToString(); 
                model.sourceUrl = dataTable.Rows[i]["sourceUrl"].ToString(); 
-               // The height column is not copied into the model.
+               model.height = dataTable.Rows[i]["height"].ToString();
                model.width = dataTable.Rows[i]["width"].ToString(); 
                model.mtime = dataTable.Rows[i]["mtime"].ToString();
                DateTime dt =new DateTime();
