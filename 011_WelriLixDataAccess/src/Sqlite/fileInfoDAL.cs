@@ -235,6 +235,7 @@ values
                 fileInfoData.thumbUrl = dataTable.Rows[n]["thumbUrl"].ToString();
                 fileInfoData.sourceUrl = dataTable.Rows[n]["sourceUrl"].ToString();
                 fileInfoData.width = dataTable.Rows[n]["width"].ToString();
+                fileInfoData.height = dataTable.Rows[n]["height"].ToString();
                 fileInfoData.mtime = dataTable.Rows[n]["mtime"].ToString();
                 DateTime time;
                 time = new DateTime();
