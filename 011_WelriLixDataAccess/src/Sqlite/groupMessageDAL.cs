@@ -143,7 +143,7 @@ values
         /// </summary>
         public void UpdateReaded(string groupid,string time,string message)
         {
-            SQLiteHelper.ExecuteNonQuery(string.Format("update {0} set Readed=1 where ToUserNo='{1}' and MTime='{2}' and Message={3}", TABLENAME, EscapeLiteral(groupid), EscapeLiteral(time), message).ToString());
+            SQLiteHelper.ExecuteNonQuery(string.Format("update {0} set Readed=1 where ToUserNo='{1}' and MTime='{2}' and Message='{3}'", TABLENAME, EscapeLiteral(groupid), EscapeLiteral(time), EscapeLiteral(message)).ToString());
         }
 
 
