@@ -167,6 +167,7 @@ namespace WelriLix.DataAccess.Sqlite
 									"                                    modifyTime   INTEGER,\r\n" +
 									"                                    removeTag    INTEGER \r\n" +
 									"                                )");
+				arraySaveToLocalDBSqlArray.Add("insert into relative(id,orgNo,userNo,relationType,OrdId,createTime,modifyTime,removeTag) select id,orgNo,userNo,relationType,OrdId,createTime,modifyTime,removeTag from relativeTemp");
 				arraySaveToLocalDBSqlArray.Add("drop table relativeTemp"); 
 				SQLiteHelper.ExecuteSqlTran(arraySaveToLocalDBSqlArray);
 			}
