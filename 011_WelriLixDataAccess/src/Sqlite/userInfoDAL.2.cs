@@ -119,6 +119,7 @@ namespace WelriLix.DataAccess.Sqlite
                             modifyTime INTEGER,
                             removeTag  INTEGER 
                         )",
+                        "insert into userInfo(id,ordId,userNo,userName,password,gender,dayOfBirth,telephone,email,post,joinTime,headUrl,sigature,userType,createTime,modifyTime,removeTag) select id,ordId,userNo,userName,password,gender,dayOfBirth,telephone,email,post,joinTime,headUrl,sigature,userType,createTime,modifyTime,removeTag from UserTemp",
                         "drop table UserTemp"
 
 
@@ -511,6 +512,10 @@ namespace WelriLix.DataAccess.Sqlite
                     user.Id = int.Parse(dataTable.Rows[n]["id"].ToString());
                 }
                 user.UserNo = dataTable.Rows[n]["userNo"].ToString();
+                if (dataTable.Rows[n]["ordId"].ToString() != "")
+                {
+                    user.OrdId = double.Parse(dataTable.Rows[n]["ordId"].ToString());
+                }
                 user.UserName = dataTable.Rows[n]["userName"].ToString();
                 user.Password = dataTable.Rows[n]["password"].ToString();
                 user.Gender = dataTable.Rows[n]["gender"].ToString();
