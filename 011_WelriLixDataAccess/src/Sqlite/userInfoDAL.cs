@@ -129,6 +129,7 @@ namespace WelriLix.DataAccess.Sqlite
                             modifyTime INTEGER,
                             removeTag  INTEGER 
                         )",
+                        "insert into userInfo(id,ordId,userNo,userName,password,gender,dayOfBirth,telephone,email,post,joinTime,headUrl,sigature,userType,createTime,modifyTime,removeTag) select id,ordId,userNo,userName,password,gender,dayOfBirth,telephone,email,post,joinTime,headUrl,sigature,userType,createTime,modifyTime,removeTag from UserTemp",
                         "drop table UserTemp"
                     });
             }
@@ -486,6 +487,10 @@ namespace WelriLix.DataAccess.Sqlite
                     user.Id = int.Parse(dataTable.Rows[i]["id"].ToString());
                 }
                 user.UserNo = dataTable.Rows[i]["userNo"].ToString();
+                if (dataTable.Rows[i]["ordId"].ToString() != "")
+                {
+                    user.OrdId = double.Parse(dataTable.Rows[i]["ordId"].ToString());
+                }
                 user.UserName = dataTable.Rows[i]["userName"].ToString();
                 user.Password = dataTable.Rows[i]["password"].ToString();
                 user.Gender = dataTable.Rows[i]["gender"].ToString();
