@@ -145,6 +145,8 @@ namespace WelriLix.DataAccess.Sqlite
                                     role      INTEGER 
                                 )");
 
+                al.Add("insert into usermember(groupName,jid,role) select groupName,jid,role from usermemberTemp");
+
                 // Dropping the temp table removes its rows along with it.
                 al.Add("drop table usermemberTemp");
 
