@@ -330,9 +330,9 @@ namespace WelriLix.SQLite {
             // valid identifiers. For example, a largest id of 41 returns 42.
             string strsql = "select max(" + FieldName + ")+1 from " + TableName;
             DataTable dt = GetDataTable(strsql);
-            // GetDataTable never returns null, so these checks do not catch anything. On an empty
-            // table, max() gives NULL, ToString gives "", and int.Parse throws a FormatException.
-            if (object.Equals(dt, null) || object.Equals(dt, DBNull.Value)) {
+            // GetDataTable never returns null, so the first two checks do not catch anything. On
+            // an empty table, max() gives NULL, and 0 is returned.
+            if (object.Equals(dt, null) || object.Equals(dt, DBNull.Value) || Convert.IsDBNull(dt.Rows[0][0])) {
                 return 0;
             }
             else {
