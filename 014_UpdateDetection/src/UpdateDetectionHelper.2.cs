@@ -173,6 +173,10 @@ namespace UpdateDetection
                     OnUpdateDetectionCompleted(UpdateStatus.GetUpdateErrorUnLogin);
                 } 
             }
+            else if (result != null)
+            {
+                OnUpdateDetectionCompleted(UpdateStatus.GetUpdateErrorUnLogin);
+            }
         }
 
         /// <summary>
