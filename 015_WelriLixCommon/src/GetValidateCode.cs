@@ -21,9 +21,8 @@ namespace WelriLix.Common
         /// <returns>返回验证码</returns>
         public static List<string> GetCode()
         {
-            // The list is static and shared. Each call clears and refills the same instance, so a
-            // list returned earlier changes too. A caller that must keep a code has to copy it.
-            validateCode.Clear();
+            // Each call builds its own list, so a list returned earlier does not change.
+            List<string> validateCode = new List<string>();
             using (RNGCryptoServiceProvider random = new RNGCryptoServiceProvider())
             {
                 // One 4-byte buffer is reused. Each pass reads a fresh UInt32 from it and reduces
