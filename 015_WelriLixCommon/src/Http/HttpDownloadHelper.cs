@@ -211,6 +211,11 @@ namespace WelriLix.Common.Http
                             LogHelper.WriteLog("文件下载失败，下载字节数为0，url：\r\n" + url);
                             OnDownloadCompleted(DownloadStatus.Fail);
                         }
+                        else if (contentLength != -1 && downloadSize != contentLength)
+                        {
+                            LogHelper.WriteLog(GetType(), "下载失败，downloadSize=" + downloadSize + ",fileSize=" + contentLength + ",url=" + url);
+                            OnDownloadCompleted(DownloadStatus.Fail);
+                        }
                         else
                         {
                             OnDownloadCompleted(DownloadStatus.Success);//下载完成
