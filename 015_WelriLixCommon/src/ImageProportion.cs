@@ -261,8 +261,7 @@ namespace WelriLix.Common
                 System.Drawing.Bitmap bmap = new Bitmap(oldPath.Trim());
                 try
                 {
-                    CopyBitmap(bmap, newPath);
-                    isok = true;
+                    isok = CopyBitmap(bmap, newPath);
                 }
                 catch
                 {
