@@ -140,7 +140,7 @@ namespace WelriLix.agsXMPPNet.Third
             }
 
             string urlStr = "{0}third/msg/changeMessageStatus.htm?access_token={1}&content={2}";
-            string fromdUrl = string.Format(urlStr, temp, accessToken, JsonConvert.SerializeObject(model));
+            string fromdUrl = string.Format(urlStr, temp, accessToken, HttpUtility.UrlEncode(JsonConvert.SerializeObject(model)));
             Console.WriteLine(temp + "third/msg/changeMessageStatus.htm");
             HttpHelper.HttpGet(fromdUrl);
         }
