@@ -38,14 +38,20 @@ namespace ExamQueCollect.DataAccess.Common
             lock (LockContext)
             {
                 DbTrans dbTrans = Context.BeginTransaction();
-                foreach (var t in ts)
+                try
                 {
-                    dbTrans.Insert(t.GetFields(), t.GetValues());
+                    foreach (var t in ts)
+                    {
+                        dbTrans.Insert(t.GetFields(), t.GetValues());
+                    }
+                    // If an insert throws, Close rolls the transaction back, and the lock is
+                    // released by the lock statement.
+                    dbTrans.Commit();
                 }
-                // If an insert throws, Commit and Close are skipped and the lock is released by
-                // the lock statement.
-                dbTrans.Commit();
-                dbTrans.Close();
+                finally
+                {
+                    dbTrans.Close();
+                }
             }
         }
 
