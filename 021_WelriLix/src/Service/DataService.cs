@@ -191,7 +191,7 @@ namespace WelriLix.Service
             dict["mobile"] = phoneNumber;
             dict["code"] = validCode;
             dict["terminalType"] = 1;
-            codeInfo = this.LoginClient.QueryStrGetWebService<JsonPhoneCodeInfo>("third/loginRule/judgeDynamicCodeUseable.htm", dict, (url) =>
+            codeInfo = this.LoginClient?.QueryStrGetWebService<JsonPhoneCodeInfo>("third/loginRule/judgeDynamicCodeUseable.htm", dict, (url) =>
             {
                 LogHelper.Info("检测手机号验证码是否有效的url：" + url);
 
@@ -201,7 +201,7 @@ namespace WelriLix.Service
                 LogHelper.Info("检测手机号验证码返回结果：" + str);
                 return str;
             });
-            return codeInfo.Status >= 0;
+            return codeInfo != null && codeInfo.Status >= 0;
         }
 
         public JsonAccountCheckInfo CheckAccountLogin(string userName, string password, string productVersion)
