@@ -189,7 +189,7 @@ namespace WelriLix.Services
             string tempToken = null;
             string tempLongToken = null;
 
-            codeInfo = LoginClient.QueryStrPostJsonWebService<JsonPhoneCodeInfo>(@"identification/short-msg/eu", jsonContent, null, useDataSourceObj: str =>
+            codeInfo = LoginClient?.QueryStrPostJsonWebService<JsonPhoneCodeInfo>(@"identification/short-msg/eu", jsonContent, null, useDataSourceObj: str =>
             {
                 LogHelper.Info($"检测手机号验证码返回结果：{str}");
                 return str;
@@ -204,7 +204,7 @@ namespace WelriLix.Services
 
             // Any non-negative status counts as success; the out tokens come from the response
             // headers and may be null even then.
-            return codeInfo.Status >= 0;
+            return codeInfo != null && codeInfo.Status >= 0;
         }
 
         /// <summary>
@@ -564,10 +564,15 @@ namespace WelriLix.Services
             }.JsonSerializeObject();
 
             string tempToken = null;
-            var result = LoginClient.QueryStrPostJsonWebService<Json_ResposeResultBase<string>>(@"identification/token/eu", jsonParam, null, useDataSourceObj: null, dictionary =>
+            var result = LoginClient?.QueryStrPostJsonWebService<Json_ResposeResultBase<string>>(@"identification/token/eu", jsonParam, null, useDataSourceObj: null, dictionary =>
             {
                 dictionary.TryGetToken(out tempToken);
             });
+
+            if (result == null)
+            {
+                return new Json_ResposeResultBase<string> { Status = -1 };
+            }
 
             // On success the short token from the response header replaces the body result, so
             // callers read the new token from Result.
