@@ -31,7 +31,7 @@ namespace WelriLix.Services
             Hashtable ht = GetSubmitBaseParams();
             // The same base parameters as GetMettingRight, plus the isUpdate flag.
             ht["isUpdate"] = "true";
-            return QueryStrPostWebService<Json_ResposeResultDefault>("third/live/getMettingRight", ht);
+            return QueryStrPostWebService<Json_ResposeResultDefault>("third/live/getMettingRight.htm?", ht);
         }
 
         /// <summary>
