@@ -37,9 +37,9 @@ namespace Reloader.Common
             DataTable dtLo = XmlHelper.ConvertXmlToTable(XmlHelper.loadXml(courseMetaData), "/manifest/Resources");
             DataTable dtLoData = XmlHelper.ConvertXmlToTable(XmlHelper.loadXml(courseMetaData), "/manifest/LearningObjectDatas");
             createResources(doc, dtLo, dtLoData, srcLosFolder);
-            // Nothing is written back unless every earlier step returned normally. createResources
-            // is the exception, because it swallows its own failures, so a partial or missing
-            // resources block still gets saved.
+            // Nothing is written back unless every earlier step returned normally. This includes
+            // createResources, which passes its failures on, so a manifest with a partial or
+            // missing resources block is not saved.
             doc.Save(ImsmanifestXml);
         }
 
@@ -188,8 +188,8 @@ namespace Reloader.Common
         /// <summary>
         /// Builds one resource per row of dtLo, with LOM metadata taken from the dtLoData row whose
         /// Identifier equals LoIdentifier, followed by a file entry for every file under that
-        /// unit's folder. Any exception is swallowed, so the resources element is only appended
-        /// when every row succeeds.
+        /// unit's folder. Any exception is passed on to the caller, so the resources element is
+        /// only appended when every row succeeds.
         /// </summary>
         private static void createResources(XmlDocument doc, DataTable dtLo, DataTable dtLoData, string LosFolder)
         {
@@ -212,7 +212,7 @@ namespace Reloader.Common
 
                     // Single quotes are doubled so the identifier can sit inside a DataTable
                     // filter string literal. If no row matches, drs is empty and drs[0] throws,
-                    // which is then swallowed by the catch below.
+                    // which is then passed on by the catch below.
                     DataRow[] drs = dtLoData.Select("Identifier='" + dtLo.Rows[i]["LoIdentifier"].ToString().Replace("'", "''") + "'");
                     XmlElement lomXe = doc.CreateElement("imsmd", "lom", CONSTANT.lomXmlns);
                     XmlElement generalXe = doc.CreateElement("imsmd", "general", CONSTANT.lomXmlns);
@@ -343,6 +343,7 @@ namespace Reloader.Common
             }
             catch (Exception)
             {
+                throw;
             }
 
         }
@@ -403,11 +404,16 @@ namespace Reloader.Common
         /// <summary>
         /// Joins every value whose "Key:" prefix matches. Extra colons inside the value are dropped
         /// rather than kept. For example "Description:a:b" gives "ab". Several matching entries are
-        /// concatenated, and no match gives an empty string. imsmddescription must not be null.
+        /// concatenated, and no match gives an empty string. A null imsmddescription gives an
+        /// empty string.
         /// </summary>
         private static string getDataFromLom(XmlNode imsmddescription, String dataKey)
         {
             String dataValue = String.Empty;
+            if (imsmddescription == null)
+            {
+                return dataValue;
+            }
             foreach (var node in imsmddescription.ChildNodes)
             {
                 string[] lomValue = ((XmlNode)node).InnerText.Split(':');
@@ -757,17 +763,16 @@ namespace Reloader.Common
                         string typicalLearningTime = projectTitleNode.ChildNodes[0].InnerText;
                         if (typicalLearningTime != "")
                         {
-                            // The minute count is read as the text between the first 'H' and the
-                            // next 'M'. For example "PT1H30M0S" gives 30. Hours are ignored, and
-                            // text with no 'H' throws.
-                            typicalLearningTime = typicalLearningTime.Split('H')[1].Split('M')[0];
-                            SCO.TYPICAL_LEARNING_TIME = int.Parse(typicalLearningTime);
+                            // The text is read as a duration and converted to whole minutes.
+                            // For example "PT1H30M0S" gives 90.
+                            SCO.TYPICAL_LEARNING_TIME = (int)XmlConvert.ToTimeSpan(typicalLearningTime).TotalMinutes;
                         }
                     }
 
-                    // The first imsmd:duration found depth-first is used. In metadata written by
-                    // createResources that is the educational one, which comes before technical.
-                    projectTitleNode = getXmlNodeFromNode(metadataNode, "imsmd:duration");
+                    // The imsmd:duration is looked up inside the technical element, so the
+                    // educational one, which comes before technical, is not used here.
+                    XmlNode technicalNode = getXmlNodeFromNode(metadataNode, "imsmd:technical");
+                    projectTitleNode = technicalNode == null ? null : getXmlNodeFromNode(technicalNode, "imsmd:duration");
                     SCO.DURATION_LEARNING_TIME = 0;
                     if (projectTitleNode != null && projectTitleNode.HasChildNodes)
                     {
