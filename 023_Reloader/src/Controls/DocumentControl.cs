@@ -311,12 +311,18 @@ namespace Reloader.Controls
                 return;
             }
 
-            int rowIndex = _uploadKey[resourceId];
-
             // BeginInvoke runs the cell update on the control's thread without blocking whoever
             // raised the event. IsUpload true shows status 1, and false shows status 2.
-            this.BeginInvoke(new Action(() => SetUploadStatus(rowIndex, args.IsUpload
-            ? 1 : 2)));
+            this.BeginInvoke(new Action(() =>
+            {
+                foreach (DataGridViewRow row in dgvDocument.Rows)
+                {
+                    if (row.Cells[clId.Name].Value != null && row.Cells[clId.Name].Value.ToString() == resourceId.ToString())
+                    {
+                        SetUploadStatus(row.Index, args.IsUpload ? 1 : 2);
+                    }
+                }
+            }));
         }
 
         private void dgvDocument_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
@@ -470,7 +476,7 @@ namespace Reloader.Controls
                         continue;
                     }
 
-                    if (validFileExtents.Contains(extent))
+                    if (validFileExtents.Contains(extent.ToLower()))
                     {
                         result.Add(fileName);
                     }
