@@ -434,6 +434,7 @@ where ID in ({idList})
                         FS_THUMB_ID = GetStringValue(row["FS_THUMB_ID"]),
                         SOURCE_TYPE = GetValue<int>(row["SOURCE_TYPE"]),
                         TEACHER_CAN_DOWNLOAD = GetValue<int>(row["TEACHER_CAN_DOWNLOAD"]),
+                        STU_CAN_DOWNLOAD = GetValue<int>(row["STU_CAN_DOWNLOAD"]),
                         LMS_SPECIALTY = GetStringValue(row["LMS_SPECIALTY"]),
                         LMS_SPECIALTY_TYPE = GetStringValue(row["LMS_SPECIALTY_TYPE"]),
                     };
