@@ -254,7 +254,7 @@ namespace Reloader.DAL
             DataTable dt = null;
             string sql = "select * from LMS_SCORM_COURSE where ID=?";
             OleDbParameter[] param = new OleDbParameter[1];
-                param[0] = new OleDbParameter("@ID", OleDbType.VarChar);
+                param[0] = new OleDbParameter("@ID", OleDbType.BigInt);
                 param[0].Value = id;
                 DataSet set = AccessDBUtil.ExecuteQuery(sql, param);
                 if (set.Tables.Count > 0)
