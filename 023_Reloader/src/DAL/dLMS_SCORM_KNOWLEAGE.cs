@@ -378,12 +378,13 @@ namespace Reloader.DAL
             strSql.Append("KNOWLEAGE_TYPE=@KNOWLEAGE_TYPE,");
             strSql.Append("LMS_SPECIALTY=@LMS_SPECIALTY,");
             strSql.Append("LMS_SPECIALTY_TYPE=@LMS_SPECIALTY_TYPE");
-            // Rows are keyed here by local ID plus course ID, not by the numeric ID column the
-            // other update and delete methods use. Every row sharing both values is rewritten.
-            strSql.Append(" where LOCAL_ID=@LOCAL_ID and LMS_SPECIALTY_COURSE_ID=@LMS_SPECIALTY_COURSE_ID");
-            // Parameters are bound in order, so entries 48 and 49 fill the two placeholders in the
+            // Rows are keyed here by local ID plus course ID and package ID, not by the numeric ID
+            // column the other update and delete methods use. Every row sharing all three values is
+            // rewritten.
+            strSql.Append(" where LOCAL_ID=@LOCAL_ID and LMS_SPECIALTY_COURSE_ID=@LMS_SPECIALTY_COURSE_ID and LOCAL_SCORM_ID=@LOCAL_SCORM_ID");
+            // Parameters are bound in order, so entries 48 to 50 fill the three placeholders in the
             // where clause, even though their names differ from the placeholders there. Adding or
-            // removing a set column means shifting these two to stay last.
+            // removing a set column means shifting these three to stay last.
             OleDbParameter[] parameters ={
 					new OleDbParameter("@LOCAL_ID",OleDbType.VarChar,255),
 					new OleDbParameter("@LOCAL_UPLOAD_STATE",OleDbType.Integer,4),
@@ -434,7 +435,8 @@ namespace Reloader.DAL
 					new OleDbParameter("@LMS_SPECIALTY",OleDbType.VarChar,255),
 					new OleDbParameter("@LMS_SPECIALTY_TYPE",OleDbType.VarChar,255),
 					new OleDbParameter("@WHERE_LOCAL_ID",OleDbType.VarChar,255),
-					new OleDbParameter("@WHERE_LMS_SPECIALTY_COURSE_ID",OleDbType.VarChar,255)
+					new OleDbParameter("@WHERE_LMS_SPECIALTY_COURSE_ID",OleDbType.VarChar,255),
+					new OleDbParameter("@WHERE_LOCAL_SCORM_ID",OleDbType.BigInt)
                                         };
             parameters[0].Value = model.LOCAL_ID;
             parameters[1].Value = model.LOCAL_UPLOAD_STATE;
@@ -491,6 +493,7 @@ namespace Reloader.DAL
             // row and return false.
             parameters[48].Value = model.LOCAL_ID;
             parameters[49].Value = model.LMS_SPECIALTY_COURSE_ID;
+            parameters[50].Value = model.LOCAL_SCORM_ID;
             int rows = AccessDBUtil.ExecuteNonQuery(strSql.ToString(), parameters);
             // ExecuteNonQuery gives the number of rows changed; zero means no row matched the key.
             if (rows > 0)
