@@ -167,6 +167,10 @@ namespace Reloader.DAL
             if (ds.Tables.Count > 0)
             {
                 DataTable dt = ds.Tables[0];
+                foreach (DataRow row in dt.Rows)
+                {
+                    lsFileKeyInDFS.Add(row["FileKeyInDFS"].ToString());
+                }
             }
             return lsFileKeyInDFS;
         }
