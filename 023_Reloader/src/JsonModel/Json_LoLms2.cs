@@ -195,13 +195,15 @@ namespace Reloader.JsonModel
         [Description("是否是精品 1是 0否")]
         public int isEssence { get; set; }
 
+        private DateTime _boutiqueTime = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
+
         /// <summary>
         /// The contract JSON serializer writes DateTime in its "\/Date(milliseconds)\/" form, not
         /// as an ISO string. An unset value is DateTime.MinValue.
         /// </summary>
         [DataMember]
         [Description("精品设置时间")]
-        public DateTime boutiqueTime { get; set; }
+        public DateTime boutiqueTime { get { return _boutiqueTime; } set { _boutiqueTime = value; } }
 
         [DataMember]
         [Description("是否删除")]
