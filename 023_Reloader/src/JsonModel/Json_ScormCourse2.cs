@@ -155,7 +155,13 @@ namespace Reloader.JsonModel
         /// </summary>
         [DataMember]
         [Description("精品设置时间")]
-        public DateTime boutiqueTime { get; set; }
+        public DateTime boutiqueTime
+        {
+            get { return _boutiqueTime == DateTime.MinValue ? DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc) : _boutiqueTime; }
+            set { _boutiqueTime = value; }
+        }
+
+        private DateTime _boutiqueTime;
 
         [DataMember]
         [Description("是否删除")]
