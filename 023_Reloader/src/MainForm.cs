@@ -365,8 +365,11 @@ namespace Reloader
                     }
                     // These are read from whichever query ran above: the specialty query for
                     // DataKey "0", the course query otherwise.
-                    CONSTANT.SpecialtyType = dt.Rows[0]["speParentId"].ToString();
-                    CONSTANT.Specialty = dt.Rows[0]["specialtyId"].ToString();
+                    if (dt.Rows.Count > 0)
+                    {
+                        CONSTANT.SpecialtyType = dt.Rows[0]["speParentId"].ToString();
+                        CONSTANT.Specialty = dt.Rows[0]["specialtyId"].ToString();
+                    }
                     this.bindListView(this.advTree.SelectedNode.Tag.ToString(), lmsIdType);
                 }
                 else
