@@ -175,9 +175,10 @@ namespace Reloader.Service
         /// <param name="fileDirs"></param>
         private void UploadFiles(IEnumerable<string> fileDirs)
         {
-            // An item with no files raises no completion or error event, and the queue stops here.
+            // An item with no files is skipped and the queue moves on to the next item.
             if (!fileDirs.Any())
             {
+                UploadNext();
                 return;
             }
 
