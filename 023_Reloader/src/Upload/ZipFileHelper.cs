@@ -50,7 +50,10 @@ namespace Reloader.Upload
                 SetZipDir();
                 this.AddFile(filePath);
                 this._length = length;
-                AddConfigInfo(info);
+                if (info != null)
+                {
+                    AddConfigInfo(info);
+                }
             }
         }
 
