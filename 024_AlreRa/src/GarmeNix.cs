@@ -316,7 +316,7 @@ namespace AlreRa
             var totalSeconds = DateTime.Now.Subtract(_startTime).TotalSeconds;
             var properties = new Dictionary<string, object>
             {
-                {"$event_duration", totalSeconds.ToString("N")}, 
+                {"$event_duration", totalSeconds}, 
             };
 
             Track("$ClientEnd", properties);
