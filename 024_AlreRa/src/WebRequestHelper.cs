@@ -16,7 +16,7 @@ namespace AlreRa
         /// </summary>
         static WebRequestHelper()
         {
-            // 配置网络请求验证证书，服务端使用的是自签证书会导致发送失败问题
+            // 配置网络请求验证证书
             ServicePointManager.ServerCertificateValidationCallback = CheckValidationResult;
 
             // ServerCertificateValidationCallback 在 Windows 7/8 系统中如果不添加下面支持的话，有可能会报请求错误的异常
@@ -38,7 +38,7 @@ namespace AlreRa
         /// <returns></returns>
         private static bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
-            return true; // 总是接受证书
+            return errors == System.Net.Security.SslPolicyErrors.None; // 仅接受验证通过的证书
         }
 
         /// <summary>
