@@ -22,6 +22,7 @@ namespace QuaneVan.Service
         internal Func<Task<Hashtable>> HeadersPars { get; set; }
         internal string _fileName { get; set; }
         private bool IsCancel = false;
+        private bool _isServiceSet;
         public bool IsOutputLog { get; set; }
         public Action<string> Logger { get; set; }
         public Action<int, long> Progress { get; set; }
@@ -92,9 +93,9 @@ namespace QuaneVan.Service
             // before any request is made.
             var fileInfo = new FileInfo(filePath);
             var fileSize = fileInfo.Length;
-            // The upload strategy is picked only once: after the first call, or after
-            // SetFileService, later files reuse it whatever their size.
-            if (this.service == null)
+            // The upload strategy is picked for each file by its size, unless one was given
+            // through SetFileService, which is then reused.
+            if (this.service == null || !this._isServiceSet)
             {
                 // Files smaller than Constants.MinimumPartSize go up in one request; files of that
                 // size or larger are sent in parts.
@@ -216,6 +217,7 @@ namespace QuaneVan.Service
         {
             try
             {
+                this.IsCancel = false;
                 var result = await this.GetDownloadSignInfo(fileId);
                 // GetDownloadSignInfo returns null for an empty id or on any exception, so this
                 // check also covers those cases.
@@ -274,8 +276,7 @@ namespace QuaneVan.Service
                 // The current upload strategy is cancelled first, then the flag that download
                 // progress polls is set.
                 this.service?.SetCancel();
-                // The flag is never reset, so once cancelled, later downloads on this instance
-                // stop at their first progress report.
+                // The flag is reset when the next download starts.
                 this.IsCancel = true;
                 return true;
             });
@@ -284,6 +285,7 @@ namespace QuaneVan.Service
         public void SetFileService(IFileAction single)
         {
             this.service = single;
+            this._isServiceSet = single != null;
         }
 
         public Task<bool> SaveTag(params string[] fileIds)
