@@ -423,6 +423,7 @@ namespace WelriLix.proxys
                      if (changeParent)
                      {
                          n.RemoveSelf();
+                         DispatcherHelper.Invoke(() => _treeDatas.Remove(n));
                          UpdateOrg(n, nodeLst);
                      }
                  });
