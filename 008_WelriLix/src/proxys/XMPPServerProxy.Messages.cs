@@ -59,8 +59,7 @@ namespace WelriLix.proxys
                     {
                         return;
                     }
-                    var id = userState.MsgId;
-                    if (conSendMessageIds.TryTake(out id))
+                    if (TryTakeSendMessageId(userState.MsgId))
                     {
                         ChatHistoryHelper.Instance.Insert(userState);
                         MessageCatcheProxy.Instance.InSendCompletedMessage(userState, true, userState.Mtime);
@@ -163,6 +162,29 @@ namespace WelriLix.proxys
             else
             {
                 MessageCatcheProxy.Instance.InSendMessage(model);
+            }
+        }
+
+        /// <summary>
+        /// Takes this message's id out of the sent ids; the other ids are put back.
+        /// </summary>
+        private bool TryTakeSendMessageId(string msgId)
+        {
+            lock (conSendMessageIds)
+            {
+                List<string> others = new List<string>();
+                string id;
+                bool found = false;
+                while (!found && conSendMessageIds.TryTake(out id))
+                {
+                    found = id == msgId;
+                    if (!found)
+                    {
+                        others.Add(id);
+                    }
+                }
+                others.ForEach(conSendMessageIds.Add);
+                return found;
             }
         }
 
