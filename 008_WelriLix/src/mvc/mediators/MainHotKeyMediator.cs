@@ -74,6 +74,7 @@ namespace WelriLix.mvc.mediators
             }
             if (!app.HotkeyOpenMessageBox.IsNull)
             {
+                SetHotKey(app.HotkeyOpenMessageBox, out hotOpenMessageBox);
             }
             if (!app.HotKeyScreenShot.IsNull)
             {
