@@ -244,8 +244,7 @@ namespace WelriLix.proxys
 			ShowContent = string.Format("{0}({1})", this.nodeName, Count);
 			UpdateModeratorStatus();
 			OnPropertyChanged("Count");
-			// The name raised here is lower case and does not match the nodeName property.
-			OnPropertyChanged("nodename");
+			OnPropertyChanged("nodeName");
 			OnPropertyChanged("OnlineCount");
 		}
 		
