@@ -93,7 +93,7 @@ namespace WelriLix.proxys.vos
                 if (userName != value)
                 {
                     userName = value;
-                    OnPropertyChanged("userName");
+                    OnPropertyChanged("UserName");
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace WelriLix.proxys.vos
                 if (_time != value)
                 {
                     _time = value;
-                    OnPropertyChanged("time");
+                    OnPropertyChanged("Time");
                     // TimeGroup is derived from _time, so a change to Time must also notify it.
                     OnPropertyChanged("TimeGroup");
                 }
