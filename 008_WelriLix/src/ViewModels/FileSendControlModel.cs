@@ -221,8 +221,9 @@ namespace WelriLix.ViewModels
             // The icon comes from a new empty temp file with the same extension, so the
             // extension's association decides it, not the content of the sent file.
             fileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), string.Format("{0}{1}", Guid.NewGuid().ToString("N"), Path.GetExtension(fileName)));
-            System.IO.File.Create(fileName);
+            System.IO.File.Create(fileName).Dispose();
             var bitmap = System.Drawing.Icon.ExtractAssociatedIcon(fileName).ToBitmap();
+            IoHelper.DeleteFile(fileName);
             Image = System.Windows.Media.Imaging.BitmapFrame.Create(ImageConvert.BitmapToBitmapSource(bitmap));
         }
 
