@@ -257,13 +257,13 @@ namespace WelriLix.ViewModels
             {
                 Directory.CreateDirectory(directoryPath);
             }
-            // The FileStream returned here is not disposed, so the temp file stays open.
-            File.Create(fileName);
+            File.Create(fileName).Dispose();
 
 
             //获取文件的图片
             var icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName);
             var bitmap = icon.ToBitmap();
+            File.Delete(fileName);
             //设置为BitmapFrame
             Image = BitmapFrame.Create(ImageConvert.BitmapToBitmapSource(bitmap));
         }
