@@ -687,6 +687,17 @@ namespace WelriLix.ViewModels
             // cancelled.
             if (_isOnlineSend)
             {
+                if (_sendHelper == null)
+                {
+                    // No connection yet: the wait for the reply is abandoned, so the timeout does
+                    // not start the upload, and the send ends as cancelled.
+                    IsOnlineSend = false;
+                    if (FileTransferCompleted != null)
+                    {
+                        FileTransferCompleted(this, new FileTransferCompletedEventArgs { Status = FileTransferCompletedStatus.CancelSend, IsOnlineSend = true, Time = DateTime.Now });
+                    }
+                    return;
+                }
                 CancelOnLine();
             }
             else
