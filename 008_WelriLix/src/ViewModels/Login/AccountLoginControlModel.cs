@@ -226,7 +226,7 @@ namespace WelriLix.ViewModels.Login
                 AutoLoginTime = _firstAutoLoginTime.Value,
                 IsSave = _isSavePassword,
                 LastLoginTime = _lastLoginTime,
-                Password = _password,
+                Password = _isSavePassword ? _password : string.Empty,
                 LoginPassword = _loginPassword,
                 UserName = _loginUserName,
                 UserNo = _loginUserNo,
