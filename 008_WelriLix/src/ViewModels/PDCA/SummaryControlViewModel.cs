@@ -430,9 +430,8 @@ namespace WelriLix.ViewModels.PDCA
                     return false;
                 }
 
-                // Every new task must have a positive time, whatever its completion state, even
-                // though the message mentions non-cancelled tasks.
-                if (obj.ActualConsumptionTime == null || obj.ActualConsumptionTime <= 0)
+                // Hours must be positive for tasks that are not cancelled.
+                if (obj.CompleteState != 3 && (obj.ActualConsumptionTime == null || obj.ActualConsumptionTime <= 0))
                 {
                     ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", 3, 2000);
                     return false;
