@@ -147,7 +147,7 @@ namespace WelriLix.ViewModels.UserSelectNew.NodeItem
             {
                 return false;
             }
-            return Children.Count > 1;
+            return Children.Count > 0;
         }
     }
 }
