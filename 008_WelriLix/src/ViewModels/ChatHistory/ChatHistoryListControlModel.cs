@@ -226,7 +226,14 @@ namespace WelriLix.ViewModels.ChatHistory
         /// <returns></returns>
         private ChatHistoryListInfo GetHistoryModel(string targetId)
         {
-            return _historyItems.FirstOrDefault(info => info.targetId == targetId);
+            // Read on the UI context, where the list is changed, so the search is never
+            // interrupted by a change.
+            ChatHistoryListInfo result = null;
+            SyncContextSend(() =>
+            {
+                result = _historyItems.FirstOrDefault(info => info.targetId == targetId);
+            });
+            return result;
         }
 
         #region History
