@@ -102,6 +102,30 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void ACancelledTaskWithoutHoursIsSavedToTheDaysPlan()
+        {
+            // The server's id marks the task as saved.
+            Assert.False(string.IsNullOrEmpty(Im.InProgramDomain<DayRun>("pdca-day").AddCancelledTaskWithoutHours(_platform.Server.Port)));
+        }
+
+        /// <summary>A day's plan view, in a domain of its own for the local settings it reads.</summary>
+        public class DayRun : MarshalByRefObject
+        {
+            public string AddCancelledTaskWithoutHours(int platformPort)
+            {
+                DataService.Instance.Init("127.0.0.1:" + platformPort + "/");
+                new Login().InitServices(DataService.Instance.ServerUrl, UserNo, "p@ss-1");
+                var day = new PDCATaskViewModel();
+                day.SetViewState(PDCAUIStatusEnum.OnPlanView);
+                day.OnPlanData = new WelriLix.PlainObject.MvcModel.PDCA.Models.PDCAOnPlan { ThisDate = DateTime.Now.ToString("yyyy-MM-dd") };
+                var task = new WelriLix.PlainObject.MvcModel.PDCA.Models.PDCAPlanItemEntity { TaskName = "取消的听课", CompleteState = 3 };
+                day.AddPDCAProject = task;
+                day.AddNewPdcaProjectCommand.Execute(null);
+                return task.Id;
+            }
+        }
+
+        [Fact]
         public void TheGroupWindowsMeetingBarShowsTheGroupsRunningLive()
         {
             var service = new WelriLix.Services.LiveMettingService();
