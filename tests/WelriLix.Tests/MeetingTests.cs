@@ -161,6 +161,23 @@ namespace WelriLix.Tests
             Assert.False(fired.Wait(TimeSpan.FromSeconds(11)));
             Assert.Equal(1, count);
         }
+
+        [Fact]
+        public void ThePrestartCountdownRunsAgainFromThreeForASecondStart()
+        {
+            var countdown = new MettingPrestartCountDownViewModel();
+            var over = new AutoResetEvent(false);
+            countdown.TimeOverCommand += isOver => over.Set();
+
+            countdown.Start();
+            Assert.True(over.WaitOne(TimeSpan.FromSeconds(10)));
+            Assert.False(countdown.IsCountDownVisible);
+
+            countdown.Start();
+            Assert.Equal("3", countdown.TimeTxt);
+            Assert.True(countdown.IsCountDownVisible);
+            Assert.True(over.WaitOne(TimeSpan.FromSeconds(10)));
+        }
     }
 }
 
