@@ -107,6 +107,10 @@ namespace WelriLix
             //应用程序关掉时停止
             App.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             CheckCustomUac();
+            if (_startAborted)
+            {
+                return;
+            }
 
             log4net.Config.XmlConfigurator.Configure();
             //init framework
@@ -411,6 +415,7 @@ namespace WelriLix
             {
                 return;
             }
+            _startAborted = true;
             Shutdown();
         }
 
