@@ -376,7 +376,7 @@ namespace WelriLix
                 Process.Start(new ProcessStartInfo
                 {
                     FileName = "explorer.exe",
-                    Arguments = currentExe,
+                    Arguments = "\"" + currentExe + "\"",
                     WorkingDirectory = Path.GetDirectoryName(currentExe),
                     UseShellExecute = false,
                     WindowStyle = ProcessWindowStyle.Hidden
