@@ -47,9 +47,8 @@ namespace WelriLix
             ProtocolFactory.Clear();
             IEnumerable children = LogicalTreeHelper.GetChildren(TalkMessage.Document);
             string enterCode = ProtocolFactory.EnterCode;
-            // Casting each child to Paragraph throws InvalidCastException if the document holds
-            // any other block type, such as a BlockUIContainer.
-            foreach (Paragraph item in children)
+            // Only paragraphs are read; other block types, such as a BlockUIContainer, are skipped.
+            foreach (Paragraph item in children.OfType<Paragraph>())
             {
                 IEnumerator enumerator = item.Inlines.GetEnumerator();
                 while (enumerator.MoveNext())
