@@ -329,7 +329,7 @@ namespace WelriLix
         {
             Paragraph messageParagraph = new Paragraph();
             var Paragraphs = LogicalTreeHelper.GetChildren(_rtbSend.Document);
-            foreach (Paragraph _aParagraph in Paragraphs)
+            foreach (Paragraph _aParagraph in Paragraphs.OfType<Paragraph>())
             {
 
                 foreach (Inline _aInline in _aParagraph.Inlines)
