@@ -327,7 +327,7 @@ namespace WelriLix
             Grid grid=sender as Grid;
             double dHeaderHeight = grid.RowDefinitions[0].MinHeight;
             double dHeight = grid.ActualHeight;
-            grid.RowDefinitions[1].MaxHeight = dHeight - dHeaderHeight-10;
+            grid.RowDefinitions[1].MaxHeight = System.Math.Max(0, dHeight - dHeaderHeight-10);
 
         }
     }
