@@ -276,8 +276,8 @@ namespace WelriLix
             double aSize = grd.ActualHeight;
             // Keeps the first row at its MinHeight plus a 10 pixel gap when the input row is
             // dragged larger. Example: height 400 with MinHeight 120 gives a MaxHeight of 270. A
-            // grid shorter than MinHeight + 10 gives a negative value, which WPF rejects.
-            grd.RowDefinitions[1].MaxHeight = aSize - minh - 10;
+            // grid shorter than MinHeight + 10 gives 0, since WPF rejects a negative value.
+            grd.RowDefinitions[1].MaxHeight = System.Math.Max(0, aSize - minh - 10);
         }
 
         #region 群成员列表
