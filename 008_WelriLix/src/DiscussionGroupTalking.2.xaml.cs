@@ -275,9 +275,9 @@ namespace WelriLix
             Grid grid = sender as Grid;
             double height = grid.RowDefinitions[0].MinHeight;
             double totalHeight = grid.ActualHeight;
-            // If the grid is shorter than MinHeight + 10, the cap goes negative and WPF rejects a
-            // negative MaxHeight.
-            grid.RowDefinitions[1].MaxHeight = totalHeight - height - 10;
+            // If the grid is shorter than MinHeight + 10, the cap is held at zero, since WPF
+            // rejects a negative MaxHeight.
+            grid.RowDefinitions[1].MaxHeight = System.Math.Max(0, totalHeight - height - 10);
             
 
         }
