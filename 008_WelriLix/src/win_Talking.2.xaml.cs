@@ -181,7 +181,7 @@ namespace WelriLix
             var min = grid.RowDefinitions[0].MinHeight;
 
             var a = grid.ActualHeight;
-            grid.RowDefinitions[1].MaxHeight = a - min - 10;
+            grid.RowDefinitions[1].MaxHeight = Math.Max(0, a - min - 10);
         }
 
         public ListView FileSendListView { get { return FileSendList; } }
