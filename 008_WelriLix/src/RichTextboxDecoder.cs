@@ -572,7 +572,7 @@ namespace WelriLix
                 if(lbl==null)
                     return;
                 lbl.Tag = isPlay;
-                if (isPlay&&!voiceReaded)
+                if (isPlay&&!voiceReaded&&ptVoice != null)
                 {
                     voiceReaded = true;
                     ChatVoiceDal.UpdateVoiceStatus(voiceId, true);
