@@ -21,10 +21,8 @@ namespace WelriLix.Common.Common
         /// </summary>
         public static Image GetBitmap(string path)
         {
-            using (var stream = new MemoryStream(File.ReadAllBytes(path)))
-            {
-                return new Bitmap(stream);
-            }
+            // The memory stream is left open: GDI+ reads it for as long as the bitmap lives.
+            return new Bitmap(new MemoryStream(File.ReadAllBytes(path)));
         }
 
         /// <summary>
