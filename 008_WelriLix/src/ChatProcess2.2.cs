@@ -1442,8 +1442,12 @@ namespace WelriLix
                             h.NavigateUri = new Uri(item.Url, UriKind.RelativeOrAbsolute);
                             h.RequestNavigate += (sender, e) =>
                             {
-                                // Plain URLs open with the system's default handler for the URI.
-                                System.Diagnostics.Process.Start(e.Uri.ToString());
+                                // Only http, https and ftp links open, with the system's default
+                                // handler; a link without a scheme is taken as http.
+                                Uri target = e.Uri;
+                                if ((target.IsAbsoluteUri || Uri.TryCreate("http://" + target.OriginalString, UriKind.Absolute, out target))
+                                    && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps || target.Scheme == Uri.UriSchemeFtp))
+                                    System.Diagnostics.Process.Start(target.AbsoluteUri);
                             };
                             p.Inlines.Add(h);
                         }
