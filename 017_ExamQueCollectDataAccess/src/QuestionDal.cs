@@ -29,23 +29,29 @@ namespace ExamQueCollect.DataAccess
             lock (Common.Db.LockContext)
             {
                 var dbTrans = Common.Db.Context.BeginTransaction();
-                // Old sub-questions are removed first, so calling again with the same children
-                // leaves no duplicates.
-                dbTrans.Delete<QuestionInfo>(m => m.ParentId == info.Id);
-                // When the list is null the existing sub-questions are still deleted and none are
-                // added.
-                if (info.ChildQuestionInfos!=null)
+                try
                 {
-                    foreach (var chilQuestion in info.ChildQuestionInfos)
+                    // Old sub-questions are removed first, so calling again with the same children
+                    // leaves no duplicates.
+                    dbTrans.Delete<QuestionInfo>(m => m.ParentId == info.Id);
+                    // When the list is null the existing sub-questions are still deleted and none are
+                    // added.
+                    if (info.ChildQuestionInfos!=null)
                     {
-                        QuestionInfo questionInfo = (QuestionInfo)chilQuestion;
-                        dbTrans.Insert(questionInfo.GetFields(), questionInfo.GetValues());
+                        foreach (var chilQuestion in info.ChildQuestionInfos)
+                        {
+                            QuestionInfo questionInfo = (QuestionInfo)chilQuestion;
+                            dbTrans.Insert(questionInfo.GetFields(), questionInfo.GetValues());
+                        }
                     }
-                }
-                dbTrans.UpdateAll(info,m=>m.Id==info.Id);
+                    dbTrans.UpdateAll(info,m=>m.Id==info.Id);
 
-                dbTrans.Commit();
-                dbTrans.Close();
+                    dbTrans.Commit();
+                }
+                finally
+                {
+                    dbTrans.Close();
+                }
             }
         }
 
@@ -89,11 +95,17 @@ namespace ExamQueCollect.DataAccess
             lock (Common.Db.LockContext)
             {
                 var dbTrans = Common.Db.Context.BeginTransaction();
-                dbTrans.Delete<QuestionInfo>(m => m.Id.In(questionIds) || m.ParentId.In(questionIds));
-                dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
-                dbTrans.Delete<UploadFileInfo>(m => m.QuestionId.In(questionIds));
-                dbTrans.Commit();
-                dbTrans.Close();
+                try
+                {
+                    dbTrans.Delete<QuestionInfo>(m => m.Id.In(questionIds) || m.ParentId.In(questionIds));
+                    dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
+                    dbTrans.Delete<UploadFileInfo>(m => m.QuestionId.In(questionIds));
+                    dbTrans.Commit();
+                }
+                finally
+                {
+                    dbTrans.Close();
+                }
             }
         }
 
