@@ -24,9 +24,15 @@ namespace ExamQueCollect.DataAccess
             lock (Db.LockContext)
             {
                 var dbTrans = Db.Context.BeginTransaction();
-                dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
-                dbTrans.Commit();
-                dbTrans.Close();
+                try
+                {
+                    dbTrans.Delete<AttachInfo>(m => m.QuesitonId.In(questionIds));
+                    dbTrans.Commit();
+                }
+                finally
+                {
+                    dbTrans.Close();
+                }
             }
         }
 
