@@ -145,8 +145,8 @@ namespace WelriLix.DataAccess.Sqlite
         }
 
         /// <summary>
-        /// Upgrade to version 1 recreates the table with an AUTOINCREMENT id and drops the old
-        /// table without copying its rows, so every organisation has to be synced again.
+        /// Upgrade to version 1 recreates the table with an AUTOINCREMENT id and copies the rows of
+        /// the old table into it before dropping it.
         /// </summary>
         public void UpdateDbVersion(int version)
         {
@@ -171,6 +171,7 @@ namespace WelriLix.DataAccess.Sqlite
                                     ParentOrgNo CHAR( 50 ),
                                     Profile     CHAR( 50 ) 
                                 )",
+                    @"insert into organiztion(id,OrgType,CreateTime,RemoveTag,OrdId,OrgNo,OrgName,ModifyTime,ParentOrgNo,Profile) select id,OrgType,CreateTime,RemoveTag,OrdId,OrgNo,OrgName,ModifyTime,ParentOrgNo,Profile from organiztionTemp",
                     @"drop table organiztionTemp"
                 });
             }
