@@ -161,8 +161,8 @@ namespace WelriLix.DataAccess.Sqlite
                 case 1:
                     {
                         ArrayList arrayList = new ArrayList();
-                        // The table is recreated with RemoveTag and GroupType columns. Old rows
-                        // are dropped, not copied, so the group list is rebuilt afterwards.
+                        // The table is recreated with RemoveTag and GroupType columns, and the
+                        // old rows are copied into it.
                         arrayList.Add("alter table usergroup rename to usergroupTemp");
                         arrayList.Add(@"CREATE TABLE usergroup ( 
                                     id          INTEGER        NOT NULL
@@ -176,6 +176,8 @@ namespace WelriLix.DataAccess.Sqlite
                                     RemoveTag INTEGER,
                                     GroupType INTEGER DEFAULT 0
                                 )");
+                        arrayList.Add(@"insert into usergroup(id,groupName,naturalName,subject,[desc],maxUsers,createTime,RemoveTag,GroupType)
+                                select id,groupName,naturalName,subject,[desc],maxUsers,createTime,RemoveTag,GroupType from usergroupTemp");
                         arrayList.Add("drop table usergroupTemp");
                         SQLiteHelper.ExecuteSqlTran(arrayList);
                     }
@@ -257,12 +259,16 @@ namespace WelriLix.DataAccess.Sqlite
                 model.NaturalName = dt.Rows[0]["naturalName"].ToString();
                 model.Subject = dt.Rows[0]["subject"].ToString();
                 model.Desc = dt.Rows[0]["desc"].ToString();
-                // GetModel leaves RemoveTag and GroupType at their defaults; only OrgDataSetToList
-                // reads them.
                 if (dt.Rows[0]["maxUsers"].ToString() != "")
                 {
                     model.MaxUsers = int.Parse(dt.Rows[0]["maxUsers"].ToString());
                 }
+
+                model.GroupType = GroupTypeConverter.ToEnum(dt.Rows[0]["GroupType"].ToString());
+
+                int removeTag = 0;
+                int.TryParse(dt.Rows[0]["RemoveTag"].ToString(), out removeTag);
+                model.RemoveTag = (removeTag != 0);
                 return model;
             }
             else
