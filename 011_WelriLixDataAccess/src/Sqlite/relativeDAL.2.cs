@@ -155,9 +155,8 @@ namespace WelriLix.DataAccess.Sqlite
             if (version == 1)
             {
                 // Upgrade to version 1: the old table is renamed and its indexes dropped, then it
-                // is recreated with an AUTOINCREMENT id. The temp table is dropped without copying
-                // its rows, so every existing relation is lost and has to be synced again. Any
-                // other version number does nothing.
+                // is recreated with an AUTOINCREMENT id and the rows are copied back before the
+                // temp table is dropped. Any other version number does nothing.
                 SQLiteHelper.ExecuteSqlTran(new System.Collections.ArrayList()
                 {
                     @"alter table relative rename to relativeTemp",
@@ -175,6 +174,7 @@ namespace WelriLix.DataAccess.Sqlite
                                     modifyTime   INTEGER,
                                     removeTag    INTEGER 
                                 )",
+                    @"insert into relative(id,orgNo,userNo,relationType,OrdId,createTime,modifyTime,removeTag) select id,orgNo,userNo,relationType,OrdId,createTime,modifyTime,removeTag from relativeTemp",
                     @"drop table relativeTemp"
                 });
             }
