@@ -117,8 +117,6 @@ namespace WelriLix.DataAccess.Sqlite
                         arrayList.Add("alter table usermember rename to usermemberTemp");
                         arrayList.Add(@"drop index idx_usermember_groupName");
                         arrayList.Add(@"drop index idx_usermember_id");
-                        // Rows from the renamed table are not copied into the new one, so this
-                        // upgrade leaves usermember empty.
                         arrayList.Add(@"CREATE TABLE usermember ( 
                                     id        INTEGER     NOT NULL
                                                           PRIMARY KEY AUTOINCREMENT,
@@ -126,6 +124,7 @@ namespace WelriLix.DataAccess.Sqlite
                                     jid       CHAR( 50 ),
                                     role      INTEGER 
                                 )");
+                        arrayList.Add("insert into usermember(groupName,jid,role) select groupName,jid,role from usermemberTemp");
                         arrayList.Add("drop table usermemberTemp");
                         SQLiteHelper.ExecuteSqlTran(arrayList);
                     }
