@@ -274,6 +274,29 @@ namespace WelriLix.DataAccess.Tests
         }
 
         [Fact]
+        public void UpdateDbVersionKeepsOrganisationUsersAndGroups()
+        {
+            NewDatabase(upgrade: false);
+            OrganContext.InsertOrgs(new[] { new Org { OrgNo = "o1", OrgName = "Root" } });
+            RelativeContext.InsertRels(new[] { new Rel { OrgNo = "o1", UserNo = "1001" } });
+            UserContext.UpdateUsers(new User[0], new[] { new User { UserNo = "1001", UserName = "A", OrdId = 3 } }, new User[0]);
+            new UsergroupDal().Insert(new UsergroupModel { GroupName = "g1", Subject = "Team", GroupType = GroupDbType.Discuss });
+            new usermemberDAL().Insert(new UsermemberModel { GroupName = "g1", Jid = "1001@chat", UserRole = GroupUserRole.Create });
+
+            new userInfoDAL().UpdateDbVersion(1);
+            new OrganizationDAL().UpdateDbVersion(1);
+            new UsergroupDal().UpdateDbVersion(1);
+            new relativeDAL().UpdateDbVersion(1);
+            new usermemberDAL().UpdateDbVersion(1);
+
+            Assert.Equal("Root", OrganContext.GetOrgs().Single().OrgName);
+            Assert.Equal("1001", RelativeContext.GetRels().Single().UserNo);
+            Assert.Equal(3, new userInfoDAL().GetAllList().Single().OrdId);
+            Assert.Equal("Team", new UsergroupDal().GetAllMode(GroupDbType.Discuss).Single().Subject);
+            Assert.Equal("1001@chat", GroupContext.GetGroupMembers("g1").Single().Jid);
+        }
+
+        [Fact]
         public void FailedBatchRollsBackEveryStatement()
         {
             NewDatabase();
