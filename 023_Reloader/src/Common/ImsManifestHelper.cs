@@ -291,8 +291,8 @@ namespace Reloader.Common
                     otherPlatformRequirementsXe.AppendChild(createStringXe(doc, drs[0]["OtherPlatformRequirements"].ToString(), CONSTANT.lomXmlns));
                     XmlElement durationTXe = doc.CreateElement("imsmd", "duration", CONSTANT.lomXmlns);
                     XmlElement DurationXe = doc.CreateElement("imsmd", "duration", CONSTANT.lomXmlns);
-                    // Handled the same way as TypicalLearningTime. The reader later takes the
-                    // minutes between 'H' and 'M' out of whatever ConvertM2T produces.
+                    // Handled the same way as TypicalLearningTime. The reader later turns what
+                    // ConvertM2T produces back into whole minutes.
                     string miu = drs[0]["Duration"].ToString();
                     if (miu != "")
                     {
@@ -779,8 +779,7 @@ namespace Reloader.Common
                         string durationLearningTime = projectTitleNode.ChildNodes[0].InnerText;
                         if (durationLearningTime != "")
                         {
-                            durationLearningTime = durationLearningTime.Split('H')[1].Split('M')[0];
-                            SCO.DURATION_LEARNING_TIME = int.Parse(durationLearningTime);
+                            SCO.DURATION_LEARNING_TIME = (int)XmlConvert.ToTimeSpan(durationLearningTime).TotalMinutes;
                         }
                     }
 
