@@ -283,7 +283,7 @@ namespace Reloader.DAL
             // Positional binding means UploadStatus must come before ID here.
             OleDbParameter[] parameters = {				
 					new OleDbParameter("@UploadStatus", OleDbType.Integer),
-					new OleDbParameter("@ID", OleDbType.VarChar)};
+					new OleDbParameter("@ID", OleDbType.Integer)};
 
             parameters[0].Value = model.UploadStatus;
             parameters[1].Value = model.ID;
@@ -332,7 +332,7 @@ namespace Reloader.DAL
             OleDbParameter[] parameters = {					
 					new OleDbParameter("@FileKeyInDFS", OleDbType.VarChar),
 					new OleDbParameter("@DFSGroupName", OleDbType.VarChar),
-					new OleDbParameter("@ID", OleDbType.VarChar)};
+					new OleDbParameter("@ID", OleDbType.Integer)};
 
             parameters[0].Value = model.FileKeyInDFS;
             parameters[1].Value = model.DFSGroupName;
