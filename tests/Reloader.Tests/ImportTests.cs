@@ -144,6 +144,25 @@ namespace Reloader.Tests
         }
 
         [Fact]
+        public void LearningTimesInAKnowledgePointsMetadataAreReadInWholeMinutes()
+        {
+            string manifest = WriteScormPackage(_db.NewFolder("scorm"));
+            File.WriteAllText(manifest, File.ReadAllText(manifest)
+                .Replace("xmlns:adlcp=", "xmlns:imsmd=\"http://ltsc.ieee.org/xsd/LOM\" xmlns:adlcp=")
+                .Replace("<file href=\"sco1.html\"/>", "<metadata><imsmd:lom><imsmd:general><imsmd:title><imsmd:string>第一节</imsmd:string></imsmd:title>"
+                    + "<imsmd:description><imsmd:string>Description:电流</imsmd:string></imsmd:description></imsmd:general>"
+                    + "<imsmd:educational><imsmd:typicalLearningTime><imsmd:duration>PT1H30M0S</imsmd:duration></imsmd:typicalLearningTime></imsmd:educational>"
+                    + "<imsmd:technical><imsmd:duration><imsmd:duration>PT0H45M0S</imsmd:duration></imsmd:duration></imsmd:technical>"
+                    + "</imsmd:lom></metadata><file href=\"sco1.html\"/>"));
+
+            LMS_SCORM_COURSE course = ImportScorm(manifest);
+
+            DataRow lo = new dLMS_SCORM_KNOWLEAGE().SelectByScormId(course.ID).AsEnumerable().Single(r => (string)r["LOCAL_ID"] == "RES1");
+            Assert.Equal("90", lo["TYPICAL_LEARNING_TIME"].ToString());
+            Assert.Equal("45", lo["DURATION_LEARNING_TIME"].ToString());
+        }
+
+        [Fact]
         public void ImportingTheSamePackageAgainIsFoundAsAlreadyImported()
         {
             string manifest = WriteScormPackage(_db.NewFolder("scorm"));
