@@ -48,13 +48,13 @@ namespace Reloader.Tests
         /// <summary>
         /// Runs an upload to its end; returns the error remark, or null.
         /// </summary>
-        private static string RunUpload(UploadServerBase upload, int id)
+        private static string RunUpload(UploadServerBase upload, params int[] ids)
         {
             bool completed = false;
             string error = null;
             upload.UploadProgressChanged += (s, e) => completed |= e.IsCompleted;
             upload.UploadError += (s, e) => error = e.Remark;
-            upload.Upload(new[] { id });
+            upload.Upload(ids);
             ReloaderDb.WaitFor(() => completed || error != null, "the upload");
             upload.StopUpload();
             return error;
@@ -176,6 +176,18 @@ namespace Reloader.Tests
             Assert.Equal(3, FileRequests() - before);
             JObject attachment = (JObject)UploadedDocument()["attachmentList"][0];
             Assert.Equal(content, _platform.Server.Data.GetFile((string)attachment["fsAttachId"]));
+            Assert.Equal(1, new dLMS_RESOURCE_DOC().SelectByLocalId(doc.ID).LOCAL_UPLOAD_STATE);
+        }
+
+        [Fact]
+        public void AnItemWithNothingToSendDoesNotStopTheRestOfTheQueue()
+        {
+            LMS_RESOURCE_DOC removed = ImportDocument(Encoding.UTF8.GetBytes("%PDF-1.4 removed"));
+            Assert.True(new dLMS_RESOURCE_DOC().Delete(removed.ID));
+            LMS_RESOURCE_DOC doc = ImportDocument(Encoding.UTF8.GetBytes("%PDF-1.4 kept"));
+
+            Assert.Null(RunUpload(new UploadDocument(), removed.ID, doc.ID));
+
             Assert.Equal(1, new dLMS_RESOURCE_DOC().SelectByLocalId(doc.ID).LOCAL_UPLOAD_STATE);
         }
 
