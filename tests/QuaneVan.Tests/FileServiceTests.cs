@@ -136,6 +136,20 @@ namespace QuaneVan.Tests
         }
 
         [Fact]
+        public async Task ADownloadAfterACancelledOneRunsToTheEnd()
+        {
+            string path = WriteFile("twice.bin", 2000, 7);
+            var (fileId, _) = await CreateService().FileUpload(path, UploadFileType.Normal);
+            IFileService service = CreateService();
+            await service.SetCancel();
+
+            var (ok, saved) = await service.DownloadFile(fileId, Path.Combine(_dir, "after-cancel"));
+
+            Assert.True(ok);
+            Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(saved));
+        }
+
+        [Fact]
         public async Task SaveTagOnUploadAndDeleteTagRemovesTheFile()
         {
             string path = WriteFile("tag.bin", 500, 6);
