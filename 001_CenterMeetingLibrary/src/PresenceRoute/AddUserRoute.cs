@@ -24,7 +24,7 @@ namespace CenterMeetingLibrary.PresenceRoute
                 return;
             }
 
-            _xmppClient.AddUser(pres.MucUser.Item.Jid.User);
+            _xmppClient.AddUser(pres.MucUser.Item.Jid?.User ?? pres.From.Resource);
 
             IsCancel = true;
 
