@@ -19,14 +19,26 @@ namespace CenterMeetingLibrary.Tests
         }
     }
 
-    public class XmppClientTests : IClassFixture<MeetingProsody>, IDisposable
+    /// <summary>Prosody with the same users; rooms show real Jids to moderators only.</summary>
+    public class SemiAnonymousProsody : ProsodyFixture
+    {
+        public SemiAnonymousProsody()
+        {
+            RegisterUser("alice", "alice-pw");
+            RegisterUser("bob", "bob-pw");
+        }
+    }
+
+    public class XmppClientTests : IClassFixture<MeetingProsody>, IClassFixture<SemiAnonymousProsody>, IDisposable
     {
         private readonly MeetingProsody _prosody;
+        private readonly SemiAnonymousProsody _semiAnonymous;
         private readonly List<XmppClient> _clients = new List<XmppClient>();
 
-        public XmppClientTests(MeetingProsody prosody)
+        public XmppClientTests(MeetingProsody prosody, SemiAnonymousProsody semiAnonymous)
         {
             _prosody = prosody;
+            _semiAnonymous = semiAnonymous;
         }
 
         public void Dispose()
@@ -34,12 +46,13 @@ namespace CenterMeetingLibrary.Tests
             _clients.ForEach(c => c.Dispose());
         }
 
-        private RoomMember Connect(string room, string user, string password)
+        private RoomMember Connect(string room, string user, string password, ProsodyFixture prosody = null)
         {
+            prosody = prosody ?? _prosody;
             var m = new RoomMember { Client = new XmppClient(room) };
             m.Client.ServerAddress = "127.0.0.1";
-            m.Client.Server = _prosody.Host;
-            m.Client.Port = _prosody.Port;
+            m.Client.Server = prosody.Host;
+            m.Client.Port = prosody.Port;
             m.Client.OnLoginResult += s => m.Events.Add("login " + s);
             m.Client.OnAddUser += u => m.Events.Add("add " + u);
             m.Client.OnAddUserCompleted += () => m.Events.Add("added self");
@@ -100,6 +113,23 @@ namespace CenterMeetingLibrary.Tests
             var room = OpenRoom();
             room.Item2.Client.LeaveRoom();
             Assert.True(room.Item1.WaitFor("remove bob"));
+        }
+
+        [Fact]
+        public void WithoutRealJidsOccupantsAreNamedByTheirNick()
+        {
+            var room = "room" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var alice = Connect(room, "alice", "alice-pw", _semiAnonymous);
+            Assert.True(alice.WaitFor("login " + UserLoginStatus.LoginSuccess));
+            alice.Client.EnterRoom();
+            Assert.True(alice.WaitFor("added self"));
+            var bob = Connect(room, "bob", "bob-pw", _semiAnonymous);
+            Assert.True(bob.WaitFor("login " + UserLoginStatus.LoginSuccess));
+            bob.Client.EnterRoom();
+            Assert.True(bob.WaitFor("add alice"));
+
+            alice.Client.LeaveRoom();
+            Assert.True(bob.WaitFor("remove alice"));
         }
 
         [Fact]
