@@ -44,6 +44,17 @@ namespace WelriLix.Services.Tests
         }
 
         [Fact]
+        public void WithNoPlatformTheSmsCodeCheckFails()
+        {
+            // The SMS login screen's check (SmsLoginControlModel) goes through WelriLix.Service.
+            var service = WelriLix.Service.DataService.Instance;
+            service.Init("127.0.0.1:1/");
+
+            Assert.False(service.CheckValidCode(Platform.Phone, "123456", out var info));
+            Assert.Null(info);
+        }
+
+        [Fact]
         public void PasswordLoginReturnsTheUserAndTokens()
         {
             DataService.Instance.Init(_platform.TypedAddress);
