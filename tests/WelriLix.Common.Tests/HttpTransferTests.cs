@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using WelriLix.Common.Http;
 using WelriLix.Common.Receive;
 using WelriLix.Common.Request;
@@ -43,6 +47,39 @@ namespace WelriLix.Common.Tests
             Assert.Equal(DownloadStatus.Fail, missing.Status);
             Assert.Equal("{\"code\":\"702\"}", missing.Hint);
             Assert.False(File.Exists(Path.Combine(dir, "b.bin")));
+        }
+
+        [Fact]
+        public void ADownloadCutShortIsReportedAsFailed()
+        {
+            // A server that announces 1000 bytes and closes the connection after 100.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var serve = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(reader.ReadLine()))
+                    {
+                    }
+                    var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nContent-Length: 1000\r\nConnection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(content, 0, 100);
+                }
+            });
+
+            var helper = new HttpDownloadHelper();
+            var done = new ManualResetEventSlim();
+            DownloadCompletedEventArgs completed = null;
+            helper.DownloadCompleted += (s, e) => { completed = e; done.Set(); };
+            helper.StartDownload(0, Path.Combine(dir, "cut.bin"), "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/cut.bin");
+            Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no DownloadCompleted");
+            serve.Wait();
+            listener.Stop();
+
+            Assert.Equal(DownloadStatus.Fail, completed.Status);
         }
 
         private static UploadCompletedEventArgs Upload(string fileName, string fileId, string url)
