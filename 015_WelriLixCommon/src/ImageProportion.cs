@@ -251,8 +251,7 @@ namespace WelriLix.Common
             // byte. Mixed case such as ".Gif" takes the re-encode path.
             if (filetype == ".gif" || filetype == ".GIF" || filetype == ".png" || filetype == ".PNG")
             {
-                IoHelper.CopyFile(oldPath, newPath);
-                isok = true;
+                isok = IoHelper.CopyFile(oldPath, newPath);
             }
             else
             {
