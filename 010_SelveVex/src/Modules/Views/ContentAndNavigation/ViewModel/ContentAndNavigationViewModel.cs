@@ -123,9 +123,15 @@ namespace SelveVex.Modules.Views.ContentAndNavigation.ViewModel
 
         private void Copy()
         {
-            Image image = Image.FromFile(_curFileName);//右击复制图片 
-            Clipboard.SetDataObject(new DataObject(image), true);
-            image.Dispose();
+            try
+            {
+                Image image = Image.FromFile(_curFileName);//右击复制图片 
+                Clipboard.SetDataObject(new DataObject(image), true);
+                image.Dispose();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void ActualSize()
