@@ -31,14 +31,14 @@ namespace ExamQueCollect.Service.Common
         }
 
         /// <summary>
-        /// Courses with a null, empty or non-IList chapter collection keep the empty Children list
+        /// Courses with a null or empty chapter collection keep the empty Children list
         /// that CreateNodeItem assigns.
         /// </summary>
         private static void CreateTreeNode(TreeNodeInfo item, 
             IEnumerable<CourseInfo> courseInfos)
         {
             var list
-                = courseInfos as IList<CourseInfo> ??
+                = courseInfos ??
                   new List<CourseInfo>();
             // Returning early keeps the empty Children list from CreateNodeItem, so Children is
             // not replaced for leaf nodes.
@@ -67,7 +67,7 @@ namespace ExamQueCollect.Service.Common
             IEnumerable<ChapterInfo> chapterInfos)
         {
             var list
-                = chapterInfos as IList<ChapterInfo> ??
+                = chapterInfos ??
                   new List<ChapterInfo>();
             if (!list.Any())
             {
