@@ -91,5 +91,22 @@ namespace ExamQueCollect.Common.Tests
             var missing = Run(new HttpUploadHelper(), url, Path.Combine(dir, "none.png"), null);
             Assert.Equal(UploadStatus.FileNotFound, missing.Status);
         }
+
+        [Fact]
+        public void AnUnreachableServerLeavesTheFileFreeAgain()
+        {
+            var file = MakeFile(1000);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var failed = Run(new HttpUploadHelper(), "http://127.0.0.1:" + port + "/third/file/upload.htm", file, null);
+
+            Assert.Equal(UploadStatus.Exception, failed.Status);
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
+        }
     }
 }
