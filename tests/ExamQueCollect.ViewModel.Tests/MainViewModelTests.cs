@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using ExamQueCollect.IService;
 using ExamQueCollect.Service.Tests;
+using ExamQueCollect.Model.Common;
 using ExamQueCollect.Model.Enum;
 using ExamQueCollect.Model.MessageParam;
 using ExamQueCollect.ViewModel.CommonModels;
@@ -127,6 +128,37 @@ namespace ExamQueCollect.ViewModel.Tests
             finally
             {
                 Messenger.Default.Unregister(this);
+                model.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void AttachmentsSavedInAnotherOrderAreListedOnceEach()
+        {
+            var model = new MainViewModel();
+            try
+            {
+                model.LoadData();
+                var info = platform.QuestionService.CreateDefaultQuestionInfo();
+                info.Title = "<p>两个附件的题</p>";
+                info.ItemType = NodeItemType.Chapter;
+                info.ItemTypeId = Platform.ChapterId;
+                info.AttachInfos = new[] { "a.png", "b.png" }
+                    .Select(name => new AttachInfo { FileId = Guid.NewGuid().ToString(), FileName = name, QuesitonId = info.Id, FileSize = 1 }).ToList();
+                Assert.True(platform.QuestionService.AddQuestion(info));
+                SpinWait.SpinUntil(() => model.QuestionItems.Any(m => m.QuestionId == info.Id), TimeSpan.FromSeconds(10));
+                var item = Assert.Single(model.QuestionItems, m => m.QuestionId == info.Id);
+                Assert.Equal(2, item.AttachInfoItems.Count);
+
+                info.AttachInfos = info.AttachInfos.Reverse().ToList();
+                Assert.True(platform.QuestionService.UpdateQuestion(info));
+
+                SpinWait.SpinUntil(() => item.AttachInfoItems[0].FileName == "b.png", TimeSpan.FromSeconds(10));
+                Assert.Equal(new[] { "b.png", "a.png" }, item.AttachInfoItems.Select(m => m.FileName));
+                Assert.Equal(2, item.AttachCount);
+            }
+            finally
+            {
                 model.Cleanup();
             }
         }
