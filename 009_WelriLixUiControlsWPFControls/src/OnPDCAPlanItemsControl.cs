@@ -332,9 +332,9 @@ namespace WelriLix.Ui.Controls.WPF.Controls
                     return;
                 }
 
-                // Actual hours must be above zero; null, 0 and negative values all stop the save
-                // before any request is built.
-                if (itemEntity.ActualConsumptionTime == null || itemEntity.ActualConsumptionTime <= 0)
+                // Actual hours must be above zero for tasks that are not cancelled; null, 0 and
+                // negative values stop the save before any request is built.
+                if (itemEntity.CompleteState != 3 && (itemEntity.ActualConsumptionTime == null || itemEntity.ActualConsumptionTime <= 0))
                 {
                     BubbleEx.Show("保存失败，非取消状态的任务，工时不能为0", 3, 2000);
                     return;
