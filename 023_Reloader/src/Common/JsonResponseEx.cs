@@ -25,7 +25,8 @@ namespace Reloader.Common
         /// </summary>
         public static bool GetIsInvalidToken(this Json_ResposeBase jsonRespose, out string invalidTokenMsg)
         {
-            var isNewInvlidToken = GetIsNewInvalidToken(jsonRespose, out invalidTokenMsg);
+            invalidTokenMsg = null;
+            var isNewInvlidToken = jsonRespose != null && GetIsNewInvalidToken(jsonRespose, out invalidTokenMsg);
             if (isNewInvlidToken)
             {
                 return true;
