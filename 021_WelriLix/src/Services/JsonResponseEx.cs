@@ -36,7 +36,7 @@ namespace WelriLix.Services
             // The new-style codes are checked first. When they don't match, the old check
             // overwrites the out message, so that message is meaningful only when true is
             // returned.
-            if (jsonRespose.GetIsNewInvalidToken(out invalidTokenMsg))
+            if (jsonRespose != null && jsonRespose.GetIsNewInvalidToken(out invalidTokenMsg))
             {
                 return true;
             }
