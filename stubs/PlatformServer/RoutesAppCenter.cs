@@ -1,4 +1,4 @@
-// Stand-in for the platform's web API: the app centre's menu (008's V8Service.GetAppcenterData, area 14).
+// Stand-in for the platform's web API: the app centre's menu (008's V8Service.GetAppcenterData).
 namespace PlatformServer
 {
     using Newtonsoft.Json.Linq;

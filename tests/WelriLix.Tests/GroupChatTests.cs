@@ -26,7 +26,7 @@ using Xunit;
 namespace WelriLix.Tests
 {
     /// <summary>
-    /// Area 12's IM job between two online users (a group made from the member picker's choice through the program's command and proxies,
+    /// The IM between two online users (a group made from the member picker's choice through the program's command and proxies,
     /// and a message to it), against prosody with stubs/prosody's module: the program (in a domain of its own, as
     /// teacher1) and the other member's client (teacher2).
     /// </summary>

@@ -22,7 +22,7 @@ using Xunit;
 namespace WelriLix.Tests
 {
     /// <summary>
-    /// Area 14's jobs over the platform stand-in: PDCA work plans and the app centre's single
+    /// Work over the platform stand-in: PDCA work plans and the app centre's single
     /// sign-on, with the platform services registered as the login registers them.
     /// </summary>
     public class WorkTests : IClassFixture<WorkTests.Platform>
