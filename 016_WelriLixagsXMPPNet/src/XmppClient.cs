@@ -488,7 +488,7 @@ namespace WelriLix.agsXMPPNet
 		public string GetUserInitialData()
 		{
 			agsXMPP.protocol.iq.UserInitialData.UserInitialDataIq iq = new agsXMPP.protocol.iq.UserInitialData.UserInitialDataIq();
-			a<int> val = new a<int>(1);
+			InitialDataParams<int> val = new InitialDataParams<int>(1);
 			iq.Req.Params = JsonConvert.SerializeObject(val);
 			agsXMPP.protocol.client.IQ get = this.GetSendIq(iq, true);
 			SendIqMessage(get, WelriLix.PlainObject.Enum.IqReqReturnType.GetInitData, null);
