@@ -271,7 +271,7 @@ namespace WelriLix
         /// <param name="sendtime">格式化时间</param>
         public Paragraph  SetHeader(string UserName, string sendtime,bool issend)
         {
-            Paragraph xpqH = new Paragraph();
+            Paragraph paragraph = new Paragraph();
             Span chatSpan = new Span();
 
             var user = new StringBuilder();
@@ -307,9 +307,9 @@ namespace WelriLix
             var style = issend ? "selfHeaderchatSpanStyle" : "friendHeaderchatSpanStyle";
             chatSpan.Style = Application.Current.Resources[style] as Style;
             chatSpan.FontSize = 12;
-            xpqH.Inlines.Add(chatSpan);
+            paragraph.Inlines.Add(chatSpan);
             span = chatSpan;
-            return xpqH;
+            return paragraph;
         }
 
         /// <summary>

@@ -528,11 +528,11 @@ namespace WelriLix
             public string sendNumber;
             public string receiveNumber;
             public UploadType uploadT;
-            private string aih;
+            private string uploadHint;
             public string UploadHint
             {
-                set { aih = value; }
-                get { return aih; }
+                set { uploadHint = value; }
+                get { return uploadHint; }
             }
 
             public string messageBody;//消息内容
