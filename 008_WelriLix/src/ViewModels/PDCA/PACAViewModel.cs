@@ -388,7 +388,7 @@ namespace WelriLix.ViewModels.PDCA
         {
             // The shared tip is shown before the gate check, so it also appears when a refresh is
             // ignored because a load is still running.
-            ShowBubblingTip("正在加载...", 0, 2000);
+            ShowBubblingTip("正在加载...", BubbleType.Loading, 2000);
 
                 if (IsAllowSerach)
                 {

@@ -12,6 +12,7 @@ using WelriLix.PlainObject.MvcModel.PDCA.Models;
 using System.Collections.ObjectModel;
 using WelriLix.Services.PDCA;
 using WelriLix.PlainObject.MvcModel;
+using WelriLix.PlainObject.MvcModel.Bubble;
 using Newtonsoft.Json;
 
 using WelriLix.Common.Common.PDCA;
@@ -321,7 +322,7 @@ namespace WelriLix.ViewModels.PDCA
                         Json_ResponseBase responseBase = PDCAService.Instance.DeletePlanByInfo(this.thisDate);
                         if ((responseBase == null) || (responseBase.Status != 1))
                         {
-                            ShowBubblingTip("删除计划失败！", 3, 2000);
+                            ShowBubblingTip("删除计划失败！", BubbleType.Error, 2000);
                             return;
                         }
                     }
@@ -345,22 +346,22 @@ namespace WelriLix.ViewModels.PDCA
                         if (this.planData.IsOvertime)
                         {
                             Console.WriteLine("##############超时#162");
-                            ShowBubblingTip("已超时不允许修改", 3, 2000);
+                            ShowBubblingTip("已超时不允许修改", BubbleType.Error, 2000);
                             return;
                         }
                         if (ShowMessenge("删除任务无法恢复，确定要删除？", "确定删除", "取消") == MessageBoxResult.OK)
                         {
-                            ShowBubblingTip("正在删除...", 0, 2000);
+                            ShowBubblingTip("正在删除...", BubbleType.Loading, 2000);
                             // Id is parsed with int.Parse, so a non-numeric Id throws here; a null
                             // response falls through to the refresh without a tip.
                             var os = PDCAService.Instance.DeleteDetailsById(int.Parse(entity.Id));
                             if ((os != null) && (os.Status == 1))
                             {
-                                ShowBubblingTip("正在成功", 1, 2000);
+                                ShowBubblingTip("正在成功", BubbleType.Success, 2000);
                             }
                             else if ((os != null) && (os.Status < 1))
                             {
-                                ShowBubblingTip("删除出错!", 3, 2000);
+                                ShowBubblingTip("删除出错!", BubbleType.Error, 2000);
                                 return;
                             }
                         }
@@ -390,7 +391,7 @@ namespace WelriLix.ViewModels.PDCA
                 this.PlanData.ThisDayPlanData.Clear();
 
                 this.IsAllowSearch = false;
-                ShowBubblingTip("正在获取...", 0, 0);
+                ShowBubblingTip("正在获取...", BubbleType.Loading, 0);
                 int count = 0;
                 var results = PDCAService.Instance.FindTaskFromProject(this.ThisDate);
 
@@ -440,11 +441,11 @@ namespace WelriLix.ViewModels.PDCA
                 // AddProject; otherwise the user just sees the tip.
                 if (count <= 0)
                 {
-                    ShowBubblingTip("没有获取到任务", 1, 2000);
+                    ShowBubblingTip("没有获取到任务", BubbleType.Success, 2000);
                 }
                 else
                 {
-                    ShowBubblingTip(string.Format("成功获取{0}条数据", count), 1, 2000);
+                    ShowBubblingTip(string.Format("成功获取{0}条数据", count), BubbleType.Success, 2000);
 
                     // 添加一个任务
                     this.AddProject();
@@ -476,19 +477,19 @@ namespace WelriLix.ViewModels.PDCA
                 SetIsAllowAddPdca();
                 if (!this.planData.IsAllowAddPdca)
                 {
-                    ShowBubblingTip("已超时不允许修改", 3, 2000);
+                    ShowBubblingTip("已超时不允许修改", BubbleType.Error, 2000);
                     return false;
                 }
                 if (string.IsNullOrEmpty(obj.TaskName))
                 {
-                    ShowBubblingTip("请输入任务名称", 3, 2000);
+                    ShowBubblingTip("请输入任务名称", BubbleType.Error, 2000);
                     return false;
                 }
 
                 // Hours must be positive for tasks that are not cancelled.
                 if ((obj.CompleteState != 3) && ((obj.ActualConsumptionTime == null) || (obj.ActualConsumptionTime <= 0)))
                 {
-                    ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", 3, 2000);
+                    ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", BubbleType.Error, 2000);
                     return false;
                 }
                 // The planning flag sent to the server is the plan-rule result as text, with any
@@ -528,11 +529,11 @@ namespace WelriLix.ViewModels.PDCA
                 modifyeEntity.Synchro = obj.Synchro;
 
                 var jsonStr = JsonConvert.SerializeObject(modifyeEntity);
-                ShowBubblingTip("正在保存...", 0, 2000);
+                ShowBubblingTip("正在保存...", BubbleType.Loading, 2000);
                 var responseEntity = PDCAService.Instance.AddAndEditOnPlanByModel(this.planData.ThisDate, jsonStr);
                 if ((responseEntity == null) || (responseEntity.Status != 1))
                 {
-                    ShowBubblingTip("保存失败", 2, 2000);
+                    ShowBubblingTip("保存失败", BubbleType.Warning, 2000);
                     return false;
                 }
                 else
@@ -609,7 +610,7 @@ namespace WelriLix.ViewModels.PDCA
         {
             if (UnfinishedProjectPlans.FirstOrDefault(M => M.IsSelect) == null)
             {
-                ShowBubblingTip("请选择需要添加的任务", 3, 2000);
+                ShowBubblingTip("请选择需要添加的任务", BubbleType.Error, 2000);
                 return;
             }
             //将是否选择用于添加的字段复制到PDCAItem中

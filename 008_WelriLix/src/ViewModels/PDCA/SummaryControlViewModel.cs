@@ -420,20 +420,20 @@ namespace WelriLix.ViewModels.PDCA
 
                 if (!SetIsAllowAddPdca())
                 {
-                    ShowBubblingTip("已超时不允许修改", 3, 2000);
+                    ShowBubblingTip("已超时不允许修改", BubbleType.Error, 2000);
                     return false;
                 }
 
                 if (string.IsNullOrEmpty(obj.TaskName))
                 {
-                    ShowBubblingTip("请输入任务名称", 3, 2000);
+                    ShowBubblingTip("请输入任务名称", BubbleType.Error, 2000);
                     return false;
                 }
 
                 // Hours must be positive for tasks that are not cancelled.
                 if (obj.CompleteState != 3 && (obj.ActualConsumptionTime == null || obj.ActualConsumptionTime <= 0))
                 {
-                    ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", 3, 2000);
+                    ShowBubblingTip("保存失败，非取消状态的任务，工时不能为0", BubbleType.Error, 2000);
                     return false;
                 }
 
@@ -480,14 +480,14 @@ namespace WelriLix.ViewModels.PDCA
                 itemEntity.Synchro = obj.Synchro;
 
                 string jsonStr = JsonConvert.SerializeObject(itemEntity);
-                ShowBubblingTip("正在保存...", 0, 2000);
+                ShowBubblingTip("正在保存...", BubbleType.Loading, 2000);
                 var responBasse = PDCAService.Instance.AddAndEditOnPlanByModel(_showDate.ToString("yyyy-MM-dd"),
                                                                                           jsonStr);
                 // Only Status 1 counts as saved. On failure the entity is not inserted and the add
                 // panel stays open with its input.
                 if (responBasse == null || responBasse.Status != 1)
                 {
-                    ShowBubblingTip("保存失败", 2, 2000);
+                    ShowBubblingTip("保存失败", BubbleType.Warning, 2000);
                     return false;
                 }
                 // The server's Result becomes the task's Id, so a later save of the same object is
