@@ -20,12 +20,6 @@ namespace ExamQueCollect.Service
     /// </summary>
     public static class HttpHelper
     {
-        /// <summary>
-        /// .NET 4.0 has no SecurityProtocolType.Tls13 member, so the value is cast. Assigning it
-        /// throws where the runtime cannot use it.
-        /// </summary>
-        private const SecurityProtocolType Tls13 = (SecurityProtocolType)12288;
-
         private static Action<string, string> UpdateResponseAction;
         private static string updateReqHeader;
 
@@ -62,7 +56,7 @@ namespace ExamQueCollect.Service
             try
             {
                 //尝试设置tls13
-                ServicePointManager.SecurityProtocol |= Tls13;
+                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls13;
             }
             catch (Exception ex)
             {
