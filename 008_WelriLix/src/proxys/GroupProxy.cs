@@ -386,7 +386,7 @@ namespace WelriLix.proxys
                     lstUnKownUser.Add(userMember.UserNo);
                     UserStatusProxy.AddUnkownStatusUser(userMember.UserNo);
                 }
-                else if (isOurUser.RemoveTag != 0)
+                else if (isOurUser.RemoveTag != (int)RemoveTagEnum.NotRemove)
                 {
                     LogHelper.SaveLogInfo(GetType(), "#512#未在自己的机构中# no=" + userMember.UserNo + " , name=" + userMember.GroupName);
                     UserStatusProxy.AddUnkownStatusUser(userMember.UserNo);

@@ -475,7 +475,7 @@ select * from chat where MsgId in ({0})", string.Join(",", chatMsgIds.Select(id 
                 strSql.Append(" AND (FromUserNo='" + EscapeSql(model.UserNo) + "' or");
                 strSql.Append(" ToUserNo='" + EscapeSql(model.UserNo) + "')");
             }
-            if (model.MessageType != 0)
+            if (model.MessageType != ChatMesType.None)
             {
                 strSql.Append(" and MessageType='" + ChatMesTypeConvert.ToString(model.MessageType) + "'");
             }

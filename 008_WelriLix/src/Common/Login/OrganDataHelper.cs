@@ -118,7 +118,7 @@ namespace WelriLix.Common.Login
                 foreach (var rel in relsGroup.AsEnumerable())
                 {
                     var user = users.FirstOrDefault(m => m.UserNo == rel.UserNo);
-                    if (user != null && user.RemoveTag == 0)
+                    if (user != null && user.RemoveTag == (int)RemoveTagEnum.NotRemove)
                     {
                         yield return CreateItem(user, rel, relsGroup.Key, item);
                     }
@@ -141,7 +141,7 @@ namespace WelriLix.Common.Login
                 var user = temp.FirstOrDefault(m => m.UserNo == userNo);
                 if (user == null) continue;
                 temp.Remove(user);
-                if (user.RemoveTag != 0) continue;
+                if (user.RemoveTag != (int)RemoveTagEnum.NotRemove) continue;
                 foreach (var rel in g.AsEnumerable())
                 {
                     // If no org node has this OrgNo, the user node is still returned with a null

@@ -12,6 +12,7 @@ using System;
 using System.IO;
 using System.Threading;
 using WelriLix.Common.Http;
+using WelriLix.Common;
 using System.Windows.Input;
 
 namespace WelriLix.ViewModels.Notice
@@ -362,7 +363,7 @@ namespace WelriLix.ViewModels.Notice
         /// <summary>
         /// Static so the field initializer of _residualBodyCount can refer to it.
         /// </summary>
-        private static int _maxBodyLength = 2000;
+        private static int _maxBodyLength = MessContentLength.NOTICEMAXLENGTH;
 
         private string _noticeContent;
 
