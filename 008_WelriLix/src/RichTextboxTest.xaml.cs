@@ -40,7 +40,7 @@ namespace WelriLix
             span.Style = spanStyle;
             p.Inlines.Add(span);
 
-            (viewtbox.Document as FlowDocument).Blocks.Add(p);
+            viewtbox.Document.Blocks.Add(p);
         }
 
         private void btnopen_Click(object sender, RoutedEventArgs e)

@@ -134,9 +134,9 @@ namespace WelriLix
 
         private void RegistMessenger()
         {
-            Messenger.Default.Register<bool>(this, (MessengerTokenEnum)MessengerTokenEnum.SetFileReceiveCancel, SetFileReceiveCancel);
-            Messenger.Default.Register<GetFileReceiveCountParam>(this, (MessengerTokenEnum)MessengerTokenEnum.GetFileReceivingCount, GetFileReceivingCount);
-            Messenger.Default.Register<State>(this, (MessengerTokenEnum)MessengerTokenEnum.UserStatusChanged, UserStatusChanged);
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.SetFileReceiveCancel, SetFileReceiveCancel);
+            Messenger.Default.Register<GetFileReceiveCountParam>(this, MessengerTokenEnum.GetFileReceivingCount, GetFileReceivingCount);
+            Messenger.Default.Register<State>(this, MessengerTokenEnum.UserStatusChanged, UserStatusChanged);
         }
         private void UserStatusChanged(State state)
         {

@@ -128,7 +128,7 @@ namespace WelriLix.mediators
                     receiveNoticeUI.tempTitle.Text = noticeSubject;
                     // Reply is hidden here because sendPersion is set only in LoadNoticeInfo.
                     receiveNoticeUI.btReplay.Visibility = Visibility.Collapsed;
-                    ChatProcess2.DecodeBoradcast(receiveNoticeUI.rtbSendMessage, data, true, (SourceTerminalType)tmsg.SourceTerminal);
+                    ChatProcess2.DecodeBoradcast(receiveNoticeUI.rtbSendMessage, data, true, tmsg.SourceTerminal);
                 }
 
             }

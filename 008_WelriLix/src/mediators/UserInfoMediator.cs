@@ -30,7 +30,7 @@ namespace WelriLix.mediators
           _userId = null;
           UserInfoForm form= getUI();
           form.btnrefresh.Click -=new RoutedEventHandler(btnrefresh_Click);
-          (PopWindowMangerProxy.Instance as PopWindowMangerProxy).Dispose(this.Key);
+          PopWindowMangerProxy.Instance.Dispose(this.Key);
           base.Dispose();
       }
       

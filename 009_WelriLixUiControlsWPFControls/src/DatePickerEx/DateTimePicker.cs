@@ -46,7 +46,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls.DatePickerEx
                                         new PropertyMetadata(null));
         public object TimeChangedCommandParamer
         {
-            get { return (object)GetValue(TimeChangedCommandParamerProperty); }
+            get { return GetValue(TimeChangedCommandParamerProperty); }
             set { SetValue(TimeChangedCommandParamerProperty, value); }
         }
         #endregion

@@ -83,7 +83,7 @@ namespace WelriLix.Ui.Controls.WPF.Controls.Meeting
 
         public object ScheduleTimeList
         {
-            get { return (object)this.GetValue(ScheduleTimeListProperty); }
+            get { return this.GetValue(ScheduleTimeListProperty); }
             set { this.SetValue(ScheduleTimeListProperty, value); }
         }
 

@@ -22,7 +22,7 @@ namespace ExamQueCollect.ServiceClient
                     .SetHttpUrlFormat((_) => { return GetRequestTable(); }).SetOrgHttpUrl(
                         serviceClient.GetAddress() + "/api").SetRequestMethodExtension(".htm").SetSource("drareren")
                     .SetRequestUnauthorizedFunc(() => { return RequestUnauthorized(serviceClient); });
-            ((IFileLogger)fileService).Logger += Logger;
+            fileService.Logger += Logger;
             return fileService;
         }
 

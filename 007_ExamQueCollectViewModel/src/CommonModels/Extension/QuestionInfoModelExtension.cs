@@ -36,7 +36,7 @@ namespace ExamQueCollect.ViewModel.CommonModels.Extension
                 return null;
             // Resolved from SimpleIoc on every call, so the tree reflects whatever the login
             // service currently returns.
-            var loginService = SimpleIoc.Default.GetInstance<ILoginService>() as ILoginService;
+            var loginService = SimpleIoc.Default.GetInstance<ILoginService>();
             var nodeInfos = loginService.GetTreeNodeList();
             return GetTreeNodeItem(model, nodeInfos);
         }

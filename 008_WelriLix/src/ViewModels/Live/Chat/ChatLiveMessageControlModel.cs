@@ -55,7 +55,7 @@ namespace WelriLix.ViewModels.Live.Chat
                     return;
                 }
                 // Values with no matching case fall into default and are not shown.
-                switch ((LiveActionType)data.Video.ActionType)
+                switch (data.Video.ActionType)
                 {
                     case LiveActionType.Create://新建会议
                     case LiveActionType.Edit://会议变更

@@ -1002,7 +1002,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                                 // When the runs stay apart, the older runs keep their own Keys and
                                 // are not returned. Only the gap messages fetched so far already
                                 // carry the new key, which the finally block applies.
-                                return lstCurrentModels as IEnumerable<IChatMessageModel>;
+                                return lstCurrentModels;
                             }
                         }
 
@@ -1069,7 +1069,7 @@ namespace WelriLix.mvc.Common.ProcessProcotol
                             //断开则表示结果集合中已达到所要求的的count条消息，跳出方法
                             if (!isSame)
                             {
-                                return lstCurrentModels as IEnumerable<IChatMessageModel>;
+                                return lstCurrentModels;
                             }
                         }
 

@@ -119,7 +119,7 @@ namespace WelriLix.mvc.mediators.chat.Group
         }
         private void TxtSearchTextBoxOnSearchTextChanged(object sender, RoutedEventArgs e)
         {
-            viewModel.SearchTextChanged(((TextBox)this.window.TxtSearchTextBox).Text);
+            viewModel.SearchTextChanged(this.window.TxtSearchTextBox.Text);
         }
 
         /// <summary>
