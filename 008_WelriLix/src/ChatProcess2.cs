@@ -126,8 +126,7 @@ namespace WelriLix
             string message = HttpUtility.HtmlDecode(mesg);
             try
             {
-                var obj = (T)JsonConvert.DeserializeObject<T>(message);
-                return obj;
+                return JsonConvert.DeserializeObject<T>(message);
             }
             catch (Exception ex)
             {

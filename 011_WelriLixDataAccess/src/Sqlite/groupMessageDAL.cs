@@ -261,7 +261,6 @@ values
                 }
             }
             strSql.Append(" GROUP BY ToUserNo");
-            string abvv = strSql.ToString();
             DataTable dt = SQLiteHelper.GetDataTable(strSql.ToString());
 
             groupMessageModel md = null;
