@@ -1554,7 +1554,7 @@ namespace WelriLix.agsXMPPNet
             {
                 case UserState.Leave:
                     {
-                        show = ShowType.chat;
+                        show = ShowType.away;
                         xmpp.Status = statusStr;
                         break; ;
                     }
@@ -1566,7 +1566,7 @@ namespace WelriLix.agsXMPPNet
                     }
                 case UserState.Online:
                     {
-                        show = ShowType.away;
+                        show = ShowType.chat;
                         xmpp.Status = statusStr;
                         break;
                     }
