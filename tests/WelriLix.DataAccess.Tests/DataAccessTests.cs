@@ -274,6 +274,21 @@ namespace WelriLix.DataAccess.Tests
         }
 
         [Fact]
+        public void GetDataTableWithAConnectionStringReadsThatDatabase()
+        {
+            NewDatabase(upgrade: false);
+            string other = Path.Combine(_dir, "other.db");
+            using (var cn = new SQLiteConnection("Data Source=" + other))
+            {
+                cn.Open();
+                using (var cmd = new SQLiteCommand("create table t(v text); insert into t values('other')", cn))
+                    cmd.ExecuteNonQuery();
+            }
+
+            Assert.Equal("other", SQLiteHelper.GetDataTable("Data Source=" + other, "select v from t").Rows[0][0]);
+        }
+
+        [Fact]
         public void UpdateDbVersionKeepsOrganisationUsersAndGroups()
         {
             NewDatabase(upgrade: false);

@@ -7,8 +7,9 @@ using WelriLix.Common;
 namespace WelriLix.SQLite {
     /// <summary>
     /// Static helper over one SQLite file whose path is read from SqliteConnectionDataSource on
-    /// every call. Each call opens and closes its own connection, so nothing is shared between
-    /// calls except the lock.
+    /// every call (the two-argument GetDataTable uses the connection string it is given). Each
+    /// call opens and closes its own connection, so nothing is shared between calls except the
+    /// lock.
     /// </summary>
     public class SQLiteHelper {
         /// <summary>
@@ -287,12 +288,12 @@ namespace WelriLix.SQLite {
         /// 执行一个查询，结果直接返回DataTabel
         /// </summary>
         public static DataTable GetDataTable(string connectionString, string sql) {
-            // The connectionString argument is never read. The connection always uses _dataSource,
-            // and this overload does not take BuzyObj.
+            // The connection uses the given connectionString, not _dataSource, and this overload
+            // does not take BuzyObj.
             using (SQLiteConnection cn = new SQLiteConnection()) {
                 try {
                     SQLiteConnectionStringBuilder sqliteConnectionStringBuilder = new SQLiteConnectionStringBuilder();
-                    sqliteConnectionStringBuilder.DataSource = _dataSource;
+                    sqliteConnectionStringBuilder.ConnectionString = connectionString;
                     cn.ConnectionString = sqliteConnectionStringBuilder.ToString();
                     cn.Open();
 
