@@ -157,6 +157,7 @@ namespace WelriLix.DataAccess.Tests
             Assert.Equal("/tmp/a'b.txt", dal.getFilePath("f1"));
             Assert.Single(dal.GetAllList("1002", 101));
             Assert.Null(dal.GetFileInfo("missing"));
+            Assert.Null(dal.getFilePath("missing"));
         }
 
         [Fact]

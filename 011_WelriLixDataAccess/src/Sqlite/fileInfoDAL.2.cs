@@ -258,9 +258,9 @@ values
 
        public string getFilePath(string fildId)
        {
-           // Throws when the file is unknown, because GetFileInfo returns null rather than an
-           // empty list.
-           return GetFileInfo(fildId).First().sourceUrl.Trim();
+           // Returns null when the file is unknown, because GetFileInfo returns null rather than
+           // an empty list.
+           return GetFileInfo(fildId)?.First().sourceUrl.Trim();
        }
 
        /// <summary>

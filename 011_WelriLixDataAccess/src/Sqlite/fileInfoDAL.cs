@@ -205,8 +205,8 @@ values
         }
         public string getFilePath(string fildId)
         {
-            // Throws when no row has this fileId, because GetFileInfo then returns null.
-            return GetFileInfo(fildId).First().sourceUrl.Trim();
+            // Returns null when no row has this fileId, because GetFileInfo then returns null.
+            return GetFileInfo(fildId)?.First().sourceUrl.Trim();
         }
 
         private List<fileInfoModel> DataSetToList<T>(DataTable dataTable)
