@@ -265,6 +265,10 @@ namespace WelriLix.mvc.mediators.AppCenter
                                 // are changed only on the UI thread.
                                 DispatcherHelper.BeginInvoke(() =>
                                     {
+                                        if (lstAppQuick == null || lstAppSystem == null)
+                                        {
+                                            return;
+                                        }
                                         if (jsonAppInfo.LstAppQuick != null)
                                         {
                                             foreach (var model in jsonAppInfo.LstAppQuick)
