@@ -263,25 +263,25 @@ namespace WelriLix.mvc.proxys.MessageHandel.HandelDir
                 case FileReceiveBindStatus.Success:
                     #region 绑定成功处理
                     LogHelper.WriteLog(string.Format("在线文件传输接收到发送方的连接:{0}", DateTime.Now));
+                    OnLineReceiveParam param = null;
+                    lock (_onlineFileLock)
+                    {
+                        param = GetParam(receiveHelper.GetKey());
+                        if (param == null)
+                        {
+                            return;
+                        }
+                        // Set under the lock as soon as the sender connects, so the completion
+                        // handler sees that it connected even when the transfer ends within the
+                        // wait below.
+                        param.IsFileReceiveBindCompleted = true;
+                    }
                     //等待发送发数据输出
                     Task.Factory.StartNew(() =>
                     {
                         // Waits one second for the sender to begin sending before the message is
-                        // marked and stored.
+                        // stored.
                         Thread.Sleep(1000);
-                        OnLineReceiveParam param = null;
-                        lock (_onlineFileLock)
-                        {
-                            param = GetParam(receiveHelper.GetKey());
-                            if (param == null)
-                            {
-                                return;
-                            }
-                            // Set under the lock so the completion handler sees whether the sender
-                            // ever connected.
-                            param.IsFileReceiveBindCompleted = true;
-                        }
-
                         MessageCatcheProxy.Instance.InCacheReadMessage(param.ChatMessageModel);
                         ChatHistoryHelper.Instance.InsertLocalMessage(param.ChatMessageModel);
                     });
