@@ -112,6 +112,48 @@ namespace WelriLix.Tests
                 }
             }
 
+            /// <summary>
+            /// Downloads a shared file and cancels it the moment the queue marks it Downloading, as a
+            /// click on the window's cancel button can; what the cancel threw (null for nothing) and
+            /// the final status.
+            /// </summary>
+            public Tuple<string, FileDownloadStatus> DownloadCancelledAtStart(string fileId, string showName, string target, long size)
+            {
+                var statuses = new BlockingCollection<FileDownloadStatus>();
+                string id = Guid.NewGuid().ToString("N");
+                string thrown = null;
+                FileDownloadProxy.FileDownloadStatusChangedHandel onDownload = (s, a) =>
+                {
+                    if (a.Id != id)
+                    {
+                        return;
+                    }
+                    if (a.FileDownloadStatus == FileDownloadStatus.Downloading)
+                    {
+                        try
+                        {
+                            FileDownloadProxy.Instance.CancelDownload(id);
+                        }
+                        catch (Exception ex)
+                        {
+                            thrown = ex.GetType().Name;
+                        }
+                    }
+                    statuses.Add(a.FileDownloadStatus);
+                };
+                FileDownloadProxy.Instance.FileDownloadStatusChanged += onDownload;
+                try
+                {
+                    FileDownloadProxy.Instance.DownloadFile(id, fileId, showName, FileDownloadProxy.Instance.GetFileName(target, true), size, GroupId);
+                    FileDownloadStatus last = Take(statuses, st => st != FileDownloadStatus.StartDownload && st != FileDownloadStatus.Downloading);
+                    return Tuple.Create(thrown, last);
+                }
+                finally
+                {
+                    FileDownloadProxy.Instance.FileDownloadStatusChanged -= onDownload;
+                }
+            }
+
             /// <summary>The file's records: "status|key|path" each.</summary>
             public string[] Records(string fileId)
             {
@@ -159,6 +201,24 @@ namespace WelriLix.Tests
             Assert.Contains("100|" + GroupId + "|" + source, records);
             Assert.Contains("101|" + GroupId + "|" + target, records);
             Assert.Equal(FileDownloadStatus.DownloadCompleted, _platform.Run.StatusOf(upload.Item2));
+        }
+
+        [Fact]
+        public void ACancelAsTheDownloadStartsThrowsNothingAndTheDownloadRunsOn()
+        {
+            var data = new byte[64 * 1024 + 3];
+            new Random(11).NextBytes(data);
+            string source = Path.Combine(_platform.Dir, "课表.bin");
+            File.WriteAllBytes(source, data);
+            var upload = _platform.Run.Upload(source, data.Length);
+            Assert.Equal(FileUploadStatus.UploadSuccess, upload.Item1);
+
+            // The queue has marked the download Downloading but has not yet given it its service.
+            string target = Path.Combine(_platform.Dir, "课表-down.bin");
+            var result = _platform.Run.DownloadCancelledAtStart(upload.Item2, "课表.bin", target, data.Length);
+            Assert.Null(result.Item1);
+            Assert.Equal(FileDownloadStatus.DownloadCompleted, result.Item2);
+            Assert.Equal(data, File.ReadAllBytes(target));
         }
 
         [Fact]

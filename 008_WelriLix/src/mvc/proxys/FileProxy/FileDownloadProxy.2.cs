@@ -275,11 +275,12 @@ namespace WelriLix.mvc.proxys.FileProxy
         {
             DownloadArg arg = GetFileDownloadStatus(id, null);
             // Only a running download has a service to cancel, and its completion event then sets
-            // the final status. A waiting one is just marked NotDownload, which makes the queue
-            // drop it when it is dequeued.
+            // the final status; one the queue has marked Downloading but not yet given its service
+            // runs on. A waiting one is just marked NotDownload, which makes the queue drop it when
+            // it is dequeued.
             if (arg.FileDownloadStatus == FileDownloadStatus.Downloading)
             {
-                arg.HttpDownload.Cancel();
+                arg.HttpDownload?.Cancel();
             }
             else
             {

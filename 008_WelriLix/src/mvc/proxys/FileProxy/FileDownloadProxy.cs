@@ -223,10 +223,12 @@ namespace WelriLix.mvc.proxys.FileProxy
         {
             DownloadArg arg = GetFileDownloadStatus(fileId);
             // A running download is only flagged on its helper. Its status is left for the
-            // completion handler to update.
+            // completion handler to update. One the queue has marked Downloading but not yet given
+            // its helper runs on.
             if (arg.FileDownloadStatus == FileDownloadStatus.Downloading)
             {
-                arg.HttpDownload.IsCancelDownload = true;
+                if (arg.HttpDownload != null)
+                    arg.HttpDownload.IsCancelDownload = true;
             }
             else
             {
