@@ -145,6 +145,15 @@ namespace WelriLix.Tests
         }
 
         [Fact]
+        public void OnlyAnIdThatWasSentCanBePeekedAmongTheSentIds()
+        {
+            // A message whose picture fails to upload is not sent, and its id stays among the sent ids.
+            Tuple<bool, bool> peeked = _servers.Run.PeekAfterBlockedSend(Other, "图片没传上去");
+            Assert.True(peeked.Item1, "the blocked message's id is not among the sent ids");
+            Assert.False(peeked.Item2, "an id never sent is found among the sent ids");
+        }
+
+        [Fact]
         public void AReceivedNoticeCarriesItsRecipientsToTheNoticeWindow()
         {
             string msgId = SendNoticeFromOther("放假通知", "周五放假");
@@ -255,6 +264,18 @@ namespace WelriLix.Tests
                 {
                     Messenger.Default.Unregister<MessageReceiptEventArgs>(this, MessengerTokenEnum.UPDATE_MESSAGE_STATUS);
                 }
+            }
+
+            /// <summary>
+            /// Sends as the chat window does a message whose picture upload fails (the send is
+            /// blocked); whether the blocked message's id and an id never sent can be peeked.
+            /// </summary>
+            public Tuple<bool, bool> PeekAfterBlockedSend(string target, string text)
+            {
+                var chatType = ChatType.Single;
+                string message = ChatProcess2.EncodeMessage(ref chatType, CopyDataHelper.CorrectSendData(ChatProcess2.RegexTextValue(text)).ToList());
+                string msgId = XMPPServerProxy.Instance.SendMessage(message, target, MessageType.chat, false, () => false);
+                return Tuple.Create(XMPPServerProxy.Instance.CanPeekMsgId(msgId), XMPPServerProxy.Instance.CanPeekMsgId(Guid.NewGuid().ToString("N")));
             }
 
             /// <summary>

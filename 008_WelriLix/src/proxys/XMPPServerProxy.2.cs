@@ -878,8 +878,7 @@ namespace WelriLix.proxys
 
         public bool CanPeekMsgId(string msgId)
         {
-            string r = msgId;
-            return conSendMessageIds.TryPeek(out r);
+            return conSendMessageIds.Contains(msgId);
         }
         /// <summary>
         /// 发送广播消息

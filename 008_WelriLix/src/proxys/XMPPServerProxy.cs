@@ -782,8 +782,7 @@ namespace WelriLix.proxys
 
         public bool CanPeekMsgId(string msgId)
         {
-            string _msgId = msgId;
-            return conSendMessageIds.TryPeek(out _msgId);
+            return conSendMessageIds.Contains(msgId);
         }
 
 
