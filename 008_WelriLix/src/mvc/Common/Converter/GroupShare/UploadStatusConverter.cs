@@ -42,7 +42,7 @@ namespace WelriLix.mvc.Common.Converter.GroupShare
                         // under 7.
                         case FileUploadStatus.Uploading: return string.Empty;
                         case FileUploadStatus.UploadSuccess: return "上传成功！";
-                        case FileUploadStatus.UploadFail: return "上传中...";
+                        case FileUploadStatus.UploadFail: return "上传失败！";
                         case FileUploadStatus.CancelUpload: return "取消上传";
                         default: return "等待上传...";
                     }
