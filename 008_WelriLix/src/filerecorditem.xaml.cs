@@ -42,14 +42,13 @@ namespace WelriLix
             this.Unloaded += UnloadHandler;
         }
         /// <summary>
-        /// Detaches itself so it runs only once, and drops the file record.
+        /// Detaches itself so it runs only once. The file record is kept for when it is shown again.
         /// </summary>
         private  void UnloadHandler(object sender, EventArgs e)
         {
             try
             {
                 this.Unloaded -= UnloadHandler;
-                fileModel = null;
             }
             catch { }
         }
