@@ -47,15 +47,14 @@ namespace WelriLix
 
 
         /// <summary>
-        /// The file model is dropped on unload, so FileRecord is null afterwards and the status,
-        /// receive and open actions must not run after this point.
+        /// The file model is kept on unload, so the status, receive and open actions still work
+        /// when the item is shown again.
         /// </summary>
         private void UnloadHandler(object sender, EventArgs e)
         {
             try
             {
                 this.Unloaded -= UnloadHandler;
-                fileModel = null;
             }
             catch { }
         }
@@ -583,8 +582,7 @@ namespace WelriLix
         /// <param name="action"></param>
         public static void FilePrecessDeglate(FileRecordItem sender, FileProcessAction action)
         {
-            // FileRecord must not be null here, which means the item must not have been unloaded
-            // yet.
+            // FileRecord must not be null here, which means SetFileInfo must have been called.
             string fileName = sender.FileRecord.name;
             string sourceurl = sender.FileRecord.sourceUrl;
             string fileId = sender.FileRecord.fileId;
