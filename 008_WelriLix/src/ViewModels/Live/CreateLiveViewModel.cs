@@ -277,6 +277,9 @@ namespace WelriLix.ViewModels.Live
                 return;
             _groupId = model.GroupId;
             SetGroupName();
+            // The presenter list is now the new group's, so the presenter goes back to the
+            // current user, whose name SetPresenterInfo shows.
+            _presenter = null;
             SetPresenterInfo();
         }
         /// <summary>
