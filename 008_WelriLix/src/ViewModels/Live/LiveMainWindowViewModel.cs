@@ -1905,7 +1905,7 @@ namespace WelriLix.ViewModels.Live
         /// <returns></returns>
         public override bool Closing()
         {
-            if (_mettingInfo.Status==MeetingStatus.Running)
+            if (_mettingInfo?.Status==MeetingStatus.Running)
             {
                 if (_isPresenter)
                 {
