@@ -178,6 +178,26 @@ namespace WelriLix.Tests
             Assert.True(countdown.IsCountDownVisible);
             Assert.True(over.WaitOne(TimeSpan.FromSeconds(10)));
         }
+
+        [Fact]
+        public void ARoomPickedAfterACustomPlaceOrAnotherRoomIsShown()
+        {
+            var rooms = new WelriLix.ViewModels.Meeting.ShowItemControlModel.MeetingRoomMultiShowItemModel(null, null);
+            rooms.SetValues(new[] { Room("c-1", "三楼茶水间", true) });
+            var picked = new WelriLix.ViewModels.Meeting.ShowItemControlModel.ItemModel(Room("r-1", "一号会议室"), "一号会议室", true, rooms);
+            rooms.SelectSpareItemModel(picked);
+            Assert.Equal(new[] { picked }, rooms.ShowItems);
+
+            var second = new WelriLix.ViewModels.Meeting.ShowItemControlModel.ItemModel(Room("r-2", "二号会议室"), "二号会议室", true, rooms);
+            rooms.SelectSpareItemModel(second);
+            Assert.Equal(new[] { picked, second }, rooms.ShowItems);
+            Assert.Equal(rooms.SelectItems, rooms.ShowItems);
+        }
+
+        private static WelriLix.ViewModels.Meeting.MeetingRoom.MeetingRoomModel Room(string id, string name, bool isCustom = false)
+        {
+            return new WelriLix.ViewModels.Meeting.MeetingRoom.MeetingRoomModel(new WelriLix.PlainObject.Meeting.MeetingRoomInfoBase { RoomId = id, RoomName = name }, isCustom);
+        }
     }
 }
 

@@ -42,13 +42,13 @@ namespace WelriLix.ViewModels.Meeting.ShowItemControlModel
             // that item. Otherwise the item is added unless its id is already present.
             if (values.Any(m => GetItemTarget(m).IsCustom))
             {
-                _selectItems.Clear();
-                _selectItems.Add(item);
+                Clear();
+                Add(item);
                 OnShowItemValueChanged();
             }
             else if (!values.Contains(item, PlainObject.Common.IdEquality.Instance))
             {
-                _selectItems.Add(item);
+                Add(item);
                 OnShowItemValueChanged();
             }
         }
