@@ -422,12 +422,13 @@ namespace WelriLix.mediators
                     navigator.TotalCount = dataCount;
 
                     // The page index set here can equal the index last shown for a different day,
-                    // in which case ShowSearchInfo returns without drawing into the cleared box.
+                    // so it is forgotten before the day's results are drawn into the cleared box.
                     navigator.PageIndex = navigator.PageCount;
 
                     SetSearchCount(dataCount);
                     if (dataCount > 0)
                     {
+                        ClearSearchPageIndex();
                         ShowSearchInfo(navigator.PageIndex);
                     }
                 }
