@@ -304,7 +304,10 @@ namespace WelriLix.mediators
         {
             if (isSearch)
             {
+                // The navigator raises this for the page already shown too, so the box just
+                // cleared is drawn again.
                 chatWindow.HistoryMessageBox.Document.Blocks.Clear();
+                ClearSearchPageIndex();
                 ShowSearchInfo(e.CurrentPageIndex);
             }
             else
@@ -338,9 +341,9 @@ namespace WelriLix.mediators
         /// <param name="pageIndex"></param>
         void ShowSearchInfo(int pageIndex)
         {
-            // Repeated page events for the same index are ignored so the box is not redrawn;
-            // ClearSearchPageIndex must run before showing a fresh result set, or page equal to
-            // the old index would show nothing.
+            // A call for the index already shown is ignored so the box is not redrawn; after the
+            // box is cleared, ClearSearchPageIndex must run first, or a page equal to the old
+            // index would show nothing.
             if (_curSearchPageIndex == pageIndex)
             {
                 return;
