@@ -189,15 +189,14 @@ namespace WelriLix
             int speed = 0;
             if (ShowType == MarqueeType.Up || ShowType == MarqueeType.Down)
             {
-                // The duration in milliseconds is (text size / canvas size) × Speed, truncated to
-                // an int. With the default Speed of 1.5, any text up to about the canvas size
-                // gives 0 or 1 ms. Example: 300 px of text on a 600 px canvas gives 0.75, which
-                // truncates to 0 and falls back to 400 ms.
-                speed = (int)((textHeight / height) * Speed);
+                // The duration is (text size / canvas size) × Speed seconds, kept in whole
+                // milliseconds. Example: 300 px of text on a 600 px canvas with the default Speed
+                // of 1.5 scrolls for 750 ms; text of no size gives 0 and falls back to 400 ms.
+                speed = (int)((textHeight / height) * Speed * 1000);
             }
             if (ShowType == MarqueeType.Left || ShowType == MarqueeType.Right)
             {
-                speed = (int)((textWidth / width) * Speed);
+                speed = (int)((textWidth / width) * Speed * 1000);
             }
             if (speed < 1)//速度小于1时使用默认时长
                 speed = 400;
