@@ -99,7 +99,10 @@ namespace ExamQueCollect.Service.Upload
             {
                 // Kept here so UploadQuestion(string) can find the question once its last file
                 // finishes.
-                uploadQuestionInfos.Add(info);
+                lock (lockProcess)
+                {
+                    uploadQuestionInfos.Add(info);
+                }
                 UploadFiles(uploadFiles.ToArray());
             }
             else
@@ -182,11 +185,15 @@ namespace ExamQueCollect.Service.Upload
 
         private void UploadQuestion(string questionId)
         {
-            var info = uploadQuestionInfos.FirstOrDefault(m => m.Id == questionId);
-            if (null == info) return;
-            // Removed before sending, so a second call for the same id finds nothing and the
-            // question is not sent twice.
-            uploadQuestionInfos.Remove(info);
+            QuestionInfo info;
+            lock (lockProcess)
+            {
+                info = uploadQuestionInfos.FirstOrDefault(m => m.Id == questionId);
+                if (null == info) return;
+                // Removed before sending, so a second call for the same id finds nothing and the
+                // question is not sent twice.
+                uploadQuestionInfos.Remove(info);
+            }
             UploadQuestion(info);
         }
         /// <summary>
@@ -318,7 +325,10 @@ namespace ExamQueCollect.Service.Upload
                 case QuestionUploadStatus.Waiting://恢复等待
                 case QuestionUploadStatus.Failure://上传失败
                 case QuestionUploadStatus.Success://上传成功
-                    uploadQuestionInfos.RemoveAll(m => m.Id == questionId);
+                    lock (lockProcess)
+                    {
+                        uploadQuestionInfos.RemoveAll(m => m.Id == questionId);
+                    }
                     uploadProgressEventArgses.RemoveAll(m => m.QuestionId == questionId);
                     break;
             }
@@ -405,14 +415,19 @@ namespace ExamQueCollect.Service.Upload
         }
         private void AddDict(string questionId, UploadService httpUpload)
         {
-            if (dictFiles.ContainsKey(questionId))
+            // Files of one question start on the queue thread while completions of others start
+            // further files on upload threads, so dictFiles is only touched under lockProcess.
+            lock (lockProcess)
             {
-                dictFiles[questionId].Add(httpUpload);
-                return;
+                if (dictFiles.ContainsKey(questionId))
+                {
+                    dictFiles[questionId].Add(httpUpload);
+                    return;
+                }
+                var listHttpUpload = new List<UploadService>();
+                listHttpUpload.Add(httpUpload);
+                dictFiles.Add(questionId, listHttpUpload);
             }
-            var listHttpUpload = new List<UploadService>();
-            listHttpUpload.Add(httpUpload);
-            dictFiles.Add(questionId, listHttpUpload);
         }
         private void HttpUploadOnUploadProgress(object sender, UploadProgressEventArgs arg)
         {
@@ -431,14 +446,17 @@ namespace ExamQueCollect.Service.Upload
                 
                 // The entry is removed before cancelling, so a completion raised by CancelUpload
                 // finds no entry and neither reports Failure nor sends the question.
-                if (dictFiles.ContainsKey(questionId))
+                lock (lockProcess)
                 {
-                    var httpUploads = dictFiles[questionId];
-                    dictFiles.Remove(questionId);
-
-                    foreach (var item in httpUploads)
+                    if (dictFiles.ContainsKey(questionId))
                     {
-                        item.CancelUpload();
+                        var httpUploads = dictFiles[questionId];
+                        dictFiles.Remove(questionId);
+
+                        foreach (var item in httpUploads)
+                        {
+                            item.CancelUpload();
+                        }
                     }
                 }
 
@@ -454,22 +472,25 @@ namespace ExamQueCollect.Service.Upload
         {
             // Only the first failing file finds the entry. Removing it here means the status
             // change to Failure happens once per question.
-            if (dictFiles.ContainsKey(info.QuestionId))
+            lock (lockProcess)
             {
-                if (AddUploadCount(info.QuestionId, false))
+                if (dictFiles.ContainsKey(info.QuestionId))
                 {
-                    OnQuestionUploadStatusChanged(info.QuestionId, QuestionUploadStatus.Failure);
-                }
+                    if (AddUploadCount(info.QuestionId, false))
+                    {
+                        OnQuestionUploadStatusChanged(info.QuestionId, QuestionUploadStatus.Failure);
+                    }
 
-                var httpUploads = dictFiles[info.QuestionId];
-                dictFiles.Remove(info.QuestionId);
-                foreach (var item in httpUploads)
-                {
-                    // The failing upload has already ended, so only its siblings are cancelled.
-                    if (item.Key == info.FileId) continue;
-                    item.CancelUpload();
+                    var httpUploads = dictFiles[info.QuestionId];
+                    dictFiles.Remove(info.QuestionId);
+                    foreach (var item in httpUploads)
+                    {
+                        // The failing upload has already ended, so only its siblings are cancelled.
+                        if (item.Key == info.FileId) continue;
+                        item.CancelUpload();
+                    }
+                    return true;
                 }
-                return true;
             }
             return false;
         }
@@ -477,20 +498,27 @@ namespace ExamQueCollect.Service.Upload
         {
             OnQuestionFileUploadCompleted(info);
             // When the last upload for the question is removed, the question text is sent with
-            // server ids. Otherwise the file's full size is reported as its final progress.
-            if (dictFiles.ContainsKey(info.QuestionId))
+            // server ids. Otherwise the file's full size is reported as its final progress. Both
+            // happen outside the lock, so a slow send does not hold up the other uploads.
+            bool isLast;
+            lock (lockProcess)
             {
+                if (!dictFiles.ContainsKey(info.QuestionId)) return;
                 var httpUploads = dictFiles[info.QuestionId];
                 httpUploads.RemoveAll(m => m.Key == info.FileId);
-                if (!httpUploads.Any())
+                isLast = !httpUploads.Any();
+                if (isLast)
                 {
                     dictFiles.Remove(info.QuestionId);
-                    UploadQuestion(info.QuestionId);
                 }
-                else
-                {
-                    OnQuestionUploadProgress(info, fileSize, true);
-                }
+            }
+            if (isLast)
+            {
+                UploadQuestion(info.QuestionId);
+            }
+            else
+            {
+                OnQuestionUploadProgress(info, fileSize, true);
             }
         }
         private void HttpUploadOnUploadCompleted(object sender, UploadCompletedEventArgs arg)

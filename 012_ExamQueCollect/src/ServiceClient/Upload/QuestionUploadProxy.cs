@@ -87,7 +87,10 @@ namespace ExamQueCollect.ServiceClient.Upload
                 case QuestionUploadStatus.UploadSuccess:
                     // Terminal statuses drop the question's tracking and progress data. Uploading
                     // keeps them.
-                    uploadQuestionInfos.RemoveAll(m => m.Id == questionId);
+                    lock (lockProcess)
+                    {
+                        uploadQuestionInfos.RemoveAll(m => m.Id == questionId);
+                    }
                     uploadProgressEventArgses.RemoveAll(m => m.QuestionId == questionId);
                     break;
             }
@@ -171,7 +174,10 @@ namespace ExamQueCollect.ServiceClient.Upload
             {
                 // The question must be stored before any file starts. When the last file finishes,
                 // UploadQuestion(string) looks it up here to submit it.
-                uploadQuestionInfos.Add(info);
+                lock (lockProcess)
+                {
+                    uploadQuestionInfos.Add(info);
+                }
                 UploadFiles(files.ToArray());
             }
             else
@@ -272,12 +278,16 @@ namespace ExamQueCollect.ServiceClient.Upload
         /// <param name="questionId"></param>
         private void UploadQuestion(string questionId)
         {
-            QuestionInfo info = uploadQuestionInfos.FirstOrDefault(m => m.Id == questionId);
-            // A question that is no longer stored, for example after it was cancelled, is not
-            // submitted.
-            if(info==null) return;
+            QuestionInfo info;
+            lock (lockProcess)
+            {
+                info = uploadQuestionInfos.FirstOrDefault(m => m.Id == questionId);
+                // A question that is no longer stored, for example after it was cancelled, is not
+                // submitted.
+                if(info==null) return;
 
-            uploadQuestionInfos.Remove(info);
+                uploadQuestionInfos.Remove(info);
+            }
             UploadQuestion(info);
         }
 
@@ -446,16 +456,21 @@ namespace ExamQueCollect.ServiceClient.Upload
         private void AddDict(string questionId,HttpUploadHelper httpUpload)
         {
             List<HttpUploadHelper> helpers;
-            if (dictFiles.ContainsKey(questionId))
+            // Files of one question start on the queue thread while completions of others start
+            // further files on upload threads, so dictFiles is only touched under lockProcess.
+            lock (lockProcess)
             {
-                helpers = dictFiles[questionId];
-                helpers.Add(httpUpload);
-            }
-            else
-            {
-                helpers = new List<HttpUploadHelper>();
-                helpers.Add(httpUpload);
-                dictFiles.Add(questionId, helpers);
+                if (dictFiles.ContainsKey(questionId))
+                {
+                    helpers = dictFiles[questionId];
+                    helpers.Add(httpUpload);
+                }
+                else
+                {
+                    helpers = new List<HttpUploadHelper>();
+                    helpers.Add(httpUpload);
+                    dictFiles.Add(questionId, helpers);
+                }
             }
         }
 
@@ -488,13 +503,16 @@ namespace ExamQueCollect.ServiceClient.Upload
                 base.UploadCancelNot(m => m.QuestionId == questionId);
                 // The entry is removed before the helpers are cancelled. Their later callbacks
                 // then find no entry, so they neither report an error nor submit the question.
-                if (dictFiles.ContainsKey(questionId))
+                lock (lockProcess)
                 {
-                    var list = dictFiles[questionId];
-                    dictFiles.Remove(questionId);
-                    foreach (var httpUpload in list)
+                    if (dictFiles.ContainsKey(questionId))
                     {
-                        httpUpload.CancelUpload();
+                        var list = dictFiles[questionId];
+                        dictFiles.Remove(questionId);
+                        foreach (var httpUpload in list)
+                        {
+                            httpUpload.CancelUpload();
+                        }
                     }
                 }
                 // Releasing the id frees a slot in the queue. Status None also clears the
@@ -517,26 +535,29 @@ namespace ExamQueCollect.ServiceClient.Upload
         {
             // Only the first failing file of a question finds the entry. Later failures or
             // cancellations of its siblings raise no second error.
-            if (dictFiles.ContainsKey(info.QuestionId))
+            lock (lockProcess)
             {
-                var cancelAdd = AddUploadCount(info.QuestionId, false);
+                if (dictFiles.ContainsKey(info.QuestionId))
+                {
+                    var cancelAdd = AddUploadCount(info.QuestionId, false);
 
-                if (cancelAdd)
-                {
-                    OnQuestionUploadStatusChanged(info.QuestionId, QuestionUploadStatus.UploadError);
+                    if (cancelAdd)
+                    {
+                        OnQuestionUploadStatusChanged(info.QuestionId, QuestionUploadStatus.UploadError);
+                    }
+                    //取消所有的上传操作
+                    var list = dictFiles[info.QuestionId];
+                    dictFiles.Remove(info.QuestionId);
+                    foreach (var httpUpload in list)
+                    {
+                        // The file that failed has already finished, so only the other files are
+                        // cancelled.
+                        if (httpUpload.FileId == info.FileId)
+                            continue;
+                        httpUpload.CancelUpload();
+                    }
+                    return true;
                 }
-                //取消所有的上传操作
-                var list = dictFiles[info.QuestionId];
-                dictFiles.Remove(info.QuestionId);
-                foreach (var httpUpload in list)
-                {
-                    // The file that failed has already finished, so only the other files are
-                    // cancelled.
-                    if (httpUpload.FileId == info.FileId)
-                        continue;
-                    httpUpload.CancelUpload();
-                }
-                return true;
             }
             return false;
 
@@ -551,23 +572,30 @@ namespace ExamQueCollect.ServiceClient.Upload
         {
             OnQuestionFileUploadCompleted(info);
             // If the question was cancelled or has already failed, a late success is still
-            // reported per file but does not submit the question.
-            if (dictFiles.ContainsKey(info.QuestionId))
+            // reported per file but does not submit the question. The question is submitted outside
+            // the lock, so a slow submission does not hold up the other uploads.
+            bool isLast;
+            lock (lockProcess)
             {
+                if (!dictFiles.ContainsKey(info.QuestionId)) return;
                 var list = dictFiles[info.QuestionId];
                 list.RemoveAll(m => m.FileId == info.FileId);
                 //当前文件全部上传成功
-                if (!(list.Any()))
+                isLast = !(list.Any());
+                if (isLast)
                 {
                     dictFiles.Remove(info.QuestionId);
-                    UploadQuestion(info.QuestionId);
                 }
-                else
-                {
-                    // Progress is pushed with the final size so the total includes this file's
-                    // last bytes.
-                    OnQuestionUploadProgress(info, fileSize,true);
-                }
+            }
+            if (isLast)
+            {
+                UploadQuestion(info.QuestionId);
+            }
+            else
+            {
+                // Progress is pushed with the final size so the total includes this file's
+                // last bytes.
+                OnQuestionUploadProgress(info, fileSize,true);
             }
         }
 
