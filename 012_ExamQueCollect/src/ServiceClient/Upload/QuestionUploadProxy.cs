@@ -621,13 +621,13 @@ namespace ExamQueCollect.ServiceClient.Upload
                 case ExamQueCollect.Model.Upload.UploadStatus.FileNotFound:
                 case ExamQueCollect.Model.Upload.UploadStatus.OpenFileError:
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadUrlError:
+                // A timed-out file fails its question, which releases the question's slot.
+                case ExamQueCollect.Model.Upload.UploadStatus.UploadTimeout:
                     base.UploadError(info);
                     UploadFileError(info);
                     break;
                 case ExamQueCollect.Model.Upload.UploadStatus.UploadCancel:
                 case ExamQueCollect.Model.Upload.UploadStatus.CloseCancel:
-                // A timeout is handled like a cancel. It does not mark the question as failed.
-                case ExamQueCollect.Model.Upload.UploadStatus.UploadTimeout:
                     base.UploadCancel(info);
                     break;
 
