@@ -24,6 +24,25 @@ namespace ExamQueCollect.ViewModel.Tests
             this.platform = platform;
         }
 
+        /// <summary>
+        /// Waits for a condition on the model's lists, which the posted callbacks change on pool
+        /// threads here: a read that meets such a change is tried again.
+        /// </summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            SpinWait.SpinUntil(() =>
+            {
+                try
+                {
+                    return condition();
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException)
+                {
+                    return false;
+                }
+            }, TimeSpan.FromSeconds(10));
+        }
+
         [Fact]
         public void TheTreeLoadsAndAQuestionOfAChapterIsListedCountedAndUploadedFromItsItem()
         {
@@ -46,7 +65,7 @@ namespace ExamQueCollect.ViewModel.Tests
 
                 // The chapter's list takes in the questions of its sections, and the counts go up the tree.
                 // The list is updated through a posted callback, so it is waited for.
-                SpinWait.SpinUntil(() => model.QuestionItems.Any(m => m.QuestionId == info.Id), TimeSpan.FromSeconds(10));
+                WaitFor(() => model.QuestionItems.Any(m => m.QuestionId == info.Id));
                 var item = Assert.Single(model.QuestionItems, m => m.QuestionId == info.Id);
                 Assert.Equal(countBefore + 1, specialty.QuestionCount);
 
@@ -146,14 +165,14 @@ namespace ExamQueCollect.ViewModel.Tests
                 info.AttachInfos = new[] { "a.png", "b.png" }
                     .Select(name => new AttachInfo { FileId = Guid.NewGuid().ToString(), FileName = name, QuesitonId = info.Id, FileSize = 1 }).ToList();
                 Assert.True(platform.QuestionService.AddQuestion(info));
-                SpinWait.SpinUntil(() => model.QuestionItems.Any(m => m.QuestionId == info.Id), TimeSpan.FromSeconds(10));
+                WaitFor(() => model.QuestionItems.Any(m => m.QuestionId == info.Id));
                 var item = Assert.Single(model.QuestionItems, m => m.QuestionId == info.Id);
                 Assert.Equal(2, item.AttachInfoItems.Count);
 
                 info.AttachInfos = info.AttachInfos.Reverse().ToList();
                 Assert.True(platform.QuestionService.UpdateQuestion(info));
 
-                SpinWait.SpinUntil(() => item.AttachInfoItems[0].FileName == "b.png", TimeSpan.FromSeconds(10));
+                WaitFor(() => item.AttachInfoItems[0].FileName == "b.png");
                 Assert.Equal(new[] { "b.png", "a.png" }, item.AttachInfoItems.Select(m => m.FileName));
                 Assert.Equal(2, item.AttachCount);
             }
