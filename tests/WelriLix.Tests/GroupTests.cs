@@ -94,30 +94,12 @@ namespace WelriLix.Tests
                 }
             }
 
-            /// <summary>Downloads a shared file as the share window does; its final status.</summary>
-            public FileDownloadStatus Download(string fileId, string showName, string target, long size)
-            {
-                var statuses = new BlockingCollection<FileDownloadStatus>();
-                string id = Guid.NewGuid().ToString("N");
-                FileDownloadProxy.FileDownloadStatusChangedHandel onDownload = (s, a) => { if (a.Id == id) statuses.Add(a.FileDownloadStatus); };
-                FileDownloadProxy.Instance.FileDownloadStatusChanged += onDownload;
-                try
-                {
-                    FileDownloadProxy.Instance.DownloadFile(id, fileId, showName, FileDownloadProxy.Instance.GetFileName(target, true), size, GroupId);
-                    return Take(statuses, st => st != FileDownloadStatus.StartDownload && st != FileDownloadStatus.Downloading);
-                }
-                finally
-                {
-                    FileDownloadProxy.Instance.FileDownloadStatusChanged -= onDownload;
-                }
-            }
-
             /// <summary>
-            /// Downloads a shared file and cancels it the moment the queue marks it Downloading, as a
-            /// click on the window's cancel button can; what the cancel threw (null for nothing) and
-            /// the final status.
+            /// Downloads a shared file as the share window does; what a cancel threw (null for
+            /// nothing) and the final status. With cancelAtStart it is cancelled the moment the
+            /// queue marks it Downloading, as a click on the window's cancel button can.
             /// </summary>
-            public Tuple<string, FileDownloadStatus> DownloadCancelledAtStart(string fileId, string showName, string target, long size)
+            public Tuple<string, FileDownloadStatus> Download(string fileId, string showName, string target, long size, bool cancelAtStart = false)
             {
                 var statuses = new BlockingCollection<FileDownloadStatus>();
                 string id = Guid.NewGuid().ToString("N");
@@ -128,7 +110,7 @@ namespace WelriLix.Tests
                     {
                         return;
                     }
-                    if (a.FileDownloadStatus == FileDownloadStatus.Downloading)
+                    if (cancelAtStart && a.FileDownloadStatus == FileDownloadStatus.Downloading)
                     {
                         try
                         {
@@ -193,7 +175,7 @@ namespace WelriLix.Tests
             Assert.False(string.IsNullOrEmpty(upload.Item2));
 
             string target = Path.Combine(_platform.Dir, "down.bin");
-            Assert.Equal(FileDownloadStatus.DownloadCompleted, _platform.Run.Download(upload.Item2, "方案.bin", target, data.Length));
+            Assert.Equal(FileDownloadStatus.DownloadCompleted, _platform.Run.Download(upload.Item2, "方案.bin", target, data.Length).Item2);
             Assert.Equal(data, File.ReadAllBytes(target));
 
             // Both ends are in the user's file records; a later look at the file finds it downloaded.
@@ -215,7 +197,7 @@ namespace WelriLix.Tests
 
             // The queue has marked the download Downloading but has not yet given it its service.
             string target = Path.Combine(_platform.Dir, "课表-down.bin");
-            var result = _platform.Run.DownloadCancelledAtStart(upload.Item2, "课表.bin", target, data.Length);
+            var result = _platform.Run.Download(upload.Item2, "课表.bin", target, data.Length, cancelAtStart: true);
             Assert.Null(result.Item1);
             Assert.Equal(FileDownloadStatus.DownloadCompleted, result.Item2);
             Assert.Equal(data, File.ReadAllBytes(target));
