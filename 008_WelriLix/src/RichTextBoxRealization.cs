@@ -101,7 +101,7 @@ namespace WelriLix
         {
             Paragraph para = new Paragraph();
             AppendMsgRichTextBox(para, font, MessageContent);
-            List blist = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para);
+            List blist = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para, TypeTime, time);
             if (blist != null)
             {
                 _rtbRecv.Document.Blocks.Add(blist);
@@ -119,7 +119,7 @@ namespace WelriLix
         /// <param name="hColor"></param>
         /// <param name="para"></param>
         /// <returns></returns>
-        private static List AppendMessage(RichTextBox _rtbRecv, int FromUID, string ShowName, HeaderColor hColor, Paragraph para) {
+        private static List AppendMessage(RichTextBox _rtbRecv, int FromUID, string ShowName, HeaderColor hColor, Paragraph para, ShowTime TypeTime = ShowTime.Current, string time = null) {
             bool isSameUser = false; //是否是相同的同事
             List oldlist = _rtbRecv.Document.Blocks.LastBlock as List;
             if (oldlist != null && oldlist.Tag.ToString() == FromUID.ToString())
@@ -136,7 +136,7 @@ namespace WelriLix
             }
             else
             {
-                _rtbRecv.Document.Blocks.Add(AddHeader(ShowName, hColor, ShowTime.Current));
+                _rtbRecv.Document.Blocks.Add(AddHeader(ShowName, hColor, TypeTime, time));
                 ListItem listItem1 = new ListItem();
                 List chatcontent = new List(listItem1);
                 chatcontent.Tag = FromUID;
@@ -189,7 +189,7 @@ namespace WelriLix
                 tempmessage = tempmessage.Substring(emoticonRightFirstIndex);
             }
             TextRun(tempmessage, font, para);
-            List blist = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para);
+            List blist = AppendMessage(_rtbRecv, FromUID, ShowName, hColor, para, TypeTime, time);
             if (blist != null)
             {
                 _rtbRecv.Document.Blocks.Add(blist);
