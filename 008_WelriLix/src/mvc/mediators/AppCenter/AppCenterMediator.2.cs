@@ -111,14 +111,21 @@ namespace WelriLix.mvc.mediators.AppCenter
                                                 + appCenterInfo.Url, LogHelper.LogLevel.Error);
             // For this tool the registry path points at Update.exe. The launcher is assumed to sit
             // beside it, so the file name is swapped.
-            if (appCenterInfo.Name == "YN智能排课")
+            try
             {
-                Process.Start(appCenterInfo.Url.Replace("Update.exe", "V8PKTool.exe"));
+                if (appCenterInfo.Name == "YN智能排课")
+                {
+                    Process.Start(appCenterInfo.Url.Replace("Update.exe", "V8PKTool.exe"));
 
+                }
+                else
+                {
+                    Process.Start(appCenterInfo.Url);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                Process.Start(appCenterInfo.Url);
+                WelriLix.Common.LogHelper.WriteLog(this.GetType(), "打开本地应用失败：" + ex);
             }
         }
 

@@ -102,12 +102,19 @@ namespace WelriLix.mvc.mediators.AppCenter
             LogHelper.SaveLogInfo(GetType(),string.Format("#149#打开本地应用： productCode={0}, name={1},url={2}", productCode, userData.UserName, model.Url));
             // Only for this tool, a path containing Update.exe is turned into the tool executable
             // in the same folder. If the name is absent, Replace leaves the path unchanged.
-            if (model.Name == "YNedut智能排课")
+            try
             {
-                Process.Start(model.Url.Replace("Update.exe", "V8PKTool.exe"));
-                return;
+                if (model.Name == "YNedut智能排课")
+                {
+                    Process.Start(model.Url.Replace("Update.exe", "V8PKTool.exe"));
+                    return;
+                }
+                Process.Start(model.Url);
             }
-            Process.Start(model.Url);
+            catch (Exception ex)
+            {
+                LogHelper.WriteLog(GetType(), "打开本地应用失败：" + ex);
+            }
         }
 
         private void BtnDownloadClick(object sender, RoutedEventArgs e)
